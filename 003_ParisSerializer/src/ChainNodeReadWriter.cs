@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+
+using System.IO;
+using Paris;
+using Paris.Engine;
+using Paris.Game.Actor.Objects;
+using Paris.Game.Abilities;
+using Paris.Game.AI;
+using Paris.Game.Managers;
+using Paris.Game.StateMachines;
+using Paris.Game.System;
+using Paris.Engine.Graphics.Lighting;
+using Paris.Engine.Graphics.Animations;
+using Paris.Engine.Audio;
+using Microsoft.Xna.Framework; 
+using Microsoft.Xna.Framework.Graphics;
+
+namespace ParisSerializer
+{
+	/// <summary>
+	/// This class will be dynamically used to serialize instances of ChainNode.
+    /// This class was intended to be optionally edited to override the default serializations.
+	/// </summary>
+	public class ChainNodeReadWriter : Actor2dReadWriter
+	{
+
+        /// <summary> This function returns the qualifed class name for serialization.
+		/// </summary>
+		public override string LinkedClass()
+		{
+			// This string must match the full name of ChainNode, or a reader-writer for it will
+			// not be linked.
+			return "Paris.Game.Actor.Objects.ChainNode";
+		} //End LinkedClass() function
+
+		/// <summary> This function returns the version number to be used for error checking.
+		/// </summary>
+        public override int VERSION
+		{
+			get
+			{
+				// This number changes when the layout changes, even for a class like this that
+				// adds no fields.
+				return -2103570714;
+			}
+		} //End VERSION function
+	  
+		/// <summary> This function does the actual reading.
+		/// </summary>
+		public override void Read(BinaryReader reader, ref object obj)
+		{
+			// A new ChainNode is made only when no object is given; all of its data is read by the
+			// Actor2d base reader.
+			if (obj == null) 
+				obj = new ChainNode();
+                	base.Read(reader, ref obj);
+			ChainNode bObj = (ChainNode)obj;
+		}
+
+        /// <summary> This function does the actual writing.
+		/// </summary>
+		public override void Write(BinaryWriter writer, object obj, Boolean writeType)
+		{
+            // ChainNode adds no fields of its own, so its stream is exactly the base stream.
+            base.Write(writer, obj, writeType);
+			ChainNode iObj = (ChainNode)obj;
+		}
+
+        /// <summary> This function gets the assembly qualified names of all the possibly
+        /// used enumerations.
+		/// </summary>
+        public override List<string> GetDependencies(object obj)
+        {
+			ChainNode iObj = (ChainNode)obj;
+            List<string> dependencies = base.GetDependencies(obj);
+            dependencies.Add(typeof(ChainNodeReadWriter).AssemblyQualifiedName);
+
+            return dependencies;
+        } //End GetDependencies() function 
+
+	} //End ChainNodeReadWriter Class
+} //End ParisSerializer Namespace

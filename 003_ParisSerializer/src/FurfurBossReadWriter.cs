@@ -1,0 +1,409 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using Paris.Engine;
+using Paris.Game.Actor;
+using Paris.Engine.Audio;
+using Paris.Engine.Data;
+using Paris.Engine.Scripting;
+using Paris.Engine.Types;
+using Paris.Engine.Service;
+using Paris.Engine.GameObjectAttributes;
+using Paris.Engine.Display;
+
+namespace ParisSerializer
+{
+    /// <summary>
+    /// Serializes the FurfurBoss fields that this type adds on top of EnemyBossReadWriter. Read and
+    /// Write must list the same fields in the same order and under the same scope checks, because
+    /// the stream has no field names or markers to resync on.
+    /// </summary>
+    public class FurfurBossReadWriter : EnemyBossReadWriter
+    {
+        #region Methods
+        public override string LinkedClass() { return "Paris.Game.Actor.FurfurBoss"; }
+        /// <summary>
+        /// Version stamp for this layout. Any change to the field order or types in Read or Write
+        /// has to come with a new value.
+        /// </summary>
+        public override int VERSION { get { return -1576958562; } }
+        /// <summary>
+        /// Fills obj in place when the caller passes one in. When obj is null a fresh FurfurBoss is
+        /// created, and the ref parameter hands it back to the caller.
+        /// </summary>
+        public override void Read(BinaryReader reader, ref object obj)
+        {
+            if (obj == null)
+                obj = new FurfurBoss();
+            // The base fields come first in the stream, so the base read has to run before
+            // anything here is consumed.
+            base.Read(reader, ref obj);
+            FurfurBoss Info = (FurfurBoss)obj;
+
+            
+            // This block is only in the stream under the DESIGNER or SHARED scope. Under GAMECODE
+            // it is skipped on both sides, so the next bytes belong to the second block.
+            if(ParisObject.SerializingScope == PropertyScope.DESIGNER || ParisObject.SerializingScope == PropertyScope.SHARED)
+            {
+                // A count prefix, followed by that many X/Y float pairs. A count of 0 adds
+                // nothing. A count of 3 consumes 4 + 3*8 = 28 bytes.
+                int voidusageVardiamondsummonpositions4281 = reader.ReadInt32();
+                for (int i14664 = 0; i14664 < voidusageVardiamondsummonpositions4281; i14664++)
+                {
+                    PropertyVector2 childVardiamondsummonpositions4281 = new PropertyVector2();
+                    childVardiamondsummonpositions4281.X = reader.ReadSingle();
+                    childVardiamondsummonpositions4281.Y = reader.ReadSingle();
+                    // Entries are appended and the list is never cleared. Reading into an object
+                    // that already holds positions keeps the old entries ahead of the new ones.
+                    Info.DiamondSummonPositions.Add(childVardiamondsummonpositions4281);
+                }
+
+                Info.FlyMovementAccel = reader.ReadSingle();
+
+                Info.FlyMovementAngularSpeed = reader.ReadSingle();
+
+                Info.FlyMovementMaxSpeed = reader.ReadSingle();
+
+                // A Rectangle is stored as four Int32 values in X, Y, Width, Height order,
+                // matching the writes in Write.
+                int Xvargoblincannonpatrolzone4283 = reader.ReadInt32();
+                int Yvargoblincannonpatrolzone4283 = reader.ReadInt32();
+                int Widthvargoblincannonpatrolzone4283 = reader.ReadInt32();
+                int Heightvargoblincannonpatrolzone4283 = reader.ReadInt32();
+                Info.GoblinCannonPatrolZone = new Microsoft.Xna.Framework.Rectangle(Xvargoblincannonpatrolzone4283, Yvargoblincannonpatrolzone4283, Widthvargoblincannonpatrolzone4283, Heightvargoblincannonpatrolzone4283);
+
+                // Same count-plus-pairs layout as DiamondSummonPositions. The appends also keep
+                // any entries already in StarClonePositions.
+                int voidusagevarstarclonepositions4285 = reader.ReadInt32();
+                for (int i14665 = 0; i14665 < voidusagevarstarclonepositions4285; i14665++)
+                {
+                    PropertyVector2 childVarstarclonepositions4285 = new PropertyVector2();
+                    childVarstarclonepositions4285.X = reader.ReadSingle();
+                    childVarstarclonepositions4285.Y = reader.ReadSingle();
+                    Info.StarClonePositions.Add(childVarstarclonepositions4285);
+                }
+
+            }
+            // This block is only present under the DESIGNER or GAMECODE scope. Under DESIGNER both
+            // blocks are present, first block first.
+            if(ParisObject.SerializingScope == PropertyScope.DESIGNER || ParisObject.SerializingScope == PropertyScope.GAMECODE)
+            {
+                Info.CircleInitialAppearDuration = reader.ReadSingle();
+
+                Info.CircleLaserDamage = reader.ReadSingle();
+
+                // Enum, Range and SoundID values go through BinaryContentManager rather than a
+                // fixed-width read. Their byte layout is decided there and has to mirror the
+                // matching Save call.
+                Info.CircleLaserPriority = (RenderPriorityID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.CircleLaserRotationSpeed = reader.ReadSingle();
+
+                Info.CircleLaserStartOffset = reader.ReadSingle();
+
+                Info.CirclePostTimeLimitWait = reader.ReadSingle();
+
+                Info.CircleTimeLimit = reader.ReadSingle();
+
+                Info.DiamondSummonInitialDelay = (Range)BinaryContentManager.Singleton.Read(reader);
+
+                
+                // Strings are length-prefixed by BinaryReader. A path that was null when written
+                // comes back as an empty string, never as null.
+                string tempvardiamondsummonjokepath4302 = reader.ReadString();
+                Info.DiamondSummonJokePath = tempvardiamondsummonjokepath4302;
+
+                
+                string tempvardiamondsummonpath4303 = reader.ReadString();
+                Info.DiamondSummonPath = tempvardiamondsummonpath4303;
+
+                
+                string tempvardiamondsummonpath24304 = reader.ReadString();
+                Info.DiamondSummonPath2 = tempvardiamondsummonpath24304;
+
+                
+                string tempvardiamondsummonpath34305 = reader.ReadString();
+                Info.DiamondSummonPath3 = tempvardiamondsummonpath34305;
+
+                
+                string tempvardiamondsummonpath44306 = reader.ReadString();
+                Info.DiamondSummonPath4 = tempvardiamondsummonpath44306;
+
+                
+                string tempvardiamondsummonpath54307 = reader.ReadString();
+                Info.DiamondSummonPath5 = tempvardiamondsummonpath54307;
+
+                Info.DiamondTimeLimit = reader.ReadSingle();
+
+                Info.GoblinCannonFlyAcrossAccel = reader.ReadSingle();
+
+                Info.GoblinCannonFlyAcrossMaxSpeed = reader.ReadSingle();
+
+                Info.GoblinCannonFlyUpDownAccel = reader.ReadSingle();
+
+                Info.GoblinCannonFlyUpDownDelay = reader.ReadSingle();
+
+                Info.GoblinCannonFlyUpDownMaxSpeed = reader.ReadSingle();
+
+                // This value is an Int32, unlike the float fields around it. Changing it to a
+                // float on only one side would shift every later field.
+                Info.GoblinCannonFlyUpDownRepetitions = reader.ReadInt32();
+
+                Info.GoblinCannonProjectileAccel = reader.ReadSingle();
+
+                Info.GoblinCannonProjectileCount = (Range)BinaryContentManager.Singleton.Read(reader);
+
+                Info.GoblinCannonProjectileDamage = reader.ReadSingle();
+
+                Info.GoblinCannonProjectileInitialDelay = reader.ReadSingle();
+
+                Info.GoblinCannonProjectileMaxSpeed = reader.ReadSingle();
+
+                
+                string tempvargoblincannonprojectilepath4337 = reader.ReadString();
+                Info.GoblinCannonProjectilePath = tempvargoblincannonprojectilepath4337;
+
+                Info.GoblinCannonProjectileRepeatDelay = reader.ReadSingle();
+
+                Info.JetpackSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.LaserBeamLoopSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.LaserBeamStartSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.LaserBeamStopSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                // Vector2 is stored as two singles in X, Y order.
+                float Xvaroverlayoffset4344 = reader.ReadSingle();
+                float Yvaroverlayoffset4344 = reader.ReadSingle();
+                Info.OverlayOffset = new Microsoft.Xna.Framework.Vector2(Xvaroverlayoffset4344, Yvaroverlayoffset4344);
+
+                Info.Phase2RequiredHPRatio = reader.ReadSingle();
+
+                Info.ReturnTransitionAccel = reader.ReadSingle();
+
+                Info.ReturnTransitionInitialDelay = reader.ReadSingle();
+
+                Info.ReturnTransitionMaxSpeed = reader.ReadSingle();
+
+                Info.RouletteMoveSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.RouletteStartSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.RouletteStopSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.SpinAppearDuration = reader.ReadSingle();
+
+                Info.SpinCycleDecelDelay = reader.ReadSingle();
+
+                Info.SpinCycleDecelDuration = reader.ReadSingle();
+
+                Info.SpinRadius = reader.ReadSingle();
+
+                // Four Int32 values, the same layout as GoblinCannonPatrolZone.
+                int Xvarspinsealshieldboxsize4355 = reader.ReadInt32();
+                int Yvarspinsealshieldboxsize4355 = reader.ReadInt32();
+                int Widthvarspinsealshieldboxsize4355 = reader.ReadInt32();
+                int Heightvarspinsealshieldboxsize4355 = reader.ReadInt32();
+                Info.SpinSealShieldBoxSize = new Microsoft.Xna.Framework.Rectangle(Xvarspinsealshieldboxsize4355, Yvarspinsealshieldboxsize4355, Widthvarspinsealshieldboxsize4355, Heightvarspinsealshieldboxsize4355);
+
+                Info.SpinSettleDuration = reader.ReadSingle();
+
+                // Vector3 is stored as three singles in X, Y, Z order.
+                float Xvarsquareflytopositionaccel4357 = reader.ReadSingle();
+                float Yvarsquareflytopositionaccel4357 = reader.ReadSingle();
+                float Zvarsquareflytopositionaccel4357 = reader.ReadSingle();
+                Info.SquareFlyToPositionAccel = new Microsoft.Xna.Framework.Vector3(Xvarsquareflytopositionaccel4357, Yvarsquareflytopositionaccel4357, Zvarsquareflytopositionaccel4357);
+
+                float Xvarsquareflytopositionmaxspeed4358 = reader.ReadSingle();
+                float Yvarsquareflytopositionmaxspeed4358 = reader.ReadSingle();
+                float Zvarsquareflytopositionmaxspeed4358 = reader.ReadSingle();
+                Info.SquareFlyToPositionMaxSpeed = new Microsoft.Xna.Framework.Vector3(Xvarsquareflytopositionmaxspeed4358, Yvarsquareflytopositionmaxspeed4358, Zvarsquareflytopositionmaxspeed4358);
+
+                Info.SquareMaxAttackCount = reader.ReadInt32();
+
+                Info.SquareTimeLimit = reader.ReadSingle();
+
+                
+                string tempvarstarclonepath4363 = reader.ReadString();
+                Info.StarClonePath = tempvarstarclonepath4363;
+
+                Info.StarCloneProjectileAccel = reader.ReadSingle();
+
+                Info.StarCloneProjectileFirstCloneDelay = reader.ReadSingle();
+
+                Info.StarCloneProjectileMaxSpeed = reader.ReadSingle();
+
+                Info.StarCloneProjectileNextCloneDelay = reader.ReadSingle();
+
+                
+                string tempvarstarcloneprojectilepath4368 = reader.ReadString();
+                Info.StarCloneProjectilePath = tempvarstarcloneprojectilepath4368;
+
+                Info.StarCloneProjectileReloadDelay = reader.ReadSingle();
+
+                // Int32 value.
+                Info.StarDamageDealtToBossOnClear = reader.ReadInt32();
+
+                Info.StarScepterDamage = reader.ReadSingle();
+
+                Info.StarSpellSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.StarTimeLimit = reader.ReadSingle();
+
+                // Int32 value.
+                Info.TriangleDamageLimit = reader.ReadInt32();
+
+                Info.TriangleSpellSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.TriangleTimeLimit = reader.ReadSingle();
+
+                Info.WeakenedLoopSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+                Info.WingFlapSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
+
+            }
+        }
+
+        /// <summary>
+        /// Writes the exact layout that Read expects. writeType is only forwarded to the base
+        /// class.
+        /// </summary>
+        public override void Write(BinaryWriter writer, Object obj, bool writeType)
+        {
+            // Base fields go first, mirroring Read.
+            base.Write(writer, obj, writeType);
+            FurfurBoss Info = (FurfurBoss)obj;
+
+            
+            if(ParisObject.SerializingScope == PropertyScope.DESIGNER || ParisObject.SerializingScope == PropertyScope.SHARED)
+            {
+                // The count prefix lets Read know how many X/Y pairs follow.
+                writer.Write(Info.DiamondSummonPositions.Count);
+                for (int i14666 = 0; i14666 < Info.DiamondSummonPositions.Count; i14666++)
+                {
+                    writer.Write(Info.DiamondSummonPositions[i14666].X);
+                    writer.Write(Info.DiamondSummonPositions[i14666].Y);
+                }
+                writer.Write(Info.FlyMovementAccel);
+                writer.Write(Info.FlyMovementAngularSpeed);
+                writer.Write(Info.FlyMovementMaxSpeed);
+                // The field order X, Y, Width, Height must match the Rectangle constructor
+                // arguments used in Read.
+                writer.Write(Info.GoblinCannonPatrolZone.X);
+                writer.Write(Info.GoblinCannonPatrolZone.Y);
+                writer.Write(Info.GoblinCannonPatrolZone.Width);
+                writer.Write(Info.GoblinCannonPatrolZone.Height);
+                writer.Write(Info.StarClonePositions.Count);
+                for (int i14667 = 0; i14667 < Info.StarClonePositions.Count; i14667++)
+                {
+                    writer.Write(Info.StarClonePositions[i14667].X);
+                    writer.Write(Info.StarClonePositions[i14667].Y);
+                }
+            }
+            if(ParisObject.SerializingScope == PropertyScope.DESIGNER || ParisObject.SerializingScope == PropertyScope.GAMECODE)
+            {
+                writer.Write(Info.CircleInitialAppearDuration);
+                writer.Write(Info.CircleLaserDamage);
+                BinaryContentManager.Singleton.Save(writer, Info.CircleLaserPriority, null);
+                writer.Write(Info.CircleLaserRotationSpeed);
+                writer.Write(Info.CircleLaserStartOffset);
+                writer.Write(Info.CirclePostTimeLimitWait);
+                writer.Write(Info.CircleTimeLimit);
+                BinaryContentManager.Singleton.Save(writer, Info.DiamondSummonInitialDelay, null);
+                
+                // A null string is written as empty because BinaryWriter.Write(string) throws on
+                // null. As a result, null and empty paths both come back from Read as empty.
+                writer.Write((Info.DiamondSummonJokePath == null ? "" : Info.DiamondSummonJokePath));
+                
+                writer.Write((Info.DiamondSummonPath == null ? "" : Info.DiamondSummonPath));
+                
+                writer.Write((Info.DiamondSummonPath2 == null ? "" : Info.DiamondSummonPath2));
+                
+                writer.Write((Info.DiamondSummonPath3 == null ? "" : Info.DiamondSummonPath3));
+                
+                writer.Write((Info.DiamondSummonPath4 == null ? "" : Info.DiamondSummonPath4));
+                
+                writer.Write((Info.DiamondSummonPath5 == null ? "" : Info.DiamondSummonPath5));
+                writer.Write(Info.DiamondTimeLimit);
+                writer.Write(Info.GoblinCannonFlyAcrossAccel);
+                writer.Write(Info.GoblinCannonFlyAcrossMaxSpeed);
+                writer.Write(Info.GoblinCannonFlyUpDownAccel);
+                writer.Write(Info.GoblinCannonFlyUpDownDelay);
+                writer.Write(Info.GoblinCannonFlyUpDownMaxSpeed);
+                writer.Write(Info.GoblinCannonFlyUpDownRepetitions);
+                writer.Write(Info.GoblinCannonProjectileAccel);
+                BinaryContentManager.Singleton.Save(writer, Info.GoblinCannonProjectileCount, null);
+                writer.Write(Info.GoblinCannonProjectileDamage);
+                writer.Write(Info.GoblinCannonProjectileInitialDelay);
+                writer.Write(Info.GoblinCannonProjectileMaxSpeed);
+                
+                writer.Write((Info.GoblinCannonProjectilePath == null ? "" : Info.GoblinCannonProjectilePath));
+                writer.Write(Info.GoblinCannonProjectileRepeatDelay);
+                BinaryContentManager.Singleton.Save(writer, Info.JetpackSound, null);
+                BinaryContentManager.Singleton.Save(writer, Info.LaserBeamLoopSound, null);
+                BinaryContentManager.Singleton.Save(writer, Info.LaserBeamStartSound, null);
+                BinaryContentManager.Singleton.Save(writer, Info.LaserBeamStopSound, null);
+                writer.Write(Info.OverlayOffset.X);
+                writer.Write(Info.OverlayOffset.Y);
+                writer.Write(Info.Phase2RequiredHPRatio);
+                writer.Write(Info.ReturnTransitionAccel);
+                writer.Write(Info.ReturnTransitionInitialDelay);
+                writer.Write(Info.ReturnTransitionMaxSpeed);
+                BinaryContentManager.Singleton.Save(writer, Info.RouletteMoveSound, null);
+                BinaryContentManager.Singleton.Save(writer, Info.RouletteStartSound, null);
+                BinaryContentManager.Singleton.Save(writer, Info.RouletteStopSound, null);
+                writer.Write(Info.SpinAppearDuration);
+                writer.Write(Info.SpinCycleDecelDelay);
+                writer.Write(Info.SpinCycleDecelDuration);
+                writer.Write(Info.SpinRadius);
+                writer.Write(Info.SpinSealShieldBoxSize.X);
+                writer.Write(Info.SpinSealShieldBoxSize.Y);
+                writer.Write(Info.SpinSealShieldBoxSize.Width);
+                writer.Write(Info.SpinSealShieldBoxSize.Height);
+                writer.Write(Info.SpinSettleDuration);
+                writer.Write(Info.SquareFlyToPositionAccel.X);
+                writer.Write(Info.SquareFlyToPositionAccel.Y);
+                writer.Write(Info.SquareFlyToPositionAccel.Z);
+                writer.Write(Info.SquareFlyToPositionMaxSpeed.X);
+                writer.Write(Info.SquareFlyToPositionMaxSpeed.Y);
+                writer.Write(Info.SquareFlyToPositionMaxSpeed.Z);
+                writer.Write(Info.SquareMaxAttackCount);
+                writer.Write(Info.SquareTimeLimit);
+                
+                writer.Write((Info.StarClonePath == null ? "" : Info.StarClonePath));
+                writer.Write(Info.StarCloneProjectileAccel);
+                writer.Write(Info.StarCloneProjectileFirstCloneDelay);
+                writer.Write(Info.StarCloneProjectileMaxSpeed);
+                writer.Write(Info.StarCloneProjectileNextCloneDelay);
+                
+                writer.Write((Info.StarCloneProjectilePath == null ? "" : Info.StarCloneProjectilePath));
+                writer.Write(Info.StarCloneProjectileReloadDelay);
+                writer.Write(Info.StarDamageDealtToBossOnClear);
+                writer.Write(Info.StarScepterDamage);
+                BinaryContentManager.Singleton.Save(writer, Info.StarSpellSound, null);
+                writer.Write(Info.StarTimeLimit);
+                writer.Write(Info.TriangleDamageLimit);
+                BinaryContentManager.Singleton.Save(writer, Info.TriangleSpellSound, null);
+                writer.Write(Info.TriangleTimeLimit);
+                BinaryContentManager.Singleton.Save(writer, Info.WeakenedLoopSound, null);
+                BinaryContentManager.Singleton.Save(writer, Info.WingFlapSound, null);
+            }
+        }
+
+        /// <summary>
+        /// Adds this serializer's assembly-qualified type name to the base dependency list.
+        /// </summary>
+        public override List<string> GetDependencies(Object obj)
+        {
+            FurfurBoss Info = (FurfurBoss)obj;
+            List<string> result = base.GetDependencies(obj);
+
+            result.Add(typeof(FurfurBossReadWriter).AssemblyQualifiedName);
+            return result;
+        }
+        #endregion
+    }
+
+}

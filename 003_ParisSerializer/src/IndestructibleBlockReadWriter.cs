@@ -1,0 +1,90 @@
+using System.IO;
+using System;
+using Paris.Engine;
+using Paris.Engine.System;
+using Paris.Engine.Data;
+using Paris.Engine.Media;
+using Paris.Engine.Audio;
+using System.Collections.Generic;
+using Paris.Engine.GameObjectAttributes;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+using Paris.System.Input;
+
+using Paris.Game.System;
+
+using Paris.Game.Actor;
+using Paris.Game.Actor.Objects;
+using Paris.Game.Actor.Obstacle;
+using Paris.Game.Actor.Behavior;
+
+
+namespace ParisSerializer
+{
+    /// <summary>
+    /// Reader/writer for IndestructibleBlock. It adds no fields, so its layout equals
+    /// FlatAnimatedExpandableObstacleReadWriter's.
+    /// </summary>
+    public class IndestructibleBlockReadWriter : FlatAnimatedExpandableObstacleReadWriter
+    {
+        public override string LinkedClass()
+        {
+            return ("Paris.Game.Actor.Obstacle.IndestructibleBlock");
+        }
+
+        /// <summary>
+        /// Format stamp for this handler.
+        /// </summary>
+        public override int VERSION { get { return -227717448; } }
+
+        /// <summary>
+        /// Update the data from the file
+        /// </summary>
+        /// <param name="reader">File reader</param>
+        /// <param name="obj">The object we are reading into</param>
+        public override void Read(BinaryReader reader, ref object obj)
+        {
+            // The IndestructibleBlock is created here before calling base. That way the base's own
+            // null check does not construct the parent type instead.
+            if (obj == null)
+                obj = new IndestructibleBlock();
+            
+            // Reads every stored field through the parent chain.
+            base.Read(reader, ref obj);
+
+            Paris.Game.Actor.Obstacle.IndestructibleBlock target = (Paris.Game.Actor.Obstacle.IndestructibleBlock)obj;
+        }
+
+        /// <summary>
+        /// Write the data to the file
+        /// </summary>
+        /// <param name="writer">File writer</param>
+        /// <param name="obj">The object we are writing</param>
+        public override void Write(BinaryWriter writer, object obj, bool writeType)
+        {
+            // Only inherited fields are written.
+            base.Write(writer, obj, writeType);
+
+            Paris.Game.Actor.Obstacle.IndestructibleBlock source = (Paris.Game.Actor.Obstacle.IndestructibleBlock)obj;
+        }
+
+        /// <summary>
+        /// Get all the files that this obj is dependent on.
+        /// </summary>
+        /// <param name="obj">Object to write</param>
+        public override List<string> GetDependencies(object obj)
+        {
+            Paris.Game.Actor.Obstacle.IndestructibleBlock source = (Paris.Game.Actor.Obstacle.IndestructibleBlock)obj;
+            List<string> dependencies = base.GetDependencies(obj);
+
+            // The list ends up holding this type plus every ancestor handler's type.
+            dependencies.Add(typeof(IndestructibleBlockReadWriter).AssemblyQualifiedName);
+
+            return (dependencies);
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Paris.Engine;
+using Paris.Engine.Types;
+using Microsoft.Xna.Framework;
+using Paris.Engine.Audio;
+using Microsoft.Xna.Framework.Graphics;
+
+
+
+using Paris.Game.Actor.Obstacle;
+
+namespace ParisSerializer
+{
+
+    /// <summary>
+    /// LilithCrawlerGoo adds no fields of its own. Its stream is exactly the ObstacleReadWriter
+    /// data.
+    /// </summary>
+    public class LilithCrawlerGooReadWriter : ObstacleReadWriter
+    {
+        /// <summary>
+        /// The assembly qualified name of the class this ReadWriter is for.
+        /// </summary>
+        public override string LinkedClass()
+        {
+            return "Paris.Game.Actor.Obstacle.LilithCrawlerGoo";
+        }
+
+        /// <summary>
+        /// The unique version number for this ReadWriter. Must be updated whenever the ReadWriter is updated.
+        /// </summary>
+        public override int VERSION
+        {
+            // This must change if fields are ever added to Read and Write here.
+            get { return  400023873; }
+        }
+
+        /// <summary>
+        /// Reads a game object using the given reader into a new instance of LinkedClass.
+        /// </summary>
+        /// <param name="reader">The reader to read the data from</param>
+        /// <param name="obj">A reference to either a new instance of the class if obj was null, or the instance of the class to read into.</param>
+        public override void Read(BinaryReader reader, ref object obj)
+        {
+            // When obj is null, a new LilithCrawlerGoo is created; otherwise the existing instance
+            // is reused.
+            if (obj == null)
+            {
+                obj = new Paris.Game.Actor.Obstacle.LilithCrawlerGoo();
+            }
+            
+            // All of the data comes from ObstacleReadWriter.
+            base.Read(reader, ref obj);
+
+            var LilithCrawlerGoo = (Paris.Game.Actor.Obstacle.LilithCrawlerGoo)obj;
+        }
+
+        /// <summary>
+        /// Writes the given game object using the given writer
+        /// </summary>
+        /// <param name="writer">The writer object to write the data to.</param>
+        /// <param name="obj">The object to be written</param>
+        /// <param name="writeType">Whether or not to write the type information (This is required if writing a property on a type other than itself)</param>
+        /// <exception cref="System.Exception">Thrown when obj is not an instance of LinkedClass</exception>
+        public override void Write(BinaryWriter writer, object obj, bool writeType)
+        {
+            // Only the obstacle base data is written, mirroring Read.
+            base.Write(writer, obj, writeType);
+
+            var LilithCrawlerGoo = (Paris.Game.Actor.Obstacle.LilithCrawlerGoo)obj;
+        }
+
+        /// <summary>
+        /// Returns a list of dependency files that need to be loaded before the object represented by obj is created
+        /// </summary>
+        public override List<string> GetDependencies(object obj)
+        {
+            var Image = (Paris.Game.Actor.Obstacle.LilithCrawlerGoo)obj;
+
+            var list = base.GetDependencies(obj);
+
+            list.Add(typeof(LilithCrawlerGooReadWriter).AssemblyQualifiedName);
+            
+
+            return list;
+        }
+
+    }
+}

@@ -1,0 +1,395 @@
+using System;
+using Paris;
+using Paris.Engine;
+using Paris.Engine.Types;
+using Paris.Engine.Data;
+using Paris.Engine.Control;
+using Paris.Engine.Framework;
+using Paris.Engine.Menu;
+using Paris.Engine.UI;
+using Paris.Engine.Logic;
+using Paris.Engine.Display;
+using Paris.Engine.Script;
+using Paris.Engine.Audio;
+using Paris.Engine.FX;
+using Paris.Engine.PlatformSpecific.FNA;
+using Paris.Engine.PlatformSpecific.NET;
+using Paris.Game;
+using Paris.Game.Data;
+using Paris.Game.Items;
+using Paris.Game.Actor;
+using Paris.Game.Logic;
+using Paris.Game.State;
+using Paris.Game.FX;
+using Paris.Game.Script;
+using Paris.Game.Script.Routines;
+using Paris.Game.Menu;
+using Paris.Game.Levels;
+using Paris.Game.ExternalContent;
+using Paris.Game.Scenarios;
+using Paris.Game.Tools.Bezier;
+using Paris.Game.Script.Activities;
+using Paris.Game.Script.GameExpressions;
+using Paris.Game.Tools;
+using Microsoft.Xna.Framework.Graphics; 
+using System.IO;
+using System.IO.Compression;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+
+
+using ParisSerializer;
+
+namespace ParisSerializer {
+/// <summary>
+/// Reader/writer for Paris.Game.Actor.RavenousBoss
+/// </summary>
+public class RavenousBossReadWriter : EnemyBossReadWriter
+{
+    /// <summary>
+    /// Linked class. This reader/writer is meant to read/write this class.
+    /// </summary>
+    public override string LinkedClass()
+    {
+        // The string must name the exact type that Read creates and Write casts to. A mismatch
+        // pairs this reader/writer with the wrong class.
+        return "Paris.Game.Actor.RavenousBoss";
+    }
+    
+    /// <summary>
+    /// Version. Increment this number when adding new fields.
+    /// </summary>
+    public override int VERSION {
+        get {
+            // This value tags the layout below. Adding, removing or reordering a field changes the
+            // byte layout, so the number has to change with it, or older data will be read against
+            // the wrong layout.
+            return 917532845;
+        }
+    }
+    
+    /// <summary>
+    /// Read a RavenousBoss from a BinaryReader.
+    /// </summary>
+    /// <param name='reader'>A BinaryReader.</param>
+    /// <param name='obj'>The object to read.</param>
+    public override void Read(BinaryReader reader, ref System.Object obj) {
+        // When the caller passes no instance, a fresh RavenousBoss is created so that base.Read
+        // and the fields below fill a real object. A passed instance is filled in place, and any
+        // property outside the scoped block keeps its existing value.
+        if (obj == null) {
+            obj = new global::Paris.Game.Actor.RavenousBoss(); 
+        }
+        
+        // The base reader runs before any RavenousBoss field is read because Write emits the base
+        // fields first. Swapping the order would read base data into these properties.
+        base.Read(reader, ref obj);
+        // The cast throws if obj is some other type than RavenousBoss, after the base fields have
+        // already been consumed.
+        global::Paris.Game.Actor.RavenousBoss casted = (global::Paris.Game.Actor.RavenousBoss)obj;
+        
+        // Fields are read only when the serializing scope is LevelState or LevelSceneStatic, and
+        // this test must match the one in Write exactly. In any other scope nothing past the base
+        // fields is consumed, and the stream stays aligned only because Write skips the same block
+        // under the same condition.
+        if (ParisObject.SerializingScope == Paris.Engine.GameObjectAttributes.PropertyScope.LevelState || ParisObject.SerializingScope == Paris.Engine.GameObjectAttributes.PropertyScope.LevelSceneStatic) {
+            // Every property below is read in the exact order Write emits it, which is
+            // alphabetical by property name. Inserting a field means adding it at the same spot in
+            // both methods.
+            casted.AttackDelay = (System.Single)reader.ReadSingle();
+            // A Vector2 is stored as two bare singles, X then Y, with no type tag, which is 8
+            // bytes in all. The two locals exist only to hold X before Y is read.
+            float dece00e1a359444aa4e5efcb811813a5 = (float)reader.ReadSingle();
+            float e0fbc26b0027495399ac516dd3e146a8 = (float)reader.ReadSingle(); 
+            casted.BackdashImpulse = new Microsoft.Xna.Framework.Vector2(dece00e1a359444aa4e5efcb811813a5, e0fbc26b0027495399ac516dd3e146a8);
+            // Sounds, curves, ranges and render priorities go through BinaryContentManager instead
+            // of a fixed-size primitive, so their byte length is whatever that manager writes.
+            // They must be read with the same manager call in the same position as the matching
+            // Save.
+            casted.BackdashSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
+            casted.BattleCrySound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
+            // Int32 fields take 4 bytes each. Reading one as a single, or the other way round,
+            // keeps the byte count but garbles both the value and the layout that follows.
+            casted.CombatActionWeightAttackPhase1 = (System.Int32)reader.ReadInt32();
+            casted.CombatActionWeightAttackPhase2 = (System.Int32)reader.ReadInt32();
+            casted.CombatActionWeightDodgePhase1 = (System.Int32)reader.ReadInt32();
+            casted.CombatActionWeightUnblockableAttack = (System.Int32)reader.ReadInt32();
+            casted.ConsecutiveAttacks = (System.Int32)reader.ReadInt32();
+            casted.DiveAttackDamage = (System.Single)reader.ReadSingle();
+            casted.DiveAttackPushback = (System.Single)reader.ReadSingle();
+            float daf2d63d9fa049fb85b5799092ad4eab = (float)reader.ReadSingle();
+            float b5bc335dbdd04bd9b81e9c3c286c06cf = (float)reader.ReadSingle(); 
+            casted.DiveOtherSideAcceleration = new Microsoft.Xna.Framework.Vector2(daf2d63d9fa049fb85b5799092ad4eab, b5bc335dbdd04bd9b81e9c3c286c06cf);
+            casted.DiveOtherSideHeight = (System.Single)reader.ReadSingle();
+            casted.DiveOtherSideInitialSpeed = (System.Single)reader.ReadSingle();
+            casted.DiveOtherSideMaxSpeed = (System.Single)reader.ReadSingle();
+            casted.DiveOtherSideWait = (System.Single)reader.ReadSingle();
+            casted.DiveOtherSideWeight = (System.Int32)reader.ReadInt32();
+            casted.DiveSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
+            casted.DiveThrowProjectileCount = (System.Int32)reader.ReadInt32();
+            float b80d5bcfdb944c18bd15b39b5b089bd0 = (float)reader.ReadSingle();
+            float e83070bf86e2443c8d81df2e367573c7 = (float)reader.ReadSingle(); 
+            casted.DiveToPlayerAcceleration = new Microsoft.Xna.Framework.Vector2(b80d5bcfdb944c18bd15b39b5b089bd0, e83070bf86e2443c8d81df2e367573c7);
+            casted.DiveToPlayerInitialSpeed = (System.Single)reader.ReadSingle();
+            casted.DiveToPlayerMaxSpeed = (System.Single)reader.ReadSingle();
+            casted.DiveToPlayerWeight = (System.Int32)reader.ReadInt32();
+            casted.EndingEnergyRefilleSoundLoop = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
+            casted.EndingHorsemanAppearPauseDuration = (System.Single)reader.ReadSingle();
+            casted.EndingHorsemanLeaveDuration = (System.Single)reader.ReadSingle();
+            casted.EndingHorsemanPostTalkWaitDuration = (System.Single)reader.ReadSingle();
+            casted.EndingHorsemanTalkDuration = (System.Single)reader.ReadSingle();
+            casted.EndingHorsemanTalkWaitDuration = (System.Single)reader.ReadSingle();
+            casted.EndingRefillEnergyPointsPerSecond = (System.Single)reader.ReadSingle();
+            casted.EndingSpearDestructionDuration = (System.Single)reader.ReadSingle();
+            casted.EndingVictoryDuration = (System.Single)reader.ReadSingle();
+            casted.EndingWeaponDropDuration = (System.Single)reader.ReadSingle();
+            casted.FinalFormBattleCrySound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormHammerAttackCount = (System.Int32)reader.ReadInt32();
+            casted.FinalFormHammerFallAcceleration = (System.Single)reader.ReadSingle();
+            casted.FinalFormHammerFallDelay = (System.Single)reader.ReadSingle();
+            casted.FinalFormHammerFallInitialSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormHammerFallMaxSpeed = (System.Single)reader.ReadSingle();
+            // Curves are stored through the content manager, once per axis, with X before Y, to
+            // match the Save order in Write.
+            casted.FinalFormHammerMoveCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormHammerMoveCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormHammerMoveSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormHammersBufferDistanceInBetween = (System.Single)reader.ReadSingle();
+            casted.FinalFormHandMoveCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormHandMoveCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormHandMoveSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormHeadHighPositionY = (System.Single)reader.ReadSingle();
+            casted.FinalFormHeadMoveCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormHeadMoveSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormMaxHP = (System.Int32)reader.ReadInt32();
+            casted.FinalFormSpearHorizontalAttackCurve = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearHorizontalAttackSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearHorizontalMoveInPositionCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearHorizontalMoveInPositionCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearHorizontalMoveInPositionSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearHorizontalRecoveryCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearHorizontalRecoveryCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearHorizontalRecoverySpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearVerticalAttackCurve = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearVerticalAttackSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearVerticalMoveInPositionCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearVerticalMoveInPositionCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearVerticalMoveInPositionSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearVerticalRecoveryCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearVerticalRecoveryCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.FinalFormSpearVerticalRecoverySpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSwordProjectileSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSwordsPostAttackDelay = (System.Single)reader.ReadSingle();
+            casted.FinalFormSwordsPreAttackDelay = (System.Single)reader.ReadSingle();
+            casted.FinalFormTransitionIntroBlackScreenDuration = (System.Single)reader.ReadSingle();
+            casted.FinalFormTransitionIntroFadeInDuration = (System.Single)reader.ReadSingle();
+            casted.FinalFormTransitionIntroPauseDuration = (System.Single)reader.ReadSingle();
+            // Hand and sword positions each take two singles, Left before Right. Swapping the
+            // pairs would exchange the left and right positions without any error.
+            float ab1b04c2df0a418388d11e4b588518b3 = (float)reader.ReadSingle();
+            float b16c7bd8c3894634ad8c1abfe90cbb57 = (float)reader.ReadSingle(); 
+            casted.HandUpPositionLeft = new Microsoft.Xna.Framework.Vector2(ab1b04c2df0a418388d11e4b588518b3, b16c7bd8c3894634ad8c1abfe90cbb57);
+            float f43d75aef77b4b8e8df93e01dc77d7c7 = (float)reader.ReadSingle();
+            float fb15f119408f4f7692fc1fa61e6ce7fd = (float)reader.ReadSingle(); 
+            casted.HandUpPositionRight = new Microsoft.Xna.Framework.Vector2(f43d75aef77b4b8e8df93e01dc77d7c7, fb15f119408f4f7692fc1fa61e6ce7fd);
+            // A Boolean takes one byte through BinaryReader. It is the only one-byte field in this
+            // block, so changing its type shifts everything after it.
+            casted.InterruptPauseOnHurt = (System.Boolean)reader.ReadBoolean();
+            casted.LandSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
+            casted.LightningSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
+            casted.OrbitDirection = (System.Int32)reader.ReadInt32();
+            casted.OrbitDistanceThreshold = (System.Single)reader.ReadSingle();
+            casted.OrbitGrowthAccel = (System.Single)reader.ReadSingle();
+            casted.OrbitGrowthMaxSpeed = (System.Single)reader.ReadSingle();
+            casted.OrbitRadius = (System.Single)reader.ReadSingle();
+            casted.OrbitRadiusSpears = (System.Single)reader.ReadSingle();
+            casted.OrbitRotationAccel = (System.Single)reader.ReadSingle();
+            casted.OrbitRotationMaxSpeed = (System.Single)reader.ReadSingle();
+            casted.OrbitTargetInterpolateAccel = (System.Single)reader.ReadSingle();
+            casted.OrbitTargetInterpolateMaxSpeed = (System.Single)reader.ReadSingle();
+            casted.PauseSelectAttackDuration = (System.Single)reader.ReadSingle();
+            // ProjectileCount is a Range and goes through the content manager, so its size is not
+            // fixed here, unlike ProjectileSpeed, which follows it as a plain single.
+            casted.ProjectileCount = (global::Paris.Engine.Types.Range)BinaryContentManager.Singleton.Read(reader);
+            casted.ProjectileSpeed = (System.Single)reader.ReadSingle();
+            float f65d844ee9fb4b128b18fc4a1aa7ed06 = (float)reader.ReadSingle();
+            float fb6da6aa17ce4461802d80da3f01cac8 = (float)reader.ReadSingle(); 
+            casted.SpearHandPositionLeft = new Microsoft.Xna.Framework.Vector2(f65d844ee9fb4b128b18fc4a1aa7ed06, fb6da6aa17ce4461802d80da3f01cac8);
+            float e13e3de8065740fe9c823b1b4669bdea = (float)reader.ReadSingle();
+            float a9c30e92d944406cb57c9fd3ad0dbf69 = (float)reader.ReadSingle(); 
+            casted.SpearHandPositionRight = new Microsoft.Xna.Framework.Vector2(e13e3de8065740fe9c823b1b4669bdea, a9c30e92d944406cb57c9fd3ad0dbf69);
+            float e3edc0238bd6468ba4fc0734cbbe0b4c = (float)reader.ReadSingle();
+            float d35c558a28654e0eb0e4d7386160bf74 = (float)reader.ReadSingle(); 
+            casted.SwordHandUpPositionLeft = new Microsoft.Xna.Framework.Vector2(e3edc0238bd6468ba4fc0734cbbe0b4c, d35c558a28654e0eb0e4d7386160bf74);
+            float b530827e8dda40df9d9232d83810a8a2 = (float)reader.ReadSingle();
+            float a4d4d38ed03c4008a704eabee342d570 = (float)reader.ReadSingle(); 
+            casted.SwordHandUpPositionRight = new Microsoft.Xna.Framework.Vector2(b530827e8dda40df9d9232d83810a8a2, a4d4d38ed03c4008a704eabee342d570);
+            casted.SwordThrowSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
+            casted.ThrowWeaponDelayFromLastAttack = (System.Single)reader.ReadSingle();
+            // TrailPriority is a RenderPriorityID and is also stored through the content manager
+            // rather than as an integer.
+            casted.TrailPriority = (global::Paris.Engine.Data.RenderPriorityID)BinaryContentManager.Singleton.Read(reader);
+            casted.UnblockableAttackCountThreshold = (System.Int32)reader.ReadInt32();
+            casted.WallAttachCurveSpeed = (System.Single)reader.ReadSingle();
+            casted.WallAttachCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.WallAttachCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
+            casted.WallAttachedWaitDuration = (System.Single)reader.ReadSingle();
+        }
+    }
+    
+    /// <summary>
+    /// Write a RavenousBoss to a BinaryWriter.
+    /// </summary>
+    /// <param name='writer'>A BinaryWriter.</param>
+    /// <param name='obj'>The object to write.</param>
+    /// <param name='writeType'>Write the type of the object. Use this flag when writing to a file.</param>
+    public override void Write(BinaryWriter writer, System.Object obj, bool writeType) {
+        // Base fields come first in the stream, ahead of the RavenousBoss block, to match the
+        // order Read uses.
+        base.Write(writer, obj, writeType);
+        
+        // The cast throws for an object that is not a RavenousBoss, and the base fields are
+        // already in the stream by then.
+        global::Paris.Game.Actor.RavenousBoss casted = (global::Paris.Game.Actor.RavenousBoss)obj;
+        
+        // This scope test mirrors the one in Read. If either side changes its condition alone, the
+        // reader consumes bytes the writer never wrote, or leaves them unread, and every later
+        // object in the stream is misparsed.
+        if (ParisObject.SerializingScope == Paris.Engine.GameObjectAttributes.PropertyScope.LevelState || ParisObject.SerializingScope == Paris.Engine.GameObjectAttributes.PropertyScope.LevelSceneStatic) {
+            // The write order here defines the file layout. Each line must stay paired one to one,
+            // in the same order and with the same primitive type, with the line in Read.
+            writer.Write((System.Single)casted.AttackDelay);
+            // X is written before Y, which is the order Read expects when it rebuilds the Vector2.
+            writer.Write((System.Single)casted.BackdashImpulse.X);
+            writer.Write((System.Single)casted.BackdashImpulse.Y);
+            // Non-primitive values are handed to BinaryContentManager.Save as object, and Read
+            // expects the matching Read at this same point in the sequence.
+            BinaryContentManager.Singleton.Save(writer, (object)casted.BackdashSound);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.BattleCrySound);
+            writer.Write((System.Int32)casted.CombatActionWeightAttackPhase1);
+            writer.Write((System.Int32)casted.CombatActionWeightAttackPhase2);
+            writer.Write((System.Int32)casted.CombatActionWeightDodgePhase1);
+            writer.Write((System.Int32)casted.CombatActionWeightUnblockableAttack);
+            writer.Write((System.Int32)casted.ConsecutiveAttacks);
+            writer.Write((System.Single)casted.DiveAttackDamage);
+            writer.Write((System.Single)casted.DiveAttackPushback);
+            writer.Write((System.Single)casted.DiveOtherSideAcceleration.X);
+            writer.Write((System.Single)casted.DiveOtherSideAcceleration.Y);
+            writer.Write((System.Single)casted.DiveOtherSideHeight);
+            writer.Write((System.Single)casted.DiveOtherSideInitialSpeed);
+            writer.Write((System.Single)casted.DiveOtherSideMaxSpeed);
+            writer.Write((System.Single)casted.DiveOtherSideWait);
+            writer.Write((System.Int32)casted.DiveOtherSideWeight);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.DiveSound);
+            writer.Write((System.Int32)casted.DiveThrowProjectileCount);
+            writer.Write((System.Single)casted.DiveToPlayerAcceleration.X);
+            writer.Write((System.Single)casted.DiveToPlayerAcceleration.Y);
+            writer.Write((System.Single)casted.DiveToPlayerInitialSpeed);
+            writer.Write((System.Single)casted.DiveToPlayerMaxSpeed);
+            writer.Write((System.Int32)casted.DiveToPlayerWeight);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.EndingEnergyRefilleSoundLoop);
+            writer.Write((System.Single)casted.EndingHorsemanAppearPauseDuration);
+            writer.Write((System.Single)casted.EndingHorsemanLeaveDuration);
+            writer.Write((System.Single)casted.EndingHorsemanPostTalkWaitDuration);
+            writer.Write((System.Single)casted.EndingHorsemanTalkDuration);
+            writer.Write((System.Single)casted.EndingHorsemanTalkWaitDuration);
+            writer.Write((System.Single)casted.EndingRefillEnergyPointsPerSecond);
+            writer.Write((System.Single)casted.EndingSpearDestructionDuration);
+            writer.Write((System.Single)casted.EndingVictoryDuration);
+            writer.Write((System.Single)casted.EndingWeaponDropDuration);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormBattleCrySound);
+            writer.Write((System.Int32)casted.FinalFormHammerAttackCount);
+            writer.Write((System.Single)casted.FinalFormHammerFallAcceleration);
+            writer.Write((System.Single)casted.FinalFormHammerFallDelay);
+            writer.Write((System.Single)casted.FinalFormHammerFallInitialSpeed);
+            writer.Write((System.Single)casted.FinalFormHammerFallMaxSpeed);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormHammerMoveCurveX);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormHammerMoveCurveY);
+            writer.Write((System.Single)casted.FinalFormHammerMoveSpeed);
+            writer.Write((System.Single)casted.FinalFormHammersBufferDistanceInBetween);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormHandMoveCurveX);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormHandMoveCurveY);
+            writer.Write((System.Single)casted.FinalFormHandMoveSpeed);
+            writer.Write((System.Single)casted.FinalFormHeadHighPositionY);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormHeadMoveCurveY);
+            writer.Write((System.Single)casted.FinalFormHeadMoveSpeed);
+            writer.Write((System.Int32)casted.FinalFormMaxHP);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearHorizontalAttackCurve);
+            writer.Write((System.Single)casted.FinalFormSpearHorizontalAttackSpeed);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearHorizontalMoveInPositionCurveX);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearHorizontalMoveInPositionCurveY);
+            writer.Write((System.Single)casted.FinalFormSpearHorizontalMoveInPositionSpeed);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearHorizontalRecoveryCurveX);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearHorizontalRecoveryCurveY);
+            writer.Write((System.Single)casted.FinalFormSpearHorizontalRecoverySpeed);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearVerticalAttackCurve);
+            writer.Write((System.Single)casted.FinalFormSpearVerticalAttackSpeed);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearVerticalMoveInPositionCurveX);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearVerticalMoveInPositionCurveY);
+            writer.Write((System.Single)casted.FinalFormSpearVerticalMoveInPositionSpeed);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearVerticalRecoveryCurveX);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearVerticalRecoveryCurveY);
+            writer.Write((System.Single)casted.FinalFormSpearVerticalRecoverySpeed);
+            writer.Write((System.Single)casted.FinalFormSwordProjectileSpeed);
+            writer.Write((System.Single)casted.FinalFormSwordsPostAttackDelay);
+            writer.Write((System.Single)casted.FinalFormSwordsPreAttackDelay);
+            writer.Write((System.Single)casted.FinalFormTransitionIntroBlackScreenDuration);
+            writer.Write((System.Single)casted.FinalFormTransitionIntroFadeInDuration);
+            writer.Write((System.Single)casted.FinalFormTransitionIntroPauseDuration);
+            writer.Write((System.Single)casted.HandUpPositionLeft.X);
+            writer.Write((System.Single)casted.HandUpPositionLeft.Y);
+            writer.Write((System.Single)casted.HandUpPositionRight.X);
+            writer.Write((System.Single)casted.HandUpPositionRight.Y);
+            // BinaryWriter writes this Boolean as a single byte, which matches ReadBoolean in
+            // Read.
+            writer.Write((System.Boolean)casted.InterruptPauseOnHurt);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.LandSound);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.LightningSound);
+            writer.Write((System.Int32)casted.OrbitDirection);
+            writer.Write((System.Single)casted.OrbitDistanceThreshold);
+            writer.Write((System.Single)casted.OrbitGrowthAccel);
+            writer.Write((System.Single)casted.OrbitGrowthMaxSpeed);
+            writer.Write((System.Single)casted.OrbitRadius);
+            writer.Write((System.Single)casted.OrbitRadiusSpears);
+            writer.Write((System.Single)casted.OrbitRotationAccel);
+            writer.Write((System.Single)casted.OrbitRotationMaxSpeed);
+            writer.Write((System.Single)casted.OrbitTargetInterpolateAccel);
+            writer.Write((System.Single)casted.OrbitTargetInterpolateMaxSpeed);
+            writer.Write((System.Single)casted.PauseSelectAttackDuration);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.ProjectileCount);
+            writer.Write((System.Single)casted.ProjectileSpeed);
+            writer.Write((System.Single)casted.SpearHandPositionLeft.X);
+            writer.Write((System.Single)casted.SpearHandPositionLeft.Y);
+            writer.Write((System.Single)casted.SpearHandPositionRight.X);
+            writer.Write((System.Single)casted.SpearHandPositionRight.Y);
+            writer.Write((System.Single)casted.SwordHandUpPositionLeft.X);
+            writer.Write((System.Single)casted.SwordHandUpPositionLeft.Y);
+            writer.Write((System.Single)casted.SwordHandUpPositionRight.X);
+            writer.Write((System.Single)casted.SwordHandUpPositionRight.Y);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.SwordThrowSound);
+            writer.Write((System.Single)casted.ThrowWeaponDelayFromLastAttack);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.TrailPriority);
+            writer.Write((System.Int32)casted.UnblockableAttackCountThreshold);
+            writer.Write((System.Single)casted.WallAttachCurveSpeed);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.WallAttachCurveX);
+            BinaryContentManager.Singleton.Save(writer, (object)casted.WallAttachCurveY);
+            writer.Write((System.Single)casted.WallAttachedWaitDuration);
+        }
+    }
+    
+    /// <summary>
+    /// Get the dependencies of the object, including this reader/writer.
+    /// </summary>
+    public override List<string> GetDependencies(object obj) {
+        // The cast is kept only as a type check. The local is not used afterwards.
+        global::Paris.Game.Actor.RavenousBoss casted = (global::Paris.Game.Actor.RavenousBoss)obj;
+        List<string> result = base.GetDependencies(obj);
+        // The assembly-qualified name of this reader/writer is added after the base list, so the
+        // dependencies hold the base ones and then this type. A call on a non-RavenousBoss throws
+        // at the cast before anything is added.
+        result.Add(typeof(RavenousBossReadWriter).AssemblyQualifiedName);
+        return result;
+    }
+}
+}
