@@ -1,17 +1,10 @@
-using Paris.Engine.Entities;
 using Paris.Engine.Save;
 using Paris.Game;
 using NLog;
 using Microsoft.Xna.Framework;
-using Paris.Scripting;
-using Paris.Engine.Scripting;
 using Paris.Engine.Audio;
-using Paris.Engine.Instance;
-using Paris.Game.AI.UX;
 using Paris.Engine;
 using Paris.Engine.Data;
-using static Paris.Engine.Algorithms;
-using Paris.Game.AI.State.Enemies;
 
 namespace Paris.Game
 {

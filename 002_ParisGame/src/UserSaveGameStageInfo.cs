@@ -1,21 +1,13 @@
-using Paris.Engine.Entities;
 using Paris.Engine.Game;
 using Paris.Engine.Save;
 using System.IO;
 using NLog;
 using Microsoft.Xna.Framework;
 using Paris.Engine;
-using Paris.Engine.Backpack;
-using Paris.Engine.Input;
 using Paris.Engine.System;
-using Paris.Game.AI;
-using Paris.Scripting;
 using Paris.Engine.Graphics;
-using Paris.Engine.Instance;
-using Paris.Game.AI.UX;
 using Paris.Game.Data;
 using static Paris.Engine.Data.EngineSettings;
-using Paris.Game.Managers.TV;
 using Paris.Engine.Audio;
 
 namespace Paris.Game

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Game.Actor;
 using Paris.Engine.Audio;
-using Paris.Engine.GameObjectAttributes;
+using static Paris.Engine.GameObjectAttributes;
 using System.IO;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Game.Actor;
 using Paris.Engine.Audio;
-using Paris.Engine.GameObjectAttributes;
 using System.IO;
 using System.Collections.Generic;
 

@@ -2,19 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris.Game.Actor;
-using Paris.Engine.Actor;
 using System.IO;
 using Paris.Engine;
 using Paris.Engine.Data;
-using Paris.Engine.Actor.Attributes;
-using Paris.Engine.GameObjectAttributes;
-using Paris.Engine.Graphics.Graphs;
-using Paris.Engine.Graphics.Effects;
-using Paris.Engine.Collisions;
+using static Paris.Engine.GameObjectAttributes;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.World;
 using Paris.Engine.Audio;
-using Paris.Engine.Actor.Lockon;
 
 namespace ParisSerializer
 {

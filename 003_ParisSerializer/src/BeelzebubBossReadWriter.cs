@@ -3,12 +3,11 @@ using System.IO;
 using Paris.Game.Actor;
 using System.Collections.Generic;
 using Paris.Engine;
-using Paris.Engine.GameObjectAttributes;
+using static Paris.Engine.GameObjectAttributes;
 using Microsoft.Xna.Framework;
 using Paris.Engine.Types;
+using Range = Paris.Engine.Types.Range;
 using Paris.Engine.Audio;
-using Paris.Engine.Rendering.BlendModes;
-using Paris.Engine.Components;
 
 namespace ParisSerializer
 {

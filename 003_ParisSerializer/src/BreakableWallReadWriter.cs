@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using Paris.Engine;
 using Paris.Engine.Data;
-using Paris.Engine.Import;
 using Paris.Game.Actor.Breakables;
 using Paris.Game.System;
-using Paris.Game.Entities;
 using Microsoft.Xna.Framework;
 
 

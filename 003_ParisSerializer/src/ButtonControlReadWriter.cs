@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Paris.Engine.System.Localisation;
-using Paris.Engine.Graphics.Renderer;
 
 namespace ParisSerializer
 {

@@ -2,12 +2,10 @@ using System.IO;
 using Paris.Game.Actor.Platforms;
 using System.Collections.Generic;
 using Paris.Engine;
-using Paris.Engine.GameObjectAttributes;
+using static Paris.Engine.GameObjectAttributes;
 using Microsoft.Xna.Framework;
 using Paris.Engine.Types;
 using Paris.Engine.Audio;
-using Paris.Engine.Rendering.BlendModes;
-using Paris.Engine.Components;
 
 namespace ParisSerializer
 {

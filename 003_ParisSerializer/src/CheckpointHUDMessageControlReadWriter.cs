@@ -4,34 +4,19 @@ using Paris;
 using Paris.Game;
 using Paris.Game.Cutscenes;
 using Paris.Game.Actor;
-using Paris.Game.Actor.NPC;
-using Paris.Game.Actor.Npc;
 using Paris.Game.Effects;
-using Paris.Game.Hints;
-using Paris.Game.System.Persist;
 using Paris.Engine;
 using Paris.Engine.Graphics;
-using PanzerPaladin;
 using Paris.Engine.Game;
 using Paris.Engine.Game.Data;
-using Paris.Engine.Utility;
 using Paris.Engine.Graphics.Animations;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Paris.Engine.Markup;
-using Paris.Engine.Input;
 using Paris.Game.Data;
 using Paris.Game.System;
 using Paris.Game.HUD;
-using Paris.Engine.Graphics.Particles;
 using Paris.Game.Levels;
-using Paris.Old;
-using Paris.Engine.Utilities;
 using Paris.Engine.Audio;
-using Paris.Game.Graphics;
-using Paris.Game.Actor.Enemy;
-using Paris.Engine.Debug;
-using Paris.Game.Cameras;
 
 namespace ParisSerializer
 {

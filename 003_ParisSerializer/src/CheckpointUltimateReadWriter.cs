@@ -3,10 +3,9 @@ using System;
 using Paris.Engine;
 using Paris.Engine.System;
 using Paris.Engine.Data;
-using Paris.Engine.Media;
 using Paris.Engine.Audio;
 using System.Collections.Generic;
-using Paris.Engine.GameObjectAttributes;
+using static Paris.Engine.GameObjectAttributes;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -19,7 +18,6 @@ using Paris.Game.System;
 
 using Paris.Game.Actor;
 using Paris.Game.Actor.Objects;
-using Paris.Game.Actor.Behavior;
 
 
 namespace ParisSerializer

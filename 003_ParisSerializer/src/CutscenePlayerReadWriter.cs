@@ -3,16 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 
 using Paris;
-using Paris.Data;
 using Paris.Engine;
-using ParisEngine.Serializing;
-using ParisEngine.Helpers;
-using Paris.Engine.Resources;
 
-using Paris.Caches;
 
 using Paris.Engine.Cutscenes;
-using ParisEngine.Serializing.ReadWriters;
 
 namespace ParisSerializer
 {

@@ -4,8 +4,6 @@ using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Cutscenes;
 using Paris.Engine.System.Localisation;
-using ParisEngine.Helpers;
-using ParisEngine.Serializing;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -4,8 +4,8 @@ using System.IO;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Game;
-using Paris.Engine.IO;
 using Paris.Engine.Types;
+using Range = Paris.Engine.Types.Range;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -3,7 +3,6 @@ using System.IO;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Game;
-using Paris.Engine.IO;
 using Paris.Engine.Types;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

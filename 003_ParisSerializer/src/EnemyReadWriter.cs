@@ -4,11 +4,7 @@ using Paris.Game.Actor;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Data;
-using Paris.Engine.Import;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Processes.Component;
-using Paris.Game.Drops;
-using Paris.Game.Entities;
 using Paris.Game.System;
 
 

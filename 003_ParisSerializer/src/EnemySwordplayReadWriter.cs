@@ -4,10 +4,6 @@ using Paris.Game.Actor;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Data;
-using Paris.Engine.Import;
-using Paris.Engine.Processes.Component;
-using Paris.Game.Drops;
-using Paris.Game.Entities;
 
 
 namespace ParisSerializer

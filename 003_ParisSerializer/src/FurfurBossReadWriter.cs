@@ -6,11 +6,9 @@ using Paris.Engine;
 using Paris.Game.Actor;
 using Paris.Engine.Audio;
 using Paris.Engine.Data;
-using Paris.Engine.Scripting;
 using Paris.Engine.Types;
-using Paris.Engine.Service;
-using Paris.Engine.GameObjectAttributes;
-using Paris.Engine.Display;
+using Range = Paris.Engine.Types.Range;
+using static Paris.Engine.GameObjectAttributes;
 
 namespace ParisSerializer
 {

@@ -4,11 +4,7 @@ using System.IO;
 using Paris.Engine;
 using Paris.Game.Actor.Projectiles;
 using Paris.Engine.Data;
-using Paris.Engine.Scripting;
 using Paris.Engine.Types;
-using Paris.Engine.Service;
-using Paris.Engine.GameObjectAttributes;
-using Paris.Engine.Display;
 
 namespace ParisSerializer
 {

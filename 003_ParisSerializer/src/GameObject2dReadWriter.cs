@@ -4,31 +4,15 @@ using System.Linq;
 using Paris;
 using Paris.Engine;
 using Paris.System;
-using Paris.System.Collections;
-using Paris.System.Graphics;
-using Paris.Graphics;
-using Paris.System.Data;
-using Paris.System.Graphics.Effects.Parameters;
-using Paris.Content;
-using Paris.Graphics.Animations;
 using Paris.Engine.Graphics.Animations;
 using System.IO;
 using Paris.Engine.Graphics;
-using Paris.Engine.Content;
-using Paris.Graphics.Effects;
 using Paris.Engine.Effects;
 using Paris.Engine.GameObject;
 using Paris.Engine.Physic;
 using Paris.Engine.Gameplay;
-using Paris.Engine.Control;
-using Paris.Engine.Input;
 using Paris.Engine.Data;
-using Paris._2d;
-using Paris.Graphics.Animations.Modifiers;
-using Paris.Engine.Editors.Animation;
 using Paris.Engine.System;
-using Paris.Graphics.Text;
-using Paris.System.Graphics.Text;
 
 
 

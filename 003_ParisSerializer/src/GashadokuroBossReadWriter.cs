@@ -6,11 +6,8 @@ using Paris.Engine;
 using Paris.Game.Actor.Bosses.Gashadokuro;
 using Paris.Engine.Audio;
 using Paris.Engine.Data;
-using Paris.Engine.Scripting;
 using Paris.Engine.Types;
-using Paris.Engine.Service;
-using Paris.Engine.GameObjectAttributes;
-using Paris.Engine.Display;
+using static Paris.Engine.GameObjectAttributes;
 
 namespace ParisSerializer
 {

@@ -4,9 +4,6 @@ using Paris.Game.Actor;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Data;
-using Paris.Engine.Import;
-using Paris.Engine.Processes.Component;
-using Paris.Game.Entities;
 
 
 namespace ParisSerializer

@@ -4,8 +4,7 @@ using System.IO;
 using System.Linq;
 using Paris;
 using Paris.Engine;
-using Paris.Engine.Serializing;
-using Paris.Engine.GameObjectAttributes;
+using static Paris.Engine.GameObjectAttributes;
 
 namespace ParisSerializer
 {

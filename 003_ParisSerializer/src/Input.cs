@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Windows.Forms;
 
 using Paris;
 using Paris.Engine;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Graphics.Font;
-using Paris.Engine.Math;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.System;

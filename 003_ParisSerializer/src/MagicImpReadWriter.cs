@@ -4,7 +4,6 @@ using System.Linq;
 using ParisSerializer;
 using Paris.Game.Actor;
 using Paris.Engine;
-using ProjectPanzer.Serializer;
 
 using Paris.Engine.Audio;
 using Paris.Engine.Graphics.Animations;

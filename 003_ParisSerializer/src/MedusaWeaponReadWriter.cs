@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework;
 using Paris.Game.Actor.Projectiles;
 using Microsoft.Xna.Framework.Graphics;
 using Paris.Game.System;
-using Paris.Game.Effects.Animations;
 
 namespace ParisSerializer
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
-using PanzerPaladin;
 
 using Paris.Engine;
 using Paris.Engine.Types;

@@ -3,8 +3,6 @@ using System.IO;
 using Paris.Game.Actor;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Processes.Component;
-using Paris.Game.Entities;
 
 
 namespace ParisSerializer

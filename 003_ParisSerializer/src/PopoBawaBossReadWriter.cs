@@ -3,10 +3,10 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
-using PanzerPaladin;
 
 using Paris.Engine;
 using Paris.Engine.Types;
+using Range = Paris.Engine.Types.Range;
 using Paris.Engine.Audio;
 
 namespace ParisSerializer

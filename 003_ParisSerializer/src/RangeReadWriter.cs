@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using Paris.Engine;
 using Paris.Engine.Types;
+using Range = Paris.Engine.Types.Range;
 
 namespace ParisSerializer
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using Paris;
 using Paris.Engine;
-using Paris.Engine.Serializing;
-using Paris.Engine.GameObjectAttributes;
 
 namespace ParisSerializer
 {

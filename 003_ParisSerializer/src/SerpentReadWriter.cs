@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ParisSerializer;
 using Paris.Game.Actor;
 using Paris.Engine;
-using ProjectPanzer.Serializer;
 
 using Paris.Engine.Audio;
 using Paris.Engine.Graphics.Animations;

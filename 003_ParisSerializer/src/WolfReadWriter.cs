@@ -4,10 +4,7 @@ using Paris.Game.Actor;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Data;
-using Paris.Engine.Import;
 using Paris.Engine.Types;
-using Paris.Engine.Processes.Component;
-using Paris.Game.Entities;
 
 
 namespace ParisSerializer

@@ -1,5 +1,4 @@
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Graphics.Renderer;
 using Paris.Engine.GameObject;
 using Paris.Engine.System.Helper;
 using System.IO;

@@ -6,18 +6,14 @@ using Paris.Engine.Audio;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Engine.System.Localisation;
-using Paris.Engine.Tools;
 using Paris.Engine.Types;
-using Paris.Game.Actor.Combat.Collision;
 using Paris.Game.Actor.Obstacle;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Combat;
-using Paris.Game.Player;
 using Paris.Game.Recorder;
 using Paris.System.FSM;
 using Paris.Engine.Messaging;
 using Microsoft.Xna.Framework;
-using Paris.Engine.Graphics.Effect;
 
 namespace Paris.Game.Actor
 {
@@ -92,7 +88,7 @@ namespace Paris.Game.Actor
 		private bool _hasSkippedLastAttack;
 		private AnubisBossPhase _phase;
 		private int _subPhase;
-		private Player.Player _lastValidTarget;
+		private Player _lastValidTarget;
 
 		private bool _hasStomped;
 		private List<CrumblingBlockData> _crumblingBlocksData = new List<CrumblingBlockData>();
@@ -113,204 +109,204 @@ namespace Paris.Game.Actor
 		/////////////////////////////////////////////////////////////////////////////////////////////////
 		#region Editable fields - Walk and Slash
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("1 - Walk & Slash")]
-		[System.ComponentModel.Description("Maximum amount of time Anubis will walk towards the player and attack, repeatedly. " +
+		[global::System.ComponentModel.Category("1 - Walk & Slash")]
+		[global::System.ComponentModel.Description("Maximum amount of time Anubis will walk towards the player and attack, repeatedly. " +
 			"See also WalkSlashMaxDamageTaken and WalkSlashMaxAttacks")]
-		[System.ComponentModel.DisplayName("MaxDuration")]
+		[global::System.ComponentModel.DisplayName("MaxDuration")]
 		public float WalkSlashMaxDuration { get; set; } = 8;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("1 - Walk & Slash")]
-		[System.ComponentModel.Description("Maximum fraction [0.0 - 1.0] of health lost during Walk & Slash. " +
+		[global::System.ComponentModel.Category("1 - Walk & Slash")]
+		[global::System.ComponentModel.Description("Maximum fraction [0.0 - 1.0] of health lost during Walk & Slash. " +
 			"See also WalkSlashMaxDuration and WalkSlashMaxAttacks")]
-		[System.ComponentModel.DisplayName("MaxDamageTaken")]
+		[global::System.ComponentModel.DisplayName("MaxDamageTaken")]
 		public float WalkSlashMaxDamageTaken { get; set; } = 0.1f;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("1 - Walk & Slash")]
-		[System.ComponentModel.Description("Maximum number of attacks that "
+		[global::System.ComponentModel.Category("1 - Walk & Slash")]
+		[global::System.ComponentModel.Description("Maximum number of attacks that "
 				+ "can be made during Walk & Slash. See also WalkSlashMaxDamageTaken and WalkSlashMaxDuration")]
-		[System.ComponentModel.DisplayName("MaxAttacks")]
+		[global::System.ComponentModel.DisplayName("MaxAttacks")]
 		public int WalkSlashMaxAttacks { get; set; } = 3;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("1 - Walk & Slash")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("PostAttackWaitDuration")]
+		[global::System.ComponentModel.Category("1 - Walk & Slash")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("PostAttackWaitDuration")]
 		public float WalkSlashPostAttackWaitDuration { get; set; } = 1.5f;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("1 - Walk & Slash")]
-		[System.ComponentModel.Description("If TRUE, Anubis attacks Hight or Low randomly; if FALSE, Anubis checks where the Paladin's shield height and jump state to do the best attack.")]
-		[System.ComponentModel.DisplayName("PostAttackWaitDuration")]
+		[global::System.ComponentModel.Category("1 - Walk & Slash")]
+		[global::System.ComponentModel.Description("If TRUE, Anubis attacks Hight or Low randomly; if FALSE, Anubis checks where the Paladin's shield height and jump state to do the best attack.")]
+		[global::System.ComponentModel.DisplayName("PostAttackWaitDuration")]
 		public bool WalkSlashRandomAttackHeight { get; set; } = true;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("1 - Walk & Slash")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("MoveBackDistance")]
+		[global::System.ComponentModel.Category("1 - Walk & Slash")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("MoveBackDistance")]
 		public float WalkSlashMoveBackDistance { get; set; } = 48;
 		#endregion
 		/////////////////////////////////////////////////////////////////////////////////////////////////
 		#region Editable fields - Dash and Swipe
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("2 - Dash & Swipe")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("DashAcceleration")]
+		[global::System.ComponentModel.Category("2 - Dash & Swipe")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("DashAcceleration")]
 		public float DashAcceleration { get; set; }
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("2 - Dash & Swipe")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("DashSpeed")]
+		[global::System.ComponentModel.Category("2 - Dash & Swipe")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("DashSpeed")]
 		public float DashSpeed { get; set; } = 750;
 		#endregion
 
 		/////////////////////////////////////////////////////////////////////////////////////////////////
 		#region Editable fields - Air Attack
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("3 - Air Attack")]
-		[System.ComponentModel.Description("Curve for the X axis movement when moving in position")]
-		[System.ComponentModel.DisplayName("JumpCurveX")]
+		[global::System.ComponentModel.Category("3 - Air Attack")]
+		[global::System.ComponentModel.Description("Curve for the X axis movement when moving in position")]
+		[global::System.ComponentModel.DisplayName("JumpCurveX")]
 		public ParisCurve AirAttackJumpCurveX { get; set; } = new ParisCurve();
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("3 - Air Attack")]
-		[System.ComponentModel.Description("Curve for the Y axis movement when moving in position")]
-		[System.ComponentModel.DisplayName("JumpCurveY")]
+		[global::System.ComponentModel.Category("3 - Air Attack")]
+		[global::System.ComponentModel.Description("Curve for the Y axis movement when moving in position")]
+		[global::System.ComponentModel.DisplayName("JumpCurveY")]
 		public ParisCurve AirAttackJumpCurveY { get; set; } = new ParisCurve();
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("3 - Air Attack")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("JumpHeight")]
+		[global::System.ComponentModel.Category("3 - Air Attack")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("JumpHeight")]
 		public float AirAttackJumpHeight { get; set; } = 60;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("3 - Air Attack")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("FallAcceleration")]
+		[global::System.ComponentModel.Category("3 - Air Attack")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("FallAcceleration")]
 		public float AirAttackFallAcceleration { get; set; } = 10000;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("3 - Air Attack")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("FallSpeed")]
+		[global::System.ComponentModel.Category("3 - Air Attack")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("FallSpeed")]
 		public float AirAttackFallSpeed { get; set; } = 750;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("3 - Air Attack")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("JumpDuration")]
+		[global::System.ComponentModel.Category("3 - Air Attack")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("JumpDuration")]
 		public float AirAttackJumpDuration { get; set; } = 1.0f;
 		#endregion
 
 		/////////////////////////////////////////////////////////////////////////////////////////////////
 		#region Editable fields - Eject Spell
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("4 - Eject Spell")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("CastingDuration")]
+		[global::System.ComponentModel.Category("4 - Eject Spell")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("CastingDuration")]
 		public float EjectSpellCastDuration { get; set; } = 2.0f;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("4 - Eject Spell")]
-		[System.ComponentModel.Description("Amount of time to wait before destroying the projectile")]
-		[System.ComponentModel.DisplayName("ProjectileLifespan")]
+		[global::System.ComponentModel.Category("4 - Eject Spell")]
+		[global::System.ComponentModel.Description("Amount of time to wait before destroying the projectile")]
+		[global::System.ComponentModel.DisplayName("ProjectileLifespan")]
 		public float EjectSpellProjectileLifespan { get; set; } = 6.0f;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("4 - Eject Spell")]
-		[System.ComponentModel.Description("Projectile Acceleration")]
-		[System.ComponentModel.DisplayName("ProjectileAcceleration")]
+		[global::System.ComponentModel.Category("4 - Eject Spell")]
+		[global::System.ComponentModel.Description("Projectile Acceleration")]
+		[global::System.ComponentModel.DisplayName("ProjectileAcceleration")]
 		public Vector2 EjectSpellProjectileAcceleration { get; set; } = new Vector2(250, 750);
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("4 - Eject Spell")]
-		[System.ComponentModel.Description("Projectile Speed")]
-		[System.ComponentModel.DisplayName("ProjectileSpeed")]
+		[global::System.ComponentModel.Category("4 - Eject Spell")]
+		[global::System.ComponentModel.Description("Projectile Speed")]
+		[global::System.ComponentModel.DisplayName("ProjectileSpeed")]
 		public float EjectSpellProjectileSpeed { get; set; } = 250;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("4 - Eject Spell")]
-		[System.ComponentModel.Description("Distance from the level borders at which the Paladin will be teleported, either left or right (furthest point wins)")]
-		[System.ComponentModel.DisplayName("TeleportDistanceFromArenaBounds")]
+		[global::System.ComponentModel.Category("4 - Eject Spell")]
+		[global::System.ComponentModel.Description("Distance from the level borders at which the Paladin will be teleported, either left or right (furthest point wins)")]
+		[global::System.ComponentModel.DisplayName("TeleportDistanceFromArenaBounds")]
 		public float EjectSpellTeleportDistanceFromArenaBounds { get; set; } = 32;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("4 - Eject Spell")]
-		[System.ComponentModel.Description("Time it takes for the Paladin to be pushed away to the far away position on either side of the Arena.")]
-		[System.ComponentModel.DisplayName("PaladinPushedDuration")]
+		[global::System.ComponentModel.Category("4 - Eject Spell")]
+		[global::System.ComponentModel.Description("Time it takes for the Paladin to be pushed away to the far away position on either side of the Arena.")]
+		[global::System.ComponentModel.DisplayName("PaladinPushedDuration")]
 		public float EjectSpellPaladinPushedDuration { get; set; } = 1.0f;
 		#endregion
 		/////////////////////////////////////////////////////////////////////////////////////////////////
 		#region Editable fields - Crumbling Catwalk
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("5 - Crumbling Catwalk")]
-		[System.ComponentModel.Description("Amount of time it takes all blocks to fall; they do not fall all at once, but randomly fall during that period.")]
-		[System.ComponentModel.DisplayName("BlockFallDuration")]
+		[global::System.ComponentModel.Category("5 - Crumbling Catwalk")]
+		[global::System.ComponentModel.Description("Amount of time it takes all blocks to fall; they do not fall all at once, but randomly fall during that period.")]
+		[global::System.ComponentModel.DisplayName("BlockFallDuration")]
 		public float StompBlockFallDuration { get; set; } = 1.5f;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("5 - Crumbling Catwalk")]
-		[System.ComponentModel.Description("Amount of time between the end of the Stomp animation and Anubis starting a new attack.")]
-		[System.ComponentModel.DisplayName("WaitDuration")]
+		[global::System.ComponentModel.Category("5 - Crumbling Catwalk")]
+		[global::System.ComponentModel.Description("Amount of time between the end of the Stomp animation and Anubis starting a new attack.")]
+		[global::System.ComponentModel.DisplayName("WaitDuration")]
 		public float StompWaitDuration { get; set; } = 5.0f;
 		#endregion
 		/////////////////////////////////////////////////////////////////////////////////////////////////
 		#region Editable fields - Pause
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Pause")]
-		[System.ComponentModel.Description("Amount of time Anubis waits between attacks")]
-		[System.ComponentModel.DisplayName("PauseDuration")]
+		[global::System.ComponentModel.Category("Pause")]
+		[global::System.ComponentModel.Description("Amount of time Anubis waits between attacks")]
+		[global::System.ComponentModel.DisplayName("PauseDuration")]
 		public float PauseSelectAttackDuration { get; set; } = 2.0f;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Pause")]
-		[System.ComponentModel.Description("Should the pause be interrupted if hurt? (will select new attack right away)")]
+		[global::System.ComponentModel.Category("Pause")]
+		[global::System.ComponentModel.Description("Should the pause be interrupted if hurt? (will select new attack right away)")]
 		public bool InterruptPauseOnHurt { get; set; }
 		#endregion
 
 		/////////////////////////////////////////////////////////////////////////////////////////////////
 		#region Editable fields - Sounds
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID ProjectileShootSound { get; set; } = new SoundID();
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID ProjectileChargeSound { get; set; } = new SoundID();
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID DashChargeSound { get; set; } = new SoundID();
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID DashStartSound { get; set; } = new SoundID();
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID AirAttackSound { get; set; } = new SoundID();
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID StompSoundLoop { get; set; } = new SoundID();
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID FloatingSoundLoop { get; set; } = new SoundID();
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.EditorAndSerialization)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID JumpSound { get; set; } = new SoundID();
 		#endregion
 		/////////////////////////////////////////////////////////////////////////////////////////////////
@@ -321,7 +317,7 @@ namespace Paris.Game.Actor
 		/// <summary>
 		/// The HUD is hidden while idling, unless the intro warning is playing.
 		/// </summary>
-		public bool IsHUDVisible { get { return _introPlayWarning || !_fsm.IsInState(BehaviorStates.Idling); } }
+		public bool IsHUDVisible { get { return _introPlayWarning || !_fsm.IsInState(EnemyBossStates.Intro); } }
 
 		public bool IsEndOfStageBoss => true;
 		#endregion
@@ -358,7 +354,7 @@ namespace Paris.Game.Actor
 			}
 
 			_crumblingBlocksData.Clear();
-			foreach (var block in Scene.Scene2d.Active.GetGameObjectsOfType<CrumblingBlock>())
+			foreach (var block in Scene2d.Active.GetGameObjectsOfType<CrumblingBlock>())
 			{
 				block.StartActive = true;
 				var data = new CrumblingBlockData(block);
@@ -429,7 +425,7 @@ namespace Paris.Game.Actor
 			// behaviour.
 			if (!GameContextManager.Singleton.EditorMode)
 			{
-				_fsm.SetState(BehaviorStates.Idling);
+				_fsm.SetState(EnemyBossStates.Intro);
 			}
 		}
 
@@ -808,7 +804,7 @@ namespace Paris.Game.Actor
 
 		public override string GetIdleAnimName()
 		{
-			if (!_fsm.IsInState(BehaviorStates.Idling))
+			if (!_fsm.IsInState(EnemyBossStates.Intro))
 				return "Idle";
 			else
 				return "Idlehostile";

@@ -8,7 +8,6 @@ using Paris.Engine.System.Helper;
 using Paris.Engine.System.Localisation;
 using Paris.Game.Actor.Projectiles;
 using Paris.System.FSM;
-using Paris.Game.Items;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -1838,7 +1837,7 @@ namespace Paris.Game.Actor
                                 // where the first clone already sits. For example, if clone 0 is
                                 // at 30 degrees, the others go to 150 and 270 degrees.
                                 float orbitAngle = 120.0f * (float)Math.PI / 180.0f * i + _clones[0].OrbitAngle;
-                                clone.StartOrbiting(orbitAngle);
+                                clone.StartOrbiting(orbitAngle, false);
                                 clone.EndPhaseTransition();
                             }
 

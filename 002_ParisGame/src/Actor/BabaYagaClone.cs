@@ -642,7 +642,7 @@ namespace Paris.Game.Actor
             Vector2 playfieldSize = Scene2d.Active.PlayfieldSize;
             Vector2 fieldCenter = playfieldSize / 2f;
 
-            if (_owner.CurrentPhase == BabaYagaPhase.Phase1)
+            if (_owner.CurrentPhase == BabaYagaBoss.PhaseTypes.Healthy)
             {
                 // in phase 1, position so they resume orbiting at the upper left corner
                 _orbitAngle = (float)(Math.PI * 3f / 2f + ((_orbitAngleSpeed < 0f ? -1 : 1) * Math.PI / 4f));
@@ -661,7 +661,7 @@ namespace Paris.Game.Actor
 
             Vector3 returnPos = _orbitPosition + ParisMath.ToVector3(orbitDirection) * _orbitDistance;
 
-            if (_owner.CurrentPhase == BabaYagaPhase.Phase1)
+            if (_owner.CurrentPhase == BabaYagaBoss.PhaseTypes.Healthy)
             {
                 // Set before StartSpeedTransition, which then clears it, so in this path the delay
                 // is 0 when the transition begins.
@@ -757,7 +757,7 @@ namespace Paris.Game.Actor
 
             Vector3 offscreenPos = GetOffscreenPosition(-Vector2.UnitY, targetPosition);
 
-            if (_owner.CurrentPhase == BabaYagaPhase.Phase1)
+            if (_owner.CurrentPhase == BabaYagaBoss.PhaseTypes.Healthy)
             {
                 _transitionDelay = _owner.Phase1AttackTransitionDelay;
 
@@ -786,7 +786,7 @@ namespace Paris.Game.Actor
         {
             if (_owner.CurrentAttackIndex == 0)
             {
-                if (_owner.CurrentPhase == BabaYagaPhase.Phase1)
+                if (_owner.CurrentPhase == BabaYagaBoss.PhaseTypes.Healthy)
                 {
                     _transitionDelay = _owner.Phase1AttackTransitionDelay;
 
@@ -1453,7 +1453,7 @@ namespace Paris.Game.Actor
                     // for the whole stomp; Exit restores both.
                     _weaponDamageInfo.RefreshAttack(false);
                     _weaponDamageInfo.CanBeBlocked = false;
-                    _weaponDamageInfo.Damage = (_owner.CurrentPhase == BabaYagaPhase.Phase1
+                    _weaponDamageInfo.Damage = (_owner.CurrentPhase == BabaYagaBoss.PhaseTypes.Healthy
                         ? _owner.MortarStompDamage
                         : _owner.StompTrioDamage);
                     _weaponDamageInfo.AttackID = Int32.MinValue;

@@ -5,17 +5,15 @@ namespace Paris.Game.Actor
 	using Paris.Game.Actor.Projectiles;
 	using Paris.Engine ;
 	using Paris.Engine.Physic ;
-	using Paris.Engine.Script ;
 	using Paris.Engine.Audio ;
 	using Paris.Engine.Graphics ;
 	using Paris.Engine.Graphics.Animations ;
-	using Paris.Engine.Graphics.Effects2D ;
 	using Paris.Engine.Data ;
 	using Paris.Engine.System ;
 	using Paris.Engine.Scene ;
 	using Microsoft.Xna.Framework ;
 	using Microsoft.Xna.Framework.Graphics ;
-	using System.ComponentModel ;
+	using global::System.ComponentModel ;
 
 	/// <summary>
 	/// Balrog enemy summoning flame geysers
@@ -103,7 +101,7 @@ namespace Paris.Game.Actor
 			base.Tick (deltaTime);
 			// The timer only runs while the Balrog is alive, unhurt and not already attacking, and
 			// only while a target exists.
-			if (Animator.CurrentAnimationName != "Attack" && _fsm.IsInState (STATE_ALIVE) && !_isHurt)
+			if (Animator.CurrentAnimationName != "Attack" && _fsm.IsInState (CharacterStates.Idle) && !_isHurt)
 			{
 				_target = GetTarget ();
 				if (_target != null)

@@ -1,13 +1,13 @@
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Collision;
 using Paris.Engine.Context;
 using Paris.Engine.Effects;
 using Paris.Engine.Graphics;
 using Paris.Engine.Scene;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.Types;
+using Range = Paris.Engine.Types.Range;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Combat;
 using Paris.Game.Data;
@@ -1151,7 +1151,7 @@ namespace Paris.Game.Actor
 
                     // With the freeze cheat on, the intro is skipped straight to idle, so the
                     // warning and HUD still appear.
-                    if (CheatManager.Singleton.IsActive(CheatManager.Cheats.EnemiesFreeze))
+                    if (CheatManager.Singleton.IsActive((int)GameCheats.EnemiesFreeze))
                     {
                         _introPlayWarning = true;
                         PlayAnimation(GetIdleAnimName());

@@ -9,22 +9,18 @@ using Paris.Damage;
 using Paris.Engine.System.Helper;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Debugger;
 using Paris.Engine.Effects;
 using Paris.Engine.Graphics;
-using Paris.Engine.IO;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.Types;
+using Range = Paris.Engine.Types.Range;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Obstacle;
 using Paris.Game.Actor.Platforms;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Combat;
-using Paris.Game.Level;
-using Paris.Game.Pickup;
-using Paris.Input;
 using Paris.System.FSM;
 using Paris.Engine.Graphics.Playfield;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
@@ -472,7 +468,7 @@ namespace Paris.Game.Actor
         public BossIntroTypes BossIntroType => BossIntroTypes.Warning;
         public override bool SpawnDefaultVFXOnDeath => false;
         public override bool DisapearOnDeath => false;
-        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((byte)EnemyStates.Intro);
+        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((byte)EnemyBossStates.Intro);
         public bool IsEndOfStageBoss => true;
 
         #endregion
@@ -556,7 +552,7 @@ namespace Paris.Game.Actor
             _changedCameraOffset = false;
 
             ResetBridge();
-            _fsm.SetState((byte)EnemyStates.Intro);
+            _fsm.SetState((byte)EnemyBossStates.Intro);
         }
 
         public override void SetNewRandomizersSeed(int seed)
@@ -917,7 +913,7 @@ namespace Paris.Game.Actor
                                 int collisionRightCol = ParisMath.Clamp(body.Right / layer.TileScale, 0, layer.Width - 1);
                                 // Grounded players bob with the higher offset under either edge of
                                 // their body, with columns clamped to the layer.
-                                player.ApplyShakeOffset(Vector3.UnitY * Math.Max(_bridgeColumnDisplacements[collisionLeftCol], _bridgeColumnDisplacements[collisionRightCol]));
+                                player.ApplyShakeOffset(Vector3.UnitY * Math.Max(_bridgeColumnDisplacements[collisionLeftCol], _bridgeColumnDisplacements[collisionRightCol]), deltaTime);
                             }
                         }
                         // Collapse waits at least BRIDGE_SHAKING_MIN_DURATION and, if the boat has
@@ -1222,7 +1218,7 @@ namespace Paris.Game.Actor
             _thinkTimer = 0;
             UpdateTarget();
             FaceTarget();
-            _fsm.ChangeState((byte)EnemyStates.Idle);
+            _fsm.ChangeState((byte)CharacterStates.Idle);
         }
 
         // The player has to swordfight for [ATTACK_COUNT_DURING_SWORDPLAY] attacks, or takes [TIME_LIMIT_FOR_SWORDPLAY] seconds for it to end.
@@ -1339,10 +1335,10 @@ namespace Paris.Game.Actor
                 {
                     switch (oper)
                     {
-                        case AIOperator.BasicAttack:
-                        case AIOperator.ThrowAttack:
-                        case AIOperator.MoveToPosition:
-                        case AIOperator.MoveToActor:
+                        case AIOperator.PrimaryAttack:
+                        case AIOperator.SecondaryAttack:
+                        case AIOperator.MoveToLeftOfTarget:
+                        case AIOperator.MoveToRightOfTarget:
                             return base.GetPreferenceScore(oper);
                         default:
                             return -9;
@@ -1655,7 +1651,7 @@ namespace Paris.Game.Actor
                                     }
                                     else
                                     {
-                                        _fsm.ChangeState((byte)EnemyStates.Idle);
+                                        _fsm.ChangeState((byte)CharacterStates.Idle);
                                         return;
                                     }
                                 }
@@ -1718,7 +1714,7 @@ namespace Paris.Game.Actor
                                     }
                                     else if (FindGrapplingHand() == null)
                                     {
-                                        _fsm.ChangeState((byte)EnemyStates.Idle);
+                                        _fsm.ChangeState((byte)CharacterStates.Idle);
                                         return;
                                     }
                                 }

@@ -1,7 +1,6 @@
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Shadows;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.System.FSM;
@@ -11,8 +10,6 @@ using Paris.Game.Actor.Projectiles;
 using Paris.Game.System;
 using Paris.Engine.Audio;
 using Microsoft.Xna.Framework;
-using Paris.Game.Actor.Effects;
-using Paris.Game.Actor.Collectibles;
 using Paris.Engine.Graphics;
 
 namespace Paris.Game.Actor
@@ -48,7 +45,7 @@ namespace Paris.Game.Actor
                         {
                             // Against a squire, a neutral guard strongly discourages changing
                             // guard, while a raised or lowered guard encourages changing it.
-                            if (_shieldHeight == ShieldHeight.Neutral)
+                            if (_shieldHeight == ShieldHeight.Middle)
                                 return -9;
                             return 5;
                         }

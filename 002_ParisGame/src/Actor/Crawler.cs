@@ -6,15 +6,8 @@ using System;
 using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
-using Paris.VFX;
-using Paris.Interface;
-using Paris.Engine.Animation;
 using Paris.Engine.Graphics;
-using Paris.Loader;
-using Paris.Extension.Project;
-using Paris.Effect;
 using Paris.Engine.Context;
-using Paris.Utilities;
 using Paris;
 using Paris.Engine;
 

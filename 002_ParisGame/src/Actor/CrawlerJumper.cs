@@ -3,8 +3,6 @@ using System.ComponentModel;
 using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Command;
-using Paris.Game.Actor.Pushback;
 using Paris.System.FSM;
 using static Paris.System.FSM.FSM;
 

@@ -14,18 +14,15 @@ using Paris.Engine.Scene;
 using Paris.Engine.System.Helper;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.Types;
-using Paris.Game.Actor.AI.Targeting;
+using Range = Paris.Engine.Types.Range;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Data;
 using Paris.Game.Effects;
-using Paris.Game.Land;
 using Paris.Game.Triggers;
 using Paris.System.FSM;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Paris.Engine.Graphics.CoreObjects;
-using Paris.Game.Utility;
 
 namespace Paris.Game.Actor
 {
@@ -1063,7 +1060,7 @@ namespace Paris.Game.Actor
             base.OnIntroEnd();
 
             StartBarrier();
-            SendMessageAll(MessageID.MusicStart);
+            SendMessageAll(GameMessageType.BossIntroEnd);
 
             _fsm.ChangeState(STATE_IDLE);
             _idleTimer = IntroIdleDuration;
@@ -1202,9 +1199,9 @@ namespace Paris.Game.Actor
                     int remainShieldedWidth = Math.Min(Math.Max(shieldedTotalWidth - numShieldedBeams * topFrame.Width, 0), topFrame.Width);
 
                     Vector2 shieldedUnderlayOrigin = topUnderlayFrame.Origin2D();
-                    Vector2 shieldedUnderlaySize = topUnderlayFrame.Size();
+                    Vector2 shieldedUnderlaySize = topUnderlayFrame.Size.ToVector2();
                     Vector2 shieldedOrigin = topFrame.Origin2D();
-                    Vector2 shieldedSize = topFrame.Size();
+                    Vector2 shieldedSize = topFrame.Size.ToVector2();
                     for (int i = 0; i < numShieldedBeams; i++)
                     {
                         Renderer.Singleton.DrawTexture(topTexture, shieldedUnderlayOrigin, shieldedUnderlaySize, new Vector2(damageAboveZone.Left + i * topFrame.Width + topTrailingOffset.X, _fireBreathDamageAboveZone.Bottom - shieldedUnderlaySize.Y + topOffset.Y), shieldedUnderlaySize, topZ, Vector2.Zero, topFlip, Color.White, lineZ);
@@ -1228,13 +1225,13 @@ namespace Paris.Game.Actor
                         // Draw beam barrier underlay.
                         if (_fireBreathFrontShieldedZone.Width > 20 && _fireBreathBeamBlockedSideUnderlayAnim.AnimationData.GetDrawArguments(_fireBreathBeamBlockedSideUnderlayAnim.CurrentAnimationID, _fireBreathBeamBlockedSideUnderlayAnim.CurrentFrameID, 0, false, false, ref topZ, out Texture2D sideShieldTexture, out Rectangle sideShieldFrame, out Vector2 sideShieldPos, out SpriteEffects sideShieldFlip))
                         {
-                            Renderer.Singleton.DrawTexture(sideShieldTexture, sideShieldFrame.Origin2D(), sideShieldFrame.Size(), frontZone.Origin2D() + topShieldUnderlayOffset, sideShieldFrame.Size(), topZ, Vector2.Zero, sideShieldFlip, Color.White, lineZ);
+                            Renderer.Singleton.DrawTexture(sideShieldTexture, sideShieldFrame.Origin2D(), sideShieldFrame.Size.ToVector2(), frontZone.Origin2D() + topShieldUnderlayOffset, sideShieldFrame.Size.ToVector2(), topZ, Vector2.Zero, sideShieldFlip, Color.White, lineZ);
                         }
 
                         // Draw beam barrier main.
                         if (_fireBreathBeamBlockedSideAnim.AnimationData.GetDrawArguments(_fireBreathBeamBlockedSideAnim.CurrentAnimationID, _fireBreathBeamBlockedSideAnim.CurrentFrameID, 0, false, false, ref topZ, out Texture2D sideTexture, out Rectangle sideFrame, out Vector2 sidePos, out SpriteEffects sideFlip))
                         {
-                            Renderer.Singleton.DrawTexture(sideTexture, sideFrame.Origin2D(), sideFrame.Size(), frontZone.Origin2D() + topShieldOffset, sideFrame.Size(), topZ, Vector2.Zero, sideFlip, Color.White, lineZ);
+                            Renderer.Singleton.DrawTexture(sideTexture, sideFrame.Origin2D(), sideFrame.Size.ToVector2(), frontZone.Origin2D() + topShieldOffset, sideFrame.Size.ToVector2(), topZ, Vector2.Zero, sideFlip, Color.White, lineZ);
                         }
                     }
                 }
@@ -1345,7 +1342,7 @@ namespace Paris.Game.Actor
                 // real fight start.
                 case FSM.StateStep.OnEnter:
                     Animator.CurrentAnimationName = "Flash";
-                    SendMessageAll(MessageID.SuppressCriticalWarning);
+                    SendMessageAll(GameMessageType.BossIntroStart);
                     _showBossHUD = false;
                     break;
                 case FSM.StateStep.OnUpdate:

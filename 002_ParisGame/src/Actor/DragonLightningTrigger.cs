@@ -49,9 +49,9 @@ namespace Paris.Game.Actor
         [ComponentModel.Description("Whether or not this affects the main dragon boss in the scene")]
         public bool ChangeDragonBoss { get; set; }
 
-        System.Collections.Generic.List<LightningSpawn> _pendingLightningSpawns = new System.Collections.Generic.List<LightningSpawn>();
+        global::System.Collections.Generic.List<LightningSpawn> _pendingLightningSpawns = new global::System.Collections.Generic.List<LightningSpawn>();
         float _lightningSpawnTimer;
-        System.Collections.Generic.List<FX> _activeLightningEffects = new System.Collections.Generic.List<FX>();
+        global::System.Collections.Generic.List<FX> _activeLightningEffects = new global::System.Collections.Generic.List<FX>();
 
         bool _wasActivated;
 
@@ -166,9 +166,9 @@ namespace Paris.Game.Actor
 
             if (ChangeDragonBoss)
             {
-                SendMessageAll(MessageType.BossBattleStart);
+                SendMessageAll(GameMessageType.BossIntroStart);
 
-                SendMessageAll(MessageType.CameraSetMovementSettings, new CameraSetMovementSettingsMessageInfo
+                SendMessageAll(GameMessageType.CameraSetMovementSettings, new CameraSetMovementSettingsMessageInfo
                 {
                     MinSpeed = 60,
                     MaxSpeed = 60,
@@ -181,7 +181,7 @@ namespace Paris.Game.Actor
                 GameObject2d cameraHint = GameObjectPoolManager.Singleton.SpawnObject(GameSettings.Singleton.CameraHintTemplate, new Vector3(_boss.Position.X, camera.CenterPos.Y, 0), true, true);
 
                 // The camera follows the hint for 30 with zero offset, which centres the boss.
-                SendMessageAll(MessageType.CameraOverride, new CameraOverrideMessageInfo
+                SendMessageAll(GameMessageType.CameraOverride, new CameraOverrideMessageInfo
                 {
                     Target = cameraHint,
                     CameraOffset = new Vector2(0, 0),

@@ -120,7 +120,7 @@ namespace Paris.Game.Actor
                         // Only active players flinch; HurtWithoutDamage leaves their health
                         // unchanged.
                         if (actor.IsActivePlayerObject)
-                            actor.HurtWithoutDamage();
+                            actor.HurtWithoutDamage(SILHOUETTE_LANDING_DURATION);
                     }
 
                     // Set last so the sound, shake and flinch happen once per jump; only Reset

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Command;
 using Paris.Engine.Scene;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Data;
@@ -250,7 +249,7 @@ namespace Paris.Game.Actor
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0.0f)
                     {
-                        _fsm.ChangeState((byte)EnemyStates.Idle);
+                        _fsm.ChangeState((byte)CharacterStates.Idle);
                     }
                     break;
                 }
@@ -287,7 +286,7 @@ namespace Paris.Game.Actor
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0.0f)
                     {
-                        _fsm.ChangeState((byte)EnemyStates.Idle);
+                        _fsm.ChangeState((byte)CharacterStates.Idle);
                     }
                     break;
                 }

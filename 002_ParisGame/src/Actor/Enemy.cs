@@ -15,6 +15,7 @@ using Paris.Engine.Save;
 using Paris.Engine.System;
 using Paris.Engine.System.Helper;
 using Paris.Engine.Types;
+using Range = Paris.Engine.Types.Range;
 using Paris.Game.Actor.Objects;
 using Paris.Game.Actor.Pickups;
 using Paris.Game.Combat;
@@ -29,6 +30,7 @@ namespace Paris.Game.Actor
 {
     public class Enemy : Character, ICheckpointedObject
     {
+        private static readonly NLog.Logger log = NLog.LogManager.GetCurrentClassLogger();
         protected enum EnemyStates
         {
             MoveToPosition = 3,
@@ -538,7 +540,7 @@ namespace Paris.Game.Actor
             // Outside the editor, while recording or replaying, every enemy shares the recorder
             // seed. Combined with Id in SetNewRandomizersSeed, this gives each enemy a repeatable
             // sequence per run.
-            if (!ContextManager.Singleton.EditorMode && RecorderManager.Singleton.RecorderMode != RecorderMode.Off)
+            if (!ContextManager.Singleton.EditorMode && RecorderManager.Singleton.RecorderMode != RecorderManager.RecorderModeType.None)
             {
                 seed = RecorderManager.Singleton.RandomSeed;
             }
@@ -2234,7 +2236,7 @@ namespace Paris.Game.Actor
         public override void RenderEditor()
         {
             base.RenderEditor();
-            if ((ContextManager.Singleton.EditorOption & EditorOption.ShowSpawnedWeapon) != 0
+            if ((ContextManager.Singleton.EditorOption & EditorRenderOption.ShowSpawnedWeapon) != 0
                 && !WeaponDrop.IsEmpty && WeaponDrop.ID != null)
             {
                 WeaponInfo weaponInfo = WeaponDrop.GetWeaponInfo();

@@ -5,15 +5,12 @@ namespace Paris.Game.Actor
 	using Paris.Game.Combat;
 	using Paris.Engine ;
 	using Paris.Engine.Physic ;
-	using Paris.Engine.Script ;
 	using Paris.Engine.Audio ;
 	using Paris.Engine.Graphics ;
 	using Paris.Engine.Graphics.Animations ;
-	using Paris.Engine.Graphics.Effects2D ;
 	using Paris.Engine.Data ;
 	using Paris.Engine.System ;
 	using Paris.Engine.Scene ;
-	using Paris.Game.Actor.Weapons ;
 	using Microsoft.Xna.Framework ;
 	using Microsoft.Xna.Framework.Graphics ;
 

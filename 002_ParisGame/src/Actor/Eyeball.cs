@@ -4,15 +4,13 @@ namespace Paris.Game.Actor
 	using Paris.Game;
 	using Paris.Engine ;
 	using Paris.Engine.Physic ;
-	using Paris.Engine.Script ;
 	using Paris.Engine.Graphics ;
 	using Paris.Engine.Data ;
 	using Paris.Engine.System ;
-	using Paris.Engine.Input ;
 	using Paris.Engine.Scene ;
 	using Microsoft.Xna.Framework ;
 	using Microsoft.Xna.Framework.Input ;
-	using System.ComponentModel ;
+	using global::System.ComponentModel ;
 
 	/// <summary>
 	/// A flying floating enemy.

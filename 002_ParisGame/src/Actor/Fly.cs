@@ -3,13 +3,11 @@ using System.ComponentModel;
 using Microsoft.Xna.Framework;
 
 using Paris.Engine;
-using Paris.Engine.Animation;
 using Paris.Engine.Audio;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 
 using Paris.Game.Actor.Projectiles;
-using Paris.Engine.Utilities;
 
 namespace Paris.Game.Actor
 {

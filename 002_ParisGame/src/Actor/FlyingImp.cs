@@ -5,18 +5,16 @@ namespace Paris.Game.Actor
 	using Paris.Game.Actor.Projectiles;
 	using Paris.Engine ;
 	using Paris.Engine.Physic ;
-	using Paris.Engine.Script ;
 	using Paris.Engine.Audio ;
 	using Paris.Engine.Graphics ;
 	using Paris.Engine.Graphics.Animations ;
-	using Paris.Engine.Graphics.Effects2D ;
 	using Paris.Engine.Data ;
 	using Paris.Engine.System ;
 	using Paris.Engine.Scene ;
 	using Microsoft.Xna.Framework ;
 	using Microsoft.Xna.Framework.Graphics ;
-	using System.ComponentModel ;
-	using System ;
+	using global::System.ComponentModel ;
+	using global::System ;
 
 	//================================================================================
 	/// <summary>

@@ -97,7 +97,7 @@ namespace Paris.Game.Actor
 				/// Values continue after the base States so the added FSM state IDs do not collide
 				/// with the inherited ones.
 				/// </summary>
-				Jump = States.Count,
+				Jump = EnemyStates.Count,
 				Antic,
 				Land,
 				Uturn,
@@ -232,7 +232,7 @@ namespace Paris.Game.Actor
 							// If no uturn, run back to the idle.
 							if (_uturnDir == 0)
 							{
-								_fsm.ChangeState((byte)States.Idle);
+								_fsm.ChangeState((byte)CharacterStates.Idle);
 							}
 							else // else do the uturn anim first
 							{
@@ -257,7 +257,7 @@ namespace Paris.Game.Actor
 					case FSM.StateStep.Update:
 						{
 							// Go back to idle for now
-							_fsm.ChangeState((byte)States.Idle);
+							_fsm.ChangeState((byte)CharacterStates.Idle);
 						}
 						break;
 				}

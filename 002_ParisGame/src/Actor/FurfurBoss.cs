@@ -19,6 +19,7 @@ using Paris.Engine.System;
 using Paris.Engine.System.Helper;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.Types;
+using Range = Paris.Engine.Types.Range;
 using Paris.Game;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Combat;
@@ -785,7 +786,7 @@ namespace Paris.Game.Actor
         /// <summary>
         /// Hidden during the intro state unless the warning intro is playing.
         /// </summary>
-        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((byte)MAIN_FSM_STATE_INTRO);
+        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((byte)EnemyBossStates.Intro);
 
         public bool IsEndOfStageBoss => true;
 
@@ -859,7 +860,7 @@ namespace Paris.Game.Actor
 
             // Lets a recorder with authority jump the boss straight to the cannon phase. See
             // ProcessMessage.
-            LinkMessage(MSG_RECORDER_DIE_NOW);
+            LinkMessage((int)GameMessageType.RecordedFurfurSecondForm);
         }
 
         public override void Reset()
@@ -926,7 +927,7 @@ namespace Paris.Game.Actor
 
             if (!GameContextManager.Singleton.EditorMode)
             {
-                _fsm.SetState((byte)MAIN_FSM_STATE_INTRO);
+                _fsm.SetState((byte)EnemyBossStates.Intro);
             }
         }
 
@@ -937,7 +938,7 @@ namespace Paris.Game.Actor
         public override void ProcessMessage(ParisObject sender, int messageType, MessageExtraInfo param)
         {
             base.ProcessMessage(sender, messageType, param);
-            if (messageType == MSG_RECORDER_DIE_NOW && RecorderManager.Singleton.HasAuthority)
+            if (messageType == (int)GameMessageType.RecordedFurfurSecondForm && RecorderManager.Singleton.HasAuthority)
             {
                 _fsm.ChangeState((byte)FurfurBossStates.GoblinCannonIntro);
             }
@@ -1101,7 +1102,7 @@ namespace Paris.Game.Actor
                 BodyComponent.Displacement.MaxSpeed = FallMaxSpeed * Vector3.UnitY;
 
                 _overlayAnimator.CurrentAnimationName = "FurfurOverlaySquare";
-                _fsm.ChangeState((byte)MAIN_FSM_STATE_IDLE);
+                _fsm.ChangeState((byte)CharacterStates.Idle);
                 break;
             case SealTypes.Circle:
                 _overlayAnimator.CurrentAnimationName = "FurfurSealCircleStart";
@@ -1230,7 +1231,7 @@ namespace Paris.Game.Actor
             // Result code 2 from the base call is treated as a shield reaction here. The blue
             // flash plays only while the roulette, an overlay or the body shield is up, and it
             // never restarts a flash that is already playing.
-            if (result != null && result.Result == 2)
+            if (result != null && (int)result.Result == 2)
             {
                 if (_fsm.IsInState((byte)FurfurBossStates.ChooseRandomSeal) ||
                     _overlayAnimator.Visible ||
@@ -2200,7 +2201,7 @@ namespace Paris.Game.Actor
                     // authority, that message is what brought it here.
                     if (!RecorderManager.Singleton.HasAuthority)
                     {
-                        SendMessageAll(MSG_RECORDER_DIE_NOW);
+                        SendMessageAll(GameMessageType.RecordedFurfurSecondForm);
                     }
                     break;
                 case FSM.StateStep.Tick:

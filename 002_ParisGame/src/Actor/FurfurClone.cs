@@ -1,16 +1,9 @@
-using Paris.Data;
 using Paris.Engine;
-using Paris.Engine.Collectable;
 using Paris.Engine.Physic;
-using Paris.Engine.Render;
-using Paris.Engine.Resource;
 using Paris.Engine.Scene;
-using Paris.Engine.Tools.Shapes;
 using System;
 using Paris.Game.Actor.Projectiles;
 using Paris.System.FSM;
-using Paris.Engine.Script;
-using Paris.Game.Camera;
 using Microsoft.Xna.Framework;
 using NLog;
 

@@ -2,9 +2,7 @@ using Microsoft.Xna.Framework;
 using Paris.Engine.Scene;
 using Paris.Game.Actor;
 using Paris.Game.Recorder;
-using Paris.Service.DemoPlayer;
 using System.IO;
-using Paris.Game.xml;
 
 namespace Paris.Game.Actor
 {

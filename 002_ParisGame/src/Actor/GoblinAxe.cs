@@ -109,7 +109,7 @@ namespace Paris.Game.Actor
             // Has pending attack
             if( !Animator.CurrentAnimationName.Equals("Attacklow") &&
                 !Animator.CurrentAnimationName.Equals("Attackhigh") &&
-                (_fsm.IsInState(States.BEHAVIOR) && !_isHurt) )
+                (_fsm.IsInState(CharacterStates.Idle) && !_isHurt) )
             {
                 _target = GetTarget();
                 if( _target != null )
@@ -171,7 +171,7 @@ namespace Paris.Game.Actor
         {
             base.AnimationMessageReceived(messageName);
 
-            if( messageName == AnimationMessages.SHOOT )
+            if( messageName == "Shoot" )
             {
                 // Off-screen goblins play the animation but spawn no axe and make no sound.
                 if( IsVisibleOnScreen )

@@ -84,7 +84,7 @@ namespace Paris.Game.Actor
         /// </summary>
         private enum ChariotStates
         {
-            Walk = Enemy.DerivedStates.Count,
+            Walk = Enemy.EnemyStates.Count,
             Turn,
             Count
         }

@@ -3,7 +3,6 @@ namespace Paris.Game.Actor
 	using Paris;
 	using Paris.Game;
 	using Paris.Engine ;
-	using Paris.Engine.Script ;
 	using Paris.Engine.Graphics ;
 	using Paris.Engine.Data ;
 	using Paris.Engine.System ;

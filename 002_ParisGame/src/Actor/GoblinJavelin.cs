@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 
 using Paris;
-using Paris.Content;
 
 using Paris.Engine;
 using Paris.Game;
@@ -10,8 +9,6 @@ using Paris.Game.Actor.Projectiles;
 using Paris.Engine.Audio;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
-using Paris.Engine.Cutscene;
-using Paris.Helper;
 using Paris.Game.Combat;
 
 

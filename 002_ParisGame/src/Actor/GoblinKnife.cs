@@ -1,14 +1,12 @@
 using System.ComponentModel;
 
 using Paris.Engine;
-using Paris.Engine.Animation;
 using Paris.Engine.Audio;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 
 using Paris.Game.Combat;
 using Paris.Game.Actor.Projectiles;
-using Paris.Engine.Utilities;
 
 namespace Paris.Game.Actor
 {

@@ -342,7 +342,7 @@ namespace Paris.Game.Actor
                                 {
                                     _rayCast.Start = _target.Position2D.WithY( _target.Position.Y - 2 );
                                     _rayCast.End = _rayCast.Start.WithY( _rayCast.Start.Y + Scene.PlayfieldSize.Y );
-                                    collided = Scene.Scene2d.Active.CollisionManager.RayCast( _rayCast, out hit );
+                                    collided = Scene2d.Active.CollisionManager.RayCast( _rayCast, out hit );
                                 }
                                 // With no floor under the target, the goblin stays invisible. The
                                 // timer is already at or below zero, so the search is tried again
@@ -426,7 +426,7 @@ namespace Paris.Game.Actor
                                         // The goblin's collision rect is tested at the candidate
                                         // spot. A spot overlapping playfield ground is discarded
                                         // permanently for this search, and the count drops by one.
-                                        if (Scene.Scene2d.Active.CollisionManager.IsRectCollidingWithPlayfield(BodyComponent.CollisionRect.OffsetExt(_teleportPositions[teleportPosIndex].Value), CollisionManager.GroundCollisionPlayfieldFlag, true, true, out ignore))
+                                        if (Scene2d.Active.CollisionManager.IsRectCollidingWithPlayfield(BodyComponent.CollisionRect.OffsetExt(_teleportPositions[teleportPosIndex].Value), CollisionManager.GroundCollisionPlayfieldFlag, true, true, out ignore))
                                         {
                                             _teleportPositions[teleportPosIndex] = null;
                                             size--;

@@ -1,17 +1,9 @@
 using System;
 using Paris;
 using Paris.Engine;
-using Paris.Actor;
-using Paris.IO;
-using Paris.Scene2D;
-using Paris.Graphics;
-using Paris.Utils;
 using Microsoft.Xna.Framework;
 using Paris.System;
 using Paris.System.FSM;
-using Paris.Physic;
-using Paris.Display;
-using Paris.Engine.Actor;
 
 namespace Paris.Game.Actor
 {

@@ -5,20 +5,16 @@ namespace Paris.Game.Actor
 	using Paris.Game.Actor.Projectiles;
 	using Paris.Engine ;
 	using Paris.Engine.Physic ;
-	using Paris.Engine.Script ;
 	using Paris.Engine.Audio ;
 	using Paris.Engine.Graphics ;
 	using Paris.Engine.Graphics.Animations ;
-	using Paris.Engine.Graphics.Effects2D ;
 	using Paris.Engine.Data ;
 	using Paris.Engine.System ;
-	using Paris.Engine.Input ;
 	using Paris.Engine.Scene ;
-	using Paris.Game.Actor.Weapons ;
 	using Microsoft.Xna.Framework ;
 	using Microsoft.Xna.Framework.Graphics ;
-	using System;
-	using System.ComponentModel ;
+	using global::System;
+	using global::System.ComponentModel ;
 
 	//================================================================================
 	/// <summary>
@@ -104,7 +100,7 @@ namespace Paris.Game.Actor
 
 			// The hand only counts down and attacks while it is visible on screen, alive, unhurt
 			// and not mid-attack.
-			if (Animator.CurrentAnimationName != "Attack" && _fsm.IsInState (STATE_ALIVE) && !_isHurt && IsVisibleOnScreen)
+			if (Animator.CurrentAnimationName != "Attack" && _fsm.IsInState (CharacterStates.Idle) && !_isHurt && IsVisibleOnScreen)
 			{
 				_target = GetTarget ();
 				if (_target != null)

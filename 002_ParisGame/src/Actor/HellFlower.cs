@@ -4,13 +4,11 @@ using System.ComponentModel;
 using Microsoft.Xna.Framework;
 
 using Paris.Engine;
-using Paris.Engine.Animation;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
 using Paris.Engine.Scene;
 
 using Paris.Game.Actor.Projectiles;
-using Paris.Engine.Utilities;
 
 namespace Paris.Game.Actor
 {
@@ -156,7 +154,7 @@ namespace Paris.Game.Actor
                 return;
             }
 
-            if (this._fsm.IsInState((byte)EnemyState.idle) && !_isHurt)
+            if (this._fsm.IsInState((byte)CharacterStates.Idle) && !_isHurt)
             {
                 if (base.IsVisibleOnScreen)
                 {

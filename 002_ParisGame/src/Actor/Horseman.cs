@@ -23,10 +23,11 @@ using Paris.System.FSM;
 using System;
 using System.ComponentModel;
 using System.Linq;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Actor
 {
-    public class Horseman : EnemyBoss
+    public class Horseman : EnemyBoss, IBoss
     {
         private enum HorsemanStates
         {
@@ -581,7 +582,7 @@ namespace Paris.Game.Actor
 
             if (GameContextManager.Singleton.EditorMode)
             {
-                _fsm.SetState((byte)StateIndex.Idle);
+                _fsm.SetState((byte)CharacterStates.Idle);
             }
             else
             {
@@ -885,7 +886,7 @@ namespace Paris.Game.Actor
         private void HandleDownStabReaction()
         {
             // Immediately apply shield high if guarding
-            if (_fsm.IsInState((byte)StateIndex.Idle))
+            if (_fsm.IsInState((byte)CharacterStates.Idle))
             {
                 _nextShieldHeight = ShieldHeight.High;
                 return;
@@ -906,7 +907,7 @@ namespace Paris.Game.Actor
                 {
                     case DownStabReactions.CancelAndLiftShield:
                         _nextShieldHeight = ShieldHeight.High;
-                        _fsm.ChangeState((byte)StateIndex.Idle);
+                        _fsm.ChangeState((byte)CharacterStates.Idle);
                         break;
                     case DownStabReactions.CancelAndStepBack:
                         StartBackHop();
@@ -1001,16 +1002,16 @@ namespace Paris.Game.Actor
             {
                 case SpiritBurdenLevel.Low:
                     _hasEncountered = true;
-                    _stateAfterIntro = (byte)StateIndex.Dying;
-                    _fsm.ChangeState((byte)StateIndex.Intro);
+                    _stateAfterIntro = (byte)CharacterStates.Dying;
+                    _fsm.ChangeState((byte)EnemyBossStates.Intro);
                     break;
                 case SpiritBurdenLevel.Neutral:
                     Active = false; // Do not show
                     break;
                 case SpiritBurdenLevel.High:
                     _hasEncountered = true;
-                    _stateAfterIntro = (byte)StateIndex.Idle;
-                    _fsm.ChangeState((byte)StateIndex.Intro);
+                    _stateAfterIntro = (byte)CharacterStates.Idle;
+                    _fsm.ChangeState((byte)EnemyBossStates.Intro);
                     break;
                 default:
                     // No new encounters from this point on
@@ -1264,7 +1265,7 @@ namespace Paris.Game.Actor
             switch (stateStep)
             {
                 case FSM.StateStep.Enter:
-                    SendMessageAll(MessageID.Horseman_Appear);
+                    SendMessageAll(GameMessageType.BossIntroStart);
 
 
                     if (GameInfo.Singleton.CurrentGameMode != GameMode.Tournament)
@@ -1307,9 +1308,9 @@ namespace Paris.Game.Actor
                             {
                                 // For the give-up path he skips the stand-up loop after the idle
                                 // pause and announces the sword choice before leaving.
-                                if (_stateAfterIntro == (byte)StateIndex.Dying)
+                                if (_stateAfterIntro == (byte)CharacterStates.Dying)
                                 {
-                                    SendMessageAll(MessageID.Horseman_ChooseSword);
+                                    SendMessageAll(GameMessageType.BossIntroEnd);
                                     _fsm.ChangeState(_stateAfterIntro);
                                 }
                                 else
@@ -1594,7 +1595,7 @@ namespace Paris.Game.Actor
                         if (_dashHitWall)
                         {
                             if (_localTimer > DashEndDuration)
-                                _fsm.ChangeState((byte)StateIndex.Idle);
+                                _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                         else if (Animator.CurrentAnimationName == "Joust")
                         {
@@ -1675,7 +1676,7 @@ namespace Paris.Game.Actor
                         }
 
                         if (Animator.CurrentAnimationName == "Catch")
-                            _fsm.ChangeState((byte)StateIndex.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         break;
                     }
                 case FSM.StateStep.Exit:
@@ -1711,7 +1712,7 @@ namespace Paris.Game.Actor
                     }
                 case FSM.StateStep.Tick:
                     if (Animator.Finished)
-                        _fsm.ChangeState((byte)StateIndex.Idle);
+                        _fsm.ChangeState((byte)CharacterStates.Idle);
                     break;
                 case FSM.StateStep.Exit:
                     {
@@ -1751,7 +1752,7 @@ namespace Paris.Game.Actor
                     }
                 case FSM.StateStep.Tick:
                     if (Animator.Finished)
-                        _fsm.ChangeState((byte)StateIndex.Idle);
+                        _fsm.ChangeState((byte)CharacterStates.Idle);
                     break;
                 case FSM.StateStep.Exit:
                     {
@@ -1819,7 +1820,7 @@ namespace Paris.Game.Actor
                     }
                 case FSM.StateStep.Tick:
                     if (Animator.Finished)
-                        _fsm.ChangeState((byte)StateIndex.Idle);
+                        _fsm.ChangeState((byte)CharacterStates.Idle);
                     break;
                 case FSM.StateStep.Exit:
                     {
@@ -1885,7 +1886,7 @@ namespace Paris.Game.Actor
                         if (IsDead == true && RecorderManager.Singleton.HasAuthority == false)
                         {
                             CheckEndOfStageBossDeathAchievements();
-                            SendMessageAll(MessageID.Horseman_Leaves);
+                            SendMessageAll(GameMessageType.BossDeath);
 
                             // Update Horseman Defeated Counter
                             Player player = Player.GetScenePlayer();
@@ -1893,7 +1894,7 @@ namespace Paris.Game.Actor
                             {
                                 player.CurrentSave.HorsemanDefeated++;
 
-                                if(AchievementData.UnlockOnRequirement(AchievementID.WorthyOpponent, (uint)player.CurrentSave.HorsemanDefeated) == true)
+                                if(AchievementData.UnlockOnRequirement(AchievementID.WorthyOpponent, player.CurrentSave.HorsemanDefeated) == true)
                                     player.CurrentSave.RequestSave = true;
                             }
                         }
@@ -1951,7 +1952,7 @@ namespace Paris.Game.Actor
                                     if (_waitForAvalon)
                                     {
                                         // Send the information to the Avalon to speedup spawning
-                                        SendMessageAll(MessageID.Horseman_DropsWeapon,
+                                        SendMessageAll(GameMessageType.AvalonShipEvent,
                                                         new AvalonShipEventMessageInfo(new Weapon(WeaponDrop.GetWeaponInfo())));
                                     }
                                     else
@@ -1976,7 +1977,7 @@ namespace Paris.Game.Actor
                                 // Avoid triggering Ravenous early, only applies for tournaments
 
                                 DropWeapon();
-                                _fsm.ChangeState((byte)StateIndex.Defeated);
+                                _fsm.ChangeState((byte)CharacterStates.Dead);
                             }
                             else if (_burden == SpiritBurdenLevel.Low)
                             {
@@ -1986,7 +1987,7 @@ namespace Paris.Game.Actor
                             }
                             else
                             {
-                                _fsm.ChangeState((byte)StateIndex.Defeated);
+                                _fsm.ChangeState((byte)CharacterStates.Dead);
                             }
                         }
 
@@ -2048,7 +2049,7 @@ namespace Paris.Game.Actor
                             }
 
                             if (_hopTween.Finished)
-                                _fsm.ChangeState((byte)StateIndex.Idle);
+                                _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
 
                         break;
@@ -2145,7 +2146,7 @@ namespace Paris.Game.Actor
                         if (_target == null || (Math.Abs(Position.X - _target.Position.X) <= MoveIntoMeleeTargetDistance)
                             || IsFacingTarget() == false || BodyComponent.HasCollidedWithPlayfieldOnX || _localTimer < 0.0F)
                         {
-                            _fsm.ChangeState((byte)StateIndex.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                     }
                     break;
@@ -2274,7 +2275,7 @@ namespace Paris.Game.Actor
             {
                 case FSM.StateStep.Enter:
                     {
-                        SendMessageAll(MessageID.Horseman_Speaks, new EndgameHorsemanSpeaksMessageInfo(_endingTalkWaitDuration));
+                        SendMessageAll(GameMessageType.EndgameHorsemanSpeaks, new EndgameHorsemanSpeaksMessageInfo(_endingTalkWaitDuration));
 
                         PlayAnimation("Jumpantic");
                         AudioManager.Singleton.PlaySound(EndingTalkSound);
@@ -2302,7 +2303,7 @@ namespace Paris.Game.Actor
                     }
                 case FSM.StateStep.Exit:
                     {
-                        SendMessageAll(MessageID.Horseman_StopSpeaks);
+                        SendMessageAll(GameMessageType.EndgameHorsemanDone);
 
                         break;
                     }

@@ -3,19 +3,16 @@ using Paris.Combat;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Graphics;
-using Paris.Engine.GUI;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.Types;
 using Paris.Game.Actor.Obstacle;
 using Paris.Game.Combat;
-using Paris.Types;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using FSM = Paris.System.FSM;
-using InGameHUD = Paris.Engine.GUI.InGameHUD;
 
 namespace Paris.Game.Actor
 {

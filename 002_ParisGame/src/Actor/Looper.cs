@@ -1,26 +1,13 @@
 using System;
 using Paris;
 using Paris.Engine;
-using Paris.Graphics;
-using Paris.IO;
-using Paris.Utils;
 using Microsoft.Xna.Framework;
-using Paris.Scene;
-using Paris.Actor;
 using Paris.System;
-using Paris.System.Collision;
-using Paris.Engine.Actor;
-using Paris.Display;
-using Paris.System.Graphics;
-using Paris.Device;
-using Paris.IO.Data;
 using Paris.System.FSM;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Playfield;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
-using Paris.Physic;
-using Paris.Scene2D;
 
 namespace Paris.Game.Actor
 {
@@ -158,7 +145,7 @@ namespace Paris.Game.Actor
         {
             Vector2 latchMidPos = ParisMath.ToVector2(ParisMath.OffsetExt(BodyComponent.CollisionRect, Position2D).Center);
 
-            RayCastInfo rci = new RayCastInfo(latchMidPos, Vector2.Zero, Flag.PlayfieldType.Normal | Flag.PlayfieldType.Invincible, CollisionFlag.Physical);
+            RayCastInfo rci = new RayCastInfo(latchMidPos, Vector2.Zero, PlayfieldFlag.Solid, CollisionFlag.Physical);
             // For example, a 20x30 box gives max(10, 15) + 32 = 47 units of reach.
             float distance = Math.Max(BodyComponent.CollisionRect.Width / 2, BodyComponent.CollisionRect.Height / 2) + LATCH_DISTANCE;
             _foundLatchingPos = false;
@@ -222,7 +209,7 @@ namespace Paris.Game.Actor
                 // target.
                 while (posOnGrid.X >= 0 && posOnGrid.Y >= 0 && posOnGrid.X < layer.Width && posOnGrid.Y < layer.Height)
                 {
-                    if (layer.TileMap[(int)posOnGrid.Y][(int)posOnGrid.X].CollidableWithTile(Flag.PlayfieldType.Normal | Flag.PlayfieldType.Invincible))
+                    if (layer.TileMap[(int)posOnGrid.Y][(int)posOnGrid.X].CollidableWithTile(PlayfieldFlag.Solid))
                     {
                         // Moving left/right
                           targetPos = pos * new Vector2(Math.Abs(norm.Y), Math.Abs(norm.X));
@@ -243,9 +230,9 @@ namespace Paris.Game.Actor
                         // outside corner, so starting over a gap does not turn immediately.
                         if (!wasColliding)
                         {
-                            wasColliding = t.CollidableWithTile(Flag.PlayfieldType.Normal | Flag.PlayfieldType.Invincible);
+                            wasColliding = t.CollidableWithTile(PlayfieldFlag.Solid);
                         }
-                        else if (!t.CollidableWithTile(Flag.PlayfieldType.Normal | Flag.PlayfieldType.Invincible))
+                        else if (!t.CollidableWithTile(PlayfieldFlag.Solid))
                         {
                             // Moving left/right
                             targetPos = pos * new Vector2(Math.Abs(norm.Y), Math.Abs(norm.X));
@@ -356,8 +343,8 @@ namespace Paris.Game.Actor
                     else
                     {
                         // Moving along the wall
-                        Rectangle latchBoundingBox = ParisMath.OffsetExt(BodyComponent.CollisionRect, Position2D);
-                        Vector2 latchMidPos = ParisMath.ToVector2(latchBoundingBox.Center);
+                        latchBoundingBox = ParisMath.OffsetExt(BodyComponent.CollisionRect, Position2D);
+                        latchMidPos = ParisMath.ToVector2(latchBoundingBox.Center);
 
                         Vector2 diff = _currentTargetPos - latchMidPos;
                         float remainingDistance = diff.Length();

@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework;
 
 using Paris;
 using Paris.Game.Combat;
-using Paris.Audio;
-using Paris.Content;
 
 using Paris.Game.Actor.Projectiles;
 using Paris.Engine.Graphics;
@@ -14,7 +12,6 @@ using Paris.Engine.Scene;
 using Paris.Engine.Audio;
 using Paris.Engine.Physic;
 using Paris.Engine;
-using Paris.Helper;
 
 using Paris.System.FSM;
 
@@ -395,7 +392,7 @@ namespace Paris.Game.Actor
             }
         }
 
-        public override bool EditProperty(string propertyName, Vector2 mousePos, GameObject.GameObjectHandle linkedObject)
+        public override bool EditProperty(string propertyName, Vector2 mousePos, GameObjectHandle linkedObject)
         {
             // A click within 3 units of the imp's axis snaps onto it, so the new offset lies
             // exactly on the horizontal or vertical axis.
@@ -562,7 +559,7 @@ namespace Paris.Game.Actor
                     {
                         if (Animator.Finished)
                         {
-                            _fsm.ChangeState((byte)StateType.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                     }
                     break;
@@ -600,7 +597,7 @@ namespace Paris.Game.Actor
                     {
                         if (Animator.Finished)
                         {
-                            _fsm.ChangeState((byte)StateType.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                     }
                     break;

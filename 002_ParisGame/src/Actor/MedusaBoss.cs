@@ -1,14 +1,12 @@
 using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.GameObjectComponents;
 using Paris.Engine.Messaging;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.Types;
 using Paris.Game.Actor.Projectiles;
-using Paris.Game.Crowd;
 using Paris.Game.Recorder;
 using Paris.System.FSM;
 using Paris.System.Helper;
@@ -252,7 +250,7 @@ namespace Paris.Game.Actor
             _pushback.CanBePushedBack = false;
             _pushback.CanPushbackBeMirrored = false;
 
-            LinkMessage((int)MessageID.MCE_ON_PETRIFY);
+            LinkMessage((int)GameMessageType.RecordedPaladinPetrified);
         }
 
         protected override void AddStates()
@@ -316,7 +314,7 @@ namespace Paris.Game.Actor
             if (!GameContextManager.Singleton.EditorMode)
             {
                 // In editor mode the boss stays idle and does not start the intro.
-                _fsm.SetState((int)EnemyStates.Intro);
+                _fsm.SetState((int)EnemyBossStates.Intro);
             }
         }
 
@@ -334,14 +332,14 @@ namespace Paris.Game.Actor
         /// <summary>
         /// The HUD shows during the warning part of the intro and in every state after it.
         /// </summary>
-        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((int)EnemyStates.Intro);
+        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((int)EnemyBossStates.Intro);
 
         public bool IsEndOfStageBoss => true;
 
         public override void ProcessMessage(ParisObject sender, int messageType, MessageExtraInfo param)
         {
             base.ProcessMessage(sender, messageType, param);
-            if (messageType != (int)MessageID.MCE_ON_PETRIFY)
+            if (messageType != (int)GameMessageType.RecordedPaladinPetrified)
             {
                 return;
             }
@@ -636,7 +634,8 @@ namespace Paris.Game.Actor
                         if (_stateTimer <= 0)
                         {
                             AudioManager.Singleton.PlaySound(PetrifySpellShootSound);
-                            if (Animator.TryGetAnchorPointByName("SpellSpawnPosition", out Vector2 fireballSpawnPosition))
+                            Vector2 fireballSpawnPosition = Vector2.Zero;
+                            if (Animator.TryGetAnchorPointByName("SpellSpawnPosition", ref fireballSpawnPosition))
                             {
                                 MedusaProjectile fireball = (MedusaProjectile)GameObjectPoolManager.Singleton.SpawnObject(SPELL_PETRIFY_PROJECTILE_PATH, fireballSpawnPosition.ToVector3(), true);
                                 fireball.Throw(Vector3.Zero, Vector3.Zero, new Vector3(PetrifySpellSpeed, 0.0f, 0.0f) * (HorizontalFlipped ? -1 : 1));
@@ -695,7 +694,8 @@ namespace Paris.Game.Actor
                         if (_stateTimer <= 0)
                         {
                             AudioManager.Singleton.PlaySound(SnakeSpawnSound);
-                            if (Animator.TryGetAnchorPointByName("SnakeSummonPosition", out Vector2 slapSlashPosition))
+                            Vector2 slapSlashPosition = Vector2.Zero;
+                            if (Animator.TryGetAnchorPointByName("SnakeSummonPosition", ref slapSlashPosition))
                             {
                                 MedusaSnake snake = (MedusaSnake)GameObjectPoolManager.Singleton.SpawnObject(SNAKE_ENEMY_PATH, slapSlashPosition.ToVector3(), true);
                                 snake.Active = true;
@@ -1126,7 +1126,7 @@ namespace Paris.Game.Actor
                     // reaches 1. Example: a duration of 0.8 ends after about 0.8 seconds, at the
                     // exact floor height.
                     float progress = _stateTimer / PeekabooPopInDuration;
-                    float newY = Easing.EaseInOut(_movementInitialPosition.Y, FLOOR_POSITION_Y, ParisMath.Clamp(progress, 0.0f, 1.0f), EasingType.Sinusoidal, EasingType.Out);
+                    float newY = Easing.EaseInOut(_movementInitialPosition.Y, FLOOR_POSITION_Y, ParisMath.Clamp(progress, 0.0f, 1.0f), EasingType.Sinusoidal, EasingType.Sinusoidal);
                     Position2D = new Vector2(Position.X, newY);
                     if (progress >= 1.0f)
                     {
@@ -1244,13 +1244,13 @@ namespace Paris.Game.Actor
                     {
                         // Skip the weapon first tweener & delay
                         int tweenerIndex = 1;
-                        _weapon.PrepareMakeItRain(tweenerIndex, skipTweenerDelay: true);
+                        _weapon.PrepareMakeItRain(tweenerIndex, alreadyInPlace: true);
                         _stateProgress = 1;        // Immediately skip the movetween state
                     }
                     else
                     {
                         AudioManager.Singleton.PlaySound(MakeItRainBeginSound);
-                        _weapon.PrepareMakeItRain();
+                        _weapon.PrepareMakeItRain(0, false);
                         _stateProgress = 0;
                         PlayAnimation("Jumpup");
 

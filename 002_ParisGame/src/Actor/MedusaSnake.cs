@@ -4,15 +4,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine;
 using Paris.System.FSM;
-using Paris.Content;
 using Paris.Engine.Physic;
-using Paris.Engine.Media;
-using Paris.Game.Weapons;
-using Paris.Game.Item;
-using Paris.Engine.GUI;
 using NLog;
 using Paris.Engine.Context;
-using Paris.Engine.Height;
 
 namespace Paris.Game.Actor
 {
@@ -44,7 +38,7 @@ namespace Paris.Game.Actor
 		/// <summary>
 		/// Initial vertical speed applied on entering Crawl; negative values move the snake upward.
 		/// </summary>
-		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Type), System.ComponentModel.Category("Class"), System.ComponentModel.Description("")]
+		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Type), global::System.ComponentModel.Category("Class"), global::System.ComponentModel.Description("")]
 		public float StartingSpeedY
 		{
 			get;
@@ -146,7 +140,7 @@ namespace Paris.Game.Actor
 						),
 						this.IsFacingRight
 					);
-					this.PlayAnimation(this.GetWalkAnimName(), isLooping: false);
+					this.PlayAnimation(this.GetWalkAnimName());
 					break;
 
 				case FSM.StateStep.Update:

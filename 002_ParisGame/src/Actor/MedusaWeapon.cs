@@ -1,19 +1,14 @@
 using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Components;
 using Paris.Engine.Data;
-using Paris.Engine.Feedback;
-using Paris.Engine.Graph;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
-using Paris.Game.Actions;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Combat;
 using Paris.Game.Data;
 using Paris.System;
 using Paris.System.FSM;
-using Paris.System.Graph;
 using Paris.System.Helper;
 using System;
 using System.Collections.Generic;
@@ -738,7 +733,7 @@ namespace Paris.Game.Actor
                     // The peekaboo height depends on the chosen shield height: 8 pixels above the
                     // floor for a medium attack, and 28 pixels above it otherwise. X comes from
                     // the caller through MovePeekaboo.
-                    Vector2 targetDestination = new Vector2(_peekabooPositionX, targetPosition.Y + ((attackHeight == ShieldHeight.Medium) ? -8 : -28));
+                    Vector2 targetDestination = new Vector2(_peekabooPositionX, targetPosition.Y + ((attackHeight == ShieldHeight.Middle) ? -8 : -28));
                          
                     _moveTargetPosition = targetDestination;
                     

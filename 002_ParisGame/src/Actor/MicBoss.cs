@@ -23,10 +23,11 @@ using Paris.Game.Effects;
 using System.ComponentModel;
 using Paris.Combat;
 using Paris.Damage;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Actor
 {
-    public class MicBoss : EnemyBoss
+    public class MicBoss : EnemyBoss, IBoss
     {
         public enum MicBossStates
         {
@@ -173,7 +174,7 @@ namespace Paris.Game.Actor
 
         public LocID BossName { get; } = new LocID("bossMexico");
 
-        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((int)FamilyBossStates.Intro);
+        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((int)EnemyBossStates.Intro);
         public bool IsEndOfStageBoss => true;
 
         private float _recomputeTargetTimer;
@@ -196,7 +197,7 @@ namespace Paris.Game.Actor
 
         public MicBoss()
         {
-            _trailEffect = new Effects.MotionTrail(count: 3, delay: 0.16f, deltaTransparency: 10, removeOnFinish: false);
+            _trailEffect = new Effects.MotionTrail(trailSize: 3, interval: 0.16f, interpolationLevel: 1);
         }
 
         public override void Init()
@@ -249,7 +250,7 @@ namespace Paris.Game.Actor
 
             _weaponDamageInfo.NullifyAttack();
 
-            PlayAnimation("Introbegin", looping: false);
+            PlayAnimation("Introbegin");
 
             if (BodyComponent != null)
             {
@@ -284,7 +285,7 @@ namespace Paris.Game.Actor
             // In the editor the boss stays out of the intro so it can be placed without running.
             if (!GameContextManager.Singleton.EditorMode)
             {
-                _fsm.SetState((int)FamilyBossStates.Intro);
+                _fsm.SetState((int)EnemyBossStates.Intro);
             }
         }
 
@@ -554,7 +555,7 @@ namespace Paris.Game.Actor
 
                     _localTimer = 0;
 
-                    PlayAnimation("Introbegin", looping: false);
+                    PlayAnimation("Introbegin");
                 }
                 break;
 
@@ -658,7 +659,7 @@ namespace Paris.Game.Actor
                     _burstDetectionTimer = 0.0f;
                     _burstAttackTimer = 0.0f;
 
-                    PlayAnimation("Idle", looping: true);
+                    PlayAnimation("Idle");
                 }
                 break;
 
@@ -762,7 +763,7 @@ namespace Paris.Game.Actor
                             _burstTrailAnimator.Visible = true;
                             _burstTrailAnimator.Replay();
 
-                            PlayAnimation("Burst", looping: false);
+                            PlayAnimation("Burst");
 
                             AudioManager.Singleton.PlaySound(BurstSound);
 
@@ -845,7 +846,7 @@ namespace Paris.Game.Actor
 
                     _hasSummonedEnemy = false;
 
-                    PlayAnimation("Summon", looping: false);
+                    PlayAnimation("Summon");
                 }
                 break;
 

@@ -1,21 +1,14 @@
 using Microsoft.Xna.Framework;
 using Paris;
-using Paris.Data;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Data;
-using Paris.Engine.EntitySystem;
 using Paris.Engine.Graphics;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
-using Paris.Engine.Tiles;
-using Paris.Engine.Tiles.Chunk;
-using Paris.Engine.Tiles.Layers.Code;
-using Paris.Engine.Timer;
 using Paris.System.FSM;
 using Paris.Game.Actor.Projectiles;
 using Microsoft.Xna.Framework.Graphics;
-using Atom.Xna;
 using Paris.Damage;
 using Paris.System;
 using System;
@@ -480,7 +473,7 @@ namespace Paris.Game.Actor
 
                     // While frozen or in the post-hurt pause, the orbit collapses onto the current
                     // position. When movement resumes, the weapon spirals back out from there.
-                    if (_freezable.IsFrozen) // Freeze movement
+                    if (IsFrozen) // Freeze movement
                     {
                         BodyComponent.Displacement.Acceleration = Vector3.One * MovementDecel;
                         _orbitPosition = Position;

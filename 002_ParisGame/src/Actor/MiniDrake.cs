@@ -1,19 +1,8 @@
 using System;
 using Paris;
 using Paris.Engine;
-using Paris.Graphics;
-using Paris.IO;
-using Paris.Utils;
 using Microsoft.Xna.Framework;
-using Paris.Scene;
-using Paris.Actor;
 using Paris.System;
-using Paris.System.Collision;
-using Paris.Engine.Actor;
-using Paris.Display;
-using Paris.System.Graphics;
-using Paris.Device;
-using Paris.IO.Data;
 using Paris.System.FSM;
 using System.IO;
 using Paris.Engine.Graphics;
@@ -132,7 +121,7 @@ namespace Paris.Game.Actor
                     {
                         // Keeps the particles on the projectile anchor while the attack animation
                         // plays.
-                        _particleFX.Position2D = base.Animator.GetAnchorPoint((int)Animation.AnchorPoint.Projectile);
+                        _particleFX.Position2D = base.Animator.GetAnchorPoint(0);
                         _particleFX.HorizontalFlipped = HorizontalFlipped;
                     }
                 }
@@ -150,7 +139,7 @@ namespace Paris.Game.Actor
                     _attackTimer -= deltaTime;
                     // The timer keeps running down while the enemy is hurt or not idle, so the
                     // attack fires as soon as it is allowed again.
-                    if (_attackTimer <= 0.0f && _fsm.IsInState((byte)Enemy.EnemyStates.Idle) && !_isHurt)
+                    if (_attackTimer <= 0.0f && _fsm.IsInState((byte)Enemy.CharacterStates.Idle) && !_isHurt)
                     {
                         PlayAnimation("Attack");
                         // Adds instead of assigning so that overshoot carries into the next cycle.

@@ -101,8 +101,8 @@ namespace Paris.Game.Actor {
 		private const byte FallStateID = 6;
 		private const byte InactiveStateID = 7;
 		private const byte HurtStateID = 8;
-		private const byte DeadFromPitStateID = 9;
-		private const byte DyingStateID = 10;
+		private const byte DeadFromPitStateID = 11;
+		private const byte DyingStateID = 1;
 
 		public override string RecordableActorTemplate => "PaladinGhost";
 		public bool IsAvailable { get; set; } = true;
@@ -270,10 +270,10 @@ namespace Paris.Game.Actor {
 			base.IsOnGround && Animator.CurrentAnimationName != "Attackairup";
 
 		private bool ShouldThrow => 
-			HasControl && _attackState == AttackStates.None && _activationTargets.Count == 0 && Weapon != null && IsActionBackBufferActive(Player.ActionBackBuffers.Throw);
+			HasControl && _attackState == AttackStates.Idle && _activationTargets.Count == 0 && Weapon != null && IsActionBackBufferActive(Player.ActionBackBuffers.Throw);
 		
 		private bool ShouldActivateTarget => 
-			HasControl && _attackState == AttackStates.None && _activationTargets.Count != 0 && IsActionBackBufferActive(Player.ActionBackBuffers.Throw);
+			HasControl && _attackState == AttackStates.Idle && _activationTargets.Count != 0 && IsActionBackBufferActive(Player.ActionBackBuffers.Throw);
 		
 		private bool ShouldBackStep => 
 			HasControl && _backstepCooldown <= 0f && !_fsm.IsInState((byte)PaladinStates.Backstep) && IsActionBackBufferActive(Player.ActionBackBuffers.Backstep);
@@ -517,7 +517,7 @@ namespace Paris.Game.Actor {
 		protected override void AddMessageLinks()
 		{
 			base.AddMessageLinks();
-			LinkMessage((int)MessageTypes.WendigoTakeAllWeapons);
+			LinkMessage((int)GameMessageType.WendigoRoarTutorialEvent);
 		}
 
 		public override void Reset()
@@ -786,12 +786,12 @@ namespace Paris.Game.Actor {
 			if (CheatManager.Singleton.IsCheatDebugEnabled()) {
 				if (InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.CheatB1Button) && InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.CheatB2Button) && InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.Cheat4Button) &&
 				!InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.ProfileButton) && !InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.CheatB3Button) && !InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.Cheat1Button) && !InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.Cheat2Button)) {
-					CheatManager.Singleton.Select(CheatID.SetBreakWeaponsOn);
+					CheatManager.Singleton.Select((int)GameCheats.SetBreakWeaponsOn);
 				}
 				
 				if (InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.CheatB1Button) && InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.CheatB2Button) && InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.CheatB4Button) &&
 				!InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.ProfileButton) && !InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.CheatB3Button) && !InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.Cheat1Button) && !InputManager.Singleton.IsButtonPressed(ParisInputType.Paris1, ParisButton.Cheat2Button)) {
-					CheatManager.Singleton.Select(CheatID.NullifyDamage);
+					CheatManager.Singleton.Select((int)GameCheats.NullifyDamage);
 				}
 			}
 
@@ -811,7 +811,7 @@ namespace Paris.Game.Actor {
 						}
 						Vector2 intersection = Vector2.Zero;
 						bool wallIntersection = true; // If true, the FX is aligned against the wall and not vertically repositionned
-						Rectangle box = Weapon == null ? GetAttackBox("Fist") : _weaponRenderer.GetAttackBox(0);
+						Rectangle box = Weapon == null ? GetAttackBox(0) : _weaponRenderer.GetAttackBox(0);
 						_weaponHitWallRay.Start = ParisMath.ToVector2(box.Center) + Vector2.UnitX * (box.Width / 2f + BodyComponent.CollisionRect.Width) * (HorizontalFlipped ? 1f : -1f);
 						_weaponHitWallRay.End = _weaponHitWallRay.Start + Vector2.UnitX * (box.Width + BodyComponent.CollisionRect.Width) * (HorizontalFlipped ? -1f : 1f);
 						if (!Scene2d.Active.CollisionManager.RayCast(_weaponHitWallRay, out intersection))
@@ -875,7 +875,7 @@ namespace Paris.Game.Actor {
 
 			if (MeleeAttackActiveTime != null && MeleeAttackActiveTime <= MeleeAttackDeflectTime && Scene2d.Active != null)
 			{
-				Rectangle swingingAttackBox = Weapon == null ? GetAttackBox("Fist") : _weaponRenderer.GetAttackBox(0);
+				Rectangle swingingAttackBox = Weapon == null ? GetAttackBox(0) : _weaponRenderer.GetAttackBox(0);
 
 				foreach (EnemyProjectile proj in Scene2d.Active.GetGameObjectsOfType<EnemyProjectile>())
 				{
@@ -950,7 +950,7 @@ namespace Paris.Game.Actor {
 				if (!UpdateBreak(deltaTime)) // if true, it means we are currently breaking, the other buttons are disabled, so we don't need to get their state
 				{
 					GamePlayerController controller = Controller as GamePlayerController;
-					if (controller != null && Inventory != null && _attackState == AttackStates.None)
+					if (controller != null && Inventory != null && _attackState == AttackStates.Idle)
 					{
 						if (controller.WeaponPrevAction.IsJustTriggered)
 						{
@@ -958,7 +958,7 @@ namespace Paris.Game.Actor {
 							{
 								AudioManager.Singleton.PlaySound(CycleWeaponSound);
 								WeaponChanged(false);
-								SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.CycleWeapon));
+								SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.CycleWeapon));
 							}
 						}
 						else if (controller.WeaponNextAction.IsJustTriggered)
@@ -967,7 +967,7 @@ namespace Paris.Game.Actor {
 							{
 								AudioManager.Singleton.PlaySound(CycleWeaponSound);
 								WeaponChanged(false);
-								SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.CycleWeapon));
+								SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.CycleWeapon));
 							}
 						}
 					}
@@ -1287,7 +1287,7 @@ namespace Paris.Game.Actor {
 						}
 						_weaponRenderer.Visible = false;
 
-						SendMessageAll(((int)MessageTypes.CheckpointActivated));
+						SendMessageAll(((int)GameMessageType.CheckpointActivate));
 
 						// Handles the weapon offering for spirit trial
 						if (_checkpoint != null)
@@ -1392,7 +1392,7 @@ namespace Paris.Game.Actor {
 
 								proj.Throw(Vector3.Zero, Vector3.Zero, Vector3.UnitX * (IsFacingRight ? 1 : -1) * 300f);
 
-								SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.ThrowWeapon));
+								SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.ThrowWeapon));
 
 								if (CurrentSave != null && !RecorderManager.Singleton.HasAuthority)
 								{
@@ -1571,8 +1571,8 @@ namespace Paris.Game.Actor {
 						weapon.Break(this, _weaponRenderer.Position2D, Weapon.WeaponBreakType.SpellCast, keepWeapon);
 						OnWeaponBreak(weapon);
 
-						SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.BreakWeapon));
-						SendMessageAll((int)MessageTypes.PaladinCastSpell, new PaladinCastSpellMessageInfo(this), true, true);
+						SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.BreakWeapon));
+						SendMessageAll((int)GameMessageType.PlayerCastSpell, new PaladinCastSpellMessageInfo(this), true, true);
 
 						if (CurrentSave != null && !RecorderManager.Singleton.HasAuthority)
 						{
@@ -1636,7 +1636,7 @@ namespace Paris.Game.Actor {
 		protected override void Land()
 		{
 			bool repeatDownAttack = false;
-			if (_attackState != AttackStates.None && _lastAttackTimer < 4f / 30f && _weaponDamageInfo != null && _weaponDamageInfo.IsDownAttack)
+			if (_attackState != AttackStates.Idle && _lastAttackTimer < 4f / 30f && _weaponDamageInfo != null && _weaponDamageInfo.IsDownAttack)
 			{
 				repeatDownAttack = true;
 			}
@@ -1674,7 +1674,7 @@ namespace Paris.Game.Actor {
 				_weaponRenderer.Visible = false;
 				_weaponDamageInfo = null;
 			}
-			SendMessageAll(((int)MessageTypes.WeaponChanged), new WeaponChangedMessageInfo(Inventory, immediate));
+			SendMessageAll(((int)GameMessageType.WeaponChanged), new WeaponChangedMessageInfo(Inventory, immediate));
 		}
 
 		private void ApplyWeaponRotation(int directionIndex)
@@ -1815,7 +1815,7 @@ namespace Paris.Game.Actor {
 
 				MeleeAttackHeight = ShieldHeight.Low;
 				HasStartedMeleeAttack = true;
-				SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.CrouchAttack));
+				SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.CrouchAttack));
 			}
 			else 
 			{
@@ -1837,7 +1837,7 @@ namespace Paris.Game.Actor {
 							AudioManager.Singleton.PlaySound(Weapon.Info.AttackSoundUpward);
 						}
 						HasStartedJump = true;
-						SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.AirUpAttack));
+						SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.AirUpAttack));
 					}
 					else
 					{
@@ -1852,7 +1852,7 @@ namespace Paris.Game.Actor {
 					{
 						AudioManager.Singleton.PlaySound(Weapon.Info.AttackSoundUpward);
 					}
-					SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.UpAttack));
+					SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.UpAttack));
 				}
 				else if (!IsOnGround && direction.Y < 0f)
 				{
@@ -1864,7 +1864,7 @@ namespace Paris.Game.Actor {
 					{
 						PlayWeaponAttackSound();
 					}
-					SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.DownAttack));
+					SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.DownAttack));
 				}
 				else
 				{
@@ -2027,7 +2027,7 @@ namespace Paris.Game.Actor {
 				{
 					if (attackResult.Result == AttackResult.Outcome.Connect)
 					{
-						if (Weapon.ApplyDurabilityLoss(this))
+						if (Weapon.ApplyDurabilityLoss(this, PlayerSettings.WEAPON_DURABILITY_LOSS_ON_HIT))
 						{
 							Weapon.Break(this, _weaponRenderer.Position2D, Weapon.WeaponBreakType.DurabilityLoss);
 							OnWeaponBreak(Weapon);
@@ -2062,7 +2062,7 @@ namespace Paris.Game.Actor {
 						}
 						else
 						{
-							SendMessageAll(((int)MessageTypes.WeaponUpdated), new WeaponUpdatedMessageInfo(Inventory));
+							SendMessageAll(((int)GameMessageType.WeaponUpdated), new WeaponUpdatedMessageInfo(Inventory));
 						}
 					}
 				}
@@ -2094,13 +2094,13 @@ namespace Paris.Game.Actor {
 				_shieldBlockTimer = 0f;
 			}
 
-			SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.Shield));
+			SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.Shield));
 		}
 
 		private void StartThrow()
 		{
 			_stopAttackOnAnimationDone = true;
-			if (_attackState == AttackStates.None)
+			if (_attackState == AttackStates.Idle)
 			{
 				_attackState = AttackStates.ThrowAnticipation;
 				if (_fsm.IsInState((byte)PaladinStates.Crouch))
@@ -2132,12 +2132,12 @@ namespace Paris.Game.Actor {
 			}
 			else if (type == PlayerInventory.SubInventoryType.Equipment)
 			{
-				SendMessageAll(((int)MessageTypes.WeaponAddedEquipped), new WeaponAddedEquippedMessageInfo(Position2D + PlayerSettings.SEND_TO_EQUIPMENT_POPUP_OFFSET + (float)ParisMath.GetRandom(-6, 6)* Vector2.UnitX, Inventory.GetEquippedWeaponCount() - 1));
+				SendMessageAll(((int)GameMessageType.WeaponAddedEquipped), new WeaponAddedEquippedMessageInfo(Position2D + PlayerSettings.SEND_TO_EQUIPMENT_POPUP_OFFSET + (float)ParisMath.GetRandom(-6, 6)* Vector2.UnitX, Inventory.GetEquippedWeaponCount() - 1));
 			}
 
 			if (prevWeapon != Weapon)
 			{
-				if (_attackState == AttackStates.None)
+				if (_attackState == AttackStates.Idle)
 				{
 					WeaponChanged(false);
 				}
@@ -2159,7 +2159,7 @@ namespace Paris.Game.Actor {
 				_squire.EjectFromPaladin(this, HP == 0);
 				_squire = null;
 
-				SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.Eject));
+				SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.Eject));
 				if (!IsPetrified && IsAvailable) {
 					_fsm.ChangeState(InactiveStateID);
 				}
@@ -2184,7 +2184,7 @@ namespace Paris.Game.Actor {
 			base.OnCurrentWeaponHealed();
 
 			_weaponFlashFX.Start(PaletteFlashAnimation.REPAIR_WEAPON);
-			SendMessageAll(((int)MessageTypes.WeaponUpdated), new WeaponUpdatedMessageInfo(Inventory));
+			SendMessageAll(((int)GameMessageType.WeaponUpdated), new WeaponUpdatedMessageInfo(Inventory));
 		}
 
 		private void InitializePetrification()
@@ -2200,11 +2200,11 @@ namespace Paris.Game.Actor {
 		public override void ProcessMessage(ParisObject sender, int messageType, MessageExtraInfo param)
 		{
 			base.ProcessMessage(sender, messageType, param);
-			switch ((MessageTypes)messageType)
+			switch ((GameMessageType)messageType)
 			{
-				case MessageTypes.CheatMessage:
+				case GameMessageType.CheatChanged:
 					CheatMessageExtraInfo cheatMessage = param as CheatMessageExtraInfo;
-					if (cheatMessage != null && cheatMessage.ID == CheatID.AddWeapon)
+					if (cheatMessage != null && cheatMessage.ID == (int)GameCheats.GiveWeapon)
 					{
 						if (Inventory != null)
 						{
@@ -2227,7 +2227,7 @@ namespace Paris.Game.Actor {
 							}
 						}
 					}
-					else if (cheatMessage != null && cheatMessage.ID == CheatID.AddEqualizeWeapons)
+					else if (cheatMessage != null && cheatMessage.ID == (int)GameCheats.GiveAllWeapons)
 					{
 						if (Inventory != null)
 						{
@@ -2243,7 +2243,7 @@ namespace Paris.Game.Actor {
 					}
 					break;
 
-				case MessageTypes.WendigoTakeAllWeapons: // Message sent by wendigo when player is hit
+				case GameMessageType.WendigoRoarTutorialEvent: // Message sent by wendigo when player is hit
 
 					if (IsDead || !HasControl)
 						break;
@@ -2409,7 +2409,7 @@ namespace Paris.Game.Actor {
 					}
 					else if (CanInterruptAttack && Controller.GetDirection().Y < 0f)
 					{
-						if (_attackState != AttackStates.None)
+						if (_attackState != AttackStates.Idle)
 						{
 							StartInterruptedAttack("Crouchattack", "Crouchattackswipe");
 						}
@@ -2499,7 +2499,7 @@ namespace Paris.Game.Actor {
 			switch (stateStep)
 			{
 				case FSM.StateStep.Enter:
-					if (_attackState == AttackStates.None)
+					if (_attackState == AttackStates.Idle)
 					{
 						PlayAnimation("Crouch");
 					}
@@ -2532,7 +2532,7 @@ namespace Paris.Game.Actor {
 					}
 					else if (ShouldJump)
 					{
-						if (_attackState != AttackStates.None && !_isInQuicksand)
+						if (_attackState != AttackStates.Idle && !_isInQuicksand)
 						{
 							if (CanInterruptAttack)
 							{
@@ -2555,7 +2555,7 @@ namespace Paris.Game.Actor {
 					}
 					else if (CanInterruptAttack && direction2.Y >= 0f)
 					{
-						if (_attackState != AttackStates.None)
+						if (_attackState != AttackStates.Idle)
 						{
 							StartInterruptedAttack("Attack", "Attackswipe");
 						}
@@ -2659,7 +2659,7 @@ namespace Paris.Game.Actor {
 			{
 				case FSM.StateStep.Enter:
 					CanBeHurt = false;
-					if (_attackState == AttackStates.None)
+					if (_attackState == AttackStates.Idle)
 					{
 						PlayAnimation("Backdash");
 					}
@@ -2671,10 +2671,10 @@ namespace Paris.Game.Actor {
 					BodyComponent.Displacement.Speed = ParisMath.InvertFacing(PlayerSettings.PALADIN_BACKSTEP_IMPULSE, !IsFacingRight) * (_isInQuicksand ? 0.4f : 1f);
 					BodyComponent.Displacement.Acceleration = new Vector3(PlayerSettings.PALADIN_BACKSTEP_DECELERATION, PlayerSettings.GRAVITY_ACCEL.Y, 0f);
 					BodyComponent.Displacement.MaxSpeed = _isInQuicksand ? 3.75f * Vector3.UnitY : PlayerSettings.GRAVITY_MAX;
-					_localTimer = PlayerSettings.PALADIN_BACKSTEP_TIMING;
-					_backstepQuickReversalTimer = PlayerSettings.PALADIN_BACKDASH_QUICK_REVERSAL_DURATION;
+					_localTimer = PlayerSettings.PALADIN_BACKSTEP_INVULNERABILITY_DURATION;
+					_backstepQuickReversalTimer = PlayerSettings.PALADIN_BACKSTEP_QUICK_REVERSAL_DURATION;
 
-					SendMessage(_hud, (int)MessageTypes.TutorialCompleteMessage, new TutorialCompleteMessageInfo(TutorialType.BackStep));
+					SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.BackStep));
 					break;
 
 				case FSM.StateStep.Update:
@@ -2747,10 +2747,10 @@ namespace Paris.Game.Actor {
 						_trailActive = false;
 						_trailEffect.Following = false;
 					}
-					_backstepCooldown = PlayerSettings.PALADIN_BACKSTEP_COOLDOWN;
-					if (_attackState == AttackStates.None)
+					_backstepCooldown = PlayerSettings.PALADIN_BACKSTEP_COOLDOWN_DURATION;
+					if (_attackState == AttackStates.Idle)
 					{
-						_backstepOverrideIdleTimer = PlayerSettings.PALADIN_BACKSTEP_ANIM_MINIMUM_DAMPENING;
+						_backstepOverrideIdleTimer = PlayerSettings.PALADIN_BACKSTEP_OVERRIDE_IDLE_DURATION;
 					}
 					break;
 			}
@@ -3082,7 +3082,7 @@ namespace Paris.Game.Actor {
 					break;
 
 				case FSM.StateStep.Update:
-					if (_attackState == AttackStates.None)
+					if (_attackState == AttackStates.Idle)
 					{
 						if (Animator.CurrentAnimationName != "Idle")
 						{

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Paris.Game.Enemies;
 using Paris.Game.Recorder;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +6,6 @@ using Paris.Engine.Graphics.Animations;
 using Paris.Engine;
 using Paris.Engine.System;
 using Paris.Game.System;
-using Paris.Service.DemoPlayer;
 
 namespace Paris.Game.Actor
 {

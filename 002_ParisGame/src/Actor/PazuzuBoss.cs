@@ -10,7 +10,6 @@ using Paris.System.FSM;
 using System;
 using System.ComponentModel;
 using Microsoft.Xna.Framework;
-using ParisUtils;
 
 namespace Paris.Game.Actor
 {

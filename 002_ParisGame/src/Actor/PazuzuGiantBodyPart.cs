@@ -2,8 +2,6 @@ using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Graphics;
 using Paris.Engine.Physic;
-using Paris.Manager;
-using Paris.Structure;
 using Paris.System.FSM;
 
 namespace Paris.Game.Actor
@@ -83,7 +81,7 @@ namespace Paris.Game.Actor
 			_turnAnimationFinished = true;
 			_turnTimer = IsTail ? TURN_DELAY_TAIL : TURN_DELAY_BODY;
 
-			_fsm.SetState(IDLE);
+			_fsm.SetState(CharacterStates.Idle);
 		}
 
 		protected override bool ProcessSpecialBlock(DamageInfoEx damageInfoEx)

@@ -1,24 +1,14 @@
 using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Combat;
-using Paris.Debug;
 using Paris.Engine;
-using Paris.Engine.Animation;
 using Paris.Engine.Audio;
-using Paris.Engine.Behavior;
 using Paris.Engine.Context;
-using Paris.Engine.GameEnvironment.Map;
 using Paris.Engine.Graphics;
-using Paris.Engine.Input;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Game.Actor.Projectiles;
-using Paris.Game.Camera;
 using Paris.Game.Effects;
-using Paris.Game.Playfield;
-using Paris.IO;
-using Paris.Modding.Interface;
-using Paris.ObjectModels;
 using Paris.System.FSM;
 using System;
 using System.ComponentModel;
@@ -353,7 +343,7 @@ namespace Paris.Game.Actor
 
 			// After reset the head idles with a zero wait, so the first update calls NextAttack;
 			// an owner must be set by then since the attacks read the boss.
-			_fsm.SetState(State.Idle);
+			_fsm.SetState(CharacterStates.Idle);
 		}
 
 		public override void RenderEditor()
@@ -1079,7 +1069,7 @@ namespace Paris.Game.Actor
 			switch (stateStep)
 			{
 				case FSM.StateStep.Update:
-					_fsm.ChangeState((byte)State.Idle);
+					_fsm.ChangeState((byte)CharacterStates.Idle);
 					break;
 			}
 		}
@@ -1139,7 +1129,7 @@ namespace Paris.Game.Actor
 				case FSM.StateStep.Init:
 					// Entering from PreDying skips the boss kill and death animation for this
 					// step, but the base dying step still runs.
-					if (_fsm.PreviousState == (byte)State.PreDying)
+					if (_fsm.PreviousState == (byte)PazuzuGiantHeadStates.PreDeath)
 					{
 						return;
 					}

@@ -4,17 +4,15 @@ namespace Paris.Game.Actor
 	using Paris.Engine;
 	using Paris.Game;
 	using Paris.Engine.Physic ;
-	using Paris.Engine.Script ;
 	using Paris.Engine.Audio ;
 	using Paris.Engine.Graphics ;
 	using Paris.Engine.Graphics.Animations ;
-	using Paris.Engine.Graphics.Effects2D ;
 	using Paris.Engine.Data ;
 	using Paris.Engine.System ;
 	using Paris.Engine.Scene ;
 	using Microsoft.Xna.Framework ;
-	using System.ComponentModel ;
-	using System ;
+	using global::System.ComponentModel ;
+	using global::System ;
 
 	/// <summary>
 	/// Enemy that comes out of the pit outside the game screen.  It will jump up when the player approaches it.

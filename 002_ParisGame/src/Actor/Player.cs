@@ -21,7 +21,6 @@ using Paris.Engine.Menu.Control;
 using Paris.Engine.Messaging;
 using Paris.Engine.Physic;
 using Paris.Engine.Save;
-using Paris.Engine.ParticleSystemProject;
 using Paris.Engine.Scene;
 using Paris.Engine.System;
 using Paris.Engine.System.Helper;
@@ -38,9 +37,6 @@ using Paris.Game.Recorder;
 using Paris.Game.Spells;
 using Paris.Game.System;
 using Paris.Game.Triggers;
-using Paris.Menu.Control;
-using Paris.Messaging;
-using Paris.Scripting.Parser.Cinematics;
 using Paris.System;
 using Paris.System.FSM;
 using Paris.System.Helper;
@@ -66,7 +62,7 @@ namespace Paris.Game.Actor
             /// Numbering continues from the base states so the IDs don't collide. Custom lets
             /// subclasses append more states.
             /// </summary>
-            WaitForGameLoad = Character.CharStates.Count,
+            WaitForGameLoad = Character.CharacterStates.Count,
             Walk,
             Jump,
             Fall,
@@ -257,7 +253,7 @@ namespace Paris.Game.Actor
             _stats[(int)PlayerStat.EnergyModPerSec] = new CharacterStat(0);
             _stats[(int)PlayerStat.MindControl] = new CharacterStat(0);
             _stats[(int)PlayerStat.Wings] = new CharacterStat(0);
-            _stats[(int)PlayerStat.Speed] = new CharacterStat(1);
+            _stats[(int)PlayerStat.Slowdown] = new CharacterStat(1);
         }
 
         public virtual IEnumerable<IMultiLevelObject> GetMultiLevelChildren()
@@ -457,10 +453,10 @@ namespace Paris.Game.Actor
         {
             get {
                 // NoClip multiplies movement by twice the cheat's value.
-                if (!CheatManager.Singleton.IsActive((int)CheatManager.CodeKey.NoClip))
+                if (!CheatManager.Singleton.IsActive((int)GameCheats.PlayerSpeedUp))
                     return 1.0f;
                 else
-                    return 2f * CheatManager.Singleton.GetValue((int)CheatManager.CodeKey.NoClip);
+                    return 2f * CheatManager.Singleton.GetValue((int)GameCheats.PlayerSpeedUp);
             }
         }
 
@@ -568,18 +564,18 @@ namespace Paris.Game.Actor
         protected override void AddMessageLinks()
         {
             base.AddMessageLinks();
-            LinkMessage((int)Messages.Trigger);
-            LinkMessage((int)Messages.PlayerHealed);
-            LinkMessage((int)Messages.CutsceneStarted);
-            LinkMessage((int)Messages.CutsceneEnded);
-            LinkMessage((int)Messages.BossIntroStarted);
-            LinkMessage((int)Messages.BossIntroEnded);
-            LinkMessage((int)Messages.CameraOverride);
-            LinkMessage((int)Messages.CameraSetMovementSettings);
-            LinkMessage((int)Messages.CameraResetMovementSettings);
-            LinkMessage((int)Messages.CutscenePlayerAnimationRequested);
-            LinkMessage((int)Messages.CutscenePlayerSetFlipRequested);
-            LinkMessage((int)Messages.CheatChanged);
+            LinkMessage((int)PGMessageType.Trigger);
+            LinkMessage((int)GameMessageType.PlayerHealed);
+            LinkMessage((int)GameMessageType.CutsceneStart);
+            LinkMessage((int)GameMessageType.CutsceneStop);
+            LinkMessage((int)GameMessageType.BossIntroStart);
+            LinkMessage((int)GameMessageType.BossIntroEnd);
+            LinkMessage((int)GameMessageType.CameraOverride);
+            LinkMessage((int)GameMessageType.CameraSetMovementSettings);
+            LinkMessage((int)GameMessageType.CameraRestore);
+            LinkMessage((int)GameMessageType.CutscenePlayerAnimationRequested);
+            LinkMessage((int)GameMessageType.CutscenePlayerSetFlipRequested);
+            LinkMessage((int)GameMessageType.CheatChanged);
         }
 
         public override void Reset()
@@ -661,7 +657,7 @@ namespace Paris.Game.Actor
             // In the editor there is no load to wait for.
             if (ContextManager.Singleton.EditorMode)
             {
-                _fsm.SetState((byte)CharStates.Idle);
+                _fsm.SetState((byte)CharacterStates.Idle);
             }
             else
             {
@@ -871,7 +867,7 @@ namespace Paris.Game.Actor
 
             if (GameGoblin.Singleton.ShouldGiveAllWeapons)
             {
-                MessageSystem.Singleton.SendMessage(null, (int)Messages.CheatChanged, new CheatMessageExtraInfo((int)CheatManager.CodeKey.Weapons, 0), false, false);
+                MessageSystem.Singleton.SendMessage(null, (int)GameMessageType.CheatChanged, new CheatMessageExtraInfo((int)GameCheats.GiveAllWeapons, 0), false, false);
                 // The flag is cleared so the weapons cheat fires only once.
                 GameGoblin.Singleton.ShouldGiveAllWeapons = false;
             }
@@ -1017,13 +1013,13 @@ namespace Paris.Game.Actor
 
             // FreeRoam pulls any active player into fly mode every tick until the cheat is
             // cleared.
-            if (CheatManager.Singleton.IsActive((int)CheatManager.CodeKey.FreeRoam) && IsActivePlayerObject && !_fsm.IsInState((byte)PlayerStates.FlyMode))
+            if (CheatManager.Singleton.IsActive((int)GameCheats.FlyMode) && IsActivePlayerObject && !_fsm.IsInState((byte)PlayerStates.FlyMode))
             {
                 _fsm.ChangeState((byte)PlayerStates.FlyMode);
             }
 
-            // The Speed stat scales all displacement. It defaults to 1.
-            BodyComponent.Displacement.Factor = _stats[(int)PlayerStat.Speed].Current;
+            // The Slowdown stat (the speed factor) scales all displacement. It defaults to 1.
+            BodyComponent.Displacement.Factor = _stats[(int)PlayerStat.Slowdown].Current;
 
             UpdateQuicksand();
 
@@ -1154,7 +1150,7 @@ namespace Paris.Game.Actor
 
             switch (messageType)
             {
-                case ((int)Messages.Trigger):
+                case ((int)PGMessageType.Trigger):
                     {
                         if (!CanActivateTrigger)
                         {
@@ -1254,7 +1250,7 @@ namespace Paris.Game.Actor
                         }
                     }
                     break;
-                case ((int)Messages.CutsceneStarted):
+                case ((int)GameMessageType.CutsceneStart):
                     // Dead or inactive players ignore cutscenes.
                     if (HP > 0 && !_fsm.IsInState((byte)PlayerStates.Inactive))
                     {
@@ -1262,10 +1258,10 @@ namespace Paris.Game.Actor
                         _isCutsceneActive = true;
                     }
                     break;
-                case ((int)Messages.CutsceneEnded):
+                case ((int)GameMessageType.CutsceneStop):
                     _isCutsceneActive = false;
                     break;
-                case ((int)Messages.BossIntroStarted):
+                case ((int)GameMessageType.BossIntroStart):
                     if (HP > 0 && 
                         !_fsm.IsInState((byte)PlayerStates.Inactive) && !_fsm.IsInState((byte)PlayerStates.BossIntro))
                     {
@@ -1282,13 +1278,13 @@ namespace Paris.Game.Actor
                         }
                     }
                     break;
-                case ((int)Messages.BossIntroEnded):
+                case ((int)GameMessageType.BossIntroEnd):
                     if (_fsm.IsInState((byte)PlayerStates.BossIntro))
                     {
-                        _fsm.ChangeState((byte)CharStates.Idle);
+                        _fsm.ChangeState((byte)CharacterStates.Idle);
                     }
                     break;
-                case ((int)Messages.CameraOverride):
+                case ((int)GameMessageType.CameraOverride):
                     CameraOverrideMessageInfo camoverinfo = (CameraOverrideMessageInfo)param;
                     if (Camera != null)
                     {
@@ -1300,7 +1296,7 @@ namespace Paris.Game.Actor
                     _cameraRestricted = true;
                     break;
 
-                case ((int)Messages.CameraSetMovementSettings):
+                case ((int)GameMessageType.CameraSetMovementSettings):
                     if (Camera != null)
                     {
                         CameraSetMovementSettingsMessageInfo camsetvalinfo = (CameraSetMovementSettingsMessageInfo)param;
@@ -1310,11 +1306,11 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case ((int)Messages.CameraResetMovementSettings):
+                case ((int)GameMessageType.CameraRestore):
                     CameraRestore();
                     break;
 
-                case ((int)Messages.CutscenePlayerAnimationRequested):
+                case ((int)GameMessageType.CutscenePlayerAnimationRequested):
                     {
                         CutscenePlayerAnimationRequestedMessageInfo animInfo = (CutscenePlayerAnimationRequestedMessageInfo)param;
                         if (animInfo.PlayerType != PlayerType)
@@ -1339,7 +1335,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case ((int)Messages.CutscenePlayerSetFlipRequested):
+                case ((int)GameMessageType.CutscenePlayerSetFlipRequested):
                     {
                         CutscenePlayerSetFlipRequestedMessageInfo flipInfo = (CutscenePlayerSetFlipRequestedMessageInfo)param;
                         if (flipInfo.PlayerType != PlayerType)
@@ -1363,7 +1359,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case ((int)Messages.PlayerHealed):
+                case ((int)GameMessageType.PlayerHealed):
                     {
                         PlayerHealedMessageInfo healInfo = (PlayerHealedMessageInfo)param;
                         if (healInfo.PlayerType != PlayerType)
@@ -1379,7 +1375,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case (int)Messages.CheatChanged:
+                case (int)GameMessageType.CheatChanged:
                     CheatMessageExtraInfo cheatparam = param as CheatMessageExtraInfo;
                     // The cheat is ignored by player objects that are not in the active scene, so
                     // only the visible level reacts.
@@ -1391,7 +1387,7 @@ namespace Paris.Game.Actor
                     {
                         switch (cheatparam.ID)
                         {
-                            case ((int)CheatManager.CodeKey.Kill):
+                            case ((int)GameCheats.PlayerKill):
                             {
                                 if (HasControl && !IsDead)
                                 {
@@ -1400,7 +1396,7 @@ namespace Paris.Game.Actor
                                 }
                                 break;
                             }
-                            case ((int)CheatManager.CodeKey.Clear):
+                            case ((int)GameCheats.EnemyKillAll):
                             {
                                 // Defeat ALL enemies
                                 IEnumerable<Enemy> enemies = Scene2d.Active.GetGameObjectsOfType<Enemy>();
@@ -1423,7 +1419,7 @@ namespace Paris.Game.Actor
                                 break;
                             }
 
-                            case ((int)CheatManager.CodeKey.RedMeanie):
+                            case ((int)GameCheats.EnemyParryAll):
                             {
                                 DamageInfo damageInfo =
                                     new DamageInfo(this, 0.0f, DamageFlag.Parried) { AttackID = int.MinValue };
@@ -1898,7 +1894,7 @@ namespace Paris.Game.Actor
 
         public override bool Hurt(DamageInfo damageInfo)
         {
-            if (CheatManager.Singleton.IsActive((int)CheatManager.CodeKey.Invincible))
+            if (CheatManager.Singleton.IsActive((int)GameCheats.Invincible))
             {
                 return false;
             }
@@ -1937,7 +1933,7 @@ namespace Paris.Game.Actor
                     // Multiplying by Vector3.Up zeroes the X and Z speed caps and keeps only the
                     // vertical one, so the body stops sliding while gravity still applies.
                     BodyComponent.Displacement.MaxSpeed *= Vector3.Up;
-                    _fsm.ChangeState((byte)CharStates.Dying);
+                    _fsm.ChangeState((byte)CharacterStates.Dying);
                 }
                 else if (CanEnterHurtState && (tweaked.DamageProperties & DamageFlag.NoHurtState) != DamageFlag.NoHurtState)
                 {
@@ -1962,7 +1958,7 @@ namespace Paris.Game.Actor
 
         public override void HurtDirect(int damage)
         {
-            if (CheatManager.Singleton.IsActive((int)CheatManager.CodeKey.Invincible))
+            if (CheatManager.Singleton.IsActive((int)GameCheats.Invincible))
             {
                 return;
             }
@@ -1985,7 +1981,7 @@ namespace Paris.Game.Actor
 
             _pushback.ResetMirroredPushback();
 
-            SendMessage(_hud, (int)Messages.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.Attack));
+            SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.Attack));
         }
 
         protected virtual void DoneAttack(bool cancelVFX=true)
@@ -2036,7 +2032,7 @@ namespace Paris.Game.Actor
             AudioManager.Singleton.PlaySound(LandSound);
         }
 
-        protected virtual byte GetLandingState() { return (byte)CharStates.Idle; }
+        protected virtual byte GetLandingState() { return (byte)CharacterStates.Idle; }
 
         protected virtual void Land()
         {
@@ -2082,7 +2078,7 @@ namespace Paris.Game.Actor
                 {
                     DoneAttack();
                 }
-                _fsm.ChangeState((byte)CharStates.Idle);
+                _fsm.ChangeState((byte)CharacterStates.Idle);
             }
         }
 
@@ -2315,7 +2311,7 @@ namespace Paris.Game.Actor
                             // fall.
                             if (HasControl)
                             {
-                                if (CheatManager.Singleton.IsActive(2))
+                                if (CheatManager.Singleton.IsActive((int)GameCheats.Invincible))
                                 {
                                     _fellOutsideScene = false;
                                     // The player is returned to the last recorded safe spot
@@ -2456,7 +2452,7 @@ namespace Paris.Game.Actor
 
         protected void ControllingPlayerChanged(PlayerType playerType, bool immediate)
         {
-            SendMessageAll((int)Messages.ControllingPlayerChanged, new ControllingPlayerChangedMessageInfo(playerType, immediate));
+            SendMessageAll((int)GameMessageType.ControllingPlayerChanged, new ControllingPlayerChangedMessageInfo(playerType, immediate));
         }
 
         public void AddEntityHinderingMovement(GameObject2d entity)
@@ -2514,7 +2510,7 @@ namespace Paris.Game.Actor
         {
             if (IsGrappled)
             {
-                _fsm.ChangeState((byte)CharStates.Idle);
+                _fsm.ChangeState((byte)CharacterStates.Idle);
             }
         }
 
@@ -2571,15 +2567,15 @@ namespace Paris.Game.Actor
                     GameLoaded();
                     // _stateAfterLoad is only non-zero when a boss intro was deferred while
                     // loading. Otherwise it holds 0 from StateEnd or construction.
-                    _fsm.ChangeState(_activatedAfterGameLoad ? _stateAfterLoad : (byte)CharStates.Idle);
+                    _fsm.ChangeState(_activatedAfterGameLoad ? _stateAfterLoad : (byte)CharacterStates.Idle);
                     break;
                 }
                 case FSM.StateStep.StateEnd:
                     // The screen fades back in only when the state after load is Idle or
                     // BossIntro. It is immediate when SuperJumpTest is active.
-                    if (_stateAfterLoad == (int)CharStates.Idle || _stateAfterLoad == (int)PlayerStates.BossIntro)
+                    if (_stateAfterLoad == (int)CharacterStates.Idle || _stateAfterLoad == (int)PlayerStates.BossIntro)
                     {
-                        if (CheatManager.Singleton.IsActive((int)CheatManager.CodeKey.SuperJumpTest))
+                        if (CheatManager.Singleton.IsActive((int)GameCheats.SuperJumpTest))
                         {
                             ContextManager.Singleton.RequestFadeIn(0.0f);
                         }
@@ -2737,11 +2733,11 @@ namespace Paris.Game.Actor
                             StartAttack();
                             // Attacks are done from Idle. Walk hands over after starting the
                             // swing.
-                            _fsm.ChangeState((byte)CharStates.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                         else if (movementDirection == 0)
                         {
-                            _fsm.ChangeState((byte)CharStates.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                     }
                     break;
@@ -2781,7 +2777,7 @@ namespace Paris.Game.Actor
                         }
 
                         // Jumping complete tutorial
-                        SendMessage(_hud, (int)Messages.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.Jump));
+                        SendMessage(_hud, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.Jump));
 
                         PlayJumpSound();
 
@@ -2962,7 +2958,7 @@ namespace Paris.Game.Actor
                         // stun lasts through a fall.
                         if (_localTimer <= 0 && (IsOnGround || _isInQuicksand))
                         {
-                            _fsm.ChangeState((byte)CharStates.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                     }
                     break;
@@ -3019,7 +3015,7 @@ namespace Paris.Game.Actor
                         // Cleared by the CutsceneEnded message, which is how this state exits.
                         if (!_isCutsceneActive)
                         {
-                            _fsm.ChangeState((byte)CharStates.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                     }
                     break;
@@ -3115,7 +3111,7 @@ namespace Paris.Game.Actor
                         {
                             if (ProcessDeath())
                             {
-                                _fsm.ChangeState((byte)CharStates.Dead);
+                                _fsm.ChangeState((byte)CharacterStates.Dead);
                             }
                             else
                             {
@@ -3340,15 +3336,15 @@ namespace Paris.Game.Actor
                             // doesn't trigger an action in Idle.
                             if (((MenuController)Controller).MenuCancel.IsJustTriggered)
                             {
-                                CheatManager.Singleton.SetValue((int)CheatManager.CodeKey.FreeRoam, 0);
+                                CheatManager.Singleton.SetValue((int)GameCheats.FlyMode, 0);
                                 ClearActionBackBuffers();
                                 InputManager.Singleton.Reset();
-                                _fsm.ChangeState((byte)CharStates.Idle);
+                                _fsm.ChangeState((byte)CharacterStates.Idle);
                             }
                         }
-                        if (!CheatManager.Singleton.IsActive((int)CheatManager.CodeKey.FreeRoam))
+                        if (!CheatManager.Singleton.IsActive((int)GameCheats.FlyMode))
                         {
-                            _fsm.ChangeState((byte)CharStates.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                     }
                     break;

@@ -7,27 +7,21 @@ using Microsoft.Xna.Framework.Graphics;
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Communication;
 using Paris.Engine.Context;
 using Paris.Engine.Data;
 using Paris.Engine.Effects;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Graphics.Cameras;
 using Paris.Engine.Graphics.Playfield;
 using Paris.Engine.Graphics.Shaders;
-using Paris.Engine.Physics;
 using Paris.Engine.Scene;
-using Paris.Engine.System.Collections;
 using Paris.Engine.System.Localisation;
-using Paris.Game.Actor.Effects;
 using Paris.Game.Actor.Obstacle;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Combat;
 using Paris.Game.Data;
 using Paris.Game.Effects;
 using Paris.Game.Recorder;
-using Paris.Game.Script;
 using Paris.Game.System;
 using Paris.System.FSM;
 
@@ -187,18 +181,18 @@ namespace Paris.Game.Actor
 		);
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("1 - Swordplay")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("1 - Swordplay")]
+		[global::System.ComponentModel.Description("")]
 		public WeaponID WeaponCut { get; set; }
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("1 - Swordplay")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("1 - Swordplay")]
+		[global::System.ComponentModel.Description("")]
 		public WeaponID WeaponImpact { get; set; }
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("1 - Swordplay")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("1 - Swordplay")]
+		[global::System.ComponentModel.Description("")]
 		public WeaponID WeaponPierce { get; set; }
 		
 		public override bool CanBeStaggered
@@ -223,7 +217,7 @@ namespace Paris.Game.Actor
 			{
 				// The HUD is hidden during the intro unless the warning version of the intro is
 				// playing.
-				return _introPlayWarning || !_fsm.IsInState((byte)EnemyStates.Intro);
+				return _introPlayWarning || !_fsm.IsInState((byte)EnemyBossStates.Intro);
 			}
 		}
 		
@@ -250,183 +244,183 @@ namespace Paris.Game.Actor
 		private AnimatedObject2d _eyeAnimator;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Priority for the trail effect")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Priority for the trail effect")]
 		public RenderPriorityID TrailPriority { get; set; } = new RenderPriorityID();
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("0 - Combat")]
-		[System.ComponentModel.Description("Weight of the Dodge action in the random selection at the end of WaitBeforeAttack.")]
-		[System.ComponentModel.DisplayName("DodgeWeight")]
+		[global::System.ComponentModel.Category("0 - Combat")]
+		[global::System.ComponentModel.Description("Weight of the Dodge action in the random selection at the end of WaitBeforeAttack.")]
+		[global::System.ComponentModel.DisplayName("DodgeWeight")]
 		public int CombatActionWeightDodge { get; set; } = 1;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("0 - Combat")]
-		[System.ComponentModel.Description("Weight of the Attack action in the random selection at the end of WaitBeforeAttack.")]
-		[System.ComponentModel.DisplayName("AttackWeight")]
+		[global::System.ComponentModel.Category("0 - Combat")]
+		[global::System.ComponentModel.Description("Weight of the Attack action in the random selection at the end of WaitBeforeAttack.")]
+		[global::System.ComponentModel.DisplayName("AttackWeight")]
 		public int CombatActionWeightAttack { get; set; } = 2;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("0 - Combat")]
-		[System.ComponentModel.Description("Weight of the Jump action in the random selection at the end of WaitBeforeAttack.")]
-		[System.ComponentModel.DisplayName("JumpWeight")]
+		[global::System.ComponentModel.Category("0 - Combat")]
+		[global::System.ComponentModel.Description("Weight of the Jump action in the random selection at the end of WaitBeforeAttack.")]
+		[global::System.ComponentModel.DisplayName("JumpWeight")]
 		public int CombatActionWeightJump { get; set; } = 1;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("0 - Combat")]
-		[System.ComponentModel.Description("When finishing a MoveToPosition, chance to jump instead of going to WaitBeforeAttack.")]
+		[global::System.ComponentModel.Category("0 - Combat")]
+		[global::System.ComponentModel.Description("When finishing a MoveToPosition, chance to jump instead of going to WaitBeforeAttack.")]
 		public float JumpChance { get; set; } = 0.25f;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("2 - Throw weapons")]
-		[System.ComponentModel.Description("Amount of time it takes without attacking before Putrid Paladin does a Throw Weapon attack.")]
-		[System.ComponentModel.DisplayName("TriggerDelayFromLastAttack")]
+		[global::System.ComponentModel.Category("2 - Throw weapons")]
+		[global::System.ComponentModel.Description("Amount of time it takes without attacking before Putrid Paladin does a Throw Weapon attack.")]
+		[global::System.ComponentModel.DisplayName("TriggerDelayFromLastAttack")]
 		public float ThrowWeaponDelayFromLastAttack { get; set; } = 3;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("2 - Throw weapons")]
-		[System.ComponentModel.Description("Projectile Speed")]
-		[System.ComponentModel.DisplayName("ProjectileSpeed")]
+		[global::System.ComponentModel.Category("2 - Throw weapons")]
+		[global::System.ComponentModel.Description("Projectile Speed")]
+		[global::System.ComponentModel.DisplayName("ProjectileSpeed")]
 		public float ProjectileSpeed { get; set; } = 350;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("3 - Break weapons")]
-		[System.ComponentModel.Description("Number of attacks to do in a row before breaking the weapon to cast a spell.")]
-		[System.ComponentModel.DisplayName("AttackCountThreshold")]
+		[global::System.ComponentModel.Category("3 - Break weapons")]
+		[global::System.ComponentModel.Description("Number of attacks to do in a row before breaking the weapon to cast a spell.")]
+		[global::System.ComponentModel.DisplayName("AttackCountThreshold")]
 		public int WeaponBreakAttackCountThreshold { get; set; } = 5;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("3 - Break weapons")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("BreakDurationImpact")]
+		[global::System.ComponentModel.Category("3 - Break weapons")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("BreakDurationImpact")]
 		public float WeaponBreakDurationImpact { get; set; } = 2.5f;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("3 - Break weapons")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("BreakDurationCut")]
+		[global::System.ComponentModel.Category("3 - Break weapons")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("BreakDurationCut")]
 		public float WeaponBreakDurationCut { get; set; } = 1.5f;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("3 - Break weapons")]
-		[System.ComponentModel.Description("")]
-		[System.ComponentModel.DisplayName("BreakDurationPierce")]
+		[global::System.ComponentModel.Category("3 - Break weapons")]
+		[global::System.ComponentModel.Description("")]
+		[global::System.ComponentModel.DisplayName("BreakDurationPierce")]
 		public float WeaponBreakDurationPierce { get; set; } = 1.5f;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("3 - Break weapons")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("3 - Break weapons")]
+		[global::System.ComponentModel.Description("")]
 		public float BeamDuration { get; set; } = 3;
 		
 		[ActorPathAttribute("FX", typeof(ParticleFX))]
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("3 - Break weapons")]
-		[System.ComponentModel.Description("The effect to spawn over the Putrid Paladin when healing.")]
+		[global::System.ComponentModel.Category("3 - Break weapons")]
+		[global::System.ComponentModel.Description("The effect to spawn over the Putrid Paladin when healing.")]
 		public string HealFXPath { get; set; } = "";
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("3 - Break weapons")]
-		[System.ComponentModel.Description("The ratio [0.0 - 1.0] of Max HP healed.")]
+		[global::System.ComponentModel.Category("3 - Break weapons")]
+		[global::System.ComponentModel.Description("The ratio [0.0 - 1.0] of Max HP healed.")]
 		public float HealRatio { get; set; } = 0.1f;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("3 - Break weapons")]
-		[System.ComponentModel.Description("Time to wait after healing before continuing to fight.")]
+		[global::System.ComponentModel.Category("3 - Break weapons")]
+		[global::System.ComponentModel.Description("Time to wait after healing before continuing to fight.")]
 		public float HealWait { get; set; } = 0.5f;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("3 - Break weapons")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("3 - Break weapons")]
+		[global::System.ComponentModel.Description("")]
 		public float LightningDuration { get; set; } = 1.0f;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Lightning damage")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Lightning damage")]
 		public int LightningDamage { get; set; } = 100;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Lightning DamageType")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Lightning DamageType")]
 		public WeaponType LightningDamageType { get; set; } = WeaponType.Spell;
 
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("")]
 		public float OutroStaggeredDuration { get; set; } = 3;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("")]
 		public float SquireLookUpDuration { get; set; } = 1;
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID LightningSound { get; set; } = new SoundID("LightningStrike");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID BackdashSound { get; set; } = new SoundID("PaladinBackStep");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID JumpSound { get; set; } = new SoundID();
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID LandSound { get; set; } = new SoundID();
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID CycleWeaponSound { get; set; } = new SoundID("MenuEquip");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID OpenSound { get; set; } = new SoundID("PaladinShutdown");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID BreakWeaponChargeSound { get; set; } = new SoundID("BreakMeterCharge");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID ParrySound { get; set; } = new SoundID("PlayerPerfectParry");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID HealSpellSound { get; set; } = new SoundID("SpellHealing");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID SquireEjectedFromPaladinSound { get; set; } = new SoundID("SquireEjectPaladin");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID SquireLandSound { get; set; } = new SoundID("SquireLand");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID ShootSound { get; set; } = new SoundID("FoeGenericFireSpit");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID BeamStartSound { get; set; } = new SoundID("FoePutridPaladinLaserCannonPrepare");
 		
 		[GameObjectAttributes(GameObjectAttributes.PropertyScope.Asset)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID BeamSoundLoop { get; set; } = new SoundID("FoePopobawaLaserRelease");
 		
 		public LocID BossName { get; } = new LocID("bossSkyGate");
@@ -620,7 +614,7 @@ namespace Paris.Game.Actor
 				_squire.Active = false;
 				
 				// Reset always starts the boss in Intro outside the editor.
-				_fsm.SetState((byte)EnemyStates.Intro);
+				_fsm.SetState((byte)EnemyBossStates.Intro);
 			}
 		}
 		
@@ -742,8 +736,8 @@ namespace Paris.Game.Actor
 			
 			base.Render();
 			
-			Vector2 eyePos;
-			if(Animator.TryGetAnchorPointByName("eyes", out eyePos))
+			Vector2 eyePos = Vector2.Zero;
+			if(Animator.TryGetAnchorPointByName("eyes", ref eyePos))
 			{
 				_eyeAnimator.Visible = true;
 				_eyeAnimator.HorizontalFlipped = HorizontalFlipped;
@@ -910,7 +904,7 @@ namespace Paris.Game.Actor
 						
 						case AttackStates.ThrowAttack:
 							Vector2 weaponPosition = Position2D;
-							Animator.TryGetAnchorPointByName("Weapon", out weaponPosition);
+							Animator.TryGetAnchorPointByName("Weapon", ref weaponPosition);
 							
 							float dir = IsFacingRight ? 1 : -1;
 							// Three projectiles fan out at +45°, 0° and -45° from the facing
@@ -1038,8 +1032,8 @@ namespace Paris.Game.Actor
 		
 		private Vector3 GetWeaponPositionOrDefault(Vector3 defaultPosition)
 		{
-			Vector2 weaponPosition;
-			if(Animator.TryGetAnchorPointByName("Weapon", out weaponPosition))
+			Vector2 weaponPosition = Vector2.Zero;
+			if(Animator.TryGetAnchorPointByName("Weapon", ref weaponPosition))
 				return weaponPosition.ToVector3();
 			else
 				return defaultPosition;
@@ -1387,7 +1381,7 @@ namespace Paris.Game.Actor
 		{
 			base.OnIntroEnd();
 			_canThink = true;
-			_fsm.ChangeState((byte)EnemyStates.Idle);
+			_fsm.ChangeState((byte)CharacterStates.Idle);
 		}
 		
 		public override string GetAttackAnim(ShieldHeight attackHeight)
@@ -1478,7 +1472,7 @@ namespace Paris.Game.Actor
 			if(_timeSinceLastAttack > ThrowWeaponDelayFromLastAttack)
 				_fsm.ChangeState((byte)PutridPaladinStates.ThrowWeapon);
 			else
-				_fsm.ChangeState((byte)EnemyStates.Idle);
+				_fsm.ChangeState((byte)CharacterStates.Idle);
 		}
 		
 		private void UpdateTarget()
@@ -1572,7 +1566,7 @@ namespace Paris.Game.Actor
 					}
 					
 					var status = this.CheckMoveToPositionStatus(deltaTime);
-					if(status == MoveToPositionStatus.End)
+					if(status == MoveToPositionStatus.ReachedTargetPosition)
 					{
 						if((float)ParisMath.GetRandom(BehaviorRandomizer) < JumpChance)
 						{
@@ -1681,7 +1675,7 @@ namespace Paris.Game.Actor
 							if(rand < (CombatActionWeightAttack / sum))
 								_fsm.ChangeState((byte)EnemyStates.Attack);
 							else if(rand < ((CombatActionWeightAttack + CombatActionWeightDodge) / sum))
-								_fsm.ChangeState((byte)EnemyStates.Dodge);
+								_fsm.ChangeState((byte)EnemyStates.Backdash);
 							else
 								JumpTowardsTarget();
 						}
@@ -1693,7 +1687,7 @@ namespace Paris.Game.Actor
 							float sum = CombatActionWeightDodge + CombatActionWeightJump;
 							
 							if(rand < (CombatActionWeightDodge / sum))
-								_fsm.ChangeState((byte)EnemyStates.Dodge);
+								_fsm.ChangeState((byte)EnemyStates.Backdash);
 							else
 								JumpTowardsTarget();
 						}
@@ -1937,7 +1931,7 @@ namespace Paris.Game.Actor
 					// UpdateBreak clears _wantsToBreakWeapon when the break completes and switches
 					// to a spell state. This check covers the case where the break is interrupted.
 					if(!_wantsToBreakWeapon || _isHurt)
-						_fsm.ChangeState((byte)EnemyStates.Idle);
+						_fsm.ChangeState((byte)CharacterStates.Idle);
 					break;
 				
 				case FSM.StateStep.End:
@@ -1974,7 +1968,7 @@ namespace Paris.Game.Actor
 							
 							// Activate beam
 							Vector2 beamStart = Position2D;
-							Animator.TryGetAnchorPointByName("BeamPosition", out beamStart);
+							Animator.TryGetAnchorPointByName("BeamPosition", ref beamStart);
 							if(IsFacingRight)
 							{
 								_beam.Position = beamStart.ToVector3().Offset(8f, 0);
@@ -2049,7 +2043,7 @@ namespace Paris.Game.Actor
 					_stateTimer -= deltaTime;
 					if(_stateTimer <= 0)
 					{
-						_fsm.ChangeState((byte)EnemyStates.Idle);
+						_fsm.ChangeState((byte)CharacterStates.Idle);
 						break;
 					}
 					break;
@@ -2090,7 +2084,7 @@ namespace Paris.Game.Actor
 					}
 					
 					if(_lightningVFXTouchdownIndex >= LIGHTNING_POSITIONS.Length)
-						_fsm.ChangeState((byte)EnemyStates.Idle);
+						_fsm.ChangeState((byte)CharacterStates.Idle);
 					else
 					{
 						_lightningVFXSpawnTimer -= deltaTime;
@@ -2253,10 +2247,10 @@ namespace Paris.Game.Actor
 					{
 						CheckEndOfStageBossDeathAchievements();
 						
-						SendMessageAll((int)MessageID.BossDeath);
+						SendMessageAll((int)GameMessageType.BossDeath);
 					}
 					
-					SendMessageAll((int)MessageID.BossIntroWarning);
+					SendMessageAll((int)GameMessageType.BossIntroWarningDone);
 					break;
 					
 				case FSM.StateStep.Tick:

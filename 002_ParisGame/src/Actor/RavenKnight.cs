@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
-using Paris.Game.Audio.GameCue;
 using Paris.Game.Combat;
-using Paris.Game.Profile;
-using Paris.Game.Screens;
 using Paris.Engine;
-using Paris.Engine.Collision;
 using Paris.Engine.Graphics.Playfield;
 using Paris.Engine.Messaging;
 using Paris.Engine.Physic;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Microsoft.Xna.Framework;
 using Paris;
-using Paris.Data;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Data;
@@ -12,9 +11,8 @@ using Paris.Engine.Gameplay;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Scene;
 using Paris.Engine.Context;
+using Paris.Engine.Save;
 using Paris.Engine.System;
-using Paris.Game.Actor.Combat;
-using Paris.Game.Actor.Enemies;
 using Paris.Game.Combat;
 using Paris.Combat;
 using Paris.Damage;
@@ -25,12 +23,12 @@ using Paris.Game.Actor.Projectiles;
 using Paris.Game.System;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.Types;
+using Range = Paris.Engine.Types.Range;
 using Paris.Game.HUD;
 using Paris.Engine.Cutscenes;
 using Paris.Engine.Messaging;
 using Paris.Game.Actor.Pickups;
 using Paris.Game.Data;
-using Paris.Game.Actor.Props;
 using Paris.Game.Progression;
 
 namespace Paris.Game.Actor
@@ -1064,7 +1062,7 @@ namespace Paris.Game.Actor
             PlayAnimation(GetIdleAnimName());
             if (!GameContextManager.Singleton.EditorMode)
             {
-                _fsm.SetState(EnemyStates.Intro);
+                _fsm.SetState(EnemyBossStates.Intro);
             }
         }
 
@@ -1356,7 +1354,7 @@ namespace Paris.Game.Actor
         {
             base.OnIntroEnd();
             _canThink = true;
-            _fsm.ChangeState(EnemyStates.Idle);
+            _fsm.ChangeState(CharacterStates.Idle);
         }
 
         // Land called from DiveToPlayer & DiveToOtherSide
@@ -1373,7 +1371,7 @@ namespace Paris.Game.Actor
             {
                 DoneAttack();
             }
-            _fsm.ChangeState(EnemyStates.Idle);
+            _fsm.ChangeState(CharacterStates.Idle);
         }
 
 
@@ -1545,11 +1543,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected override void StateIdle(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected override void StateIdle(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                 {
                     UpdatePhase();
 
@@ -1576,14 +1574,14 @@ namespace Paris.Game.Actor
                 }
                 break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                 {
                     UpdateTarget();
                     _timeSinceLastAttack += deltaTime;
                 }
                 break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                 {
                     // Clears the hurt flag used by the ChangeGuard preference score when leaving
                     // Idle.
@@ -1598,11 +1596,11 @@ namespace Paris.Game.Actor
 
 
 
-        private void StateIdleBeginningPhase2(FSM.FSM.StateStep stateStep, float deltaTime)
+        private void StateIdleBeginningPhase2(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     UpdatePhase();
 
                     if (_phase == RavenousBossPhase.FinalForm)
@@ -1620,7 +1618,7 @@ namespace Paris.Game.Actor
                     _thinkTimer         = AIThinkDelay.GetRandomFloat(BehaviorRandomizer);
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     UpdateTarget();
                     _timeSinceLastAttack += deltaTime;
 
@@ -1671,23 +1669,23 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     _wasHurt = false;
                     break;
             }
         }
 
 
-        protected override void StateMoveToPosition(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected override void StateMoveToPosition(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _stateTimer = ATTACK_UPDATE_TIME;
                     _consecutiveAttacksToMake = 0;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -1718,13 +1716,13 @@ namespace Paris.Game.Actor
 
             base.StateMoveToPosition(stateStep, deltaTime);
         }
-        protected override void StateAttack(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected override void StateAttack(FSM.StateStep stateStep, float deltaTime)
         {
             base.StateAttack(stateStep, deltaTime);
 
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     // The attack counter only goes up for attacks outside a combo. It counts
                     // toward the unblockable threshold.
                     if(_consecutiveAttacksToMake <= 0) _attackCount++;
@@ -1735,7 +1733,7 @@ namespace Paris.Game.Actor
                     _timeSinceLastAttack = 0.0f;
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     // Every attack uses up one combo hit, so this value goes negative after a
                     // single attack. GetAttackAnim and Idle treat any value of 0 or below as no
                     // combo.
@@ -1743,18 +1741,18 @@ namespace Paris.Game.Actor
                     break;
             }
         }
-        protected override void StateWaitBeforeAttack(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected override void StateWaitBeforeAttack(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     BodyComponent.Displacement.MaxSpeed *= Vector3.Up;
                     PlayAnimation(GetIdleAnimName());
 
                     _localTimer = AIPostMoveWaitDuration.GetRandomFloat(BehaviorRandomizer);
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if (_isHurt)
                     {
                         break;
@@ -1859,11 +1857,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected override void StateBackdash(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected override void StateBackdash(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     // A dodge counts toward the unblockable threshold like an attack.
                     _attackCount++;
                     _consecutiveAttacksToMake = 0;
@@ -1884,7 +1882,7 @@ namespace Paris.Game.Actor
                     _localTimer = 0.3f;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if (_localTimer > 0)
                     {
                         _localTimer -= deltaTime;
@@ -1903,7 +1901,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     CanBeHurt = true;
                     _backdashCooldownTimer = AIBackdashCooldown.GetRandomFloat(BehaviorRandomizer);
                     _trailBackdash.Stop(0.1f);
@@ -1911,11 +1909,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateThrowWeapon(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateThrowWeapon(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     UpdateTarget();
                     FaceTarget();
 
@@ -1930,7 +1928,7 @@ namespace Paris.Game.Actor
                     _stateTimer = 0.0f;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _backstepTimer -= deltaTime;
 
                     //allowing to repeat the same throw multiple times
@@ -1958,12 +1956,12 @@ namespace Paris.Game.Actor
                             {
                                 _fsm.ChangeState(RavenousStates.IdleBeginningPhase2);
                             }
-                            else _fsm.ChangeState(EnemyStates.Idle);
+                            else _fsm.ChangeState(CharacterStates.Idle);
                         }
                     }
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     _timeSinceLastAttack = 0.0f;
                     _projectileCount = 0;
                     break;
@@ -1971,11 +1969,11 @@ namespace Paris.Game.Actor
         }
 
         #region Dives
-        protected void StateDiveMoveToPosition(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateDiveMoveToPosition(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                 {
                     BodyComponent.Displacement.Acceleration = Vector3.Zero;
                     BodyComponent.Displacement.Speed = Vector3.Zero;
@@ -1998,7 +1996,7 @@ namespace Paris.Game.Actor
                     break;
                 }
 
-                case FSM.FSM.StateStep.POST_UPDATE:
+                case FSM.StateStep.POST_UPDATE:
                     _wallAttachCurveFollower.PostTick(deltaTime);
 
                     // End of wall attach movement
@@ -2010,11 +2008,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateDiveAttachedWait(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateDiveAttachedWait(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     // On the wall the boss faces the centre of the arena: flipped when on the
                     // right half, past x = 160.
                     HorizontalFlipped = ARENA_WIDTH / 2.0f < Position.X;
@@ -2022,7 +2020,7 @@ namespace Paris.Game.Actor
                     _stateTimer = WallAttachedWaitDuration;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
 
                     if (_stateTimer <= 0)
@@ -2034,15 +2032,15 @@ namespace Paris.Game.Actor
         }
 
 
-        protected void StateDiveAirThrow(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateDiveAirThrow(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     PlayAnimation("Airthrow");
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if (Animator.Finished)
                     {
                         _fsm.ChangeState(RavenousStates.DiveToOtherSide);
@@ -2051,11 +2049,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateDiveToPlayer(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateDiveToPlayer(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     // Body contact hurts more during a dive. EXIT puts back the default pushback
                     // and body damage.
                     _bodyDamageInfo.PushbackImpulse  = DiveAttackPushback;
@@ -2076,14 +2074,14 @@ namespace Paris.Game.Actor
                     AudioManager.Singleton.PlaySound(DiveSound);
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if (IsOnGround && BodyComponent.PlayfieldCollision.Y < 0)
                     {
                         Land();
                     }
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     _bodyDamageInfo.PushbackImpulse   = GameSettings.Singleton.DefaultPushbackImpulse;
                     _bodyDamageInfo.Damage            = BodyDamage;
                     _timeSinceLastAttack = 0.0f;
@@ -2091,11 +2089,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateDiveToOtherSide(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateDiveToOtherSide(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _bodyDamageInfo.PushbackImpulse  = DiveAttackPushback;
                     _bodyDamageInfo.Damage           = DiveAttackDamage;
 
@@ -2117,7 +2115,7 @@ namespace Paris.Game.Actor
                     AudioManager.Singleton.PlaySound(DiveSound);
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     // Touching the ground first ends the dive by landing.
                     if (IsOnGround && BodyComponent.PlayfieldCollision.Y < 0)
                     {
@@ -2133,7 +2131,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     _bodyDamageInfo.PushbackImpulse   = GameSettings.Singleton.DefaultPushbackImpulse;
                     _bodyDamageInfo.Damage            = BodyDamage;
                     _timeSinceLastAttack = 0.0f;
@@ -2141,11 +2139,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateDiveToOtherSideWait(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateDiveToOtherSideWait(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     BodyComponent.Displacement.Acceleration = Vector3.Zero;
                     BodyComponent.Displacement.Speed = Vector3.Zero;
                     BodyComponent.Displacement.MaxSpeed = Vector3.Zero;
@@ -2157,7 +2155,7 @@ namespace Paris.Game.Actor
                     _stateTimer = DiveOtherSideWait;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
 
                     if (_stateTimer <= 0)
@@ -2173,11 +2171,11 @@ namespace Paris.Game.Actor
 
         #region Final Form
 
-        protected void StateFinalFormTransform1(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormTransform1(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _stateTimer = FinalFormTransitionIntroPauseDuration;
                     ContextManager.Singleton.RequestFadeOut(FinalFormTransitionIntroPauseDuration, Color.Black, true);
                     // Pausing stays disabled from the start of the transformation until the intro
@@ -2185,7 +2183,7 @@ namespace Paris.Game.Actor
                     Scene2d.Active.PauseDisabled = true;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -2193,17 +2191,17 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     ContextManager.Singleton.RequestFadeIn(0);
                     break;
             }
         }
 
-        protected void StateFinalFormTransform2(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormTransform2(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     // The normal body is hidden. From here on the fight is shown through the
                     // hands, head, hammers and spears.
                     Animator.Visible        = false;
@@ -2211,12 +2209,12 @@ namespace Paris.Game.Actor
 
                     // Terrain and background stay black for the whole black-screen time, hiding
                     // the switch from the normal body to the final-form parts.
-                    Scene.ApplyPlayfieldFlash(Playfield.Playfield.FlashLayers.Terrain, Color.Black, Color.Black, 0, 1.0f, FinalFormTransitionIntroBlackScreenDuration);
-                    Scene.ApplyPlayfieldFlash(Playfield.Playfield.FlashLayers.Background, Color.Black, Color.Black, 0, 1.0f, FinalFormTransitionIntroBlackScreenDuration);
+                    Scene.ApplyPlayfieldFlash(Paris.Engine.Graphics.Playfield.Playfield.FlashLayers.Terrain, Color.Black, Color.Black, 0, 1.0f, FinalFormTransitionIntroBlackScreenDuration);
+                    Scene.ApplyPlayfieldFlash(Paris.Engine.Graphics.Playfield.Playfield.FlashLayers.Background, Color.Black, Color.Black, 0, 1.0f, FinalFormTransitionIntroBlackScreenDuration);
                     _stateTimer = FinalFormTransitionIntroBlackScreenDuration;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -2226,11 +2224,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateFinalFormTransform3(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormTransform3(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _handLeft.MoveUp(HandUpPositionLeft, true);
                     _handRight.MoveUp(HandUpPositionRight, true);
 
@@ -2258,19 +2256,19 @@ namespace Paris.Game.Actor
                     _spearLeft.Animator.AnimColor  = Color.Black;
                     _spearRight.Animator.AnimColor = Color.Black;
 
-                    Scene.ApplyPlayfieldFlash(Playfield.Playfield.FlashLayers.Terrain, Color.Black, Color.White,
+                    Scene.ApplyPlayfieldFlash(Paris.Engine.Graphics.Playfield.Playfield.FlashLayers.Terrain, Color.Black, Color.White,
                         FinalFormTransitionIntroFadeInDuration, 0, FinalFormTransitionIntroFadeInDuration);
 
                     // Lightning effects are removed as the final form appears. The same message is
                     // sent again at the player choice.
-                    SendMessageAll(Message.MessageCategory.SCENE, "EndingRemoveLightningEffects");
+                    SendMessageAll(GameMessageType.EndgameHorsemanDone);
 
                     _stateTimer = FinalFormTransitionIntroFadeInDuration;
 
                     GameInfo.Singleton.PlayMusic("Panzer_Ravenous", true);
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     // Fades the final-form parts from black to full colour as the timer counts
                     // down. With a 3 s fade, the factor is 0 at entry, 0.5 at 1.5 s remaining and
                     // 1 at the end.
@@ -2297,11 +2295,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateFinalFormIntro(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormIntro(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _handLeft.MoveBack();
                     _handRight.MoveBack();
 
@@ -2319,7 +2317,7 @@ namespace Paris.Game.Actor
                     _stateTimer = 3;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -2327,18 +2325,18 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     CanBeHurt = true;
                     Scene2d.Active.PauseDisabled = false;
                     break;
             }
         }
 
-        protected void StateFinalFormPauseSelectAttack(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormPauseSelectAttack(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     // The intro has already set the orbit target and started orbiting. The restart
                     // and head move are skipped right after it so those calls are not repeated.
                     if (_fsm.PreviousState != (byte)RavenousStates.FinalFormIntro)
@@ -2359,7 +2357,7 @@ namespace Paris.Game.Actor
                     _stateTimer = PauseSelectAttackDuration;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     UpdateTarget();
 
                     _stateTimer -= deltaTime;
@@ -2376,11 +2374,11 @@ namespace Paris.Game.Actor
         }
 
 
-        protected void StateFinalFormHammersMoveToPosition(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormHammersMoveToPosition(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     // The head is raised and the hammer cycle count reset only on a fresh hammer
                     // attack. Coming back from FallingBackUp keeps the count so the cycles add up.
                     if (_fsm.PreviousState != (byte)RavenousStates.FinalFormHammersFallingBackUp)
@@ -2466,7 +2464,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     bool canMove = true;
                     // Check if everyone has finished moving before starting to fall
                     foreach (var h in _hammers)
@@ -2482,16 +2480,16 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateFinalFormHammersFalling(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormHammersFalling(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _stateTimer = FinalFormHammerFallDelay;
                     _hammerFallCount = 0;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if (_hammerFallCount < HAMMER_COUNT)
                     {
                         _stateTimer -= deltaTime;
@@ -2529,15 +2527,15 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateFinalFormHammersFallingWait(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormHammersFallingWait(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _stateTimer = FinalFormHammerFallDelay;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -2547,11 +2545,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateFinalFormHammersFallingBackUp(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormHammersFallingBackUp(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     // Counts completed fall cycles. When FinalFormHammerAttackCount is reached (3
                     // by default), the hands go back now so they can settle while the hammers
                     // rise.
@@ -2571,7 +2569,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     bool canStop = true;
                     // Check if everyone has finished moving
                     foreach (var h in _hammers)
@@ -2601,11 +2599,11 @@ namespace Paris.Game.Actor
         }
 
 
-        protected void StateFinalFormSwordsMoveInPosition(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormSwordsMoveInPosition(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _head.Move(ParisMath.WithY(Position2D, FinalFormHeadHighPositionY));
 
                     bool leftHand = ParisMath.GetRandom(BehaviorRandomizer) < 0.5f;
@@ -2613,7 +2611,7 @@ namespace Paris.Game.Actor
                     _handAttacking.MoveUp(leftHand ? SwordHandUpPositionLeft : SwordHandUpPositionRight, false);
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if(!_handAttacking.IsMoving)
                     {
                         _fsm.ChangeState(RavenousStates.FinalFormSwordsPreAttackWait);
@@ -2624,15 +2622,15 @@ namespace Paris.Game.Actor
 
 
 
-        protected void StateFinalFormSwordsPreAttackWait(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormSwordsPreAttackWait(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _stateTimer = FinalFormSwordsPreAttackDelay;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -2641,11 +2639,11 @@ namespace Paris.Game.Actor
                     break;
             }
         }
-        protected void StateFinalFormSwordsAttack(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormSwordsAttack(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     Vector2 offset = Position2D;
                     _handAttacking.Animator.TryGetAnchorPointByName("SpawnPosition", ref offset);
 
@@ -2681,7 +2679,7 @@ namespace Paris.Game.Actor
                     _stateTimer = 0.5f;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -2691,15 +2689,15 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateFinalFormSwordsPostAttackWait(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormSwordsPostAttackWait(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _stateTimer = FinalFormSwordsPostAttackDelay;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -2708,33 +2706,33 @@ namespace Paris.Game.Actor
                     break;
             }
         }
-        protected void StateFinalFormSwordsFinished(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormSwordsFinished(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _handAttacking.MoveBack();
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if (!_handAttacking.IsMoving)
                     {
                         _fsm.ChangeState(RavenousStates.FinalFormPauseSelectAttack);
                     }
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     _handAttacking = null;
                     break;
             }
         }
 
 
-        protected void StateFinalFormSpears(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormSpears(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     UpdateTarget();
 
                     _handLeft.MoveDown(SpearHandPositionLeft);
@@ -2757,7 +2755,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if (_spearLeft.IsIdle && _spearRight.IsIdle)
                     {
                         _spearLeft.Finished();
@@ -2768,16 +2766,16 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateFinalFormSpearsFinished(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateFinalFormSpearsFinished(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _head.Move(ParisMath.WithY(Position2D, FinalFormHeadHighPositionY));
                     _head.CloseEye();
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if (!_head.IsMoving)
                     {
                         _fsm.ChangeState(RavenousStates.FinalFormPauseSelectAttack);
@@ -2789,11 +2787,11 @@ namespace Paris.Game.Actor
 
         #region Death & Ending
 
-        protected override void StateDying(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected override void StateDying(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _hasWeaponToDrop = false;
 
                     if (_phase == RavenousBossPhase.FinalForm)
@@ -2804,13 +2802,13 @@ namespace Paris.Game.Actor
                         // The final-form death happens at the head. The body is moved there so the
                         // death effects appear on it.
                         Position = _head.Position;
-                        SendMessageAll(Message.MessageCategory.SCENE, "InstaKillBody");
+                        SendMessageAll(GameMessageType.BossDeath);
                     }
                     break;
             }
             base.StateDying(stateStep, deltaTime);
 
-            if (_phase == RavenousBossPhase.FinalForm && stateStep == FSM.FSM.StateStep.ENTER)
+            if (_phase == RavenousBossPhase.FinalForm && stateStep == FSM.StateStep.ENTER)
             {
                 // Restart the blink towards the end to sync it with the explosions.
                 _bossDeathFXTimer = -0.3f;
@@ -2818,13 +2816,13 @@ namespace Paris.Game.Actor
         }
 
 
-        protected override void StateDead(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected override void StateDead(FSM.StateStep stateStep, float deltaTime)
         {
             if (_phase == RavenousBossPhase.FinalForm)
             {
                 switch (stateStep)
                 {
-                    case FSM.FSM.StateStep.ENTER:
+                    case FSM.StateStep.ENTER:
                         _fsm.ChangeState(RavenousStates.EndingWaitDeathEnd);
                         break;
                 }
@@ -2833,7 +2831,7 @@ namespace Paris.Game.Actor
             {
                 switch (stateStep)
                 {
-                    case FSM.FSM.StateStep.ENTER:
+                    case FSM.StateStep.ENTER:
                         {
                             Vector2 pos = Vector2.Zero;
 
@@ -2859,7 +2857,7 @@ namespace Paris.Game.Actor
                         }
                         break;
 
-                    case FSM.FSM.StateStep.EXIT:
+                    case FSM.StateStep.EXIT:
                         // Leaving Dead outside the final form turns the boss into the final form.
                         // The new MaxHP and a reset damage taker give a fresh health pool.
                         _phase = RavenousBossPhase.FinalForm;
@@ -2871,11 +2869,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateEndingWaitDeathEnd(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingWaitDeathEnd(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     if (AudioManager.Singleton.IsMusicPlaying)
                     {
                         AudioManager.Singleton.StopMusic(BOSS_DEATH_DISAPPEAR_DELAY);
@@ -2883,10 +2881,10 @@ namespace Paris.Game.Actor
 
                     // Destroy the body as it's no longer part of the fight.
                     Animator.Visible = false;
-                    SendMessageAll(Message.MessageCategory.SCENE, "DestroyBody");
+                    SendMessageAll(GameMessageType.BossDeath);
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     UpdateTarget();
                     // The music is stopped using the boss disappear delay.
                     if (_target != null && _target.IsOnGround && !AudioManager.Singleton.IsMusicPlaying)
@@ -2907,21 +2905,21 @@ namespace Paris.Game.Actor
         /// <summary>
         /// The HUD is hidden while the final form is appearing.
         /// </summary>
-        public bool IsHUDVisible => (_introPlayWarning || !_fsm.IsInState(EnemyStates.Intro)) && !IsFinalFormAppearing;
+        public bool IsHUDVisible => (_introPlayWarning || !_fsm.IsInState(EnemyBossStates.Intro)) && !IsFinalFormAppearing;
 
         private bool IsFinalFormAppearing => _fsm.IsInState(RavenousStates.FinalFormTransform1) || _fsm.IsInState(RavenousStates.FinalFormTransform2) || _fsm.IsInState(RavenousStates.FinalFormTransform3);
 
         public bool IsEndOfStageBoss => _phase == RavenousBossPhase.FinalForm ? true : false;
 
-        protected void StateEndingVictory(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingVictory(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _stateTimer = EndingVictoryDuration;
                     GameInfo.Singleton.PlayMusic("Panzer_Level_Complete", false);
 
-                    SendMessageAll(Message.MessageCategory.CUTSCENE, "PlayerAnimationRequested",
+                    SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested,
                         new CutscenePlayerAnimationRequestedMessageInfo()
                         {
                             PlayerType = PlayerType.Squire,
@@ -2930,7 +2928,7 @@ namespace Paris.Game.Actor
                             ShouldLoop = true,
                             LoopDuration = 0,
                         });
-                    SendMessageAll(Message.MessageCategory.CUTSCENE, "PlayerAnimationRequested",
+                    SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested,
                         new CutscenePlayerAnimationRequestedMessageInfo()
                         {
                             PlayerType = PlayerType.Paladin,
@@ -2941,7 +2939,7 @@ namespace Paris.Game.Actor
                         });
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -2961,11 +2959,11 @@ namespace Paris.Game.Actor
         }
 
 
-        protected void StateEndingRefillEnergy(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingRefillEnergy(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().FirstOrDefault();
                     {
                         _stateTimer = 0;
@@ -2988,13 +2986,13 @@ namespace Paris.Game.Actor
                                 // the refill time.
                                 paladinStatus.HealPaladin(addHp);
 
-                                SendMessageAll(Message.MessageCategory.SCENE, "PlayerHealed", new PlayerHealedMessageInfo(PlayerType.Paladin, HealType.ChargingStation));
+                                SendMessageAll(GameMessageType.PlayerHealed, new PlayerHealedMessageInfo(PlayerType.Paladin, HealType.ChargingStation));
                             }
                         }
                     }
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     if (_stateTimer > 0)
                     {
                         AudioManager.Singleton.PlaySound(EndingEnergyRefilleSoundLoop);
@@ -3007,7 +3005,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.EXIT:
+                case FSM.StateStep.EXIT:
                     Paladin exitPaladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().FirstOrDefault();
                     if (exitPaladin != null)
                     {
@@ -3019,7 +3017,7 @@ namespace Paris.Game.Actor
 
                     // Return characters back to idle 
                     {
-                        SendMessageAll(Message.MessageCategory.CUTSCENE, "PlayerAnimationRequested",
+                        SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested,
                             new CutscenePlayerAnimationRequestedMessageInfo()
                             {
                                 PlayerType = PlayerType.Squire,
@@ -3028,7 +3026,7 @@ namespace Paris.Game.Actor
                                 ShouldLoop = true,
                                 LoopDuration = 0,
                             });
-                        SendMessageAll(Message.MessageCategory.CUTSCENE, "PlayerAnimationRequested",
+                        SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested,
                             new CutscenePlayerAnimationRequestedMessageInfo()
                             {
                                 PlayerType = PlayerType.Paladin,
@@ -3042,11 +3040,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateEndingWeaponAppear(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingWeaponAppear(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     if (!WeaponDrop.IsEmpty)
                     {
                         _endingStageEndWeapon = (StageEndWeapon)GameObjectPoolManager.Singleton.SpawnObject("Weapons\\StageEndWeapon", Position);
@@ -3055,14 +3053,14 @@ namespace Paris.Game.Actor
                     }
 
                     {
-                        SendMessageAll(Message.MessageCategory.CUTSCENE, "PlayerSetFlipRequested",
+                        SendMessageAll(GameMessageType.CutscenePlayerSetFlipRequested,
                         new CutscenePlayerSetFlipRequestedMessageInfo()
                         {
                             PlayerType = PlayerType.Squire,
                             OnlyIfActive = true,
                             Target = this,
                         });
-                        SendMessageAll(Message.MessageCategory.CUTSCENE, "PlayerSetFlipRequested",
+                        SendMessageAll(GameMessageType.CutscenePlayerSetFlipRequested,
                         new CutscenePlayerSetFlipRequestedMessageInfo()
                         {
                             PlayerType = PlayerType.Paladin,
@@ -3072,7 +3070,7 @@ namespace Paris.Game.Actor
                     }
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     // With no weapon drop configured, the state moves on right away.
                     if (WeaponDrop.IsEmpty || _endingStageEndWeapon.IsDone)
                     {
@@ -3082,11 +3080,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateEndingWeaponDrop(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingWeaponDrop(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _endingStageEndWeapon.Active = false;
 
                     _endingWeaponPickup = (WeaponPickup)GameObjectPoolManager.Singleton.SpawnObject("Objects\\WeaponPickup", _endingStageEndWeapon.Position);
@@ -3097,7 +3095,7 @@ namespace Paris.Game.Actor
                     _stateTimer = EndingWeaponDropDuration;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -3108,11 +3106,11 @@ namespace Paris.Game.Actor
         }
 
 
-        protected void StateEndingHorsemanMusic(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingHorsemanMusic(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     UpdateTarget();
                     Vector2 targetPos = Vector2.Zero;
                     if (_target == null)    targetPos = Scene2d.Active.CurrentCamera.CenterPos;
@@ -3128,7 +3126,7 @@ namespace Paris.Game.Actor
                     _horseman.StartEndingHopDown();
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     // Wait for the horseman to settle to the ground
                     if (_horseman.IsEndingWaiting)
                     {
@@ -3138,15 +3136,15 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateEndingHorsemanAppears(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingHorsemanAppears(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _stateTimer = EndingHorsemanAppearPauseDuration;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -3157,11 +3155,11 @@ namespace Paris.Game.Actor
         }
 
 
-        protected void StateEndingHorsemanTalks(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingHorsemanTalks(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _horseman.StartEndingTalk(EndingHorsemanTalkWaitDuration);
                     // The talk state also covers the talk wait, so it lasts
                     // EndingHorsemanTalkDuration plus EndingHorsemanTalkWaitDuration: 3 + 3 = 6 s
@@ -3169,7 +3167,7 @@ namespace Paris.Game.Actor
                     _stateTimer = EndingHorsemanTalkDuration + EndingHorsemanTalkWaitDuration;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -3179,16 +3177,16 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateEndingHorsemanWaits(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingHorsemanWaits(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _horseman.StopEndingTalk();
                     _stateTimer = EndingHorsemanPostTalkWaitDuration;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -3198,16 +3196,16 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateEndingHorsemanLeaves(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingHorsemanLeaves(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     _horseman.StartEndingHopUp();
                     _stateTimer = EndingHorsemanLeaveDuration;
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -3219,16 +3217,16 @@ namespace Paris.Game.Actor
 
 
 
-        protected void StateEndingPlayerChoice(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingPlayerChoice(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     // Remove the Horseman's lightning effects.
-                    SendMessageAll(Message.MessageCategory.SCENE, "EndingRemoveLightningEffects");
+                    SendMessageAll(GameMessageType.EndgameHorsemanDone);
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     UpdateTarget();
 
                     // The choice is locked in when the target walks within 10 units of the right
@@ -3260,11 +3258,11 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateEndingPlayerChoiceFinalize(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingPlayerChoiceFinalize(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
+                case FSM.StateStep.ENTER:
                     if (_endingRavenousSpearOnGround != null)
                     {
                         _endingRavenousSpearOnGround.Weapon.Break(null, _endingRavenousSpearOnGround.Position2D, Weapon.WeaponBreakType.None, true);
@@ -3286,11 +3284,11 @@ namespace Paris.Game.Actor
                     if(_stateTimer > 0.0f)
                     {
                         //play the boss blooink delete sfx
-                        SendMessageAll(Message.MessageCategory.SCENE, "InstaKillBody"); //just to get the delete blink
+                        SendMessageAll(GameMessageType.BossDeath); //just to get the delete blink
                     }
                     break;
 
-                case FSM.FSM.StateStep.UPDATE:
+                case FSM.StateStep.UPDATE:
                     _stateTimer -= deltaTime;
                     if (_stateTimer <= 0)
                     {
@@ -3334,12 +3332,12 @@ namespace Paris.Game.Actor
             }
         }
 
-        protected void StateEndingSpeedrunTournament(FSM.FSM.StateStep stateStep, float deltaTime)
+        protected void StateEndingSpeedrunTournament(FSM.StateStep stateStep, float deltaTime)
         {
             switch (stateStep)
             {
-                case FSM.FSM.StateStep.ENTER:
-                    SendMessageAll(Message.MessageCategory.SCENE, "EndSpeedrunTournament");
+                case FSM.StateStep.ENTER:
+                    SendMessageAll(GameMessageType.WeaponOutroTransition);
                     break;
             }
         }

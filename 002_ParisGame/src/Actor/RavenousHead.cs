@@ -1,25 +1,16 @@
 using System.Linq;
 using Paris.Damage;
-using Paris.Data;
-using Paris.Data.VFXDescriptor;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Collision;
 using Paris.Engine.Context;
 using Paris.Engine.Gameplay;
 using Paris.Engine.GameObject;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Interface;
-using Paris.Engine.Particles;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Engine.Types;
 using Paris.Game.Data;
-using Paris.Game.Systems;
-using Paris.Game.Types;
-using Paris.IO;
-using Paris.IO.Save;
 using Paris.System.FSM;
 using Microsoft.Xna.Framework;
 

@@ -77,7 +77,7 @@ namespace Paris.Game.Actor
         /// The state checks below let the boss poll the spear's progress without knowing its state
         /// numbers.
         /// </summary>
-        public bool IsIdle => _fsm.IsInState((byte)EnemyStates.Idle);
+        public bool IsIdle => _fsm.IsInState((byte)CharacterStates.Idle);
         public bool IsRecovering => _fsm.IsInState((byte)RavenousSpearStates.VerticalAttackRecovery) || _fsm.IsInState((byte)RavenousSpearStates.HorizontalAttackRecovery);
         public bool IsAttacking => _fsm.IsInState((byte)RavenousSpearStates.VerticalAttack) || _fsm.IsInState((byte)RavenousSpearStates.HorizontalAttack);
         public bool IsHorizontal => _fsm.IsInState((byte)RavenousSpearStates.HorizontalAttackMoveToPosition) || _fsm.IsInState((byte)RavenousSpearStates.HorizontalAttackAntic)
@@ -175,7 +175,7 @@ namespace Paris.Game.Actor
                 _curveFollowerRecovery = new CurveFollower(this, _boss.FinalFormSpearHorizontalRecoveryCurveX, _boss.FinalFormSpearHorizontalRecoveryCurveY);
             }
 
-            _fsm.SetState((byte)EnemyStates.Idle);
+            _fsm.SetState((byte)CharacterStates.Idle);
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace Paris.Game.Actor
 
                         if (_curveFollowerRecovery.HasReachedDestination)
                         {
-                            _fsm.ChangeState((byte)EnemyStates.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
 
                         break;
@@ -424,7 +424,7 @@ namespace Paris.Game.Actor
 
                         if (Animator.Finished && Animator.CurrentAnimationName == "Spearreturn")
                         {
-                            _fsm.ChangeState((byte)EnemyStates.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
 
                         break;

@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Paris.Engine;
-using Paris.Engine.Allocation;
 using Paris.Engine.Audio;
-using Paris.Engine.Collision;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;

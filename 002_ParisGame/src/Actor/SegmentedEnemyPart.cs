@@ -1,20 +1,14 @@
 using Paris.Combat;
 using Paris.Damage;
-using Paris.Engine.AI.AIComponents;
+using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Physic.Movement;
 using Paris.Engine.Scene;
-using Paris.Engine.Serialization;
 using Paris.Engine.System.Input;
-using Paris.Game.Actor.Player;
 using Paris.Game.Combat;
-using Paris.Game.Dialog;
 using Paris.Game.Effects;
-using Paris.Game.Events;
-using Paris.Game.Store;
 using Paris.System.FSM;
 using Paris.Engine.Physic;
 using Microsoft.Xna.Framework;
@@ -148,7 +142,7 @@ namespace Paris.Game.Actor
             if( stateStep == FSM.StateStep.ENTER )
             {
                 // Coming from DEAD, the owner is not killed again.
-                if( _fsm.PreviousState == States.DEAD ) return;
+                if( _fsm.PreviousState == (byte)CharacterStates.Dead ) return;
 
                 if (SegmentOwner != null)
                 {

@@ -112,7 +112,7 @@ namespace Paris.Game.Actor
             _movementSpeed = 0.0f;
             _movementDirection = false;
             _movementTurnCount = 0;
-            _fsm.SetState((byte)FSM.StandardStateID.Enter);
+            _fsm.SetState((byte)CharacterStates.Idle);
         }
 
         public override void RenderEditor()

@@ -1,26 +1,15 @@
 using Paris.Combat;
 using Paris.Engine;
-using Paris.Engine.AI.AIComponents;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Serialization;
 using Paris.Game.Combat;
 using Paris.System.FSM;
 using Microsoft.Xna.Framework;
 using System;
 using Paris.Damage;
 using Paris.Engine.Audio;
-using Paris.Engine.Physic.Movement;
-using Paris.System.Diagnostics;
 using Paris.Engine.Graphics;
 using Paris.Game.Effects;
 using Paris.Engine.Physic;
-using Paris.Engine.Graphics.Manager;
-using Paris.Engine.Graphics.Land;
-using Paris.Game.Maps;
-using Paris.Game.Actor.Player;
-using Paris.Game.Dialog;
-using Paris.Game.Events;
-using Paris.Game.Store;
 using Paris.Game.Menu;
 using Paris.Engine.Context;
 using Paris.Engine.Data;
@@ -77,7 +66,7 @@ namespace Paris.Game.Actor
                 BodyComponent.CollisionMask &= ~CollisionFlag.Character;
             }
 
-            _fsm.SetState(States.IDLE);
+            _fsm.SetState(CharacterStates.Idle);
         }
 
         protected override bool ProcessSpecialBlock(DamageInfoEx damageInfoEx)
@@ -102,7 +91,7 @@ namespace Paris.Game.Actor
             {
                 case FSM.StateStep.ENTER:
                     {
-                        PlayAnimation(AnimationNames.GRAY_BLOCK);
+                        PlayAnimation("Grayblock");
 
                         // Move alongside parent as a means to appear attached
                         BodyComponent.Displacement.Acceleration = Vector3.Zero;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Paris.Damage;
 using Paris;
 using Paris.Engine;
-using Paris.Engine.Animation;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.System.FSM;

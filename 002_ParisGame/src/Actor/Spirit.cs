@@ -155,7 +155,7 @@ namespace Paris.Game.Actor
                     _localTimer = AppearDelay;
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     _localTimer -= deltaTime;
                     if (_localTimer <= 0)
                         _fsm.ChangeState((byte)States.Appear);
@@ -185,7 +185,7 @@ namespace Paris.Game.Actor
                     this.PlayAnimation("Appear");
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     if (Animator.Finished)
                         _fsm.ChangeState((byte)States.WaitingToSpeak);
                     break;
@@ -204,7 +204,7 @@ namespace Paris.Game.Actor
                     _localTimer = SpeakDelay;
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     _localTimer -= deltaTime;
                     if (_localTimer <= 0)
                         _fsm.ChangeState((byte)States.Idle);
@@ -226,7 +226,7 @@ namespace Paris.Game.Actor
                     _localTimer = 0.5f;
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     // The timer is decremented only while positive, so the talk sound, animation
                     // and SpiritSpoke message fire exactly once per Idle entry.
                     if(_localTimer > 0)
@@ -237,7 +237,7 @@ namespace Paris.Game.Actor
                             AudioManager.Singleton.PlaySound(TalkSound, -1);
                             this.PlayAnimation("Talk");
 
-                            SendMessageAll(MessageID.SpiritSpoke);
+                            SendMessageAll(GameMessageType.SpiritSpeaks);
                         }
                     }
 
@@ -257,10 +257,10 @@ namespace Paris.Game.Actor
                     this.PlayAnimation("Disappear");
                     // Sent when the fade-out starts, not when it ends. Listeners run while the
                     // spirit is still visible.
-                    SendMessageAll(MessageID.SpiritDisappeared);
+                    SendMessageAll(GameMessageType.SpiritDone);
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     if (Animator.Finished)
                         _fsm.ChangeState((byte)States.Hidden);
                     break;

@@ -6,39 +6,27 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
 using Paris;
-using Paris.IO;
-using Paris.Levels;
 using Paris.Engine;
 using Paris.System;
 using Paris.System.FSM;
-using Paris.Gameplay;
 using Paris.Combat;
-using Paris.Context;
-using Paris.Serialization;
-using Paris.Diagnostics;
-using Paris.Diagnostics.Logging;
 
 using Paris.Damage;
-using Paris.Display.Animation;
 using Paris.Game.Levels;
 using Paris.Game.System;
 using Paris.Game.Triggers;
-using Paris.Game.Serialization;
 using Paris.Game.Actor.Objects;
 using Paris.Engine.Scene;
 using Paris.Engine.Effects;
 using Paris.Engine.Controller;
 using Paris.Game.Data;
-using Paris.Game.Actor.CharacterData;
-using Paris.Engine.Display;
 using Paris.Engine.Physic;
 using Paris.Game.Combat;
-using Paris.Engine.Behavior;
 using Paris.Engine.Audio;
 using Paris.Engine.Gameplay;
-using Paris.Engine.GameComponent;
 using Paris.Engine.Messaging;
-using Paris.Engine.Debugging;
+using Paris.Game.HUD;
+using Paris.Engine.Context;
 #endregion
 
 namespace Paris.Game.Actor
@@ -117,7 +105,7 @@ namespace Paris.Game.Actor
             get
             {
                 // Activation requires no attack in progress and a buffered Eject press.
-                return HasControl && _attackState == AttackStates.None && IsActionBackBufferActive(ActionBackBuffers.Eject);
+                return HasControl && _attackState == AttackStates.Idle && IsActionBackBufferActive(ActionBackBuffers.Eject);
             }
         }
 
@@ -268,7 +256,7 @@ namespace Paris.Game.Actor
         {
             if (invulnerable)
                 _damageTaker.StartInvulnerability();
-            SendMessageAll(MessageTypes.WeaponChanged, new WeaponChangedMessageInfo(Inventory, false));
+            SendMessageAll(GameMessageType.WeaponChanged, new WeaponChangedMessageInfo(Inventory, false));
             ControllingPlayerChanged(PlayerType.Squire, false);
             HorizontalFlipped = paladin.HorizontalFlipped;
             // The squire appears 24 units above the paladin.
@@ -302,7 +290,7 @@ namespace Paris.Game.Actor
             base.ProcessMessage(sender, messageType, param);
             switch (messageType)
             {
-                case MessageTypes.Activation:
+                case (int)PGMessageType.Trigger:
                     if (!CanActivateTrigger)
                         break;
                     if (sender is Ladder)
@@ -326,7 +314,7 @@ namespace Paris.Game.Actor
                 case "EndAttack":
                     // The whip attack result decides whether to latch. Passing false while
                     // climbing changes how the whip attacks from a ladder.
-                    if (_attackState != AttackStates.None && !_whip.IsAttached && _whip.Attack(!_fsm.IsInState((int)SquireStates.Climb)) != null)
+                    if (_attackState != AttackStates.Idle && !_whip.IsAttached && _whip.Attack(!_fsm.IsInState((int)SquireStates.Climb)) != null)
                         _fsm.ChangeState((int)SquireStates.FreezeToAttach);
                     break;
                 default: break;
@@ -544,9 +532,9 @@ namespace Paris.Game.Actor
                     if ((_localTimer <= 0 && (onGround || _fellOutsideScene)) || _localTimer <= -2)
                     {
                         if (ProcessDeath())
-                            _fsm.ChangeState((int)State.Inactive);
+                            _fsm.ChangeState((int)PlayerStates.Inactive);
                         else
-                            _fsm.ChangeState((int)State.RestartLevel);
+                            _fsm.ChangeState((int)PlayerStates.GameOver);
                     }
                     break;
                 default: break;
@@ -658,7 +646,7 @@ namespace Paris.Game.Actor
                         _currentLadder = FindClosestLadder(false);
                         if (_currentLadder == null)
                         {
-                            _fsm.ChangeState((int)State.Fall);
+                            _fsm.ChangeState((int)PlayerStates.Fall);
                             break;
                         }
                     }
@@ -724,9 +712,9 @@ namespace Paris.Game.Actor
                     if (atTopOrBottom)
                     {
                         if (IsOnGround)
-                            _fsm.ChangeState((int)State.Walk);
+                            _fsm.ChangeState((int)PlayerStates.Walk);
                         else
-                            _fsm.ChangeState((int)State.Fall);
+                            _fsm.ChangeState((int)PlayerStates.Fall);
                     }
                     else if (ShouldJump)
                     {
@@ -745,7 +733,7 @@ namespace Paris.Game.Actor
                         AnimationPaused = false;
                         StartAttack();
                     }
-                    else if (_attackState == AttackStates.None)
+                    else if (_attackState == AttackStates.Idle)
                     {
                         // This picks the climb frame from height instead of time, so the animation
                         // only advances while the body moves. For example, Y = 110 gives 110 % 24
@@ -823,9 +811,9 @@ namespace Paris.Game.Actor
                                 if (_previousLadder != null)
                                     _fsm.ChangeState((int)SquireStates.Climb);
                                 else if (IsOnGround)
-                                    _fsm.ChangeState((int)State.Walk);
+                                    _fsm.ChangeState((int)PlayerStates.Walk);
                                 else
-                                    _fsm.ChangeState((int)State.Fall);
+                                    _fsm.ChangeState((int)PlayerStates.Fall);
                             }
                         }
                     }
@@ -886,7 +874,7 @@ namespace Paris.Game.Actor
                     _swingHolding = dir.X != 0;
                     BodyComponent.Displacement.Acceleration = Vector3.Zero;
                     BodyComponent.Displacement.MaxSpeed = Vector3.Zero;
-                    SendMessage(_hud, MessageTypes.CompleteTutorial, new TutorialCompleteMessageInfo(TutorialType.HookToRing));
+                    SendMessage(_hud, GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.HookToRing));
                     break;
                 case FSM.StateStep.Running:
                     float chainLength = _whip.ChainLength;
@@ -895,8 +883,8 @@ namespace Paris.Game.Actor
                     #region Swing movement
                     if (target != null)
                     {
-                        Vector3 whipPos = _whip.Position;
-                        Vector3 attachPoint = _whip.Target.WhipAttachPoint;
+                        whipPos = _whip.Position;
+                        attachPoint = _whip.Target.WhipAttachPoint;
                         if (whipPos.Y < attachPoint.Y + 24 && !BodyComponent.CollidingWithPlayfield)
                         {
                             // Near or below the attach height (whipPos.Y < attachPoint.Y + 24),
@@ -1044,7 +1032,7 @@ namespace Paris.Game.Actor
                     if (_splinePositionTween.Finished)
                     {
                         AudioManager.Singleton.PlaySound(EnteredPaladinSound);
-                        _fsm.ChangeState((int)State.SitInPaladin);
+                        _fsm.ChangeState((int)PlayerStates.Inactive);
                     }
                     break;
                 case FSM.StateStep.End:
@@ -1092,7 +1080,7 @@ namespace Paris.Game.Actor
                         Land();
                     #endregion
                     if (BodyComponent.Displacement.Speed.Y > 0)
-                        _fsm.ChangeState((int)State.Fall);
+                        _fsm.ChangeState((int)PlayerStates.Fall);
                     break;
                 default: break;
             }

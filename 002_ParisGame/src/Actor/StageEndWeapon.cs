@@ -1,6 +1,5 @@
 using Paris.Engine;
 using Paris.Game.System;
-using Paris.System.Data;
 using Paris.Engine.Data;
 using Paris.Game.Combat;
 using Paris.Engine.Graphics;
@@ -15,6 +14,7 @@ using System.Linq;
 using System;
 using Paris.Engine.System;
 using System.ComponentModel;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Actor
 {
@@ -350,9 +350,9 @@ namespace Paris.Game.Actor
 
                     //block game and start faking a boss fight
 
-                    SendMessageAll(MessageID.StartCustomBossFight);
-                    SendMessageAll(MessageID.SetCameraOffsetOverride, new MessageExtraInfo.CameraOverrideMessageInfo() { Target = null, CameraOffset=Scene2d.Active.GameCameras[0].FollowOffset, OverrideDuration = 30f }); //Force player to go to the center of the camera
-                    SendMessageAll(MessageID.Result_HideWeaponPickup);
+                    SendMessageAll(GameMessageType.BossIntroStart);
+                    SendMessageAll(GameMessageType.CameraOverride, new CameraOverrideMessageInfo() { Target = null, CameraOffset=Scene2d.Active.GameCameras[0].FollowOffset, OverrideDuration = 30f }); //Force player to go to the center of the camera
+                    SendMessageAll(GameMessageType.Pickup);
 
                     _appearTimer = 0;
                     // The start angle of π/8 plus the 3π/4 in UpdateAnimationOffset fixes the side
@@ -365,7 +365,7 @@ namespace Paris.Game.Actor
                     StartSpin();
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     {
                         _appearTimer += deltaTime;
                         _appearAngle -= deltaTime * APPEAR_ROTATION_RATE;
@@ -404,7 +404,7 @@ namespace Paris.Game.Actor
                     _spinSoundFadeOutTimer = null;
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     if (_spinSoundFadeOutTimer.HasValue)
                     {
                         _spinSoundFadeOutTimer -= deltaTime;
@@ -481,12 +481,12 @@ namespace Paris.Game.Actor
 
                     // OnlyIfActive keeps inactive characters from being animated. Each character
                     // type gets its own celebration animation.
-                    SendMessageAll(MessageID.CutscenePlayerAnimationRequested, new MessageExtraInfo.CutscenePlayerAnimationRequestedMessageInfo() { PlayerType = PlayerType.Squire, OnlyIfActive = true, AnimationName = "Cheer", ShouldLoop = true, LoopDuration = 0 });
-                    SendMessageAll(MessageID.CutscenePlayerAnimationRequested, new MessageExtraInfo.CutscenePlayerAnimationRequestedMessageInfo() { PlayerType = PlayerType.Paladin, OnlyIfActive = true, AnimationName = "Victory", ShouldLoop = true, LoopDuration = 0 });
+                    SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested, new CutscenePlayerAnimationRequestedMessageInfo() { PlayerType = PlayerType.Squire, OnlyIfActive = true, AnimationName = "Cheer", ShouldLoop = true, LoopDuration = 0 });
+                    SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested, new CutscenePlayerAnimationRequestedMessageInfo() { PlayerType = PlayerType.Paladin, OnlyIfActive = true, AnimationName = "Victory", ShouldLoop = true, LoopDuration = 0 });
 
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     // Hovering continues during the music with the same timer, so the bob carries
                     // on without a jump.
                     _hoverTimer += deltaTime;
@@ -506,10 +506,10 @@ namespace Paris.Game.Actor
                 case FSM.StateStep.Init:
                     // Releases the game from the custom boss fight that StateAppear started. Only
                     // the Music path reaches this.
-                    SendMessageAll(MessageID.EndCustomBossFight);
+                    SendMessageAll(GameMessageType.BossIntroEnd);
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     break;
             }
         }
@@ -520,7 +520,7 @@ namespace Paris.Game.Actor
                 case FSM.StateStep.Init:
                     break;
 
-                case FSM.StateStep.Entering:
+                case FSM.StateStep.Tick:
                     break;
 
                 case FSM.StateStep.Exiting:

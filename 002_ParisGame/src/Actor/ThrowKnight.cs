@@ -7,7 +7,6 @@ using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Game.Combat;
 using Paris.Game.Actor.Projectiles;
-using Paris.Game.Actor.Player;
 using System.ComponentModel;
 using Paris.Engine;
 
@@ -85,7 +84,7 @@ namespace Paris.Game.Actor
 
         protected override int GetPreferenceScore(AIOperator oper)
         {
-            if( oper == AIOperator.Attack )
+            if( oper == AIOperator.PrimaryAttack )
             {
                 // Shooting is always preferred if we can
                 if( CanAttackReachTarget(_primaryAttack) ) return 0;
@@ -116,7 +115,7 @@ namespace Paris.Game.Actor
         {
             base.AnimationMessageReceived(messageName);
 
-            if( messageName == AnimationMessages.SHOOT )
+            if( messageName == "Shoot" )
             {
                 bool shoot = true;
                 _target = GetTarget();
@@ -185,7 +184,7 @@ namespace Paris.Game.Actor
                 var messages = anim.Frames[i].Messages;
                 for (int m = 0; m < messages.Count; ++m)
                 {
-                    if (messages[m] is AnimationStringMessage strMsg && strMsg.Data == AnimationMessages.SHOOT) return i;
+                    if (messages[m] is AnimationStringMessage strMsg && strMsg.Data == "Shoot") return i;
                 }
             }
 

@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework;
 using NLog;
 using Paris.Damage;
 using Paris.Engine;
-using Paris.Engine.Actor;
-using Paris.Engine.Actor.Movement;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
 using Paris.Engine.Effects;
@@ -15,23 +13,19 @@ using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Graphics.Playfield;
 using Paris.Engine.Messaging;
-using Paris.Engine.Messaging.GameMessages;
-using Paris.Engine.Physics;
 using Paris.Engine.Scene;
 using Paris.Engine.System;
-using Paris.Engine.System.FileSystem;
 using Paris.Engine.System.Helper;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.Types;
-using Paris.Game.Actor.Boss;
-using Paris.Game.Actor.Hazards;
+using Range = Paris.Engine.Types.Range;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Combat;
 using Paris.Game.Data;
 using Paris.Game.Effects;
-using Paris.Game.Sound;
 using Paris.Game.Spells;
 using Paris.System.FSM;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Actor
 {
@@ -483,7 +477,7 @@ namespace Paris.Game.Actor
         /// <summary>
         /// The HUD is hidden during all intro states unless the warning has started.
         /// </summary>
-        public bool IsHUDVisible => _introPlayWarning || (!_fsm.IsInState((byte)(EnemyStates.Intro)) 
+        public bool IsHUDVisible => _introPlayWarning || (!_fsm.IsInState((byte)(EnemyBossStates.Intro)) 
             && !_fsm.IsInState((byte)(WendigoStates.IntroLand)) && !_fsm.IsInState((byte)(WendigoStates.IntroRoar)) 
             && !_fsm.IsInState((byte)(WendigoStates.IntroIdle)) );
 
@@ -593,7 +587,7 @@ namespace Paris.Game.Actor
             // In the editor the boss idles. A cutscene variant in Tournament mode stays inactive.
             if (GameContextManager.Singleton.EditorMode)
             {
-                _fsm.SetState((byte)EnemyStates.Idle);
+                _fsm.SetState((byte)CharacterStates.Idle);
             }
             else if (!IsEndOfStageBoss && GameInfo.Singleton.CurrentGameMode == GameMode.Tournament)
             {
@@ -602,7 +596,7 @@ namespace Paris.Game.Actor
             }
             else
             {
-                _fsm.SetState((byte)EnemyStates.Intro);
+                _fsm.SetState((byte)EnemyBossStates.Intro);
             }
 
             // The Avalon message replaces the weapon drop on the end-of-stage death, but only when
@@ -883,7 +877,7 @@ namespace Paris.Game.Actor
             {
                 case AttackTypes.Idle:
                     _idleTimer = IdleDurationCurrent;
-                    _fsm.ChangeState((byte)EnemyStates.Idle);
+                    _fsm.ChangeState((byte)CharacterStates.Idle);
                     break;
                 case AttackTypes.Stomp:
                     if (_target != null)
@@ -1108,7 +1102,7 @@ namespace Paris.Game.Actor
                         if (Animator.Finished)
                         {
                             PlayAnimation(GetIdleAnimName(), false);
-                            this.SendMessageAll((uint)ParisGameMessages.WendigoIntroEnd);
+                            this.SendMessageAll((int)GameMessageType.BossIntroEnd);
                         }
                     }
                     break;
@@ -1147,7 +1141,7 @@ namespace Paris.Game.Actor
                         AudioManager.Singleton.StopMusic(.5f);
                         
                         this.CheckEndOfStageBossDeathAchievements();
-                        this.SendMessageAll((uint)ParisGameMessages.WendigoKilled);
+                        this.SendMessageAll((int)GameMessageType.BossDeath);
                     }
                     break;
 
@@ -1210,7 +1204,7 @@ namespace Paris.Game.Actor
                                     MasterVisibility = false;
                                     if (_waitForAvalon)
                                     {
-                                        this.SendMessageAll((uint)ParisGameMessages.AvalonSpawn, new AvalonShipEventMessageInfo(new Weapon(WeaponDrop.GetWeaponInfo())));
+                                        this.SendMessageAll((int)GameMessageType.AvalonShipEvent, new AvalonShipEventMessageInfo(new Weapon(WeaponDrop.GetWeaponInfo())));
                                     }
                                     else
                                     {
@@ -1594,7 +1588,7 @@ namespace Paris.Game.Actor
                         }
 
                         _idleTimer = PsychosisPostDuration;
-                        _fsm.ChangeState((byte)EnemyStates.Idle);
+                        _fsm.ChangeState((byte)CharacterStates.Idle);
                     }
                     break;
             }
@@ -1841,7 +1835,7 @@ namespace Paris.Game.Actor
                     {
                         if(_idleTimer > 0)
                         {
-                            _fsm.ChangeState((byte)EnemyStates.Idle);
+                            _fsm.ChangeState((byte)CharacterStates.Idle);
                         }
                         else
                         {
@@ -1900,7 +1894,7 @@ namespace Paris.Game.Actor
                             // next attack is chosen.
                             if(_idleTimer > 0)
                             {
-                                _fsm.ChangeState((byte)EnemyStates.Idle);
+                                _fsm.ChangeState((byte)CharacterStates.Idle);
                             }
                             else
                             {

@@ -147,13 +147,13 @@ namespace Paris.Game.Actor
 				RushTargetCheckDelayMin = 0;
 			}
 
-			_fsm.SetState(E_STATE_IDLE);
+			_fsm.SetState(CharacterStates.Idle);
 		}
 
 		public override bool Hurt(DamageInfo damageInfo)
 		{
 			// Hits during a turn also count, letting StateTurn leave early.
-			if (_fsm.IsInState((byte)WolfStates.Turn) || _fsm.IsInState(E_STATE_IDLE))
+			if (_fsm.IsInState((byte)WolfStates.Turn) || _fsm.IsInState(CharacterStates.Idle))
 				_wasHurtDuringIdle = true;
 
 			return base.Hurt(damageInfo);
@@ -340,7 +340,7 @@ namespace Paris.Game.Actor
 							}
 							else
 							{
-								_fsm.ChangeState(E_STATE_IDLE);
+								_fsm.ChangeState(CharacterStates.Idle);
 							}
 							break;
 						}
@@ -406,7 +406,7 @@ namespace Paris.Game.Actor
 						}
 						else
 						{
-							_fsm.ChangeState(E_STATE_IDLE);
+							_fsm.ChangeState(CharacterStates.Idle);
 						}
 					}
 					break;

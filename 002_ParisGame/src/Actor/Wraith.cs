@@ -1,9 +1,6 @@
 using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Engine;
-using Paris.Engine.Collision;
-using Paris.Game.Gfx;
-using Paris.Graphics;
 using Paris.System.FSM;
 
 namespace Paris.Game.Actor

@@ -1,13 +1,10 @@
 using Microsoft.Xna.Framework;
 using NLog;
 using Paris.Engine;
-using Paris.Engine.Actor;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
-using Paris.Engine.Content;
 using Paris.Engine.Graphics;
 using Paris.Engine.Physic;
-using Paris.Game.Action;
 using Paris.System;
 using Paris.System.FSM;
 using static Paris.Engine.GameObjectAttributes;
@@ -17,8 +14,8 @@ namespace Paris.Game.Actor
 	public class Bird : Enemy
 	{
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Sounds")]
-		[System.ComponentModel.Description("")]
+		[global::System.ComponentModel.Category("Sounds")]
+		[global::System.ComponentModel.Description("")]
 		public SoundID AttackAnticipationSound { get; set; } = new SoundID("FoeBirdPreparingAttack");
 
 		enum BirdStates
@@ -36,88 +33,88 @@ namespace Paris.Game.Actor
 
 
 		[GameObjectAttributes(PropertyScope.INSTANCE)]
-		[System.ComponentModel.Category("Instance")]
-		[System.ComponentModel.Description("Zone to fly back and forth in, per-instance.")]
+		[global::System.ComponentModel.Category("Instance")]
+		[global::System.ComponentModel.Description("Zone to fly back and forth in, per-instance.")]
 		public Rectangle FlyZone { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Detection range for the dive attack (clamped to below / within movement zone)")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Detection range for the dive attack (clamped to below / within movement zone)")]
 		public Rectangle DetectionZone { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Distance from edges before declerating to a stop.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Distance from edges before declerating to a stop.")]
 		public float EdgeStopDistance { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Minimum duration to fly before attacking.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Minimum duration to fly before attacking.")]
 		public float FlyMinimumDuration { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Horizontal movement acceleration when flying.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Horizontal movement acceleration when flying.")]
 		public float FlyHorizontalAccel { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Horizontal movement decel when turning around during flying.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Horizontal movement decel when turning around during flying.")]
 		public float FlyHorizontalTurnDecel { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Horizontal movement speed when flying.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Horizontal movement speed when flying.")]
 		public float FlyHorizontalMaxSpeed { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Duration for the anticipation.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Duration for the anticipation.")]
 		public float AnticipationDuration { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Deceleration rate during the anticipation.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Deceleration rate during the anticipation.")]
 		public float AnticipationHorizontalDecel { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Acceleration of the dive attack.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Acceleration of the dive attack.")]
 		public float DiveAccel { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Maximum speed of the dive attack.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Maximum speed of the dive attack.")]
 		public float DiveMaxSpeed { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Minimum distance of the dive attack (from the start position)")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Minimum distance of the dive attack (from the start position)")]
 		public float DiveMinDistance { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Stopping distance of the dive attack (from the start position)")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Stopping distance of the dive attack (from the start position)")]
 		public float DiveMaxDistance { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Decleration of dive attack when stopping.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Decleration of dive attack when stopping.")]
 		public float DiveStopDecel { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Time to wait after stopping the dive attack.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Time to wait after stopping the dive attack.")]
 		public float DiveStopWait { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Acceleration during the return.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Acceleration during the return.")]
 		public float ReturnAccel { get; set; }
 
 		[GameObjectAttributes(PropertyScope.CLASS)]
-		[System.ComponentModel.Category("Class")]
-		[System.ComponentModel.Description("Max speed during the return.")]
+		[global::System.ComponentModel.Category("Class")]
+		[global::System.ComponentModel.Description("Max speed during the return.")]
 		public float ReturnMaxSpeed { get; set; }
 
 		public override Vector3 AnimationOffset { get { return _animationOffset; } }
@@ -374,7 +371,7 @@ namespace Paris.Game.Actor
 							// The shake angle is sin(t·30)·π, so it swings between -π and π about
 							// 4.8 times per second (period 2π/30 ≈ 0.21 s). It only starts once
 							// the bird has fully stopped.
-							_animationOffset = ParisMath.Vector3FromAngle((float)System.Math.Sin(_localTimer * 30) * (float)System.Math.PI);
+							_animationOffset = ParisMath.Vector3FromAngle((float)global::System.Math.Sin(_localTimer * 30) * (float)global::System.Math.PI);
 						}
 
 						_localTimer += deltaTime;
@@ -420,7 +417,7 @@ namespace Paris.Game.Actor
 								// The bird only turns to face the target when it is more than 1
 								// unit away horizontally, which avoids flipping back and forth
 								// when they are aligned.
-								if (System.Math.Abs(_target.Position.X - Position.X) > 1)
+								if (global::System.Math.Abs(_target.Position.X - Position.X) > 1)
 								{
 									HorizontalFlipped = _target.Position.X < Position.X;
 								}
@@ -466,8 +463,8 @@ namespace Paris.Game.Actor
 						// relative to the start position.
 						if((_target != null && _target.GetVulnerabilityBox().Intersects(GetAttackBox()) == true) ||
 							Position.Y >= InitialPosition.Y + DiveMaxDistance ||
-							(System.Math.Sign(_diveTargetPosition.X - _diveStartPosition.X) != System.Math.Sign(_diveTargetPosition.X - Position.X) &&
-							System.Math.Abs(_diveTargetPosition.X - Position.X) >= 32))
+							(global::System.Math.Sign(_diveTargetPosition.X - _diveStartPosition.X) != global::System.Math.Sign(_diveTargetPosition.X - Position.X) &&
+							global::System.Math.Abs(_diveTargetPosition.X - Position.X) >= 32))
 						{
 							_diveStop = true;
 						}
@@ -519,7 +516,7 @@ namespace Paris.Game.Actor
 						BodyComponent.Displacement.Speed = Vector3.Zero;
 						BodyComponent.Displacement.MaxSpeed = Vector3.Zero;
 
-						int hdir = System.Math.Sign(_diveTargetDirection.X);
+						int hdir = global::System.Math.Sign(_diveTargetDirection.X);
 						Rectangle flyZone = FlyZoneAtWorldPos;
 
 						// The return point is 32 units further in the dive's horizontal direction,
@@ -542,20 +539,20 @@ namespace Paris.Game.Actor
 					{
 						Rectangle flyZone = FlyZoneAtWorldPos;
 
-						_diveSpeedRatio = ReturnMaxSpeed > 0 ? System.Math.Min(_diveSpeedRatio + (deltaTime * ReturnAccel / ReturnMaxSpeed), ReturnMaxSpeed) : 0f;
+						_diveSpeedRatio = ReturnMaxSpeed > 0 ? global::System.Math.Min(_diveSpeedRatio + (deltaTime * ReturnAccel / ReturnMaxSpeed), ReturnMaxSpeed) : 0f;
 
 						BodyComponent.Displacement.Acceleration = Vector3.Zero;
 						BodyComponent.Displacement.Speed = BodyComponent.Displacement.MaxSpeed = _diveTargetDirection * (_diveSpeedRatio * ReturnMaxSpeed);
 
-						_diveDirectionRatio = DiveMaxSpeed > 0 ? System.Math.Min(_diveDirectionRatio + (deltaTime * ReturnAccel / ReturnMaxSpeed), 1f) : 0f;
-						_diveCurrentDirection = ParisMath.Lerp(_diveStartDirection, _diveTargetDirection, System.Math.Min(_diveDirectionRatio * 1.2f, 1f));
+						_diveDirectionRatio = DiveMaxSpeed > 0 ? global::System.Math.Min(_diveDirectionRatio + (deltaTime * ReturnAccel / ReturnMaxSpeed), 1f) : 0f;
+						_diveCurrentDirection = ParisMath.Lerp(_diveStartDirection, _diveTargetDirection, global::System.Math.Min(_diveDirectionRatio * 1.2f, 1f));
 
 						// The bird is snapped back to the patrol height so it never stays above
 						// the line it started from.
 						if (Position.Y <= InitialPosition.Y || _diveStop == true)
 						{
 							_diveStop = true;
-							Position = new Vector3(Position.X, System.Math.Max(Position.Y, InitialPosition.Y), 0);
+							Position = new Vector3(Position.X, global::System.Math.Max(Position.Y, InitialPosition.Y), 0);
 
 							BodyComponent.Displacement.Acceleration = Vector3.Zero;
 							BodyComponent.Displacement.Speed = Vector3.Zero;

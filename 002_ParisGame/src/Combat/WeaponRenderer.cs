@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Graphics.Renderer;
+using static Paris.Engine.Graphics.Renderer;
 using Paris.Game.System;
 using Paris.Game.System.Weapons;
 

@@ -3,17 +3,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Paris;
-using Paris.Animation;
-using Paris.Collision;
 using Paris.Damage;
 using Paris.Engine;
-using Paris.Engine.Message;
 using Paris.Engine.Save;
 using Paris.Engine.System;
 using Paris.Engine.System.Achievements;
-using Paris.Engine.System.Audio;
-using Paris.Engine.System.Rendering;
-using Paris.Engine.System.Rendering.Trail;
 using Paris.Game.System;
 
 namespace Paris.Game.Data
@@ -235,6 +229,8 @@ namespace Paris.Game.Data
         public const float PALADIN_BACKSTEP_QUICK_REVERSAL_DURATION = 0.035f;
         public const float PALADIN_BACKSTEP_COOLDOWN_DURATION = 0.5f;
         public const float PALADIN_BACKSTEP_OVERRIDE_IDLE_DURATION = 0.15f;
+        public const float PALADIN_BACKSTEP_DECELERATION = 360f;
+        public const float PALADIN_BACKSTEP_POST_TRAIL_DURATION = 0.1f;
         /// <summary>
         /// Each palette holds four colours, and the same layout applies to the forceful eject
         /// palettes below, so keep the inner arrays at four entries.

@@ -76,7 +76,7 @@ namespace Paris.Game.Effects
 
         public void Render(int fontID)
         {
-            if (!_isVisible || CheatManager.Singleton.IsActive(CheatManager.Cheats.HideHUD))
+            if (!_isVisible || CheatManager.Singleton.IsActive((int)GameCheats.HideActivationIndicator))
             {
                 return;
             }

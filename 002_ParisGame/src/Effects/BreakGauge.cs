@@ -79,10 +79,10 @@ namespace Paris.Game.Effects
 			_gaugeFillTipAnimID = _gaugeAnim.GetAnimationByName("FillTip");
 			_gaugeLeftCapAnimID = _gaugeAnim.GetAnimationByName("GaugeLeftCapBright");
 			_gaugeRightCapAnimID = _gaugeAnim.GetAnimationByName("GaugeRightCapBright");
-            _gaugeLeftCapSize = _gaugeAnim.AnimationData.Animations[_gaugeLeftCapAnimID].Frames[0].Rect.Size();
-            _gaugeRightCapSize = _gaugeAnim.AnimationData.Animations[_gaugeRightCapAnimID].Frames[0].Rect.Size();
-            _gaugeFillStretchSize = _gaugeAnim.AnimationData.Animations[_gaugeFillStretchAnimID].Frames[0].Rect.Size();
-			_gaugeEmptySize = _gaugeAnim.AnimationData.Animations[_gaugeEmptyAnimID].Frames[0].Rect.Size();
+            _gaugeLeftCapSize = _gaugeAnim.AnimationData.Animations[_gaugeLeftCapAnimID].Frames[0].Rect.Size.ToVector2();
+            _gaugeRightCapSize = _gaugeAnim.AnimationData.Animations[_gaugeRightCapAnimID].Frames[0].Rect.Size.ToVector2();
+            _gaugeFillStretchSize = _gaugeAnim.AnimationData.Animations[_gaugeFillStretchAnimID].Frames[0].Rect.Size.ToVector2();
+			_gaugeEmptySize = _gaugeAnim.AnimationData.Animations[_gaugeEmptyAnimID].Frames[0].Rect.Size.ToVector2();
 
 			_arrowAppearAnimID = _arrowAnim.GetAnimationByName("Arrow");
 			_arrowFlashAnimID = _arrowAnim.GetAnimationByName("ArrowWhite");
@@ -94,10 +94,10 @@ namespace Paris.Game.Effects
 			_lineRightFlashAnimID = _arrowAnim.GetAnimationByName("LineTipRightWhite");
             // The arrow size is taken from the white flash animation, not the normal one. The
             // label layout assumes both have the same width.
-            _arrowSize = _arrowAnim.AnimationData.Animations[_arrowFlashAnimID].Frames[0].Rect.Size();
-            _lineLeftSize = _arrowAnim.AnimationData.Animations[_lineLeftAnimID].Frames[0].Rect.Size();
-            _lineFillStretchSize = _arrowAnim.AnimationData.Animations[_lineFillStretchAnimID].Frames[0].Rect.Size();
-            _lineRightSize = _arrowAnim.AnimationData.Animations[_lineRightAnimID].Frames[0].Rect.Size();
+            _arrowSize = _arrowAnim.AnimationData.Animations[_arrowFlashAnimID].Frames[0].Rect.Size.ToVector2();
+            _lineLeftSize = _arrowAnim.AnimationData.Animations[_lineLeftAnimID].Frames[0].Rect.Size.ToVector2();
+            _lineFillStretchSize = _arrowAnim.AnimationData.Animations[_lineFillStretchAnimID].Frames[0].Rect.Size.ToVector2();
+            _lineRightSize = _arrowAnim.AnimationData.Animations[_lineRightAnimID].Frames[0].Rect.Size.ToVector2();
 		}
 
 		public void Uninit()
@@ -137,7 +137,7 @@ namespace Paris.Game.Effects
 		/// That delay only runs down while Active, so calling this in another state leaves the hide
 		/// pending.
 		/// </summary>
-		public void Hide(bool animated)
+		public void Hide(bool animated = false)
 		{
 			if(animated)
 			{
@@ -218,7 +218,7 @@ namespace Paris.Game.Effects
 			}
 		}
 
-		public void Render(float priority)
+		public void Render(float priority = 0f)
 		{
             if (_state == States.Hidden)
             {
@@ -268,7 +268,7 @@ namespace Paris.Game.Effects
 						0, 0, false, false,
 						ref rotation, out tex, out rec, out ori, out effs))
 					{
-						renderer.DrawTexture(tex, rec.Origin2D(), rec.Size(), lineEndRight, lineFillStretchSize,
+						renderer.DrawTexture(tex, rec.Origin2D(), rec.Size.ToVector2(), lineEndRight, lineFillStretchSize,
 							rotation, ori, effs, Color.White, priority);
 					}
 				}
@@ -332,7 +332,7 @@ namespace Paris.Game.Effects
 							0, 0, false, false,
 							ref rotation, out tex, out rec, out ori, out effs))
 						{
-							renderer.DrawTexture(tex, rec.Origin2D(), rec.Size(), GaugeFillGaugeStart, gaugeFillStretchSize,
+							renderer.DrawTexture(tex, rec.Origin2D(), rec.Size.ToVector2(), GaugeFillGaugeStart, gaugeFillStretchSize,
 								rotation, ori, effs, Color.White, priority);
 						}
 

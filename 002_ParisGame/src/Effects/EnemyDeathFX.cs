@@ -75,7 +75,7 @@ namespace Paris.Game.Effects
 
                 while (!valid)
                 {
-                    Vector3 randomOffset = new Vector3(ParisMath.GetRandom(0, _spawnArea.Size().X), _spawnArea.Size().Y * (1 - slope) + ParisMath.GetRandom(-5f, 5f), 0);
+                    Vector3 randomOffset = new Vector3(ParisMath.GetRandom(0, _spawnArea.Size.ToVector2().X), _spawnArea.Size.ToVector2().Y * (1 - slope) + ParisMath.GetRandom(-5f, 5f), 0);
                     randomPos = initialPos + randomOffset;
 
                     valid = false;
@@ -124,8 +124,8 @@ namespace Paris.Game.Effects
                 
             _stateTimer = duration;
 
-            float horizontalAmount = _spawnArea.Size().X * FLAME_SPAWN_BASE_AMOUNT_WIDTH_FACTOR / 8;
-            float areaAmount = (_spawnArea.Size().X * _spawnArea.Size().Y) * FlameSpawnQuantityFactor / (8 * 8);
+            float horizontalAmount = _spawnArea.Size.ToVector2().X * FLAME_SPAWN_BASE_AMOUNT_WIDTH_FACTOR / 8;
+            float areaAmount = (_spawnArea.Size.ToVector2().X * _spawnArea.Size.ToVector2().Y) * FlameSpawnQuantityFactor / (8 * 8);
 
             // E.g. a 32x32 frame gives 32*1.2/8 = 4.8 plus 1024*0.35/64 = 5.6, so 10 flames.
             _flamesToSpawn = (int)(horizontalAmount + areaAmount);

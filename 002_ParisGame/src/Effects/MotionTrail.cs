@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.System.Utilities;
 using System;
 
 namespace Paris.Game.Effects

@@ -15,7 +15,7 @@ namespace Paris.Game.Effects
                 ColorReduceShaderData sd = shaderData as ColorReduceShaderData;
 
                 // White fades toward light. Any other color uses the fade-out mode.
-                sd.FadeType = _color == Color.White ? ColorReduceShaderData.FadeTypes.FadeIn : ColorReduceShaderData.FadeTypes.FadeOut;
+                sd.FadeType = _color == Color.White ? ColorReduceShaderData.FadeTypes.FadeToWhite : ColorReduceShaderData.FadeTypes.FadeToBlack;
 
                 // Scaled past 1 so the palette reaches its extreme before intensity hits 1. For
                 // example, 0.85 already gives 1.02.

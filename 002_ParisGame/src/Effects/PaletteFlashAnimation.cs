@@ -123,7 +123,7 @@ namespace Paris.Game.Effects
         /// Palettes are kept by reference, so changing the arrays changes every user of the shared
         /// static instances.
         /// </summary>
-        public PaletteFlashAnimation(float delay, Color[][] palettes)
+        public PaletteFlashAnimation(float delay, params Color[][] palettes)
         {
             Delay = delay;
             Palettes = palettes;

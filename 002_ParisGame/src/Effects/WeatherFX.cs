@@ -1,13 +1,10 @@
 using Paris.Engine;
-using Paris.Engine.System.Serialization;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Scene;
-using Paris.Game.Objects.Actors;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using System.ComponentModel;
 using Paris.Engine.Graphics;
-using Paris.Engine.System.Utilities;
 using System;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;

@@ -1,5 +1,4 @@
 using Paris.Engine;
-using Paris.Engine.System.Utilities;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Scene;
 using System;

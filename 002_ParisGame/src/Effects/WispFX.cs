@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Paris.Engine;
 using Paris.Engine.Effects;
 using Paris.Engine.Gameplay;
 using Paris.Engine.Graphics;

@@ -3,17 +3,10 @@ using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Context;
 using Paris.Engine.Data;
-using Paris.Engine.Data.Dependency;
-using Paris.Engine.Gamepad;
 using Paris.Engine.Graphics;
-using Paris.Engine.Graphics.Animation;
 using Paris.Engine.Graphics.Font;
-using Paris.Engine.Graphics.Rendering;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
-using Paris.Engine.Menu.Item;
-using Paris.Engine.Screen;
-using Paris.Input;
 using Paris.System.Input;
 
 namespace Paris.Game.HUD

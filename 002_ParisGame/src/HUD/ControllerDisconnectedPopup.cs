@@ -2,9 +2,7 @@ using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Context;
 using Paris.Engine.Data;
-using Paris.Engine.Gamepad;
 using Paris.Engine.Graphics;
-using Paris.Input;
 using Paris.System.Input;
 
 namespace Paris.Game.HUD

@@ -1,14 +1,8 @@
 using System;
 using Paris.Engine;
-using Paris.Engine.Continues;
 using Paris.Engine.Menu.Control;
-using Paris.Engine.Scene.Event;
-using Paris.Engine.Scene.GameObject2D;
-using Paris.Engine.Scene.GameObject2D.Components;
 using Paris.Engine.Scene.HUD;
-using Paris.Engine.System.Collection;
 using Paris.Engine.System.Localisation;
-using Paris.Engine.System.Version;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.Engine.Data;
@@ -16,27 +10,20 @@ using Paris.Engine.Graphics.Shaders;
 using Paris.Engine.Audio;
 using Paris.System.FSM;
 using Paris.Engine.Scene;
-using Paris.Engine.Scene.Event.EventModule;
-using Paris.Engine.Input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Graphics.Font;
 using Paris.Game.Menu;
-using Paris.Game.Menu.Options;
-using Paris.Game.Replay;
-using Paris.Game.Achievement;
+using static Paris.Game.Menu.Options;
 using Paris.Game.Menu.Control;
 using Paris.Engine.Menu;
 using Paris.Game.Recorder;
-using Paris.Game.Player;
 using Paris.Engine.System;
-using Paris.Game.Input;
-using Paris.Engine.Game.Cutscene;
 
 namespace Paris.Game.HUD
 {
-	public class MainHUD : GameHUD
+	public partial class MainHUD : GameHUD
 	{
 		override public void Init()
 		{
@@ -471,9 +458,9 @@ namespace Paris.Game.HUD
             // Items are indexed by casting the enum to int. This only works because the loop above
             // adds every GameOverItems value, in declaration order, with no skips. Adding a skip
             // or reordering there would attach these callbacks to the wrong entries.
-            _gameOverSelection.Items[(int) GameOverItems.ReturnToLastCheckpoint].SelectCallback =
+            _gameOverSelection.Items[(int) GameOverItems.Continue].SelectCallback =
                 GameOverContinueSelected;
-            _gameOverSelection.Items[(int)GameOverItems.ReturnToLastCheckpoint].SelectSound.ID = "MenuEnter";
+            _gameOverSelection.Items[(int)GameOverItems.Continue].SelectSound.ID = "MenuEnter";
             _gameOverSelection.Items[(int)GameOverItems.ReturnToTitleScreen].SelectCallback = GameOverReturnToTitle;
             _gameOverSelection.Items[(int)GameOverItems.ReturnToTitleScreen].SelectSound.ID = "MenuCancel";
 

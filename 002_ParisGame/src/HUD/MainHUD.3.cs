@@ -4,10 +4,7 @@ using Paris.Engine;
 using Paris.Engine.Context;
 using Paris.Engine.Game.Data;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Graphics.Particles;
 using Paris.Engine.Graphics.Playfield;
-using Paris.Engine.Input;
-using Paris.Engine.Input.Generic;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.Scene;
@@ -17,18 +14,13 @@ using Paris.Engine.System.RichPrescence;
 using Paris.Game.Actor;
 using Paris.Game.Data;
 using Paris.Game.Levels;
-using Paris.Game.Particles;
 using Paris.Game.Progression;
 using Paris.Game.System;
 using Paris.System;
 using Paris.System.FSM;
-using Paris.System.Managers;
-using Paris.System.Utilities;
 using System;
 using System.Collections.Generic;
-using Paris.Engine.Instrumentation;
 using Paris.Game.Triggers;
-using Paris.System.Resources;
 
 namespace Paris.Game.HUD
 {
@@ -39,27 +31,23 @@ namespace Paris.Game.HUD
       {
          base.AddMessageLinks();
 
-         LinkMessage(MessageId.GotoRoomBegin);
-         LinkMessage(MessageId.GotoRoomComplete);
-         LinkMessage(MessageId.NewCheckpoint);
-         LinkMessage(MessageId.PlayerStateChanged);
-         LinkMessage(MessageId.RemovedCheckpoint);
-         LinkMessage(MessageId.ShowToArms);
-         LinkMessage(MessageId.ChangeChapter);
-         LinkMessage(MessageId.ChangeArea);
-         LinkMessage(MessageId.PlayerHealthChanged);
-         LinkMessage(MessageId.PlayerLivesChanged);
-         LinkMessage(MessageId.PlayerInventoryChanged);
-         LinkMessage(MessageId.ShowBossHealth);
-         LinkMessage(MessageId.ShowBossIntro);
-         LinkMessage(MessageId.HideBossIntro);
-         LinkMessage(MessageId.ShowTutorial);
-         LinkMessage(MessageId.BrickInhale);
-         LinkMessage(MessageId.GameGoblinStateChanged);
-         LinkMessage(MessageId.EndGameReachedFirstFragment);
-         LinkMessage(MessageId.EndGameFragmentsFound);
-         LinkMessage(MessageId.GameLostFocus);
-         LinkMessage(MessageId.ControllerDisconnected);
+         LinkMessage((int)GameMessageType.WeaponChanged);
+         LinkMessage((int)GameMessageType.CheckpointActivate);
+         LinkMessage((int)GameMessageType.CheckpointDeactivate);
+         LinkMessage((int)GameMessageType.SpiritSpeaks);
+         LinkMessage((int)GameMessageType.SpiritDone);
+         LinkMessage((int)GameMessageType.EndgameHorsemanSpeaks);
+         LinkMessage((int)GameMessageType.EndgameHorsemanDone);
+         LinkMessage((int)GameMessageType.ControllingPlayerChanged);
+         LinkMessage((int)GameMessageType.LivesChanged);
+         LinkMessage((int)GameMessageType.WeaponUpdated);
+         LinkMessage((int)GameMessageType.WeaponAddedEquipped);
+         LinkMessage((int)GameMessageType.TutorialStart);
+         LinkMessage((int)GameMessageType.TutorialComplete);
+         LinkMessage((int)GameMessageType.StatusEffectAdded);
+         LinkMessage((int)GameMessageType.StatusEffectRemoved);
+         LinkMessage((int)GameMessageType.StatusEffectBlink);
+         LinkMessage((int)GameMessageType.WeaponOutroTransition);
       }
 
       /// <summary>
@@ -100,7 +88,7 @@ namespace Paris.Game.HUD
 
       public void ShowGameOver()
       {
-         _fsm.ChangeState((Byte)StateID.GameOver);
+         _fsm.ChangeState((Byte)States.GameOver);
       }
 
       /// <summary>
@@ -203,7 +191,7 @@ namespace Paris.Game.HUD
          // equipped.
          if (IsWeaponHUDHidden && _inventory != null && _inventory.CurrentEquippedWeapon != null)
          {
-            _fsmWeaponHUD.ChangeState((Byte)WeaponHUDStateID.NormalWeapon);
+            _fsmWeaponHUD.ChangeState((Byte)WeaponInfoState.AppearingIntro);
          }
       }
 
@@ -212,7 +200,7 @@ namespace Paris.Game.HUD
       /// </summary>
       public void CancelTutorial()
       {
-         _fsmTutorial.ChangeState((Byte)TutorialStateID.Off);
+         _fsmTutorial.ChangeState((Byte)TutorialStates.Hidden);
          CurrentTutorial = null;
          CurrentTutorialInstigator = null;
       }
@@ -275,7 +263,7 @@ namespace Paris.Game.HUD
             _tournamentGroup.Visible = true;
             this.UpdateTournamentValues();
          }
-         _fsmTournamentTally.SetState((Byte) TournamentTallyStateID.NoScore);
+         _fsmTournamentTally.SetState((Byte) TournamentTallyState.Hidden);
          this.ResetChallenge();
          _gameGoblinIcon.Visible = GameGoblin.Singleton.IsActive;
 
@@ -309,7 +297,7 @@ namespace Paris.Game.HUD
 
          // The main state machine always ends a reset in Idle, after every display it drives has
          // been reset.
-         _fsm.SetState((Byte)StateID.Idle);
+         _fsm.SetState((Byte)States.Idle);
       }
 
       public override void RegainFocus()
@@ -344,15 +332,15 @@ namespace Paris.Game.HUD
          // The squire never shows a weapon slot, whatever the inventory holds.
          if (_controllingSquire)
          {
-            _fsmWeaponHUD.ChangeState((Byte)WeaponHUDStateID.NoWeapon);
+            _fsmWeaponHUD.ChangeState((Byte)WeaponInfoState.Hidden);
          }
          else if (_inventory != null && _inventory.CurrentEquippedWeapon != null)
          {
-            _fsmWeaponHUD.ChangeState((Byte)WeaponHUDStateID.SpecialWeapon);
+            _fsmWeaponHUD.ChangeState((Byte)WeaponInfoState.Shown);
          }
          else
          {
-            _fsmWeaponHUD.ChangeState((Byte)WeaponHUDStateID.NoWeapon);
+            _fsmWeaponHUD.ChangeState((Byte)WeaponInfoState.Hidden);
          }
       }
 

@@ -5,27 +5,21 @@ using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
 using Paris.Engine.Controller;
-using Paris.Engine.Customization;
 using Paris.Engine.Cutscenes;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Graphics.Shaders;
-using Paris.Engine.Input;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.Messaging;
 using Paris.Engine.Scene;
 using Paris.Engine.Scene.HUD;
 using Paris.Engine.System;
-using Paris.Engine.System.Localization;
-using Paris.Engine.Utils;
 using Paris.Game.Actor;
 using Paris.Game.Data;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
-using Paris.Game.Messages;
 using Paris.Game.Menu.Control;
 using Paris.Game.System;
-using Paris.Game.Trick;
 
 namespace Paris.Game.HUD
 {
@@ -212,15 +206,15 @@ namespace Paris.Game.HUD
                                 // warning ends, or right away by the cheat path.
                                 if (IsBossIntroPlayerCutscene(boss.BossIntroType))
                                 {
-                                    SendMessageAll(MessageTypes.FreezePlayerInputRequested, null); 
-                                    SendMessageAll(MessageTypes.CutscenePlayerSetFlipRequested, new CutscenePlayerSetFlipRequestedMessageInfo { PlayerType = PlayerType.Squire, OnlyIfActive = true, Target = boss.GameObject });
-                                    SendMessageAll(MessageTypes.CutscenePlayerSetFlipRequested, new CutscenePlayerSetFlipRequestedMessageInfo { PlayerType = PlayerType.Paladin, OnlyIfActive = true, Target = boss.GameObject });
+                                    SendMessageAll(GameMessageType.BossIntroStart, null); 
+                                    SendMessageAll(GameMessageType.CutscenePlayerSetFlipRequested, new CutscenePlayerSetFlipRequestedMessageInfo { PlayerType = PlayerType.Squire, OnlyIfActive = true, Target = boss.GameObject });
+                                    SendMessageAll(GameMessageType.CutscenePlayerSetFlipRequested, new CutscenePlayerSetFlipRequestedMessageInfo { PlayerType = PlayerType.Paladin, OnlyIfActive = true, Target = boss.GameObject });
                                 }
 
                                 // The bypass cheat does not apply to intros that end manually, so
                                 // those still run their normal sequence and end the cutscene
                                 // themselves.
-                                if (!_bossManualEndIntro && CheatManager.Singleton.IsActive(CheatType.BypassBossIntro))
+                                if (!_bossManualEndIntro && CheatManager.Singleton.IsActive((int)GameCheats.SkipIntro))
                                 {
                                     _bossGroup.Visible = false;
                                     _bossName.Visible = true;
@@ -228,8 +222,8 @@ namespace Paris.Game.HUD
                                     // 200 gives a ratio of 0.75 instead of 0.
                                     _bossEnergy.SetRatio((float)boss.HP / (float)boss.MaxHP, BOSS_GAUGE_UPDATE_ANIMATION_DURATION, AnimatedGaugeBar.AnimationMethod.AnimationRunning);
                                     _bossIntroPlaying = false;
-                                    SendMessageAll(MessageTypes.UnfreezePlayerInputRequested, null);
-                                    SendMessageAll(MessageTypes.EndCutsceneRequested, null);
+                                    SendMessageAll(GameMessageType.BossIntroEnd, null);
+                                    SendMessageAll(GameMessageType.CutsceneStop, null);
                                     _bossHUDState = BossHUDStates.Visible;
                                 }
                                 else if (IsBossIntroWarningEnabled(boss.BossIntroType))
@@ -281,7 +275,7 @@ namespace Paris.Game.HUD
 
                                 if (_bossHUDTimer <= 0)
                                 {
-                                    SendMessageAll(MessageTypes.UnfreezePlayerInputRequested, null);
+                                    SendMessageAll(GameMessageType.BossIntroEnd, null);
 
                                     _bossGroup.Visible = true;
                                     _bossName.Visible = false;
@@ -311,7 +305,7 @@ namespace Paris.Game.HUD
                                     // so the gauge fill only ends it for automatic intros.
                                     if (!_bossManualEndIntro)
                                     {
-                                        SendMessageAll(MessageTypes.EndCutsceneRequested, null);
+                                        SendMessageAll(GameMessageType.CutsceneStop, null);
                                     }
 
                                     _bossHUDState = BossHUDStates.Visible;
@@ -343,7 +337,7 @@ namespace Paris.Game.HUD
                         // it is not left running. Manual-end intros are left alone.
                         if (_bossIntroPlaying && !_bossManualEndIntro)
                         {
-                            SendMessageAll(MessageTypes.EndCutsceneRequested, null);
+                            SendMessageAll(GameMessageType.CutsceneStop, null);
                         }
 
                         _bossIntroPlaying = false;
@@ -357,7 +351,7 @@ namespace Paris.Game.HUD
             _hud.Tick(deltaTime);
 
             // Pause-menu input is ignored while the achievements screen is shown.
-            if (Paused && _fsm.CurrentState != (byte)States.Achievements)
+            if (Paused && _fsm.CurrentState != (byte)States.TournamentTally)
             {
                 _pauseMenu.Tick(deltaTime);
 
@@ -500,10 +494,10 @@ namespace Paris.Game.HUD
 
                     // Weapon info is refreshed and scaling started only if scaling is not already
                     // running and a weapon is equipped.
-                    if (!_fsmWeaponHUD.IsInState((byte)WeaponHUDStates.Scaling) && _inventory.CurrentEquippedWeapon != null)
+                    if (!_fsmWeaponHUD.IsInState((byte)WeaponInfoState.AppearingIntro) && _inventory.CurrentEquippedWeapon != null)
                     {
                         SetWeaponInfo(_controllingSquire, _inventory);
-                        _fsmWeaponHUD.ChangeState((byte)WeaponHUDStates.Scaling);
+                        _fsmWeaponHUD.ChangeState((byte)WeaponInfoState.AppearingIntro);
                     }
                 }
             }

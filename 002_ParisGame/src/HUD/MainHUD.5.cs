@@ -3,40 +3,22 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Context;
-using Paris.Engine.Context.State;
-using Paris.Engine.Entity.Animation;
 using Paris.Engine.Graphics;
-using Paris.Engine.Graphics.Camera;
 using Paris.Engine.Graphics.Font;
 using Paris.Engine.Graphics.Shaders;
-using Paris.Engine.Graphics.Texture;
 using Paris.Engine.Menu.Control;
-using Paris.Engine.Menu.State;
-using Paris.Engine.Renderer;
 using Paris.Engine.Scene;
 using Paris.Engine.Scene.HUD;
 using Paris.Engine.System;
-using Paris.Engine.System.Collection;
 using Paris.Engine.System.Helper;
 using Paris.Engine.System.Localisation;
-using Paris.Engine.System.Math;
-using Paris.Game.Audio;
 using Paris.Game.Combat;
-using Paris.Game.Context;
 using Paris.Game.Data;
-using Paris.Game.Fatigue;
 using Paris.Engine.Messaging;
-using Paris.Game.Menu.State;
 using Paris.Game.Progression;
-using Paris.Game.Map.Trigger;
 using Paris.Game.Menu;
 using Paris.Game.Menu.Control;
-using Paris.Game.Progression.Checkpoint;
-using Paris.Engine.System.Effects;
 using Paris.Game.Actor;
-using Paris.Game.Effect;
-using Paris.Engine.Scene.HUD.State;
-using Paris.Game.Menu.Layout;
 
 namespace Paris.Game.HUD
 {
@@ -96,7 +78,7 @@ namespace Paris.Game.HUD
         {
             // The HUD is skipped only when the InvisibleMode cheat holds the value 2. Other values
             // still render.
-            if (CheatManager.Singleton.GetValue(CheatManager.CheatValue.InvisibleMode) == (byte) 2) //don't render if invisible
+            if (CheatManager.Singleton.GetValue((int)GameCheats.InvisibleMode) == (byte) 2) //don't render if invisible
             {
                 return;
             }
@@ -321,7 +303,7 @@ namespace Paris.Game.HUD
                         TutorialStartMessageInfo tutorialInfo = (TutorialStartMessageInfo)param;
                         CurrentTutorial = tutorialInfo.Tutorial;
                         CurrentTutorialInstigator = tutorialInfo.Instigator;
-                        _fsmTutorial.ChangeState((byte)PopupState.FsmHUDTutorial.EState.Show);
+                        _fsmTutorial.ChangeState((byte)TutorialStates.Intro);
                     }
                     break;
                 case GameMessageType.TutorialComplete:
@@ -334,7 +316,7 @@ namespace Paris.Game.HUD
                             CurrentTutorialInstigator.OnTutorialDone();
                             CurrentTutorialInstigator = null;
                             CurrentTutorial = null;
-                            _fsmTutorial.ChangeState((byte)PopupState.FsmHUDTutorial.EState.Hide);
+                            _fsmTutorial.ChangeState((byte)TutorialStates.Outro);
                         }
                     }
                     break;
@@ -351,11 +333,11 @@ namespace Paris.Game.HUD
                         GameMode currentGameMode = GameInfo.Singleton.CurrentGameMode;
                         if (currentGameMode == GameMode.Tournament)
                         {
-                            _fsm.ChangeState((byte)PanzerPaladinPauseMenuState.InGameMenuRoss.FsmHUDPauseMenu.EState.SpeedStatistics);
+                            _fsm.ChangeState((byte)States.TournamentTally);
                         }
                         else
                         {
-                            _fsm.ChangeState((byte)PanzerPaladinPauseMenuState.InGameMenuRoss.FsmHUDPauseMenu.EState.EnemyStatistics);
+                            _fsm.ChangeState((byte)States.WeaponOutro);
                         }
                     }
                     break;
@@ -462,7 +444,7 @@ namespace Paris.Game.HUD
 
             // The bar has to fit the title and the spell text side by side, plus 1 pixel of
             // spacing. Its height is the taller of the two.
-            Vector2 weaponIconAndSpellTextSize = new Vector2(weaponIconTextSize.X + weaponSpellTextSize.X, System.Math.Max(weaponIconTextSize.Y, weaponSpellTextSize.Y));
+            Vector2 weaponIconAndSpellTextSize = new Vector2(weaponIconTextSize.X + weaponSpellTextSize.X, global::System.Math.Max(weaponIconTextSize.Y, weaponSpellTextSize.Y));
 
             int extraSpace = 1;
 
@@ -470,7 +452,7 @@ namespace Paris.Game.HUD
 
             // The text's vertical offset is capped at 10 pixels below the top bar, plus a 2 pixel
             // margin.
-            _weaponSpell.Position = _weaponSpell.Position.WithY(System.Math.Min(weaponIconAndSpellTextSize.Y, 10) + _weaponSpellTopBar.Position.Y + 2);
+            _weaponSpell.Position = _weaponSpell.Position.WithY(global::System.Math.Min(weaponIconAndSpellTextSize.Y, 10) + _weaponSpellTopBar.Position.Y + 2);
             _weaponSpellTitle.Position = _weaponSpellTitle.Position.WithY(_weaponSpell.Position.Y);
 
             // The title is right-aligned so that it ends just before the spell text. The bar then
@@ -509,9 +491,9 @@ namespace Paris.Game.HUD
         {
             get
             {
-                // Invalid counts as hidden, so the first Display happens even before the state
+                // A machine with no state yet counts as hidden, so the first Display happens even before the state
                 // machine has ever been set.
-                return _fsmWeaponHUD.IsInState((byte)PopupState.FsmHUDWeaponIntent.EState.Hidden) || _fsmWeaponHUD.IsInState((byte)PopupState.FsmHUDWeaponIntent.EState.Invalid);
+                return _fsmWeaponHUD.IsInState((byte)WeaponInfoState.Hidden) || !_fsmWeaponHUD.HasState;
             }
         }
 
@@ -522,7 +504,7 @@ namespace Paris.Game.HUD
             {
                 if(!IsWeaponHUDHidden)
                 {
-                    _fsmWeaponHUD.ChangeState((byte)PopupState.FsmHUDWeaponIntent.EState.Hidden);
+                    _fsmWeaponHUD.ChangeState((byte)WeaponInfoState.Hidden);
                 }
             }
             else
@@ -533,14 +515,14 @@ namespace Paris.Game.HUD
                 {
                     if(!IsWeaponHUDHidden)
                     {
-                        _fsmWeaponHUD.ChangeState((byte)PopupState.FsmHUDWeaponIntent.EState.Hidden);
+                        _fsmWeaponHUD.ChangeState((byte)WeaponInfoState.Hidden);
                     }
                 }
                 else
                 {
                     if(IsWeaponHUDHidden)
                     {
-                        _fsmWeaponHUD.ChangeState((byte)PopupState.FsmHUDWeaponIntent.EState.Display);
+                        _fsmWeaponHUD.ChangeState((byte)WeaponInfoState.AppearingIntro);
                     }
 
                     LocID spellName = weapon.Info.GetSpellName();
@@ -562,7 +544,7 @@ namespace Paris.Game.HUD
                     _weaponType.PlayAnimation(weapon.Info.DamageType.ToString());
 
                     //don't update weapon wear if we had a state transition last frame
-                    if (!_fsmWeaponHUD.IsInState((byte)PopupState.FsmHUDWeaponIntent.EState.Hide))
+                    if (!_fsmWeaponHUD.IsInState((byte)WeaponInfoState.Disappearing))
                     {
                         if (weapon.MaxDurability > 0)
                         {
@@ -627,7 +609,7 @@ namespace Paris.Game.HUD
             _inventoryDangerLevel.TextColor = PanzerPaladinColors.LightBlue;
             // The burden label moves down by however much its height exceeds 11 pixels. For
             // example, a 19 pixel high label sits at Y = 142.
-            float currentSpiritBurdenHeight = System.Math.Max(_inventorySpiritBurdenLevel.GetSize().Y - 11, 0.0f);
+            float currentSpiritBurdenHeight = global::System.Math.Max(_inventorySpiritBurdenLevel.GetSize().Y - 11, 0.0f);
             _inventorySpiritBurdenLevel.Position2D = _inventorySpiritBurdenLevel.Position2D.WithY(134.0f + currentSpiritBurdenHeight);
             switch (_inventory.CurrentSpiritBurdenLevel)
             {
@@ -746,15 +728,15 @@ namespace Paris.Game.HUD
                 // active.
                 if (temp.Status.CurrentStatusEffects.Count == 0 || _controllingSquire)
                 {
-                    _fsmStatusEffectIcon.ChangeState((byte)FsmStatusEffectIcon.EState.Hide);
+                    _fsmStatusEffectIcon.ChangeState((byte)StatusEffectIconState.Hidden);
                 }
                 else if (_statusEffectCurrentIndex >= temp.Status.CurrentStatusEffects.Count)
                 {
-                    _fsmStatusEffectIcon.ChangeState((byte)FsmStatusEffectIcon.EState.Reset);
+                    _fsmStatusEffectIcon.ChangeState((byte)StatusEffectIconState.Shown);
                 }
-                else if(_fsmStatusEffectIcon.IsInState((byte)FsmStatusEffectIcon.EState.Hide))
+                else if(_fsmStatusEffectIcon.IsInState((byte)StatusEffectIconState.Hidden))
                 {
-                    _fsmStatusEffectIcon.ChangeState((byte)FsmStatusEffectIcon.EState.Display);
+                    _fsmStatusEffectIcon.ChangeState((byte)StatusEffectIconState.Shown);
                 }
                 else if (_statusEffectCurrent != null)
                 {
@@ -769,11 +751,11 @@ namespace Paris.Game.HUD
                     }
                     if (!foundEffect)
                     {
-                        _fsmStatusEffectIcon.ChangeState((byte)FsmStatusEffectIcon.EState.Reset);
+                        _fsmStatusEffectIcon.ChangeState((byte)StatusEffectIconState.Shown);
                     }
-                    else if (temp.Status.CurrentStatusEffects.Count > 1 && !_fsmStatusEffectIcon.IsInState((byte)FsmStatusEffectIcon.EState.Blink))
+                    else if (temp.Status.CurrentStatusEffects.Count > 1 && !_fsmStatusEffectIcon.IsInState((byte)StatusEffectIconState.Blinking))
                     {
-                        _fsmStatusEffectIcon.ChangeState((byte)FsmStatusEffectIcon.EState.Reset);
+                        _fsmStatusEffectIcon.ChangeState((byte)StatusEffectIconState.Shown);
                     }                    
                 }
             }
@@ -798,7 +780,7 @@ namespace Paris.Game.HUD
                     if (temp.Status.CurrentStatusEffects[i] == effectToBlink)
                     {
                         _statusEffectCurrentIndex = i;
-                        _fsmStatusEffectIcon.ChangeState((byte)FsmStatusEffectIcon.EState.Blink);
+                        _fsmStatusEffectIcon.ChangeState((byte)StatusEffectIconState.Blinking);
                         break;
                     }
                 }

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics.Font;
-using Paris.Engine.Input;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.Scene;
 using Paris.Engine.Save;
@@ -18,7 +17,6 @@ using Paris.Game.Data;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.Menu.Control;
-using Paris.Game.Menu.Control.BossHUD;
 using Paris.Game.Progression;
 using Paris.Game.Recorder;
 using Paris.System.FSM;
@@ -27,7 +25,6 @@ using Paris.Engine.Audio;
 using Paris.Game.Actor.Pickups;
 using Paris.Game.System;
 using Paris.Engine.GameObject;
-using Paris.Game.Progression.Achievements;
 using Paris.System;
 using Paris.System.Helper;
 using Paris.Engine.Data;
@@ -312,7 +309,7 @@ namespace Paris.Game.HUD
 						WeaponSelectionItem currentSelectedItem = (WeaponSelectionItem) _inventoryStorageSelection.SelectedItem;
 						WeaponSelectionItem otherSelectedItem = (WeaponSelectionItem) _inventoryEquippedSelection.SelectedItem;
 
-						PlayerInventory.MoveWeaponResult moveResult = PlayerInventory.MoveWeaponResult.Unchanged;
+						PlayerInventory.MoveWeaponResult moveResult = PlayerInventory.MoveWeaponResult.BothUnchanged;
 						if(currentSelectedItem.Weapon != null)
 						{
 							// The storage selection minus one turns the list position into the
@@ -393,7 +390,7 @@ namespace Paris.Game.HUD
 						SetupInventoryWeaponInfo();
 					}
 					break;
-				case (byte)States.Statistics:
+				case (byte)States.TournamentTally:
 					if(GameInfo.Singleton.CurrentGameMode == GameMode.Speedrun || GameInfo.Singleton.CurrentGameMode == GameMode.Challenge)
 					{
 						RecorderManager.Singleton.Reset();

@@ -5,30 +5,19 @@ using Paris;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
+using Paris.Engine.Controller;
 using Paris.Engine.Graphics;
-using Paris.Engine.Graphics.Animation;
-using Paris.Engine.GUI;
-using Paris.Engine.GUI.Text;
-using Paris.Engine.GUI.Text.BMFont;
-using Paris.Engine.Helper;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.Scene;
 using Paris.Engine.Scene.HUD;
 using Paris.Engine.System;
-using Paris.Engine.System.DLC;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.System.RichPrescence;
 using Paris.Game.Combat;
-using Paris.Game.CutScenes;
 using Paris.Game.Data;
-using Paris.Game.Graphics.UI;
-using Paris.Game.GUI.Tutorial;
-using Paris.Game.HUD.Weapon;
-using Paris.Game.IO;
 using Paris.Game.Levels;
 using Paris.Game.Progression;
 using Paris.Game.System;
-using Paris.Game.Triggers.Scene;
 using Paris.System.FSM;
 
 
@@ -241,7 +230,7 @@ namespace Paris.Game.HUD
                         // whichever state comes next.
                         if (GameInfo.Singleton.CurrentGameMode == GameMode.Tournament)
                         {
-                            _fsmTournamentTally.ChangeState(FSMTournamentTally.States.Hidden);
+                            _fsmTournamentTally.ChangeState(TournamentTallyState.Hidden);
                         }
                     }
                     break;
@@ -255,7 +244,7 @@ namespace Paris.Game.HUD
                     {
                         // Pause with this controller
                         PauseOwner = PlayerManager.Singleton.Players.FirstOrDefault().Controller;
-                        _fsmTournamentTally.ChangeState(FSMTournamentTally.States.WaitToStart);
+                        _fsmTournamentTally.ChangeState(TournamentTallyState.WaitToStart);
                     }
                     break;
 
@@ -263,8 +252,8 @@ namespace Paris.Game.HUD
                     {
                         // Leaving this state depends on the tally machine reaching Done; after a
                         // last-boss fight the outro is finished, otherwise the HUD goes back to
-                        // OnBegin.
-                        if (_fsmTournamentTally.IsInState(FSMTournamentTally.States.Done))
+                        // Idle.
+                        if (_fsmTournamentTally.IsInState(TournamentTallyState.Done))
                         {
                             if (TournamentManager.Singleton.WasFightingLastBoss)
                             {
@@ -272,7 +261,7 @@ namespace Paris.Game.HUD
                             }
                             else
                             {
-                                _fsm.ChangeState(FSM.States.OnBegin);
+                                _fsm.ChangeState(States.Idle);
                             }
                         }
                     }
@@ -315,7 +304,7 @@ namespace Paris.Game.HUD
                     {
                         if (_tutorialText.UpdateIntro(deltaTime))
                         {
-                            _fsmTutorial.ChangeState(FSMTutorial.States.Display);
+                            _fsmTutorial.ChangeState(TutorialStates.Display);
                         }
                     }
                     break;
@@ -345,7 +334,7 @@ namespace Paris.Game.HUD
                             // Out if not infinite
                             if (CurrentTutorial == null)
                             {
-                                _fsmTutorial.ChangeState(FSMTutorial.States.Outro);
+                                _fsmTutorial.ChangeState(TutorialStates.Outro);
                             }
                         }
                     }
@@ -367,7 +356,7 @@ namespace Paris.Game.HUD
                     {
                         if (_tutorialText.UpdateOutro(deltaTime))
                         {
-                            _fsmTutorial.ChangeState(FSMTutorial.States.Hidden);
+                            _fsmTutorial.ChangeState(TutorialStates.Hidden);
                         }
                     }
                     break;
@@ -417,7 +406,7 @@ namespace Paris.Game.HUD
                         // Wait until animation is done
                         if (_weaponBackground.Finished)
                         {
-                            _fsmWeaponHUD.ChangeState(FSMWeaponHUD.States.AppearingFillBar);
+                            _fsmWeaponHUD.ChangeState(WeaponInfoState.AppearingFillBar);
                         }
                     }
                     break;
@@ -456,7 +445,7 @@ namespace Paris.Game.HUD
                         // Wait until done
                         if (_weaponDurability.CurrentRatio == _weaponDurability.TargetRatio)
                         {
-                            _fsmWeaponHUD.ChangeState(FSMWeaponHUD.States.AppearingShowSlotDots);
+                            _fsmWeaponHUD.ChangeState(WeaponInfoState.AppearingShowSlotDots);
                         }
                     }
                     break;
@@ -504,7 +493,7 @@ namespace Paris.Game.HUD
                             {
                                 // Start animation
                                 _weaponInfoSlotRenderCount = _inventory.GetEquippedWeaponCount();
-                                _fsmWeaponHUD.ChangeState(FSMWeaponHUD.States.Shown);
+                                _fsmWeaponHUD.ChangeState(WeaponInfoState.Shown);
                             }
                         }
                     }
@@ -612,7 +601,7 @@ namespace Paris.Game.HUD
                     {
                         // Disappearing lasts one tick: the group is hidden on Enter and the next
                         // Execute goes to Hidden.
-                        _fsmWeaponHUD.ChangeState(FSMWeaponHUD.States.Hidden);
+                        _fsmWeaponHUD.ChangeState(WeaponInfoState.Hidden);
                     }
                     break;
             }
@@ -648,7 +637,7 @@ namespace Paris.Game.HUD
                         _stateTimer -= deltaTime;
                         if (_stateTimer <= 0.0f)
                         {
-                            _fsmTournamentTally.ChangeState(FSMTournamentTally.States.ShowPoints);
+                            _fsmTournamentTally.ChangeState(TournamentTallyState.ShowPoints);
                         }
                     }
                     break;
@@ -686,7 +675,7 @@ namespace Paris.Game.HUD
                         _stateTimer -= deltaTime;
                         if (_stateTimer <= 0.0f)
                         {
-                            _fsmTournamentTally.ChangeState(FSMTournamentTally.States.ShowBonus);
+                            _fsmTournamentTally.ChangeState(TournamentTallyState.ShowBonus);
                         }
                     }
                     break;
@@ -719,7 +708,7 @@ namespace Paris.Game.HUD
                         _stateTimer -= deltaTime;
                         if (_stateTimer <= 0.0f)
                         {
-                            _fsmTournamentTally.ChangeState(FSMTournamentTally.States.CalculateBonus);
+                            _fsmTournamentTally.ChangeState(TournamentTallyState.CalculateBonus);
                         }
                     }
                     break;
@@ -791,7 +780,7 @@ namespace Paris.Game.HUD
                         // Done?
                         if (done)
                         {
-                            _fsmTournamentTally.ChangeState(FSMTournamentTally.States.WaitToEnd);
+                            _fsmTournamentTally.ChangeState(TournamentTallyState.WaitToEnd);
                         }
                     }
                     break;
@@ -826,7 +815,7 @@ namespace Paris.Game.HUD
                         _stateTimer -= deltaTime;
                         if (_stateTimer <= 0.0f)
                         {
-                            _fsmTournamentTally.ChangeState(FSMTournamentTally.States.Done);
+                            _fsmTournamentTally.ChangeState(TournamentTallyState.Done);
                         }
                     }
                     break;
@@ -907,7 +896,7 @@ namespace Paris.Game.HUD
                             _statusIconCycleTimer -= deltaTime;
                             if (_statusIconCycleTimer <= 0f)
                             {
-                                _fsmStatusEffectIcon.ChangeState(FSMStatusEffectIcon.States.Flipping);
+                                _fsmStatusEffectIcon.ChangeState(StatusEffectIconState.Flipping);
                                 // Returning right after the state change keeps this tick from
                                 // doing anything more in Shown.
                                 return;
@@ -939,7 +928,7 @@ namespace Paris.Game.HUD
                     {
                         if (_statusEffectIcon.Finished)
                         {
-                            _fsmStatusEffectIcon.ChangeState(FSMStatusEffectIcon.States.Shown);
+                            _fsmStatusEffectIcon.ChangeState(StatusEffectIconState.Shown);
                         }
                     }
                     break;

@@ -21,10 +21,8 @@ using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.Scene.HUD;
-using Paris.Engine.Scene.Traits;
 using Paris.Engine.System;
 using Paris.Engine.System.Localisation;
-using Paris.Engine.System.Serialisation;
 
 using Paris.System.FSM;
 using NLog;

@@ -1,60 +1,27 @@
 using System;
 using System.Linq;
-using Paris.Game.World.Fix;
 using Paris.Engine;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Shaders;
-using Paris.Engine.Utilities;
 using Paris.Engine.Scene;
 using Paris.Engine.Scene.HUD;
 using Paris.Engine.Context;
 using Paris.Game.Menu;
 using Paris.Engine.Controller;
-using Paris.Game.Context.Options;
 using Paris.Engine.Menu.Control;
 using Microsoft.Xna.Framework;
 using Paris.Engine.System;
-using Paris.Engine.Utilities.FSM;
 using Paris.Engine.Data;
 using Paris.Game.Menu.Control;
-using Paris.Engine.Scene.HUD.Overlays;
-using Paris.Engine.Properties;
-using Paris.Engine.World.Entities;
 using Paris.Game.Data;
-using Paris.Game.Translation;
-using Paris.Engine.ThreeD.Data.Menu;
-using Paris.Game.Entities.Enemies;
-using Paris.Game.Entities.PowerUps;
 using Paris.Game.Levels;
-using Paris.Game.Data.Global;
-using Paris.Engine.EnemyScanFix;
 using Microsoft.Xna.Framework.Graphics;
-using Paris.Engine.Menu.Control.Animated;
-using Paris.Engine.Utilities.Device;
-using Paris.Engine.Service;
-using Paris.Engine.Graphics.Effects;
 using Paris.Game.Combat;
 using Paris.Game.Triggers;
 using Paris.Game.Recorder;
-using Paris.Game.Data.Achievements;
-using Paris.Game.World;
-using Paris.Engine.Time;
-using Paris.Engine.World;
-using Paris.Engine.Scripting;
-using Paris.Game.Menu.InGame;
-using Paris.Engine.Graphics.Sprites;
-using Paris.Game.Context;
 using Paris.Game.System;
-using Paris.Engine.Creation;
-using Paris.Engine.Menu.Control.Atoms;
-using Paris.Engine.Graphics.Materials;
-using Paris.Game.Utilities;
 using Microsoft.Xna.Framework.Content;
-using Paris.Engine.World.Common;
-using Paris.Engine.Utilities.Extensions.External;
-using Paris.Game.Menu.Atoms;
 using Paris.Game.Progression;
-using Paris.Game.SaveLoadSystem.Data;
 using Paris.Engine.Audio;
 
 namespace Paris.Game.HUD
@@ -132,17 +99,6 @@ namespace Paris.Game.HUD
 		private FloatTextControl _squireLives;
 		private FloatTextControl _paladinLives;
 
-		/// <summary>
-		/// Cycles Shown, GoingToHidden, Hidden, GoingToShown for the controlling player's HUD part.
-		/// </summary>
-		private enum ControllingPlayerState : byte
-		{
-			Shown,
-			GoingToHidden,
-			Hidden,
-			GoingToShown
-		};
-
 		private ControllingPlayerState _controllingPlayerState;
 		private float _toArmsDelayTimer;
 		private AnimatedObjectControl _toArms;
@@ -212,17 +168,6 @@ namespace Paris.Game.HUD
 		private SoundID _bossWarningSound;
 		private float? _bossWarningSoundTimer;
 
-		/// <summary>
-		/// Public because BossHUDState exposes it to other code.
-		/// </summary>
-		public enum BossHUDStates : byte
-		{
-			Hidden,
-			Hiding,
-			Showing,
-			Shown
-		};
-
 		private BossHUDStates _bossHUDState;
 		private AnimatedObjectControl _bossWarning;
 		private bool _bossManualEndIntro;
@@ -255,13 +200,6 @@ namespace Paris.Game.HUD
 		private AnimatedObjectControl _challengeIcon;
 		private MenuTextControl _challengeProgress;
 		private bool _challengeProgressNeedsRefresh;
-
-		private enum States : byte
-		{
-			LevelHidden,
-			LevelStarted,
-			LevelCompleted
-		}
 
 		private States _nextState;
 
@@ -363,7 +301,7 @@ namespace Paris.Game.HUD
 								// and the unlock-all cheat is off. The item is found by comparing
 								// its callback delegate, so it must be built from
 								// OnPauseBackWorldMapOrMenu.
-								if (stageByName != null && save != null && (save.GetStageInfo(stageByName.ID) == null && stageByName.ID == currentContext.Info.ID) && !CheatManager.Singleton.IsActive(CheatCode.UnlockAll))
+								if (stageByName != null && save != null && (save.GetStageInfo(stageByName.ID) == null && stageByName.ID == currentContext.Info.ID) && !CheatManager.Singleton.IsActive((int)GameCheats.UnlockLockedStages))
 									this._activePauseMenuSelection.Items.Find((Predicate<SelectionItem>)(x =>
 									{
 										return x.SelectCallback == new SelectionItem.SelectionCallback(this.OnPauseBackWorldMapOrMenu);

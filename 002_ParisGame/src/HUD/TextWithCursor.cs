@@ -8,7 +8,6 @@ using EnumButtons = Microsoft.Xna.Framework.Input.Buttons;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.System;
 using Paris.Engine.System.Localisation;
-using Paris.Engine.System.Serialisation;
 
 using System;
 using System.Linq;

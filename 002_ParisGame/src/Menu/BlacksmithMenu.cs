@@ -1,5 +1,6 @@
 namespace Paris.Game.Menu
 {
+    using Paris.Game.HUD;
     using global::System;
     using global::System.Collections.Generic;
     using global::Paris.Engine;

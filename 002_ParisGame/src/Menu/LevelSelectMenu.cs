@@ -3,36 +3,31 @@ using NLog;
 using Paris;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Collisions;
 using Paris.Engine.Context;
 using Paris.Engine.Controller;
 using Paris.Engine.Data;
-using Paris.Engine.Event;
 using Paris.Engine.Game.Data;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Graphics.Shaders;
-using Paris.Engine.Map;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
-using Paris.Engine.Network;
-using Paris.Engine.Replay;
 using Paris.Engine.Save;
 using Paris.Engine.System;
-using Paris.Engine.System.Collections;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.System.Popup;
 using Paris.Engine.System.RichPrescence;
 using Paris.Game.Levels;
 using Paris.Game.Menu.Control;
 using Paris.Game.System;
-using Paris.System.Extensions;
 using Paris.System.FSM;
 using Paris.System.Helper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Paris.Game.HUD;
+using Paris.Game.Data;
 
 namespace Paris.Game.Menu
 {
@@ -199,7 +194,7 @@ namespace Paris.Game.Menu
 		/// <summary>Cross wire</summary>
 		private AnimatedObjectControl _reticle;
 		/// <summary>Current menu difficulty selected</summary>
-		private Difficulty _currentDifficulty = Difficulty.NORMAL;
+		private Difficulty _currentDifficulty = Difficulty.Normal;
 		/// <summary>Title header</summary>
 		private MenuTitleHeader _headingText;
 		/// <summary>Heading text width</summary>
@@ -577,11 +572,11 @@ namespace Paris.Game.Menu
 				startMusic = false;
 				if (GameInfo.Singleton.IsStoryModeRemixed)
 				{
-					_levelIntroStage = StageManager.Singleton.GetInvertedTowerStage(CurrentSave.InvertedTowerProgressRemixed, ignoreRemixStage: true);
+					_levelIntroStage = StageManager.Singleton.GetInvertedTowerStage(CurrentSave.InvertedTowerProgressRemixed, isRemixed: true);
 				}
 				else 
 				{
-					_levelIntroStage = StageManager.Singleton.GetInvertedTowerStage(CurrentSave.InvertedTowerProgress, ignoreRemixStage: false);
+					_levelIntroStage = StageManager.Singleton.GetInvertedTowerStage(CurrentSave.InvertedTowerProgress, isRemixed: false);
 				}
 			}
 			else // Get standard level instead
@@ -612,8 +607,8 @@ namespace Paris.Game.Menu
 			if (IsInputActive)
 			{
 				_currentDifficulty ++;
-				// Cycling past HARD wraps back to the difficulty with value 0.
-				if (_currentDifficulty > Difficulty.HARD) _currentDifficulty = 0;
+				// Cycling past Hard wraps back to the difficulty with value 0.
+				if (_currentDifficulty > Difficulty.Hard) _currentDifficulty = 0;
 				AudioManager.Singleton.PlaySound(MenuSounds.EQUIP_SOUND);
 				UpdateCurrentDifficulty();
 			}
@@ -626,15 +621,15 @@ namespace Paris.Game.Menu
 		{
 			switch (_currentDifficulty)
 			{
-				case Difficulty.EASY:
+				case Difficulty.Easy:
 					_currentDifficultyText.Text = new LocID("mnuEasyIcon");
 					_currentDifficultyText.TextColor = new Color(174, 254, 150);
 					break;
-				case Difficulty.NORMAL:
+				case Difficulty.Normal:
 					_currentDifficultyText.Text = new LocID("mnuNormalIcon");
 					_currentDifficultyText.TextColor = PanzerPaladinColors.Yellow;
 					break;
-				case Difficulty.HARD:
+				case Difficulty.Hard:
 					_currentDifficultyText.Text = new LocID("mnuHardIcon");
 					_currentDifficultyText.TextColor = PanzerPaladinColors.Orange;
 					break;
@@ -969,7 +964,7 @@ namespace Paris.Game.Menu
 								// inverted tower before all world stages are cleared, when it is a
 								// normal control with no stage, or when its stage is locked and
 								// the cheat checked here is not active.
-								if (sgo.IsInvertedTower && !canSelectInvertedTower || ((stage == null && !sgo.IsInvertedTower) || (stage != null && stage.Locked && !CheatManager.Singleton.IsActive(23))))
+								if (sgo.IsInvertedTower && !canSelectInvertedTower || ((stage == null && !sgo.IsInvertedTower) || (stage != null && stage.Locked && !CheatManager.Singleton.IsActive((int)GameCheats.UnlockLockedStages))))
 								{
 									sgo.Visible = false;
 								}

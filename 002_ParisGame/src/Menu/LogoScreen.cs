@@ -163,11 +163,10 @@ namespace Paris.Game.Menu
                         _logoTimer -= (float)deltaTime;
                     }
                     // Leaves the logo when the countdown runs out or on a press, but the press is
-                    // ignored while a save is loading and when the reported input equals
-                    // Button_Menu_Select.
+                    // ignored while a save is loading.
                     if (_logoTimer <= 0.0f ||
                         (!Paris.Engine.Save.SaveSystemBase.Singleton.Loading &&
-                        InputManager.Singleton.SomeonePressedSomething(true, false) != ParisInputType.Button_Menu_Select))
+                        InputManager.Singleton.SomeonePressedSomething(true, false) != ParisInputType.None))
                     {
                         if (_sfx != null)
                         {
@@ -191,7 +190,7 @@ namespace Paris.Game.Menu
                         {
                             // With the bypass cheat active, the opening cutscene is skipped and
                             // the game goes straight to the main menu.
-                            if (CheatManager.Singleton.IsActive(CheatType.ByPassAllCutScenes))
+                            if (CheatManager.Singleton.IsActive((int)GameCheats.SkipIntro))
                             {
                                 cm.SwitchToContext(GameSettings.Singleton.GameContextMainMenu, 1.0f, _clearColor, false, true);
                             }

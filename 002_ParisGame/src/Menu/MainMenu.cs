@@ -28,6 +28,7 @@ using Paris.Game.Levels;
 using Paris.Game.Data;
 using Paris.Game.Menu.Control;
 using Paris.Game.System;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Menu
 {
@@ -584,7 +585,7 @@ namespace Paris.Game.Menu
 						case GameModeItems.Speedrun:
 							{
 								GameInfo.Singleton.CurrentGameMode = GameMode.Speedrun;
-								GameInfo.Singleton.DifficultySetting = Difficulty.Experienced;
+								GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
 								GameInfo.Singleton.CurrentSpeedrunStage = null;
 								
 								save.StartGameMode(GameInfo.Singleton.CurrentGameMode, GameInfo.Singleton.DifficultySetting);
@@ -595,7 +596,7 @@ namespace Paris.Game.Menu
 						case GameModeItems.Tournament:
 							{
 								GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
-								GameInfo.Singleton.DifficultySetting = Difficulty.Experienced;
+								GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
 								ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextTournamentMenu, 1.0f, Color.Black, true, true);
 							}
 							break;
@@ -603,7 +604,7 @@ namespace Paris.Game.Menu
 						case GameModeItems.Challenge:
 							{
 								GameInfo.Singleton.CurrentGameMode = GameMode.Challenge;
-								GameInfo.Singleton.DifficultySetting = Difficulty.Experienced;
+								GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
 
 								save.StartGameMode(GameInfo.Singleton.CurrentGameMode, GameInfo.Singleton.DifficultySetting);
 								ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextSpeedrunMenu, 1.0f, Color.Black, true, true);
@@ -1570,7 +1571,7 @@ namespace Paris.Game.Menu
 					this._gameModeSelection.Items[(int)GameModeItems.Story].Disabled = false;
 					// Speedrun needs at least one stage in the save unless the cheat is active.
 					// Tournament shows a locked label when unavailable.
-					this._gameModeSelection.Items[(int)GameModeItems.Speedrun].Disabled = save.StagesInfo.Count == 0 && !CheatManager.Singleton.IsActive( CheatId.SpeedrunModeUnlockedForever );
+					this._gameModeSelection.Items[(int)GameModeItems.Speedrun].Disabled = save.StagesInfo.Count == 0 && !CheatManager.Singleton.IsActive( (int)GameCheats.UnlockAllSpeedruns );
 					var hasTournament = save.IsTournamentModeEnabled();
 					(this._gameModeSelection.Items[(int)GameModeItems.Tournament] as TextSelectionItem).TextLocId = new LocID(hasTournament ? "mnu" + GameModeItems.Tournament.ToString() : "mnuLockedStage");
 					this._gameModeSelection.Items[(int)GameModeItems.Tournament].Disabled = !hasTournament;
@@ -1678,7 +1679,7 @@ namespace Paris.Game.Menu
 					this.ActiveButtons = MenuButtons.Ok | MenuButtons.Cancel;
 					
 					if( this._isMovingForwardInMenuTree )
-						_difficultySelection.Selection = (int)Difficulty.Experienced;
+						_difficultySelection.Selection = (int)Difficulty.Normal;
 					break;
 				}
 
@@ -1760,6 +1761,78 @@ namespace Paris.Game.Menu
 					}
 					if( _fsm.NextState != (byte)States.WaitForPopup )
 						this._optionsSelection.Visible = false;
+					_menu.Focus = null;
+					break;
+				}
+			}
+		}
+
+		public void StateButtonConfig( FSM.StateStep stateStep, float deltaTime )
+		{
+			switch( stateStep )
+			{
+				case FSM.StateStep.Start:
+				{
+					this._menuTitleHeader.Title = new LocID( "mnuCustomizeControls" );
+					this._buttonConfigGroup.Position = new Vector3( -EngineSettings.Singleton.GameResolution.X, 0.0f, 0.0f );
+					this.SetupButtonConfigSelection();
+					this._buttonConfigSelection.Visible = true;
+					this._localTimer = MENU_MOVE_DURATION;
+					this.ActiveButtons = MenuButtons.Ok | MenuButtons.Y | MenuButtons.Cancel;
+					break;
+				}
+
+				case FSM.StateStep.Update:
+				{
+					this.UpdateMenuSlideIn( this._buttonConfigGroup, deltaTime, this._buttonConfigSelection );
+					if( !this._buttonConfigCountdownActive )
+						break;
+
+					var item = (InputActionSelectionItem)this._buttonConfigSelection.SelectedItem;
+					this._buttonConfigCountdownTimer -= deltaTime;
+					item.CountdownTimer = this._buttonConfigCountdownTimer;
+					var type = Controller.GetControllerType();
+					if( this._buttonConfigHeldButton < 0 )
+					{
+						// The first input pressed during the countdown (the Ok press that started it is
+						// still held, so it is not new) becomes the binding once it is released.
+						foreach( int button in Enum.GetValues( typeof( ParisButton ) ) )
+						{
+							if( button != (int)ParisButton.KeyboardFirst && button != (int)ParisButton.KeyboardLast &&
+								InputManager.Singleton.IsDown( type, button, 0.5f, false ) && !InputManager.Singleton.IsDown( type, button, 0.5f, true ) )
+							{
+								this._buttonConfigHeldButton = button;
+								break;
+							}
+						}
+						for( int key = 1; key < (int)ParisButton.KeyboardLast && this._buttonConfigHeldButton < 0; key++ )
+						{
+							if( InputManager.Singleton.IsDown( type, key, 0.5f, false ) && !InputManager.Singleton.IsDown( type, key, 0.5f, true ) )
+								this._buttonConfigHeldButton = key;
+						}
+					}
+					else if( !InputManager.Singleton.IsDown( type, this._buttonConfigHeldButton, 0.5f, false ) )
+					{
+						var inputs = new List<InputData>();
+						this.AddInputBindingToList( inputs, this._buttonConfigHeldButton, InputData.ComboGroup.None );
+						item.Action.CustomInputs = inputs;
+						this._buttonConfigChanged = true;
+						AudioManager.Singleton.PlaySound( MenuSounds.CONFIRM_SOUND );
+						this.StopButtonConfigCountdown();
+						break;
+					}
+					// Nothing bound before the countdown ran out: the old binding stays.
+					if( this._buttonConfigCountdownTimer <= 0.0f )
+						this.StopButtonConfigCountdown();
+					break;
+				}
+
+				case FSM.StateStep.End:
+				{
+					if( this._buttonConfigCountdownActive )
+						this.StopButtonConfigCountdown();
+					if( _fsm.NextState != (byte)States.WaitForPopup )
+						this._buttonConfigSelection.Visible = false;
 					_menu.Focus = null;
 					break;
 				}

@@ -13,6 +13,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine.Data;
 using Paris.Engine.System.Input;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Menu
 {

@@ -1,8 +1,6 @@
 using Paris.Engine.Controller;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
-using Paris.Engine.Screens;
-using Paris.Game.GameScreen;
 using Paris.System.Input;
 using Microsoft.Xna.Framework;
 

@@ -4,6 +4,7 @@ using Paris.Engine.Context;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
 using Paris.Game.Data;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Menu
 {

@@ -14,37 +14,24 @@ using Paris.Engine.Controller;
 using Paris.Engine.Data;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Graphics.Camera;
 using Paris.Engine.Graphics.Font;
-using Paris.Engine.Graphics.Shader;
-using Paris.Engine.Graphics.Sprite;
-using Paris.Engine.Graphics.Text;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.Save;
 using Paris.Engine.System;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.System.Helper;
-using Paris.Engine.Unit;
 
 using Paris.Game.Actor;
-using Paris.Game.AI;
-using Paris.Game.AI.Control;
 using Paris.Game.Combat;
 using Paris.Game.Data;
-using Paris.Game.Drop;
-using Paris.Game.Entity;
-using Paris.Game.Entity.Data;
-using Paris.Game.Environment;
 using Paris.Game.Menu.Control;
-using Paris.Game.PowerUp;
 using Paris.Game.Progression;
-using Paris.Game.Unit;
 
-using Paris.Input;
 
 using Paris.System;
 using Paris.System.FSM;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Menu
 {

@@ -4,14 +4,10 @@ using Paris.Engine.Graphics;
 using Paris.Engine.System;
 using Paris.Engine.System.Networking;
 using Paris.Game;
-using static Paris.Engine.Algorithms;
 using static Paris.Game.SettingsSaveGame;
-using Paris.Engine.Input;
 using Paris.Engine.Context;
 using Paris.Engine.Audio;
-using Paris.Engine.Entities;
 using Paris.Game.System;
-using Paris.Engine.Backpack;
 using Paris.Engine.Save;
 
 namespace Paris

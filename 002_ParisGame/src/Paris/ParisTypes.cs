@@ -27,6 +27,12 @@ namespace Paris
         HideActivationIndicator = 25,
         SpawnUltimateSword = 26,
         FlyMode = 27,
+        EnemiesFreeze = 28,
+        SetBreakWeaponsOn = 29,
+        Invincible = 30,
+        SuperJumpTest = 31,
+        InvisibleMode = 32,
+        NullifyDamage = 33,
     }
 
     /// <summary>
@@ -77,7 +83,10 @@ namespace Paris
         RecordedPaladinPetrified = 52,
         RecordedPaladinEjectSpell = 53,
         RecordedFurfurSecondForm = 54,
-        Count = 55,
+        CheatChanged = 55,
+        PlayerDied = 56,
+        PauseFromGameLostFocus = 57,
+        Count = 58,
     }
 
     /// <summary>

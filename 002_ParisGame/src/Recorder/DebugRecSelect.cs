@@ -8,7 +8,6 @@ using Paris.Engine;
 using Paris.Engine.Controller;
 using Paris.Engine.Data;
 using Paris.Engine.Graphics;
-using Paris.Engine.Input;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.System;
 

@@ -14,7 +14,6 @@ using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.System;
 using NLog;
-using Paris.System.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

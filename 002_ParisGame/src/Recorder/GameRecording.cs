@@ -6,17 +6,14 @@ using Paris.Engine.System;
 using Paris.Engine.System.Helper;
 using Paris.Game.Actor;
 using Paris.Game.Combat;
-using Paris.Game.Context;
 using Paris.Game.Controller;
 using Paris.Game.Levels;
 using Paris.System.Input;
-using Paris.System.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
-using Paris.System.Utilities;
 using System.IO;
 using NLog;
 using Paris.Engine.Context;
@@ -1170,7 +1167,7 @@ namespace Paris.Game.Recorder
         var writeStream = new MemoryStream(buffer);
         using (var fileStream = new FileStream(
           Path.Combine(recordings, dirName, "recording.dat"),
-          System.IO.FileMode.Create))
+          global::System.IO.FileMode.Create))
         {
           writeStream.WriteTo(fileStream);
         }

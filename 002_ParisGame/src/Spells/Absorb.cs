@@ -3,15 +3,12 @@ using System.ComponentModel;
 using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Controllers;
 using Paris.Engine.Graphics;
-using Paris.Engine.Math;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Game.Actor;
 using Paris.Game.Effects;
 using Paris.Game.System;
-using Paris.Game.System.Particles;
 
 namespace Paris.Game.Spells
 {
@@ -147,7 +144,7 @@ namespace Paris.Game.Spells
 
                 AudioManager.Singleton.PlaySound(HealSound);
 
-                SendMessageAll(ParisMessage.PlayerHealed, new PlayerHealedMessageInfo(PlayerType.Paladin, HealType.Absorb));
+                SendMessageAll(GameMessageType.PlayerHealed, new PlayerHealedMessageInfo(PlayerType.Paladin, HealType.Absorb));
 
                 if (!string.IsNullOrEmpty(HealFXPath))
                     GameObjectPoolManager.Singleton.SpawnObject(HealFXPath, absorptionRect.Center.ToVector3());

@@ -11,6 +11,7 @@ using Paris.Game.Actor;
 using Paris.Game.Progression;
 
 using ComponentStuff = System.ComponentModel;
+using static Paris.Engine.GameObjectAttributes;
 
 namespace Paris.Game.Spells
 {

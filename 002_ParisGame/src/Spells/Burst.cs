@@ -2,19 +2,15 @@ using System.ComponentModel;
 using Microsoft.Xna.Framework;
 using Paris.Damage;
 using Paris.Engine;
-using Paris.Game.Controllers;
 using Paris.Game.Effects;
 using Paris.Game.System;
 using Paris.Game.Actor;
 using Paris.Engine.Audio;
-using Paris.Engine.Calculator;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
-using Paris.Game.Scene;
-using Paris.Game.GUI;
 using Paris.Game.Progression;
 
 namespace Paris.Game.Spells

@@ -3,24 +3,17 @@ using Microsoft.Xna.Framework.Graphics;
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Calculator;
 using Paris.Engine.Context;
-using Paris.Engine.Logic;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Graphics.Animations.Tools;
 using Paris.Engine.Physic;
 using Paris.Game.Actor;
 using Paris.Game.System;
-using Paris.Engine.Controllers;
 using Paris.Engine.Effects;
 using Paris.Engine.Scene;
 using Paris.Game.Effects;
-using Paris.Game.GUI;
 using Paris.Game.Progression;
 
 using Paris.Engine.Messaging;
-using Paris.Game.Controllers;
-using Paris.Game.System.Messaging;
 
 namespace Paris.Game.Spells
 {

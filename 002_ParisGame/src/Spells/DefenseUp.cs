@@ -2,19 +2,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Microsoft.Xna.Framework;
 using Paris.Engine;
-using Paris.Engine.Calculator;
-using Paris.Engine.Controllers;
 using Paris.Engine.Effects;
-using Paris.Engine.Logic;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Math;
 using Paris.Engine.Scene;
 using Paris.Game.Actor;
-using Paris.Game.Controllers;
-using Paris.Game.Damage;
 using Paris.Game.Effects;
 using Paris.Game.Progression;
-using Paris.Game.Scene;
 
 namespace Paris.Game.Spells
 {

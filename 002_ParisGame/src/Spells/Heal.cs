@@ -6,6 +6,7 @@ using Paris.Engine;
 using Paris.Game;
 using Paris.Engine.Graphics;
 using Paris.Game.System;
+using static Paris.Engine.GameObjectAttributes;
 
 namespace Paris.Game.Spells
 {

@@ -12,6 +12,7 @@ using ComponentStuff = System.ComponentModel;
 
 using Paris.Engine.Messaging;
 using Paris.Game.Progression;
+using static Paris.Engine.GameObjectAttributes;
 
 namespace Paris.Game.Spells
 {
@@ -99,7 +100,7 @@ namespace Paris.Game.Spells
                     else if (tempTimer > BlinkDuration && ShouldBlink && _statusEffect != null)
                     {
                         //Send a message out that this status effect has been refreshed
-                        MessageSystem.Singleton.SendMessage(null, MessageType.StatusRefersh, new StatusEffectMessageInfo(_statusEffect.Value), true, true);
+                        MessageSystem.Singleton.SendMessage(null, GameMessageType.StatusEffectBlink, new StatusEffectMessageInfo(_statusEffect.Value), true, true);
                     }
                 }
             }

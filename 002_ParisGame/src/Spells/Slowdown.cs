@@ -1,3 +1,4 @@
+using Paris.Game.Actor;
 using Paris.Game.Progression;
 
 namespace Paris.Game.Spells

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 
 using Paris.Engine;
 using Paris.Engine.Messaging;
-using Paris.Engine.Script;
 using Paris.Engine.Scene;
 using Paris.Engine.Audio;
 using Paris.Engine.System.Localisation;
@@ -15,6 +14,7 @@ using System.ComponentModel;
 using Paris.Game.Progression;
 using Paris.Game.Data;
 using Paris.Game.Recorder;
+using static Paris.Engine.GameObjectAttributes;
 
 namespace Paris.Game.Spells
 {

@@ -9,10 +9,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine;
 using Paris.Engine.Graphics;
 using Paris.Engine.System;
-using Paris.Engine.Particle.Effectors;
-using Paris.Engine.Particle.Influencers;
 using Paris.Engine.Scene;
-using Paris.Engine.Particle;
 using Paris.Engine.Graphics.Playfield;
 using Paris.Engine.Messaging;
 using Paris.Engine.Effects;
@@ -21,16 +18,11 @@ using Paris.Engine.Audio;
 using Paris.Damage;
 using Paris.Game.Actor;
 using Paris.Game.System;
-using Paris.Game.Particle;
 
-using AIModule.State;
-using AIModule.Sensory;
-using AIModule.Decision;
 
-using InputManagement;
-using Paris.Game.Effects.Damageable;
 using Paris.Game.Data;
 using ComponentStuff = System.ComponentModel;
+using static Paris.Engine.GameObjectAttributes;
 
 namespace Paris.Game.Spells
 {

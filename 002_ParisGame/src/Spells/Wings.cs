@@ -2,15 +2,11 @@ using Microsoft.Xna.Framework;
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Scene;
-using Paris.Engine.Calculator;
 using Paris.Engine.Effects;
-using Paris.Engine.Logic;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Physic;
 using Paris.Game.Actor;
 using Paris.Game.System;
-using Paris.Engine.Controllers;
-using Paris.Game.Controllers;
 using Paris.Game.Effects;
 using Paris.Game.Progression;
 

@@ -1,24 +1,21 @@
 using Microsoft.Xna.Framework;
 using NLog;
-using Paris.Engine.Content;
 using Paris.Engine.Context;
 using Paris.Engine.Cutscenes;
 using Paris.Engine.Game.Data;
 using Paris.Engine.Graphics;
-using Paris.Engine.Input;
-using Paris.Engine.Invoke;
 using Paris.Engine.Menu;
-using Paris.Engine.Menu.Data;
+using Paris.Game.Data;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.Progression;
 using Paris.System;
 using Paris.System.Helper;
-using Paris.System.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Paris.Game.HUD;
 
 namespace Paris.Game.System
 {
@@ -568,7 +565,7 @@ namespace Paris.Game.System
         public bool HasClearedAllWorldStages(SaveGame save)
         {
             // The BeatStory cheat treats every world stage as cleared.
-            return (GetClearedWorldStagesCount(save) >= GetWorldStagesCount() || CheatManager.Singleton.IsActive((int)CheatID.BeatStory));
+            return (GetClearedWorldStagesCount(save) >= GetWorldStagesCount() || CheatManager.Singleton.IsActive((int)GameCheats.ClearedWorldStages));
         }
         public bool FinishSpeedrun(StageInfo stage, float time, SaveGame save)
         {

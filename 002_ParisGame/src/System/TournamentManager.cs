@@ -3,21 +3,15 @@ using System;
 using System.Globalization;
 using System.Linq;
 using Paris.Engine.Context;
-using Paris.Engine.IO;
 using Paris.Engine.Save;
 using Paris.Engine.Scene;
 using Paris.Game.Actor;
-using Paris.Game.Actor.Enemies;
 using Paris.Game.Data;
-using Paris.Game.GUI;
-using Paris.Game.GUI.HUD;
-using Paris.Game.GUI.Menus;
-using Paris.Game.GUI.Menus.Leaderboards;
 using Paris.Game.Recorder;
-using Paris.Game.Save;
 using Math = System.Math;
 using Paris.Engine.Messaging;
 using Paris.Game.Levels;
+using Paris.Game.HUD;
 
 namespace Paris.Game.System
 {
@@ -98,9 +92,9 @@ namespace Paris.Game.System
 
         public TournamentManager()
         {
-            LinkMessage((int)BasicMessage.OnPlayerHurt);
-            LinkMessage((int)BasicMessage.Die);
-            LinkMessage((int)BasicMessage.OnPlayerRespawned);
+            LinkMessage((int)GameMessageType.DidDamage);
+            LinkMessage((int)GameMessageType.BossDeath);
+            LinkMessage((int)GameMessageType.StartingMission);
         }
 
         public void FinishedPlayback()
@@ -262,13 +256,13 @@ namespace Paris.Game.System
 
             switch (messageType)
             {
-                case (int)BasicMessage.OnPlayerHurt:
+                case (int)GameMessageType.DidDamage:
                     // The fight timer starts on the first hurt message, not when the fight loads.
                     IsTimerStarted = true;
                     break;
 
-                case (int)BasicMessage.Die:
-                case (int)BasicMessage.OnPlayerRespawned:
+                case (int)GameMessageType.BossDeath:
+                case (int)GameMessageType.StartingMission:
                     IsTimerStarted = false;
                     break;
             }

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Paris.Engine;
-using Paris.Engine.Content;
 using Paris.Engine.Data;
 using Paris.Engine.Game.Data;
 using Paris.Game.Data;
-using Paris.Game.Player;
 using Paris.Game.Progression;
 using Paris.System;
 

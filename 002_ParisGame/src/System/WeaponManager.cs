@@ -6,18 +6,17 @@ using Paris.Engine;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
-using Paris.Engine.Graphics.Lights;
 using Paris.Engine.System;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.System.UGC;
 using Paris.Game.System.Weapons;
 using Paris.System;
-using Paris.System.Utilities;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using NLog;
+using Paris.Game.HUD;
 
 namespace Paris.Game.System
 {

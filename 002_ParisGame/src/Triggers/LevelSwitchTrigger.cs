@@ -7,7 +7,6 @@ using Paris.Engine.Gameplay;
 using Paris.Engine.Graphics;
 using Paris.Engine.Physic;
 using Paris.Game.Data;
-using Paris.Game.Save;
 using Paris.Game.System;
 
 namespace Paris.Game.Triggers

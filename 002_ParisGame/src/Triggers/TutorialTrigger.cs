@@ -1,4 +1,5 @@
 using Paris.Engine;
+using Paris.Engine.Graphics;
 using Paris.Engine.Gameplay;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
@@ -47,7 +48,7 @@ namespace Paris.Game.Triggers
             if (playerActor != null && !playerActor.IsDead && Active)
             {
                 AudioManager.Singleton.PlaySound(TutorialStartSound);
-                SendMessage(Scene2d.Active.HUD, (int)BasicMessage.ShowTutorial, new TutorialStartMessageInfo(Tutorial, this));
+                SendMessage(Scene2d.Active.HUD, (int)GameMessageType.TutorialStart, new TutorialStartMessageInfo(Tutorial, this));
                 Active = false;
             }
             // Returning false in every case leaves the trigger with no physical effect on the

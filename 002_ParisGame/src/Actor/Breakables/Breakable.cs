@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Context;
-using Paris.Engine.Diagnostics;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Physic;
@@ -11,7 +10,6 @@ using Paris.Game.Actor.Pickups;
 using Paris.Game.Combat;
 using Paris.Game.Data;
 using Paris.System.FSM;
-using Paris.System.Interface;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -171,7 +169,7 @@ namespace Paris.Game.Actor.Breakables
             }
 
             if (ContextManager.Singleton.EditorMode == false)
-                _fsm.SetState(_idleState);
+                _fsm.SetState((byte)CharacterStates.Idle);
         }
 
         private void PlaceTiles()
@@ -387,14 +385,14 @@ namespace Paris.Game.Actor.Breakables
                     // becomes passable.
                     if (ReplaceCollisionWithTiles)
                         PlaceTiles();
-                    SendMessage(Scene.HUD, (MessageID)GameMessageID.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.BreakableWall));
+                    SendMessage(Scene.HUD, GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.BreakableWall));
                     break;
                 case FSM.StateStep.Execute:
                     _preDeathTimer -= deltaTime;
                     if (_preDeathTimer <= 0 && !_startedDeath)
                     {
                         StartDeath();
-                        _fsm.ChangeState(_deadState);
+                        _fsm.ChangeState((byte)CharacterStates.Dead);
                     }
                     break;
             }

@@ -1,11 +1,8 @@
 using Paris;
-using Paris.Components;
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Collision;
 using Paris.Engine.Context;
-using Paris.Engine.Objects;
 using Paris.Engine.Physic;
 using Paris.Game.Data;
 using Paris.Game.Levels;

@@ -1,24 +1,14 @@
 using Paris;
-using Paris.Actor.Behavior;
-using Paris.Components;
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Collision;
 using Paris.Engine.Context;
-using Paris.Engine.Objects;
 using Paris.Engine.Physic;
 using Paris.Engine.Save;
-using Paris.Game.Behaviors;
-using Paris.Game.Behaviors.Breakable;
 using Paris.Game.Data;
 using Paris.Game.Levels;
-using Paris.Game.Placeholders;
 using Paris.Game.Recorder;
-using Paris.Game.States.EnemyFSM;
-using Paris.IO;
 using Paris.System.FSM;
-using Paris.System.FSM.Extensions;
 using System;
 
 namespace Paris.Game.Actor.Breakables

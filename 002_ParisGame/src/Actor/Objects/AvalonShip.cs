@@ -1,17 +1,15 @@
 using Microsoft.Xna.Framework;
-using Paris.Engine.AssetManagement;
 using Paris.Engine.Audio;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Scene;
 using Paris.Game.Combat;
 using Paris.Engine.Messaging;
-using Paris.Engine.Collision;
 using Paris.Game.Data;
 using MessageInfoType = Paris.Engine.Messaging.MessageExtraInfo;
 using Paris.Engine;
 
-namespace Paris.Game.Actor.Objects
+namespace Paris.Game.Actor
 {
 	/// <summary>
 	/// AvalonShip rises when message 44 arrives, then starts its turbines and boosters and spawns

@@ -8,7 +8,6 @@ using Paris.Engine.Scene;
 using Paris.Game.Actor;
 using Paris.Game.Combat;
 using Paris.Game.Levels;
-using Paris.Game.World;
 
 namespace Paris.Game.Actor.Objects
 {

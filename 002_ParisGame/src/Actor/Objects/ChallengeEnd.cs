@@ -1,35 +1,25 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine;
-using Paris.Engine.Actor;
 using Paris.Engine.Audio;
-using Paris.Engine.Collision;
 using Paris.Engine.Context;
 using Paris.Engine.Controller;
 using Paris.Engine.GameObject;
 using Paris.Engine.Graphics;
 using Paris.Engine.Messaging;
 using Paris.Engine.Physic;
-using Paris.Engine.Resource;
 using Paris.Engine.Scene;
 using Paris.Engine.System;
 using Paris.Engine.System.Localisation;
 using Paris.Game.Actor.Obstacle;
-using Paris.Game.Collision;
 using Paris.Game.Controller;
 using Paris.Game.Data;
 using Paris.Game.Effects;
 using Paris.Game.HUD;
-using Paris.Game.HUD.ScoreBoard;
 using Paris.Game.Levels;
-using Paris.Game.Menus.MenuWarning;
-using Paris.Game.Persistency;
-using Paris.Game.PlayerSystem;
-using Paris.Game.Resource;
 using Paris.System;
 using Paris.System.FSM;
 using Paris.System.Input;
-using Paris.System.Scripting;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -302,7 +292,7 @@ public class ChallengeEnd : Actor2d, IPlayerActivationTarget
         base.Render();
         _idleParticleFX.Render();
         _activatedParticleFX.Render();
-        _paletteFlashFX.Render(base.Animator);
+        _paletteFlashFX.Render(base.Animator, 1, GetRenderPriority());
     }
 
 

@@ -7,7 +7,6 @@ using Paris.Engine.Scene;
 using Paris.Engine.System.Localisation;
 using Paris.Game.Actor.Objects;
 using Paris.Game.Effects;
-using Paris.Game.World;
 using Paris.System.FSM;
 using System;
 using System.ComponentModel;
@@ -95,7 +94,7 @@ namespace Paris.Game.Actor.Objects
         {
             if (_fsm.IsInState((byte)States.Idle))
             {
-                SendMessage(Scene2d.Active.HUD, HUD.Message.CompleteTutorial, new TutorialCompleteMessageInfo(Data.TutorialType.ChargeStation));
+                SendMessage(Scene2d.Active.HUD, GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(Data.TutorialType.ChargeStation));
 
                 // The first squire found is the one healed.
                 var player = Scene2d.Active.GetGameObjectsOfType<Squire>().FirstOrDefault();
@@ -105,7 +104,7 @@ namespace Paris.Game.Actor.Objects
                 {
                     //heal either for the max rate, or the amount healed for
                     _healLeft -= (status.HealPaladin(_healLeft));
-                    SendMessageAll(Paladin.Message.Healed, new PlayerHealedMessageInfo(PlayerType.Paladin, HealType.ChargingStation));
+                    SendMessageAll(GameMessageType.PlayerHealed, new PlayerHealedMessageInfo(PlayerType.Paladin, HealType.ChargingStation));
 
                     _fsm.ChangeState((byte)States.Draining);
 
@@ -204,7 +203,8 @@ namespace Paris.Game.Actor.Objects
             _healLeft = HealAmount;
             _paletteFlashFX.Reset();
 
-            if (Animator.TryGetAnchorPointByName("Whip", out Vector2 pos))
+            Vector2 pos = Vector2.Zero;
+            if (Animator.TryGetAnchorPointByName("Whip", ref pos))
             {
                 // Uses the "Whip" anchor when the animation has one, otherwise the station
                 // position.

@@ -7,7 +7,6 @@ using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
 using Paris.Engine.Data;
-using Paris.Engine.Debug;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Messaging;
@@ -15,9 +14,7 @@ using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Game.Actor.Obstacle;
 using Paris.Game.Combat;
-using Paris.Game.Controls;
 using Paris.Game.Data;
-using Paris.Game.Effect;
 using Paris.Game.Levels;
 using Paris.Game.System;
 using Paris.System.FSM;
@@ -214,7 +211,7 @@ namespace Paris.Game.Actor.Objects
                     // this long and then hidden by Tick. While the timer runs, the draw priority
                     // is forced to 0.
                     _weaponFlashThenHideTimer = WEAPON_FLASH_THEN_HIDE_DURATION;
-                    SendMessageAll((int)ElementMessage.CheckpointDeactivated);
+                    SendMessageAll((int)GameMessageType.CheckpointDeactivate);
                     _fsm.ChangeState((byte)States.Idle);
                 }
             }
@@ -336,8 +333,8 @@ namespace Paris.Game.Actor.Objects
         protected override void AddMessageLinks()
         {
             base.AddMessageLinks();
-            LinkMessage((int)ElementMessage.CheckpointActivated);
-            LinkMessage((int)ElementMessage.CheckpointDeactivated);
+            LinkMessage((int)GameMessageType.CheckpointActivate);
+            LinkMessage((int)GameMessageType.CheckpointDeactivate);
         }
 
         protected override void AddStates()
@@ -439,7 +436,7 @@ namespace Paris.Game.Actor.Objects
 
             if(_weaponRenderer.Visible)
             {
-                WeaponRenderMode weaponRenderMode = _weaponFlashThenHideTimer > 0 ? WeaponRenderMode.FullGlow : WeaponRenderMode.Normal;
+                WeaponRenderMode weaponRenderMode = _weaponFlashThenHideTimer > 0 ? WeaponRenderMode.Flash : WeaponRenderMode.Normal;
 
                 float weaponRotation;
                 Microsoft.Xna.Framework.Graphics.Texture2D weaponTexture;
@@ -580,7 +577,7 @@ namespace Paris.Game.Actor.Objects
             {
                 case FSM.StateStep.Enter:
                     _paladin.ActivateCheckpoint(this);
-                    SendMessage(Scene2d.Active.HUD, (int)HUDElement.CompleteTutorial, new TutorialCompleteMessageInfo(TutorialType.Checkpoint)); //Confirm the checkpoint has been completed for tutorial purposes
+                    SendMessage(Scene2d.Active.HUD, (int)GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.Checkpoint)); //Confirm the checkpoint has been completed for tutorial purposes
                     break;
                 case FSM.StateStep.Tick:
                     // Stays in Activated until a weapon has been assigned through the Weapon

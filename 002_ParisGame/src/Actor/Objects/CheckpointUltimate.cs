@@ -13,6 +13,7 @@ using Paris.Game.System;
 using Paris.System.FSM;
 using System.ComponentModel;
 using System.Linq;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Actor.Objects
 {
@@ -132,7 +133,8 @@ namespace Paris.Game.Actor.Objects
         protected override void AddMessageLinks()
         {
             base.AddMessageLinks();
-            LinkMessage((int)PGMessageType.CHEAT_CODE);
+            LinkMessage((int)GameMessageType.CheatChanged);
+            LinkMessage((int)GameMessageType.WeaponAddedEquipped);
         }
 
         public override void Reset()
@@ -187,20 +189,20 @@ namespace Paris.Game.Actor.Objects
         {
             base.ProcessMessage(sender, messageType, param);
 
-            switch ((PGMessageType)messageType)
+            switch ((GameMessageType)messageType)
             {
-                case PGMessageType.CHEAT_CODE:
+                case GameMessageType.CheatChanged:
                     Paris.Engine.Menu.Control.CheatMessageExtraInfo cheatParam = param as Paris.Engine.Menu.Control.CheatMessageExtraInfo;
                     if (cheatParam != null)
                     {
-                        if (cheatParam.ID == Menu.Control.CheatCodeManager.CheatID.SpiritsReleased)
+                        if (cheatParam.ID == (int)GameCheats.SpawnUltimateSword)
                         {
                             // The cheat starts the sequence without any save or mode check.
                             _fsm.ChangeState((byte)UltimateStates.SpiritsAppear);
                         }
                     }
                     break;
-                case PGMessageType.PLAYER_ADDED_WEAPON:
+                case GameMessageType.WeaponAddedEquipped:
                     // Adding a weapon from this checkpoint while it holds the ultimate one records
                     // the pickup in the save, so it will not spawn again.
                     if (_containsUltimateWeapon)
@@ -308,7 +310,7 @@ namespace Paris.Game.Actor.Objects
                         // again right away.
                         _activationCooldown = ACTIVATION_COOLDOWN_GOT_ULTIMATE_WEAPON;
                         _wasDisabledByPlayer = false;
-                        _fsm.ChangeState((byte)ChangeStateType.Idle);
+                        _fsm.ChangeState((byte)States.Idle);
                     }
                     break;
                 case FSM.StateStep.Leave:

@@ -394,7 +394,7 @@ namespace Paris.Game.Actor.Objects
                     _localTimer = 0;
                     _activatedParticleFX.StartEmitters();
 
-                    SendMessage(Scene2d.Active.HUD, HUD.Message.CompleteTutorial, new TutorialCompleteMessageInfo(Data.TutorialType.LaunchPad));
+                    SendMessage(Scene2d.Active.HUD, GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(Data.TutorialType.LaunchPad));
 
                     break;
 

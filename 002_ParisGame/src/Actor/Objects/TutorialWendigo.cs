@@ -1,11 +1,9 @@
 using Paris.Engine;
-using Paris.Engine.Actor;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.Engine.Messaging;
 using Paris.Engine.Physic;
-using Paris.Engine.Resource;
 using Paris.Engine.Scene;
 using Paris.System.FSM;
 using System;

@@ -1,16 +1,12 @@
 using Microsoft.Xna.Framework;
 using Paris;
-using Paris.Components;
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Collision;
-using Paris.Engine.Collision.Shapes;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
-using Paris.Engine.Sprites;
 using Paris.Game.Levels;
 using Paris.System.FSM;
 using System;

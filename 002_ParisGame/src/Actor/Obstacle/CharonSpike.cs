@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Scene;
-using Paris.Engine.System.Collision;
 
 namespace Paris.Game.Actor.Obstacle
 {

@@ -12,7 +12,6 @@ using Paris.Engine.Context;
 using Paris.System.FSM;
 
 using System.ComponentModel;
-using Paris.Game.Layout;
 using Paris.Game.Data;
 
 namespace Paris.Game.Actor.Obstacle {

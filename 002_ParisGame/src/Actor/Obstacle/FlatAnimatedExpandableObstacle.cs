@@ -1,12 +1,9 @@
 using Microsoft.Xna.Framework;
 
 using Paris;
-using Paris.IO;
 using Paris.Engine;
 using Paris.Engine.Graphics;
 using Paris.Engine.Physic;
-using Paris.Engine.Animation;
-using Paris.Engine.Resources;
 
 using Paris.Game.Combat;
 

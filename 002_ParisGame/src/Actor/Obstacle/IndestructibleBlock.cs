@@ -2,11 +2,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Paris;
-using Paris.IO;
 using Paris.Engine;
 using Paris.Engine.Scene;
 using Paris.Engine.Graphics;
-using Paris.Engine.Resources;
 
 using Paris.Engine.Physic;
 using Paris.Game.Combat;
@@ -57,7 +55,7 @@ namespace Paris.Game.Actor.Obstacle
                 // Obstacle still meet it.
                 BodyComponent.CollisionMask = CollisionFlag.None;
                 // Collides with every playfield type except air.
-                BodyComponent.CollideWithTiles = PlayfieldFlag.All - PlayfieldFlag.Air;
+                BodyComponent.CollideWithTiles = (PlayfieldFlag)(PlayfieldFlag.All - PlayfieldFlag.Air);
                 BodyComponent.PlayfieldType = PlayfieldFlag.Ground;
                 // The collision rect is stored relative to the block position, so it is made local
                 // by subtracting Position.

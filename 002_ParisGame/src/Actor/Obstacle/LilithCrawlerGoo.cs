@@ -3,10 +3,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Paris;
-using Paris.IO;
 using Paris.Engine;
 using Paris.Engine.Scene;
-using Paris.Engine.Resources;
 using Paris.Engine.Graphics;
 
 using Paris.Game.Combat; 

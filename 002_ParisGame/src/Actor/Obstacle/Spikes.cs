@@ -2,16 +2,13 @@ using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Engine;
 using Paris.Engine.Graphics;
-using Paris.Engine.Actor;
 using Paris.Engine.Physic;
 using Paris.Engine.Graphics.Animations;
 
 using Paris.Engine.Audio;
 
-using Paris.Game.Gameplay;
-using Paris.Game.Physic;
 using Paris.Game.Data;
-using Paris.Game.Gameplay.Damage;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Actor.Obstacle {
     /// <summary>

@@ -4,14 +4,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Paris;
-using Paris.IO;
 using Paris.Engine;
 using Paris.Engine.Graphics;
 using Paris.Engine.Audio;
 using Paris.Engine.Physic;
-using Paris.Engine.Resources;
 using Paris.Engine.Scene;
-using Paris.Engine.AI.Pathfinding;
 
 namespace Paris.Game.Actor.Obstacle
 {

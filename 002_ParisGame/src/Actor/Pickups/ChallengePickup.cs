@@ -1,5 +1,4 @@
 using Paris.Engine;
-using Paris.Engine.Managers;
 using Paris.Engine.Scene;
 using Paris.Game.HUD;
 

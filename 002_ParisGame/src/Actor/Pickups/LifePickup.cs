@@ -1,8 +1,8 @@
 using Paris.Engine;
-using Paris.Engine.Managers;
 using Paris.Game.Data;
 using Paris.Game.Recorder;
 using System.ComponentModel;
+using Paris.Game.HUD;
 
 namespace Paris.Game.Actor.Pickups
 {

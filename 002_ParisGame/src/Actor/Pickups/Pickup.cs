@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
-using Paris.Engine.Managers;
 using Paris.Engine.Messaging;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
@@ -209,7 +208,7 @@ namespace Paris.Game.Actor.Pickups
         {
             // The stage-cleared message is sent before the pickup is deactivated.
             if (StageClearedOnPickup)
-                SendMessageAll(Actors.Message.STAGE_CLEARED, null);
+                SendMessageAll(GameMessageType.WeaponOutroTransition, null);
             Active = false;
         }
 

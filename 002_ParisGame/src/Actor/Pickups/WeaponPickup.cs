@@ -265,8 +265,8 @@ namespace Paris.Game.Actor.Pickups
                 WeaponInfo info = WeaponID.GetWeaponInfo();
                 if (info != null)
                 {
-                    Renderer.Singleton.DrawText((int)RenderPriority.InGameFX, new Vector2(Position.X, Position.Y), info.Name, Color.White, Color.Black);
-                    Renderer.Singleton.DrawText((int)RenderPriority.InGameFX, new Vector2(Position.X, Position.Y - 10f), info.DamageType.ToString(), Color.White, Color.Black);
+                    Renderer.Singleton.DrawText(Renderer.Singleton.DebugFontID, new Vector2(Position.X, Position.Y), info.Name, Color.White, Color.Black);
+                    Renderer.Singleton.DrawText(Renderer.Singleton.DebugFontID, new Vector2(Position.X, Position.Y - 10f), info.DamageType.ToString(), Color.White, Color.Black);
                 }
             }
         }
@@ -338,7 +338,7 @@ namespace Paris.Game.Actor.Pickups
         {
             // The spin direction follows the launch: a leftward push spins clockwise.
             StartSpinning(direction.X < 0);
-            if (RecorderManager.Singleton.RecorderMode == RecorderMode.Normal)
+            if (RecorderManager.Singleton.RecorderMode == RecorderManager.RecorderModeType.None)
             {
                 // A zero direction gets a random side. Otherwise Math.Sign would return 0 and the
                 // pickup would bounce straight up.
@@ -361,7 +361,7 @@ namespace Paris.Game.Actor.Pickups
         public void StartDropImpulse()
         {
             StartSpinning(false);
-            if (RecorderManager.Singleton.RecorderMode == RecorderMode.Normal)
+            if (RecorderManager.Singleton.RecorderMode == RecorderManager.RecorderModeType.None)
             {
                 // Math.Sign of ±1 is redundant but harmless.
                 float direction = ParisMath.GetRandom() < 0.5 ? -1 : 1;
@@ -394,9 +394,9 @@ namespace Paris.Game.Actor.Pickups
         {
             _spinning = false;
             _spinAnimator.Visible = false;
-            // Slash and pierce weapons come to rest rotated half a turn, so the blade lies the
+            // Cut and pierce weapons come to rest rotated half a turn, so the blade lies the
             // other way.
-            if (_weapon.Info.DamageType == WeaponType.Slash || _weapon.Info.DamageType == WeaponType.Pierce)
+            if (_weapon.Info.DamageType == WeaponType.Cut || _weapon.Info.DamageType == WeaponType.Pierce)
             {
                 _weaponRenderer.Rotation = ParisMath.PI;
             }

@@ -107,7 +107,7 @@ namespace Paris.Game.Actor.Platforms
                 // The camera is only taken back while the platform is moving or paused, the same
                 // states in which it holds the camera.
                 if(_fsm.IsInState((byte)States.Moving) || _fsm.IsInState((byte)States.Paused))
-                    SendMessageAll(MessageIds.CHANGE_CAMERA_TARGET, new CameraOverrideMessageInfo() { Target = this, CameraOffset = LockCameraOffset, OverrideDuration = -1 });
+                    SendMessageAll(GameMessageType.CameraOverride, new CameraOverrideMessageInfo() { Target = this, CameraOffset = LockCameraOffset, OverrideDuration = -1 });
             }
         }
 
@@ -121,7 +121,7 @@ namespace Paris.Game.Actor.Platforms
                     // Clears the collision bounds override set each tick in Moving along with the
                     // camera reset.
                     Scene2d.Active.Playfield.GOLayer.OverrideCollisionBounds = null;
-                    SendMessageAll(MessageIds.RESET_CAMERA_TARGET);
+                    SendMessageAll(GameMessageType.CameraRestore);
                 }
             }
         }
@@ -171,7 +171,7 @@ namespace Paris.Game.Actor.Platforms
 
                     if (LockCamera)
                     {
-                        SendMessageAll(MessageIds.CHANGE_CAMERA_TARGET, new CameraOverrideMessageInfo() { Target = this, CameraOffset = LockCameraOffset, OverrideDuration = -1 });
+                        SendMessageAll(GameMessageType.CameraOverride, new CameraOverrideMessageInfo() { Target = this, CameraOffset = LockCameraOffset, OverrideDuration = -1 });
                     }
                     break;
 
@@ -215,7 +215,7 @@ namespace Paris.Game.Actor.Platforms
                     if (LockCamera)
                     {
                         Scene2d.Active.Playfield.GOLayer.OverrideCollisionBounds = null;
-                        SendMessageAll(MessageIds.RESET_CAMERA_TARGET);
+                        SendMessageAll(GameMessageType.CameraRestore);
                     }
                     break;
             }
@@ -233,7 +233,7 @@ namespace Paris.Game.Actor.Platforms
                     _timer = PauseDuration;
                     if (LockCamera)
                     {
-                        SendMessageAll(MessageIds.CHANGE_CAMERA_TARGET, new CameraOverrideMessageInfo() { Target = this, CameraOffset = LockCameraOffset, OverrideDuration = -1 });
+                        SendMessageAll(GameMessageType.CameraOverride, new CameraOverrideMessageInfo() { Target = this, CameraOffset = LockCameraOffset, OverrideDuration = -1 });
                     }
                     break;
 
@@ -256,7 +256,7 @@ namespace Paris.Game.Actor.Platforms
                 case FSM.StateStep.Exit:
                     if (LockCamera)
                     {
-                        SendMessageAll(MessageIds.RESET_CAMERA_TARGET);
+                        SendMessageAll(GameMessageType.CameraRestore);
                     }
                     break;
             }

@@ -3,14 +3,11 @@ using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
-using Paris.Engine.Editor;
 using Paris.Engine.Graphics;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
-using Paris.Game.Vfx;
 using Paris.System.FSM;
 using Microsoft.Xna.Framework;
-using EasingFunction = Paris.Engine.System.EasingFunction;
 
 namespace Paris.Game.Actor.Projectiles {
     /// <summary>

@@ -1,5 +1,4 @@
 using Paris.Game.Combat;
-using Paris.Game.Vfx;
 using Paris.System.FSM;
 using Paris.Damage;
 using Paris.Engine;
@@ -12,7 +11,6 @@ using Paris.Engine.System;
 using Paris.Game.System;
 using Microsoft.Xna.Framework;
 using System.Xml.Serialization;
-using EasingFunction = Paris.Engine.System.EasingFunction;
 
 namespace Paris.Game.Actor.Projectiles {
     /// <summary>

@@ -11,11 +11,8 @@ using Paris.Engine.Scene;
 using Paris.Engine.System;
 using Paris.Game.Actor.Platforms;
 using Paris.Game.Combat;
-using Paris.Game.FX;
 using Paris.Game.System;
-using Paris.Game.Vfx;
 using Paris.System.FSM;
-using EasingFunction = Paris.Engine.System.EasingFunction;
 using Microsoft.Xna.Framework;
 
 namespace Paris.Game.Actor.Projectiles {
@@ -119,7 +116,7 @@ namespace Paris.Game.Actor.Projectiles {
                             // X, so the wave carries players and only hurts those crushed against
                             // the edge.
                             if (target.IsActivePlayerObject && target.BodyComponent.HasCollidedWithPlayfieldOnX) {
-                                if (target.ApplyAttack(this, 0, new DamageInfoEx(this, Damage, WeaponType.Impact)) is AttackResultEx attackResult && attackResult.Result == AttackResultEx.AttackState.Normal)
+                                if (target.ApplyAttack(this, 0, new DamageInfoEx(this, Damage, WeaponType.Impact)) is AttackResultEx attackResult && attackResult.Result == AttackResult.Outcome.Normal)
                                     attackResult.SpawnHitFX();
                             }
                         }

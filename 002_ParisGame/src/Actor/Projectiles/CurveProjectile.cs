@@ -1,13 +1,10 @@
 using Paris.Game.Actor;
-using Paris.Game.Sprites;
 using Paris.Game.Combat;
 using Paris.Game.Effects;
 using Paris.Game.System;
-using Paris.Game.Weapons;
 using Paris.System;
 using System;
 using Microsoft.Xna.Framework;
-using Paris.Engine.Animation;
 using Paris.Engine.Audio;
 using Paris.Damage;
 using Paris.Engine.Physic;

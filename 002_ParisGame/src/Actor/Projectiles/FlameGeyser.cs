@@ -2,14 +2,14 @@ using Microsoft.Xna.Framework;
 using Paris.Engine;
 using Paris.Engine.Context;
 using Paris.Engine.Graphics;
+using Paris.Game.Actor.Projectiles;
 using Paris.Game.Combat;
-using Paris.Service.DemoPlayer;
 using Paris.System.FSM;
 using System;
 using System.ComponentModel;
 using System.IO;
 
-namespace Paris.Game.Actor.Projectiles
+namespace Paris.Game.Actor
 {
     public class FlameGeyser : EnemyProjectile
     {

@@ -1,12 +1,10 @@
 using Paris.Engine;
-using Paris.Engine.Editor;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Physic;
 using Paris.Game.System;
 using Paris.System.FSM;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EasingFunction = Paris.Engine.System.EasingFunction;
 
 namespace Paris.Game.Actor.Projectiles {
     /// <summary>

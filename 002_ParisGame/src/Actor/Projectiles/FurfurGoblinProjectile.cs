@@ -5,16 +5,12 @@ using Paris.Game.Combat;
 using Paris.Game.System;
 using Microsoft.Xna.Framework;
 using Paris.Engine.Context;
-using Paris.Engine.Editor;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Engine.Audio;
-using Paris.Game.FX;
-using Paris.Game.Vfx;
 using Paris.System.FSM;
 using VisualEffect = Paris.Engine.Graphics.VisualEffect;
-using EasingFunction = Paris.Engine.System.EasingFunction;
 
 namespace Paris.Game.Actor.Projectiles {
     /// <summary>
@@ -55,7 +51,7 @@ namespace Paris.Game.Actor.Projectiles {
             var attackResult = new AttackResultEx(damageInfoEx) {
                 Victim = this,
                 Overlap = Rectangle.Intersect(GetVulnerabilityBox(vulnerabilityBoxIndex), attacker.GetAttackBox(attackBoxIndex)),
-                Result = AttackResultEx.AttackState.Normal,
+                Result = AttackResult.Outcome.Normal,
             };
             // The second argument is false for down attacks. The cast gives null for a plain
             // DamageInfo, so this line needs a DamageInfoEx.

@@ -8,7 +8,6 @@ using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Scene;
 using Paris.Game.Combat;
-using Paris.System.Animation;
 using Paris.System.FSM;
 
 namespace Paris.Game.Actor.Projectiles

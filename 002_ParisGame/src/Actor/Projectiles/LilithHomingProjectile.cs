@@ -3,12 +3,9 @@ using Microsoft.Xna.Framework;
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Context;
-using Paris.Engine.Editor;
 using Paris.Engine.Graphics;
 using Paris.Engine.Physic;
-using Paris.Game.Vfx;
 using Paris.System.FSM;
-using EasingFunction = Paris.Engine.System.EasingFunction;
 
 namespace Paris.Game.Actor.Projectiles {
     /// <summary>

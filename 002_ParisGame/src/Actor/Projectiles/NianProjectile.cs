@@ -1,6 +1,5 @@
 using Paris.Damage;
 using Paris.Engine;
-using Paris.Engine.Editor;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Physic;
 using Paris.Engine.System;
@@ -9,8 +8,6 @@ using Paris.System.FSM;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
 using Paris.Engine.Scene;
-using Paris.Game.Vfx;
-using EasingFunction = Paris.Engine.System.EasingFunction;
 
 namespace Paris.Game.Actor.Projectiles {
     /// <summary>

@@ -1,15 +1,12 @@
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Editor;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Physic;
 using Paris.Engine.System;
 using Paris.Game.Combat;
-using Paris.Game.FX;
 using Paris.Game.System;
 using Paris.System.FSM;
-using EasingFunction = Paris.Engine.System.EasingFunction;
 
 namespace Paris.Game.Actor.Projectiles {
     /// <summary>

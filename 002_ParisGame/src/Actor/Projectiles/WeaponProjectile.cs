@@ -2,16 +2,12 @@ using System;
 using Microsoft.Xna.Framework;
 using Paris.Damage;
 using Paris.Engine;
-using Paris.Engine.Animation;
 using Paris.Engine.Audio;
-using Paris.Engine.Data.AIFramework;
 using Paris.Engine.Physic;
 using Paris.Engine.Scene;
 using Paris.Game.Actor.Pickups;
 using Paris.Game.Combat;
 using Paris.Game.Recorder;
-using Paris.Game.Sprites;
-using Paris.Game.Weapons;
 using Paris.System.FSM;
 
 namespace Paris.Game.Actor.Projectiles
@@ -135,7 +131,7 @@ namespace Paris.Game.Actor.Projectiles
                 float scl = 1.0f;
                 // The random speed is skipped while recording or playing back, so replays stay
                 // deterministic.
-                if (RecorderManager.Singleton.RecorderMode == RecorderManager.Mode.None)
+                if (RecorderManager.Singleton.RecorderMode == RecorderManager.RecorderModeType.None)
                 {
                     // The pickup's spawn speed is scaled to between 40% and 120%.
                     scl = ParisMath.GetRandom(0.4f, 1.2f);
@@ -246,7 +242,7 @@ namespace Paris.Game.Actor.Projectiles
         public override float GetRenderPriority()
         {
             // A dead weapon gets priority 0 while it blinks out.
-            if (_fsm.IsInState((byte)ProjectileState.Dead))
+            if (_fsm.IsInState((byte)States.Dead))
                 return 0;
             return base.GetRenderPriority();
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Paris.Engine.Controller;
-using Paris.Engine.Controller.Input;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Graphics.Font;
@@ -134,7 +133,7 @@ namespace Paris.Game.Menu.Control {
 					GamePadButtonType bitType = default(GamePadButtonType);
 					// The button list is reused and filled on each render from the controller's
 					// defaults for this action.
-					BaseController.GetDefaultButtonsForAction(menuController?.GetControllerType() ?? 0, _actionID, ref bitType, _buttonList);
+					BaseController.GetDefaultButtonsForAction(menuController?.GetControllerType() ?? 0, _actionID, out bitType, _buttonList);
 					size = Renderer.Singleton.ButtonRender.MeasureButtonCombo(bitType, _buttonList, this.TextFont.GetFontIndex());
 					Renderer.Singleton.ButtonRender.RenderButtonCombo(bitType, _buttonList, this.TextFont.GetFontIndex(), pos + this.Position2D + new Microsoft.Xna.Framework.Vector2(_mappingOffsetX, size.Y / 4f), Renderer.Alignment.Right, Microsoft.Xna.Framework.Color.White, 0f, false);
 				}

@@ -8,10 +8,9 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Paris.Engine;
 using Paris.Engine.Graphics;
-using Paris.Engine.Graphics.Renderer;
+using static Paris.Engine.Graphics.Renderer;
 using Paris.Engine.Graphics.Font;
 using Paris.Engine.Context;
-using Paris.Engine.Input;
 using Paris.Engine.Audio;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
@@ -20,9 +19,6 @@ using Paris.Engine.System.Localisation;
 
 using Paris.Game.System;
 using Paris.Game.Combat;
-using Paris.Game.Overmap;
-using Paris.Game.Battle;
-using Paris.Game.Scripts.Battle;
 using Paris.Game.Menu.Control;
 
 

@@ -9,17 +9,12 @@ using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Font;
-using Paris.Engine.Graphics.Renderer;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Context;
-using Paris.Engine.Input;
 using Paris.Engine.Audio;
 
 using Paris.Engine.System.Localisation;
 
-using Paris.Game.Overmap;
-using Paris.Game.Scripts.Overmap;
-using Paris.Game.Scripts.Battle;
 using Paris.Game.System;
 using Paris.Game.Menu;
 

@@ -8,11 +8,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine;
 using Paris.Engine.Graphics;
 using Paris.Engine.Context;
-using Paris.Engine.Input;
 using Paris.Engine.Audio;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
-using Paris.Engine.Graphics.Renderer;
 using Paris.Engine.Graphics.Font;
 
 using Paris.Game.System;

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Font;
-using Paris.Engine.Input;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.System;

@@ -7,23 +7,13 @@ using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Graphics.Font;
-using Paris.Engine.Graphics.Renderer;
-using Paris.Engine.Input;
 using Paris.Engine.Menu;
 using Paris.Engine.Menu.Control;
-using Paris.Game.Battle;
 using Paris.Game.Combat;
 using Paris.Game.Menu.Control;
-using Paris.Game.Overmap;
-using Paris.Game.Scripts.Battle;
 using Paris.Game.System;
 using Microsoft.Xna.Framework.Graphics;
 using Paris.Engine.System.Localisation;
-using Paris.Engine.Steam;
-using Paris.Game.Overmap.Objects;
-using Paris.Game.Overmap.Objects.Animated;
-using Paris.Game.Overmap.Structures;
-using Paris.Game.Scripts.Overmap;
 
 namespace Paris.Game.Menu.Control
 {

@@ -5,7 +5,6 @@ using Paris.Damage;
 using Paris.Engine;
 using Paris.Game;
 using Paris.Game.Data;
-using Paris.Scripting;
 
 namespace Paris.Combat
 {

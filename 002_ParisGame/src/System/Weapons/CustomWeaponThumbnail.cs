@@ -1,18 +1,14 @@
 using System.Collections.Concurrent;
 using System.IO;
 using Paris.Engine;
-using Paris.Engine.BitMap;
 using Paris.Engine.Graphics;
 using Paris.Game.System;
 using Paris.System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Paris.System.Utilities;
 using Paris.Engine.Context;
 using Microsoft.Xna.Framework.Audio;
 using Paris.Game.Data;
-using Paris.Game.Objects;
-using Paris.Game.Objects.Templates;
 
 namespace Paris.Game.System.Weapons
 {

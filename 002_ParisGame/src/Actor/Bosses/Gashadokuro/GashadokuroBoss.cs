@@ -2,14 +2,10 @@ using Microsoft.Xna.Framework;
 using Paris.Combat;
 using Paris.Engine;
 using Paris.Engine.Audio;
-using Paris.Engine.Logging;
 using Paris.Engine.Scene;
 using Paris.Engine.System;
-using Paris.Engine.Serialization;
-using Paris.Engine.System.Collision;
 using Paris.Engine.System.Localisation;
 using Paris.Engine.Types;
-using Paris.Engine.Visual;
 using Paris.Game.Actor.Obstacle;
 using Paris.Game.Actor.Projectiles;
 using Paris.System.FSM;
@@ -28,18 +24,18 @@ namespace Paris.Game.Actor.Bosses.Gashadokuro
 
         public enum GashadokuroBossStates
         {
-            Stomp = StateIDCounter,
+            Stomp = EnemyBossStates.Count,
             EyeOfFire,
             Scream,
             Summon,
             SelectAttack,
-            Count = StateIDCounter + 5
+            Count = EnemyBossStates.Count + 5
         }
         public override bool SpawnDefaultVFXOnDeath => false;
         public override bool DisapearOnDeath => false;
         public LocID BossName { get; } = new LocID("bossJapan");
         public BossIntroTypes BossIntroType => BossIntroTypes.Warning;
-        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((byte)State.Dead);
+        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((byte)EnemyBossStates.Intro);
         public bool IsEndOfStageBoss => true;
         protected override bool BossDeathWaitOnAnimBeforeFX => true;
         #region Class variables
@@ -252,9 +248,9 @@ namespace Paris.Game.Actor.Bosses.Gashadokuro
             _previousHPRatio = HPRatio;
             _isPlayingOpenMouthLoopSound = null;
 
-            // Outside the editor the boss starts in the Dead state until its intro takes over.
+            // Outside the editor the boss starts in its intro state.
             if (!GameContextManager.Singleton.EditorMode)
-                _fsm.SetState((byte)State.Dead);
+                _fsm.SetState((byte)EnemyBossStates.Intro);
         }
 
         public override void Tick(float deltaTime)
@@ -589,7 +585,7 @@ namespace Paris.Game.Actor.Bosses.Gashadokuro
                             var spawn = (Enemy)GameObjectPoolManager.Singleton.SpawnObject(SummonedEnemy, summonPos, true);
                             spawn.HorizontalFlipped = false;
 
-                            if (Game.Recorder.RecorderManager.Singleton.RecorderMode != Game.Recorder.RecorderMode.None)
+                            if (Game.Recorder.RecorderManager.Singleton.RecorderMode != Game.Recorder.RecorderManager.RecorderModeType.None)
                             {
                                 // In recorder mode each crawler gets a seed from the recorder seed
                                 // plus its countdown index, so replays summon identical crawlers.

@@ -3,11 +3,9 @@ using Paris.Engine;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Scene;
-using Paris.Game.Actor.PostOffice;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Data;
 using Paris.System.FSM;
-using Paris.System.Graphics.Animations;
 using System.ComponentModel;
 
 namespace Paris.Game.Actor.Bosses.PopoBawa
@@ -133,7 +131,7 @@ namespace Paris.Game.Actor.Bosses.PopoBawa
                     // never advances it.
                     while (pos.X >= 0 && pos.X <= renderer.ScreenSize.X)
                     {
-                        Animator.Render(pos, RenderPriority, CycleBodyAnimation.GetAnimID(), Animator.CurrentFrameID, 0, Animator.HorizontalFlipped, Animator.VerticalFlipped, Color.White);
+                        Animator.Render(pos, GetRenderPriority(), CycleBodyAnimation.GetAnimID(), Animator.CurrentFrameID, 0, Animator.HorizontalFlipped, Animator.VerticalFlipped, Color.White);
 
                         pos.X += dir * _bodySize;
                     }

@@ -3,12 +3,12 @@ namespace Paris.Game.Actor.Bosses.PopoBawa
     using global::System;
     using global::System.Collections.Generic;
     using Engine;
-    using Engine.Actor;
     using Engine.Audio;
     using Engine.Graphics.Playfield;
     using Engine.Scene;
     using Engine.System.Localisation;
     using Engine.Types;
+    using Range = Paris.Engine.Types.Range;
     using Game.Effects;
     using Game.Actor.Projectiles;
     using Engine.Physic;
@@ -21,7 +21,6 @@ namespace Paris.Game.Actor.Bosses.PopoBawa
     using Paris.System.Helper;
     using Paris.System.FSM;
     using Paris.Game;
-    using Paris.Game.Actor.Combat;
     public class PopoBawaBoss : EnemyBoss, IBoss
     {
         private const string MINDCONTROL_BEAM_PROJECTILE = "Boss\\Tanzania\\PopoBawaMindControlBeamProjectile";
@@ -193,7 +192,7 @@ namespace Paris.Game.Actor.Bosses.PopoBawa
         /// <summary>
         /// The HUD stays hidden during the intro until the warning has started to play.
         /// </summary>
-        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((byte)BossStates.Intro);
+        public bool IsHUDVisible => _introPlayWarning || !_fsm.IsInState((byte)EnemyBossStates.Intro);
 
         public bool IsEndOfStageBoss => true;
 
@@ -251,7 +250,7 @@ namespace Paris.Game.Actor.Bosses.PopoBawa
             if (!GameContextManager.Singleton.EditorMode)
             {
                 _isFlappingWings = true;
-                _fsm.SetState((byte)BossStates.Intro);
+                _fsm.SetState((byte)EnemyBossStates.Intro);
             }
         }
 

@@ -1,16 +1,14 @@
-namespace Syriren.Game.Menu
+namespace Paris.Game.Menu
 {
     using Game.System;
     using Game.Levels;
-    using Syriren.Engine.Menu;
+    using Paris.Engine.Menu;
     using global::System;
     using global::System.Collections.Generic;
     using global::System.IO;
     using global::System.Linq;
     using Engine;
     using Engine.Context;
-    using Game.Audio;
-    using Engine.Managers;
     using Microsoft.Xna.Framework;
 
     internal class GameDebugLevelSelect : DebugLevelSelect

@@ -1,0 +1,13 @@
+// Stand-in for the game's engine, which is not part of this code.
+using System;
+using Microsoft.Xna.Framework;
+
+namespace Paris.Engine.Graphics.Shaders
+{
+    public class InnerOutlineFontShaderData : IFontShaderData
+    {
+        public Color TextColor { get; set; } = Color.White;
+        public Color TextColor2 { get; set; } = Color.White;
+        public bool Is8Way { get; set; } = true;
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the game's engine, which is not part of this code.
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Paris.Engine.Audio;
+using Paris.Engine.Graphics;
+using Paris.Engine.Graphics.Animations;
+using Paris.Engine.Graphics.Font;
+using Paris.Engine.System.Localisation;
+
+namespace Paris.Engine.Menu.Control
+{
+    /// <summary>Scrolling messages (Speed pixels a second, OffsetBetweenMessages apart).</summary>
+    public class TickerControl : MenuObject
+    {
+        public float OffsetBetweenMessages;
+        public float Speed;
+        public Color TextColor = Color.White;
+        public FontID TextFont = new FontID();
+    }
+}

@@ -1,0 +1,372 @@
+// Stand-in for the game's engine, which is not part of this code.
+// A scene: its playfield, its objects (placed, spawned and pooled), cameras, HUD and collisions.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Paris.Engine.Data;
+using Paris.Engine.Graphics.Playfield;
+using Paris.Engine.Physic;
+using Paris.Engine.Scene.HUD;
+
+namespace Paris.Engine.Scene
+{
+    public class Scene2d : ParisObject
+    {
+        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+
+        /// <summary>Finds a scene's object by its Id.</summary>
+        public class SceneRegistry
+        {
+            private readonly Scene2d _scene;
+
+            public SceneRegistry(Scene2d scene)
+            {
+                _scene = scene;
+            }
+
+            public GameObject2d Resolve(Guid id)
+            {
+                return _scene._objects.FirstOrDefault(o => o.Id == id);
+            }
+        }
+
+        private readonly List<GameObject2d> _objects = new List<GameObject2d>();
+        private readonly List<GameObject2d> _toAdd = new List<GameObject2d>();
+        private readonly List<GameObject2d> _toRemove = new List<GameObject2d>();
+        private bool _ticking;
+
+        public static Scene2d Active { get; set; }
+
+        /// <summary>The height of one screen, in playfield pixels.</summary>
+        public static int ScreenUnitVertical
+        {
+            get
+            {
+                Vector2 res = EngineSettings.Singleton != null ? EngineSettings.Singleton.GameResolution : Vector2.Zero;
+                return res.Y > 0 ? (int)res.Y : 360;
+            }
+        }
+
+        // Read and written by the scene's ReadWriter.
+        public Color BackgroundColor { get; set; } = Color.Black;
+        public string BaseScene { get; set; } = "";
+        public GameCamera2d.CameraStyle CameraType { get; set; }
+        public List<GameObjectData> GameObject2dList { get; set; } = new List<GameObjectData>();
+        public List<GameObjectGroup> Groups { get; set; } = new List<GameObjectGroup>();
+        public string HUDType { get; set; } = "";
+        public Vector2 Offset { get; set; }
+        public string PlayfieldPath { get; set; } = "";
+
+        public Playfield Playfield { get; set; }
+        public CollisionManager CollisionManager { get; private set; }
+        public GameHUD HUD { get; set; }
+        public List<GameCamera2d> GameCameras { get; } = new List<GameCamera2d>();
+        public GameCamera2d CurrentCamera => GameCameras.Count > 0 ? GameCameras[0] : null;
+        public SceneRegistry Registry { get; }
+        public bool Started { get; private set; }
+        public bool Paused { get; set; }
+        public bool PauseDisabled { get; set; }
+        public bool ShouldReset { get; set; }
+
+        /// <summary>A short freeze of the whole scene (hit stop); counts down while nothing ticks.</summary>
+        public float DramaticPauseDuration { get; set; }
+
+        /// <summary>The objects living in the scene now.</summary>
+        public IReadOnlyList<GameObject2d> GameObjects => _objects;
+
+        public Vector2 PlayfieldSize
+        {
+            get
+            {
+                if (Playfield == null)
+                    return Vector2.Zero;
+                Rectangle r = Playfield.Bounds;
+                return new Vector2(r.Width, r.Height);
+            }
+        }
+
+        public Scene2d()
+        {
+            CollisionManager = new CollisionManager(this);
+            Registry = new SceneRegistry(this);
+        }
+
+        /// <summary>Makes the scene active: its playfield, cameras, and the objects it places.</summary>
+        public override void Init()
+        {
+            base.Init();
+            Active = this;
+            if (Playfield == null)
+                Playfield = Playfield.Load(PlayfieldPath);
+            if (GameCameras.Count == 0)
+            {
+                GameCamera2d camera = new GameCamera2d { Style = CameraType };
+                camera.Scene = this;
+                camera.HUD = HUD;
+                GameCameras.Add(camera);
+            }
+            foreach (GameObjectData data in GameObject2dList)
+            {
+                if (data.GameObject != null)
+                    AddObject(data.GameObject, true);
+            }
+            Log.Info("Scene loaded: playfield '{0}', {1} objects", PlayfieldPath, _objects.Count);
+        }
+
+        public void Start()
+        {
+            Active = this;
+            Started = true;
+            foreach (GameObject2d obj in _objects.ToArray())
+                obj.OnEnterScene();
+        }
+
+        public override void Reset()
+        {
+            base.Reset();
+            ShouldReset = false;
+            foreach (GameObject2d obj in _objects.ToArray())
+            {
+                if (obj.PoolObject)
+                {
+                    obj.Active = false;
+                    continue;
+                }
+                obj.Position = obj.InitialPosition;
+                obj.Active = obj.StartActive;
+                obj.Reset();
+            }
+        }
+
+        public override void Uninit()
+        {
+            foreach (GameObject2d obj in _objects.ToArray())
+            {
+                obj.OnSuspendScene();
+                obj.Uninit();
+                obj.Scene = null;
+            }
+            _objects.Clear();
+            GameObjectPoolManager.Singleton.Clear();
+            Started = false;
+            if (Active == this)
+                Active = null;
+            base.Uninit();
+        }
+
+        private void AddObject(GameObject2d obj, bool init)
+        {
+            if (obj == null || _objects.Contains(obj) || _toAdd.Contains(obj))
+                return;
+            obj.Scene = this;
+            if (init)
+            {
+                obj.Active = obj.StartActive;
+                obj.Init();
+                obj.Reset();
+            }
+            if (_ticking)
+                _toAdd.Add(obj);
+            else
+                _objects.Add(obj);
+            // A placed object's children live in the scene too (their parent inits them).
+            foreach (GameObject2d child in obj.Children)
+                AddObject(child, false);
+            if (Started)
+                obj.OnEnterScene();
+        }
+
+        /// <summary>Adds a placed object (its data joins the scene's list) and starts it.</summary>
+        public void AddGameObject(GameObjectData data)
+        {
+            if (data == null)
+                return;
+            if (!GameObject2dList.Contains(data))
+                GameObject2dList.Add(data);
+            AddObject(data.GameObject, true);
+        }
+
+        /// <summary>Adds an object that is already initialised (a spawned or pooled one).</summary>
+        public void AddGameObject(GameObject2d obj)
+        {
+            AddObject(obj, false);
+        }
+
+        public void RemoveGameObject(GameObject2d obj)
+        {
+            if (obj == null)
+                return;
+            Log.Debug("Removed {0}", obj);
+            if (obj.PoolObject)
+            {
+                obj.Active = false;
+                return;
+            }
+            CollisionManager.InvalidateGameObject(obj);
+            if (_ticking)
+            {
+                _toRemove.Add(obj);
+                return;
+            }
+            _objects.Remove(obj);
+            _toAdd.Remove(obj);
+            GameObject2dList.RemoveAll(d => d.GameObject == obj);
+            obj.Scene = null;
+        }
+
+        public GameObject2d GetGameObject(GameObject2d obj)
+        {
+            return obj != null && (_objects.Contains(obj) || _toAdd.Contains(obj)) ? obj : null;
+        }
+
+        public GameObject2d GetGameObject(Guid id)
+        {
+            return Registry.Resolve(id);
+        }
+
+        public GameObject2d GetGameObject2dByName(string name)
+        {
+            return _objects.FirstOrDefault(o => o.Name == name) ?? _toAdd.FirstOrDefault(o => o.Name == name);
+        }
+
+        public GameObjectData GetGameObjectDataByID(Guid id)
+        {
+            return GameObject2dList.FirstOrDefault(d => d.GameObject != null && d.GameObject.Id == id);
+        }
+
+        public List<T> GetGameObjectsOfType<T>() where T : class
+        {
+            List<T> result = new List<T>();
+            foreach (GameObject2d obj in _objects)
+            {
+                if (obj is T t)
+                    result.Add(t);
+            }
+            foreach (GameObject2d obj in _toAdd)
+            {
+                if (obj is T t)
+                    result.Add(t);
+            }
+            return result;
+        }
+
+        public bool IsVisibleOnScreen(Rectangle rect)
+        {
+            foreach (GameCamera2d camera in GameCameras)
+            {
+                if (camera.InView(rect))
+                    return true;
+            }
+            return false;
+        }
+
+        public void Pause()
+        {
+            if (!PauseDisabled)
+                Paused = true;
+        }
+
+        public void ApplyGeneralCameraShake(Vector2 amplitude, float duration)
+        {
+            foreach (GameCamera2d camera in GameCameras)
+                camera.ApplyCameraShake(amplitude, duration);
+        }
+
+        public void ApplyPlayfieldFlash(Playfield.FlashLayers layers, Color startColor, Color endColor, float startAlpha, float endAlpha, float duration)
+        {
+            if (Playfield != null)
+                Playfield.StartFlash(layers, startColor, endColor, startAlpha, endAlpha, duration);
+        }
+
+        /// <summary>One step: objects, collisions and attacks, then post ticks, then cameras.</summary>
+        public virtual void Tick(float deltaTime)
+        {
+            if (Paused)
+                return;
+            if (DramaticPauseDuration > 0f)
+            {
+                DramaticPauseDuration = Math.Max(0f, DramaticPauseDuration - deltaTime);
+                return;
+            }
+            _ticking = true;
+            foreach (GameObject2d obj in _objects)
+            {
+                if (obj.Active)
+                    obj.FollowLink();
+            }
+            foreach (GameObject2d obj in _objects)
+            {
+                if (obj.Active && obj.ShouldTick)
+                    obj.Tick(deltaTime);
+            }
+            CollisionManager.Tick(deltaTime);
+            foreach (GameObject2d obj in _objects)
+            {
+                if (obj.Active && obj.ShouldTick)
+                    obj.PostTick(deltaTime);
+            }
+            _ticking = false;
+            FlushPending();
+            foreach (GameCamera2d camera in GameCameras)
+                camera.Tick(deltaTime);
+            UpdateVisibility();
+            if (Playfield != null)
+                Playfield.Tick(deltaTime);
+        }
+
+        private void FlushPending()
+        {
+            foreach (GameObject2d obj in _toRemove)
+            {
+                _objects.Remove(obj);
+                _toAdd.Remove(obj);
+                GameObject2dList.RemoveAll(d => d.GameObject == obj);
+                obj.Scene = null;
+            }
+            _toRemove.Clear();
+            _objects.AddRange(_toAdd);
+            _toAdd.Clear();
+        }
+
+        private void UpdateVisibility()
+        {
+            if (GameCameras.Count == 0)
+                return;
+            Rectangle field = Playfield != null ? Playfield.Bounds : Rectangle.Empty;
+            foreach (GameObject2d obj in _objects.ToArray())
+            {
+                if (!obj.Active)
+                    continue;
+                Rectangle zone = obj.GetVisibilityZone();
+                obj.SetVisibleOnScreen(IsVisibleOnScreen(zone));
+                if (!field.IsEmpty && !zone.IsEmpty && !field.Intersects(zone))
+                    obj.OnMovedOutsideScene();
+            }
+        }
+
+        /// <summary>Draws the objects, lowest render priority first.</summary>
+        public virtual void Render()
+        {
+            GameObject2d[] shown = _objects.Where(o => o.Active).OrderBy(o => o.GetRenderPriority()).ToArray();
+            if (Playfield != null)
+                Playfield.Render();
+            foreach (GameObject2d obj in shown)
+                obj.Render();
+            foreach (GameObject2d obj in shown)
+                obj.RenderOverlay();
+        }
+
+        public void LoseFocus()
+        {
+            foreach (GameObject2d obj in _objects.ToArray())
+                obj.LoseFocus();
+        }
+
+        public void RegainFocus()
+        {
+            foreach (GameObject2d obj in _objects.ToArray())
+                obj.RegainFocus();
+        }
+    }
+}

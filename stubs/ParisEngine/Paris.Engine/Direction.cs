@@ -1,0 +1,11 @@
+// Stand-in for the game's engine, which is not part of this code.
+namespace Paris.Engine
+{
+    public enum Direction
+    {
+        Up,
+        Down,
+        Left,
+        Right,
+    }
+}
