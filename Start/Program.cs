@@ -1,4 +1,5 @@
 using System;
+using NLog;
 using Paris;
 using Paris.Engine;
 using Paris.Engine.Data;
@@ -36,7 +37,7 @@ namespace Start
         [STAThread]
         public static void Main(string[] args)
         {
-            NLog.LogManager.Setup().LoadConfiguration(builder => builder.ForLogger().FilterMinLevel(NLog.LogLevel.Info).WriteToConsole("${level:uppercase=true} ${logger:shortName=true}: ${message}"));
+            LogManager.Setup().LoadConfiguration(builder => builder.ForLogger().FilterMinLevel(LogLevel.Info).WriteToConsole("${level:uppercase=true} ${logger:shortName=true}: ${message}"));
             ParamFlag flags = ParamManager.ParseParams(args);
             using (ParisGame game = new ParisGame(flags))
             {

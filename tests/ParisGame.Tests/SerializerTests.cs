@@ -7,6 +7,7 @@ using Xunit;
 
 namespace ParisGame.Tests
 {
+    [Collection("Game")]
     public class SerializerTests
     {
         private static byte[] Save(object obj)
@@ -37,6 +38,7 @@ namespace ParisGame.Tests
         [Fact]
         public void EveryReadWriterReadsBackWhatItWrote()
         {
+            TestGame.Setup();
             List<string> failures = new List<string>();
             int checkedCount = 0;
             IEnumerable<Type> readWriters = new[] { typeof(ParisSerializer.BatReadWriter).Assembly, typeof(Paris.Game.GameContextManager).Assembly }
@@ -45,7 +47,8 @@ namespace ParisGame.Tests
             foreach (Type readWriterType in readWriters)
             {
                 BinaryReadWriter readWriter = (BinaryReadWriter)Activator.CreateInstance(readWriterType);
-                Type linked = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(readWriter.LinkedClass())).FirstOrDefault(t => t != null);
+                string linkedName = readWriter.LinkedClass();
+                Type linked = linkedName == null ? null : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(linkedName)).FirstOrDefault(t => t != null);
                 if (linked == null || linked.IsAbstract || linked.GetConstructor(Type.EmptyTypes) == null)
                     continue;
                 try

@@ -477,9 +477,9 @@ namespace Paris.Game.Actor
             }
             else if (messageName == "LockControls")
             {
-                // 22 and 23 are engine message IDs sent to all objects, one when the intro locks
+                // CutsceneStart and CutsceneStop are sent to all objects, one when the intro locks
                 // controls and the other when it ends.
-                SendMessageAll(22);
+                SendMessageAll(GameMessageType.CutsceneStart);
             }
         }
 
@@ -539,7 +539,7 @@ namespace Paris.Game.Actor
             _weapon.EndAwaken();
             _fsm.ChangeState((int)MicBossStates.Fly);
 
-            SendMessageAll(23);
+            SendMessageAll(GameMessageType.CutsceneStop);
         }
 
         protected override void StateIntro(FSM.StateStep stateStep, float deltaTime)

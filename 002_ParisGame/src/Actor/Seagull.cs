@@ -110,8 +110,8 @@ namespace Paris.Game.Actor
 		{
 			base.AddMessageLinks();
 
-			// Message 35 is read below as a paladin spell cast.
-			LinkMessage(35);
+			// PlayerCastSpell is read below as a paladin spell cast.
+			LinkMessage((int)GameMessageType.PlayerCastSpell);
 		}
 
 		public override void Reset()
@@ -162,7 +162,7 @@ namespace Paris.Game.Actor
 		{
 			base.ProcessMessage(sender, messageType, param);
 
-			if ( messageType == 35 )
+			if ( messageType == (int)GameMessageType.PlayerCastSpell )
 			{
 				var pcsmi = (PaladinCastSpellMessageInfo)param;
 				if ( pcsmi.Paladin.Scene == Scene && pcsmi.Paladin.IsVisibleOnScreen )

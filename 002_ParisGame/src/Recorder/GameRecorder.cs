@@ -337,7 +337,7 @@ namespace Paris.Game.Recorder
         public void FinishPlayback(bool causedByError)
         {
             Reset();
-            MessageSystem.Singleton.SendMessage(null, 33, new GameRecorderPlaybackCompletedMessageInfo(causedByError), false, false);
+            MessageSystem.Singleton.SendMessage(null, (int)GameMessageType.GameRecorderPlaybackCompleted, new GameRecorderPlaybackCompletedMessageInfo(causedByError), false, false);
         }
 
 

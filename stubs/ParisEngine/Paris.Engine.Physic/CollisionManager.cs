@@ -266,8 +266,6 @@ namespace Paris.Engine.Physic
             if (best == float.MaxValue)
                 return false;
             contact = ray.Start + (ray.End - ray.Start) * best;
-            if (best > 0f && hitBody == null)
-                return true;
             return true;
         }
 

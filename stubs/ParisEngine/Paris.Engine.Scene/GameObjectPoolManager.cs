@@ -60,6 +60,7 @@ namespace Paris.Engine.Scene
             }
             obj.PoolObject = true;
             obj.TemplatePath = templatePath;
+            obj.Scene = Scene2d.Active;
             obj.Init();
             obj.Active = false;
             return obj;

@@ -104,6 +104,8 @@ namespace Paris.Engine.Scene
                 GameCamera2d camera = new GameCamera2d { Style = CameraType };
                 camera.Scene = this;
                 camera.HUD = HUD;
+                Rectangle bounds = Playfield.Bounds;
+                camera.Position2D = new Vector2(bounds.Left, bounds.Top) + camera.Size;
                 GameCameras.Add(camera);
             }
             foreach (GameObjectData data in GameObject2dList)
@@ -297,13 +299,13 @@ namespace Paris.Engine.Scene
             }
             foreach (GameObject2d obj in _objects)
             {
-                if (obj.Active && obj.ShouldTick)
+                if (obj.Active && obj.ShouldProcess && obj.ShouldTick)
                     obj.Tick(deltaTime);
             }
             CollisionManager.Tick(deltaTime);
             foreach (GameObject2d obj in _objects)
             {
-                if (obj.Active && obj.ShouldTick)
+                if (obj.Active && obj.ShouldProcess && obj.ShouldTick)
                     obj.PostTick(deltaTime);
             }
             _ticking = false;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Paris.Engine.GameObject;
 using Paris.Engine.Physic;
-using Paris.System.FSM;
 using FSM = Paris.System.FSM.FSM;
 
 namespace Paris.Engine

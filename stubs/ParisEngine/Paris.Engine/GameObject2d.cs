@@ -181,6 +181,7 @@ namespace Paris.Engine
         {
         }
 
+        /// <summary>Told by the scene on each step the object's zone is out of the playfield.</summary>
         public virtual void OnMovedOutsideScene()
         {
         }

@@ -80,7 +80,7 @@ namespace Paris.Game.Actor
 		protected override void AddMessageLinks()
 		{
 			base.AddMessageLinks();
-			LinkMessage(44);
+			LinkMessage((int)GameMessageType.AvalonShipEvent);
 		}
 
 		public override void Reset()
@@ -252,7 +252,7 @@ namespace Paris.Game.Actor
 		{
 			base.ProcessMessage(sender, messageType, param);
 
-			if (messageType == 44)
+			if (messageType == (int)GameMessageType.AvalonShipEvent)
 			{
 				AvalonShipEventMessageInfo ptevmi = param as AvalonShipEventMessageInfo;
 				if (ptevmi != null)

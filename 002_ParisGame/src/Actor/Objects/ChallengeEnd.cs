@@ -378,14 +378,14 @@ public class ChallengeEnd : Actor2d, IPlayerActivationTarget
             case FSM.StateStep.Enter:
                 this.PlayAnimation("Enabled");
                 _paletteFlashFX.Start(PaletteFlashAnimation.ACTIVATION);
-                SendMessageAll(22);
-                SendMessageAll(40, new CutscenePlayerAnimationRequestedMessageInfo {
+                SendMessageAll(GameMessageType.CutsceneStart);
+                SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested, new CutscenePlayerAnimationRequestedMessageInfo {
                     PlayerType = PlayerType.Squire,
                     OnlyIfActive = true,
                     AnimationName = "Cheer",
                     ShouldLoop = true
                 });
-                SendMessageAll(40, new CutscenePlayerAnimationRequestedMessageInfo {
+                SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested, new CutscenePlayerAnimationRequestedMessageInfo {
                     PlayerType = PlayerType.Paladin,
                     OnlyIfActive = true,
                     AnimationName = "Victory",
@@ -416,7 +416,7 @@ public class ChallengeEnd : Actor2d, IPlayerActivationTarget
         switch (stateStep)
         {
             case FSM.StateStep.Enter:
-                SendMessageAll(31);
+                SendMessageAll(GameMessageType.LevelCompleted);
                 if (ContextManager.Singleton.CurrentContext is Scene2d) {
                     Scene2d.Active.ShouldReset = true;
                 }

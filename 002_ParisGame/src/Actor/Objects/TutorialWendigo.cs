@@ -75,7 +75,7 @@ public class TutorialWendigo : Actor2d
                 // HasJustChangedFrame makes each frame trigger fire once, not on every tick spent
                 // on that frame.
                 if (base.Animator.HasJustChangedFrame && base.Animator.CurrentFrameID == 6) {
-                    SendMessageAll(45);
+                    SendMessageAll(GameMessageType.WendigoRoarTutorialEvent);
                 }
                 if (base.Animator.HasJustChangedFrame && base.Animator.CurrentFrameID == 27) {
                     _fsm.ChangeState(2);

@@ -44,12 +44,12 @@ namespace Paris.Game.Actor.Projectiles
 
             if (attackResult.Victim is Paladin)
             {
-                // Petrify runs only where the recorder has no authority, and message 52 is sent
+                // Petrify runs only where the recorder has no authority, and RecordedPaladinPetrified is sent
                 // alongside it.
                 if (!RecorderManager.Singleton.HasAuthority)
                 {
                     (attackResult.Victim as Paladin).OnPetrify();
-                    SendMessageAll(52, null);
+                    SendMessageAll(GameMessageType.RecordedPaladinPetrified, null);
                 }
             }
         }
