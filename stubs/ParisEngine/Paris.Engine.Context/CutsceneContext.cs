@@ -55,6 +55,7 @@ namespace Paris.Engine.Context
             for (int i = 0; i < paths.Length; i++)
             {
                 _cutscenes[i] = ContextManager.Singleton.LoadContent<Cutscene>(paths[i]);
+                Log.Info("Cutscene loaded: {0}", paths[i]);
             }
             _current = 0;
             _leaving = false;

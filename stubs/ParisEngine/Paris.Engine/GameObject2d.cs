@@ -250,9 +250,8 @@ namespace Paris.Engine
         // Boxes, in world space. The selection zone is the object's extent (its body, else a point).
         public virtual Rectangle GetSelectionZone()
         {
-            if (BodyComponent != null)
-                return BodyComponent.GetCollisionAtWorldPos();
-            return new Rectangle((int)Position.X, (int)Position.Y, 1, 1);
+            Rectangle zone = BodyComponent != null ? BodyComponent.GetCollisionAtWorldPos() : Rectangle.Empty;
+            return zone.Width > 0 && zone.Height > 0 ? zone : new Rectangle((int)Position.X, (int)Position.Y, 1, 1);
         }
 
         public virtual Rectangle GetVisibilityZone()
