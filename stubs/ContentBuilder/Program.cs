@@ -4,6 +4,7 @@
 // and its child elements named by a member set that member; a member's child elements are the items of a list
 // or array, or the one object it holds. <Item Value="..."/> is a plain list item. An item or object element
 // named by the short name of the member's own type (e.g. a nested class: <Frame>) is an object of that type.
+// Items of a list of lists (a jagged array such as Tile[][]) are rows, any name: each row's children are its items.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,9 +56,14 @@ namespace ContentBuilder
             return obj;
         }
 
+        private static bool IsCollection(Type type)
+        {
+            return type.IsArray || type.IsGenericType && typeof(IList).IsAssignableFrom(type);
+        }
+
         private static object BuildValue(XElement element, Type type)
         {
-            Type itemType = type.IsArray ? type.GetElementType() : type.IsGenericType && typeof(IList).IsAssignableFrom(type) ? type.GetGenericArguments()[0] : null;
+            Type itemType = type.IsArray ? type.GetElementType() : IsCollection(type) ? type.GetGenericArguments()[0] : null;
             if (itemType == null)
             {
                 XElement only = element.Elements().FirstOrDefault();
@@ -66,7 +72,10 @@ namespace ContentBuilder
             IList items = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(itemType));
             foreach (XElement item in element.Elements())
             {
-                items.Add(item.Name.LocalName == "Item" ? Convert((string)item.Attribute("Value") ?? item.Value, itemType) : Build(item, itemType));
+                if (IsCollection(itemType))
+                    items.Add(BuildValue(item, itemType));
+                else
+                    items.Add(item.Name.LocalName == "Item" ? Convert((string)item.Attribute("Value") ?? item.Value, itemType) : Build(item, itemType));
             }
             if (!type.IsArray)
             {

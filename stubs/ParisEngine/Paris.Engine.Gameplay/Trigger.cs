@@ -1,5 +1,5 @@
 // Stand-in for the game's engine, which is not part of this code.
-// A zone of the scene that actors touch; touching it activates it (and its targets).
+// A zone of the scene that actors touch; touching it tells the actor and activates the trigger's targets.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -75,9 +75,10 @@ namespace Paris.Engine.Gameplay
                 ProcessActivation(activator);
         }
 
-        /// <summary>Turns the trigger's targets on.</summary>
+        /// <summary>Tells the activator it touched this trigger (PGMessageType.Trigger) and turns the trigger's targets on.</summary>
         protected virtual void ProcessActivation(GameObject2d activator)
         {
+            SendMessage(activator, (int)PGMessageType.Trigger);
             foreach (GameObjectHandle target in Targets)
             {
                 GameObject2d obj = target.GameObject;

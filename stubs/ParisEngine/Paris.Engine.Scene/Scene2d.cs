@@ -1,5 +1,5 @@
 // Stand-in for the game's engine, which is not part of this code.
-// A scene: its playfield, its objects (placed, spawned and pooled), cameras, HUD and collisions.
+// A scene (a context of its own): its playfield, its objects (placed, spawned and pooled), cameras, HUD and collisions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,7 @@ using Paris.Engine.Scene.HUD;
 
 namespace Paris.Engine.Scene
 {
-    public class Scene2d : ParisObject
+    public class Scene2d : Paris.Engine.Context.Context
     {
         private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
 
@@ -263,7 +263,7 @@ namespace Paris.Engine.Scene
             return false;
         }
 
-        public void Pause()
+        public override void Pause()
         {
             if (!PauseDisabled)
                 Paused = true;
@@ -282,7 +282,7 @@ namespace Paris.Engine.Scene
         }
 
         /// <summary>One step: objects, collisions and attacks, then post ticks, then cameras.</summary>
-        public virtual void Tick(float deltaTime)
+        public override void Tick(float deltaTime)
         {
             if (Paused)
                 return;
@@ -348,7 +348,7 @@ namespace Paris.Engine.Scene
         }
 
         /// <summary>Draws the objects, lowest render priority first.</summary>
-        public virtual void Render()
+        public override void Render()
         {
             GameObject2d[] shown = _objects.Where(o => o.Active).OrderBy(o => o.GetRenderPriority()).ToArray();
             if (Playfield != null)
