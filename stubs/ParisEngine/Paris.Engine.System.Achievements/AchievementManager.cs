@@ -12,6 +12,7 @@ namespace Paris.Engine.System.Achievements
         private static AchievementManager _singleton;
 
         private HashSet<int> _unlocked;
+        private string _loadedFrom;
 
         public enum LockState
         {
@@ -29,12 +30,14 @@ namespace Paris.Engine.System.Achievements
             get { return Path.Combine(SaveSystemBase.UserFolder, "achievements.txt"); }
         }
 
+        /// <summary>The unlocked achievements, read again when the user folder moved.</summary>
         private HashSet<int> Unlocked
         {
             get
             {
-                if (_unlocked == null)
+                if (_unlocked == null || _loadedFrom != FilePath)
                 {
+                    _loadedFrom = FilePath;
                     _unlocked = new HashSet<int>();
                     if (File.Exists(FilePath))
                     {

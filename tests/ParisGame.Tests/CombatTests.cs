@@ -1,0 +1,83 @@
+using Microsoft.Xna.Framework;
+using Paris.Damage;
+using Paris.Engine;
+using Paris.Engine.Scene;
+using Paris.Game.Actor;
+using Paris.Game.Actor.Obstacle;
+using Paris.Game.System;
+using Xunit;
+
+namespace ParisGame.Tests
+{
+    [Collection("Game")]
+    public class CombatTests
+    {
+        private const float Frame = 1f / 60f;
+
+        private static void Run(GameObject2d obj, float seconds)
+        {
+            for (float t = 0f; t < seconds; t += Frame)
+                obj.Tick(Frame);
+        }
+
+        /// <summary>An enemy of a scene (with no player in it), set up as a scene sets up its objects.</summary>
+        internal static Enemy NewEnemy(int maxHP)
+        {
+            Enemy enemy = new Enemy { MaxHP = maxHP, DropChance = 0f, Scene = new Scene2d() };
+            enemy.Init();
+            enemy.Reset();
+            enemy.Tick(Frame);
+            return enemy;
+        }
+
+        [Fact]
+        public void AnEnemyTakesEachAttackOnceAndDiesAtZeroHP()
+        {
+            TestGame.Setup();
+            Enemy enemy = NewEnemy(150);
+            DamageInfoEx sword = new DamageInfoEx(null, 100, WeaponType.Cut);
+
+            Assert.Equal(AttackResult.Outcome.Hit, enemy.ApplyAttack(null, 0, sword).Result);
+            Assert.Equal(50, enemy.HP);
+            Assert.Equal(AttackResult.Outcome.Unaffected, enemy.ApplyAttack(null, 0, sword).Result);
+            Assert.Equal(50, enemy.HP);
+
+            sword.RefreshAttack();
+            Assert.Equal(AttackResult.Outcome.Hit, enemy.ApplyAttack(null, 0, sword).Result);
+            Assert.Equal(0, enemy.HP);
+            enemy.Tick(Frame);
+            Assert.True(enemy.IsInStateDyingOrDead);
+            Assert.Null(enemy.GetAttackBoxDamageInfo(0));
+            sword.RefreshAttack();
+            Assert.Equal(AttackResult.Outcome.Unaffected, enemy.ApplyAttack(null, 0, sword).Result);
+        }
+
+        [Fact]
+        public void ACrusherWaitsGoesDownPausesAndComesBackUp()
+        {
+            TestGame.Setup();
+            Crusher crusher = new Crusher
+            {
+                Position = new Vector3(100f, 50f, 0f),
+                InitialDelay = 0.5f,
+                DisplacementDistance = 64f,
+                DisplacementDuration = 0.5f,
+                PauseDuration = 1f,
+            };
+            crusher.Init();
+            crusher.Reset();
+
+            Run(crusher, 0.45f);
+            Assert.Equal(50f, crusher.Position.Y);
+            Run(crusher, 0.3f);
+            Assert.InRange(crusher.Position.Y, 51f, 113f);
+            Run(crusher, 0.35f);
+            Assert.Equal(114f, crusher.Position.Y);
+            Run(crusher, 0.85f);
+            Assert.Equal(114f, crusher.Position.Y);
+            Run(crusher, 0.75f);
+            Assert.Equal(50f, crusher.Position.Y);
+            Assert.Equal(100f, crusher.Position.X);
+        }
+    }
+}

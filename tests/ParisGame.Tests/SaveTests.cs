@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using Paris.Engine;
+using Paris.Engine.Audio;
+using Paris.Engine.Game.Data;
+using Paris.Engine.Save;
+using Paris.Game;
+using Paris.Game.HUD;
+using Paris.System.Input;
+using Xunit;
+
+namespace ParisGame.Tests
+{
+    /// <summary>The saves go through the save system as the game registers them: written, then read by another.</summary>
+    [Collection("Game")]
+    public class SaveTests
+    {
+        internal static T Reload<T>(T written) where T : PlayerSave, new()
+        {
+            SaveSystemBase system = new SaveSystemBase();
+            T read = new T { PlayerID = written.PlayerID, Slot = written.Slot, FileName = written.FileName };
+            system.Add(read);
+            system.Update();
+            return read;
+        }
+
+        [Fact]
+        public void ASaveSlotIsReadBackAsWrittenAndEmptiedWhenDeleted()
+        {
+            TestGame.Setup();
+            SaveSystemBase system = new SaveSystemBase();
+            SaveGame save = system.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
+            system.Update();
+            Assert.False(save.Loaded);
+
+            save.StagesInfo.Add(new SaveGameStageInfo { StageName = "World1/Forest", HighestDifficulty = Difficulty.Hard, WasCompletedWithMaxBurden = true, BestSpeedrunTime = 83.5f });
+            save.LastSelectedStage = "World1/Forest";
+            save.LastStoryDifficulty = Difficulty.Hard;
+            save.InvertedTowerProgress = 2;
+            save.BestTournamentScore = 4200;
+            save.DemonsSlayed = 12;
+            save.HiddenTreasuresPickedUp = 0b1011;
+            save.HasViewedPopupWorkshop = true;
+            save.Status.PaladinHealthUpgradeCount = 3;
+            save.Tick(95f);
+            save.RequestSave = true;
+            system.Update();
+
+            SaveGame read = Reload(save);
+            Assert.True(read.Loaded);
+            SaveGameStageInfo stage = Assert.Single(read.StagesInfo);
+            Assert.Equal(("World1/Forest", Difficulty.Hard, true, false, 83.5f),
+                (stage.StageName, stage.HighestDifficulty, stage.WasCompletedWithMaxBurden, stage.BeatOnHardAtMaxBurden, stage.BestSpeedrunTime));
+            Assert.Equal(("World1/Forest", Difficulty.Hard, 2, 4200, 12, 3, true, 3),
+                (read.LastSelectedStage, read.LastStoryDifficulty, read.InvertedTowerProgress, read.BestTournamentScore,
+                 read.DemonsSlayed, read.HiddenTreasuresPickedUpCount, read.HasViewedPopupWorkshop, read.Status.PaladinHealthUpgradeCount));
+            Assert.Equal(95f, read.TimePlayed);
+            Assert.Equal(save.Timestamp, read.Timestamp);
+
+            save.RequestDelete = true;
+            system.Update();
+            Assert.Empty(save.StagesInfo);
+            Assert.Equal(0, save.DemonsSlayed);
+            Assert.False(Reload(save).Loaded);
+        }
+
+        [Fact]
+        public void TheUserSaveIsReadBackAsWritten()
+        {
+            TestGame.Setup();
+            SaveSystemBase system = new SaveSystemBase();
+            GameUserSave user = new GameUserSave();
+            system.Add(user);
+            system.Update();
+            user.HasUnlockedAlternateTitleScreenMusic = true;
+            user.BestOverallTournamentScore = 9100;
+            user.StagesInfo.Add(new UserSaveGameStageInfo { StageName = "World1/Forest", BestOverallSpeedrunTime = 61.25f });
+            user.RequestSave = true;
+            system.Update();
+
+            GameUserSave read = Reload(user);
+            Assert.True(read.HasUnlockedAlternateTitleScreenMusic);
+            Assert.Equal(9100, read.BestOverallTournamentScore);
+            Assert.Equal(61.25f, Assert.Single(read.StagesInfo).BestOverallSpeedrunTime);
+        }
+
+        [Fact]
+        public void SettingsAndRemappedButtonsAreWrittenAndAppliedOnLoad()
+        {
+            TestGame.Setup();
+            if (InputActionManager.Singleton.GetActionSet("Player") == null)
+                InputActionManager.Singleton.Load();
+            InputAction jump = InputActionManager.Singleton.GetActionSet("Player").GetAction("Jump");
+            float music = AudioManager.Singleton.MusicVolume;
+            WeaponBlacksmithSetting blacksmith = GameInfo.Singleton.BlacksmithSettings;
+            try
+            {
+                SaveSystemBase system = new SaveSystemBase();
+                SettingsSaveGame settings = new SettingsSaveGame();
+                system.Add(settings);
+                system.Update();
+                AudioManager.Singleton.MusicVolume = 0.25f;
+                SettingsSaveGame.StaticVibration = false;
+                SettingsSaveGame.StaticDisplayFilterType = 2;
+                GameInfo.Singleton.BlacksmithSettings = WeaponBlacksmithSetting.Everything;
+                jump.CustomInputs = new List<InputData> { new InputData { Source = InputSource.Keyboard, InputID = 88 } };
+                system.RequestSave(typeof(SettingsSaveGame));
+                system.Update();
+
+                AudioManager.Singleton.MusicVolume = 1f;
+                GameInfo.Singleton.BlacksmithSettings = WeaponBlacksmithSetting.Personal;
+                jump.CustomInputs = null;
+                Assert.True(Reload(settings).Loaded);
+
+                Assert.Equal(0.25f, AudioManager.Singleton.MusicVolume);
+                Assert.False(SettingsSaveGame.StaticVibration);
+                Assert.Equal(2, GameContextManager.Singleton.DisplayFilterType);
+                Assert.Equal(WeaponBlacksmithSetting.Everything, GameInfo.Singleton.BlacksmithSettings);
+                InputData key = Assert.Single(jump.Inputs);
+                Assert.Equal((InputSource.Keyboard, 88), (key.Source, key.InputID));
+            }
+            finally
+            {
+                AudioManager.Singleton.MusicVolume = music;
+                GameInfo.Singleton.BlacksmithSettings = blacksmith;
+                jump.CustomInputs = null;
+                new SettingsSaveGame().Reset();
+                GameContextManager.Singleton.ApplyDisplayFilter(0);
+            }
+        }
+    }
+}
