@@ -1,3 +1,4 @@
+using Paris;
 using Paris.Engine.System;
 using Paris.Engine.Save;
 using Paris.Engine.System.Achievements;
@@ -34,6 +35,36 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>Selecting a debug cheat steps it to its next value and back to off after its highest.</summary>
+        [Fact]
+        public void ADebugCheatStepsThroughItsValuesAndTheFreezeStopsEnemies()
+        {
+            TestGame.Setup();
+            CheatManager cheats = CheatManager.Singleton;
+            int freeze = (int)GameCheats.EnemiesFreeze;
+            int speed = (int)GameCheats.PlayerSpeedUp;
+            try
+            {
+                Enemy enemy = CombatTests.NewEnemy(100);
+                cheats.Select(freeze);
+                Assert.True(enemy.IsFrozen);
+                cheats.Select(freeze);
+                Assert.False(enemy.IsFrozen);
+
+                cheats.Select(speed);
+                cheats.Select(speed);
+                cheats.Select(speed);
+                Assert.Equal(3, cheats.GetValue(speed));
+                cheats.Select(speed);
+                Assert.False(cheats.IsActive(speed));
+            }
+            finally
+            {
+                cheats.SetValue(freeze, 0);
+                cheats.SetValue(speed, 0);
+            }
+        }
+
         [Fact]
         public void AnAchievementUnlocksAtItsRequirementOnceAndIsKeptInTheUserSave()
         {
@@ -42,7 +73,7 @@ namespace ParisGame.Tests
             try
             {
                 SaveSystemBase system = new SaveSystemBase();
-                GameUserSave user = new GameUserSave();
+                GameUserSave user = new GameUserSave { FileName = "GameUserSave-Achievements.sav" };
                 system.Add(user);
                 system.Update();
 

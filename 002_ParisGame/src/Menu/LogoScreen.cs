@@ -7,7 +7,6 @@ using Paris.Engine.Context;
 using Paris.Engine.Graphics;
 using Paris.Engine.Graphics.Animations;
 using Paris.Engine.Cutscenes;
-using Paris.Engine.System.Cheats;
 
 using Paris.System.Input;
 
