@@ -7,6 +7,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
+using Paris.Engine.Data;
 using Paris.Engine.Graphics;
 using Paris.Engine.System.Popup;
 
@@ -108,7 +109,7 @@ namespace Paris.Engine.Context
 
         /// <summary>
         /// Reads the file file.pbn through BinaryContentManager. Art is not shipped: a missing texture is a
-        /// blank one and a missing sound a silent one.
+        /// blank one the size of the screen and a missing sound a silent one.
         /// </summary>
         public static T ReadContent<T>(string file)
         {
@@ -116,7 +117,11 @@ namespace Paris.Engine.Context
             if (File.Exists(pbn))
                 return (T)BinaryContentManager.Singleton.Read(pbn);
             if (typeof(T) == typeof(Texture2D))
-                return (T)(object)new Texture2D(Renderer.Singleton.GraphicsDevice, 16, 16);
+            {
+                // As large as the screen, so that a picture drawn into a background fits.
+                Vector2 size = EngineSettings.Singleton != null ? EngineSettings.Singleton.GameResolution : Vector2.Zero;
+                return (T)(object)new Texture2D(Renderer.Singleton.GraphicsDevice, Math.Max(16, (int)size.X), Math.Max(16, (int)size.Y));
+            }
             if (typeof(T) == typeof(SoundEffect))
                 return (T)(object)new SoundEffect(new byte[2 * 2205], 22050, AudioChannels.Mono);
             throw new FileNotFoundException("Content not found: " + pbn, pbn);
