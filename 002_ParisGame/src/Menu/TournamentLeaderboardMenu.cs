@@ -1,0 +1,82 @@
+using Microsoft.Xna.Framework;
+using Paris.Engine;
+using Paris.Engine.Context;
+using Paris.Engine.System.Leaderboards;
+using Paris.Game.Data;
+using Paris.Game.HUD;
+using Paris.Game.System;
+
+namespace Paris.Game.Menu
+{
+    /// <summary>The tournament scores: the one tournament board, highest first.</summary>
+    public class TournamentLeaderboardMenu : LeaderboardMenu
+    {
+        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+
+        public static Leaderboard GetTournamentLeaderboard()
+        {
+            return LeaderboardManagerBase.Singleton.GetLeaderboard(TournamentManager.TOURNAMENT_LEADERBOARD_NAME, LeaderboardBase.DisplayType.Numeric, false);
+        }
+
+        /// <summary>Posts a finished tournament's score.</summary>
+        public static void PostScore(int score)
+        {
+            GetTournamentLeaderboard().PostScore(score);
+        }
+
+        protected override bool IsLeaderboardValid(LeaderboardBase leaderboard)
+        {
+            return leaderboard.Name == TournamentManager.TOURNAMENT_LEADERBOARD_NAME;
+        }
+
+        protected override Leaderboard GetLeaderboard(out string name)
+        {
+            name = TournamentManager.TOURNAMENT_LEADERBOARD_NAME;
+            return GetTournamentLeaderboard();
+        }
+
+        protected override void SelectInitialLeaderboard()
+        {
+            string name;
+            _nextLeaderboard = LeaderboardManagerBase.Singleton.Leaderboards.IndexOf(GetLeaderboard(out name));
+        }
+
+        protected override void CreateSelectionFromInfo(int rank, string onlineID, int score)
+        {
+            string text = TournamentManager.ToScoreString(score);
+            AddSelection(new LeaderboardSelectionItem(rank, onlineID, text));
+            Log.Info("Leaderboard row shown: {0} {1} {2}", rank, onlineID, text);
+        }
+
+        public override void PressedUp()
+        {
+            int selection = _selectionControl.Selection;
+            base.PressedUp();
+            LogSelection(selection);
+        }
+
+        public override void PressedDown()
+        {
+            int selection = _selectionControl.Selection;
+            base.PressedDown();
+            LogSelection(selection);
+        }
+
+        private void LogSelection(int previous)
+        {
+            LeaderboardSelectionItem item = _selectionControl.SelectedItem as LeaderboardSelectionItem;
+            if (item != null && _selectionControl.Selection != previous)
+                Log.Info("Leaderboard row selected: {0} {1} {2}", item.Text, item.OnlineID, item.Data);
+        }
+
+        /// <summary>Back to the main menu's game mode list.</summary>
+        public override bool Cancel()
+        {
+            if (!base.Cancel())
+                return false;
+            GameInfo.Singleton.ExitToMainMenuGameModeSelection = true;
+            ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextMainMenu, 1f, Color.Black, false, true);
+            return true;
+        }
+    }
+}
