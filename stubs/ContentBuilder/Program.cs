@@ -15,6 +15,7 @@ using System.Reflection;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Paris.Engine;
+using Paris.Engine.Context;
 
 namespace ContentBuilder
 {
@@ -26,6 +27,8 @@ namespace ContentBuilder
             Assembly serializer = typeof(ParisSerializer.BatReadWriter).Assembly;
             foreach (AssemblyName name in serializer.GetReferencedAssemblies())
                 Assembly.Load(name);
+            // The game's classes read the context manager while they are made and filled.
+            new ContextManager();
             string source = Path.GetFullPath(args[0]);
             string target = Path.GetFullPath(args[1]);
             foreach (string file in Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories))

@@ -2567,7 +2567,7 @@ namespace Paris.Game.Actor
                     GameLoaded();
                     // _stateAfterLoad is only non-zero when a boss intro was deferred while
                     // loading. Otherwise it holds 0 from StateEnd or construction.
-                    _fsm.ChangeState(_activatedAfterGameLoad ? _stateAfterLoad : (byte)CharacterStates.Idle);
+                    _fsm.ChangeState(_activatedAfterGameLoad ? _stateAfterLoad : (byte)PlayerStates.Inactive);
                     break;
                 }
                 case FSM.StateStep.StateEnd:

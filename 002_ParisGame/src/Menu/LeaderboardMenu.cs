@@ -123,6 +123,7 @@ namespace Paris.Game.Menu
 			public LeaderboardSelectionItem(int rank, string onlineID, string data)
 				: base(rank.ToString(), new FontID(), PanzerPaladinColors.TextSelected, PanzerPaladinColors.TextDeselected, PanzerPaladinColors.TextDisabled)
 			{
+				Rank = rank;
 				OnlineID = onlineID;
 				Data = data;
 				Alignement = Alignment.RIGHT;
@@ -558,8 +559,6 @@ namespace Paris.Game.Menu
 			case FSM.StateStep.INIT:
 				_turnPageTimer = 0f;
 
-				ClearSelection();
-
 				LeaderboardBase leaderboard = LeaderboardManagerBase.Singleton.Leaderboards[_nextLeaderboard];
 				_leaderboardName.OverrideString = leaderboard.Name;
 
@@ -588,6 +587,7 @@ namespace Paris.Game.Menu
 
 				// The cursor goes back to the top while data loads. END may then move it to the
 				// remembered rank or to the player's own entry.
+				ClearSelection();
 				_selectionControl.Selection = 0;
 				_selectionIndexOffset = 0;
 				UpdateSelectionBox();

@@ -665,6 +665,7 @@ namespace Paris.Game.System
 
             _log.Info("isNewBestOverallTime={0}", isNewBestOverallTime);
 
+            if (isNewBestOverallTime) SpeedrunLeaderboardMenu.PostTime(stage, time);
             // Reports a new best across all slots, not only for this slot.
             return isNewBestOverallTime;
         }

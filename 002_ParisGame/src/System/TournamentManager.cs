@@ -168,6 +168,7 @@ namespace Paris.Game.System
                         GameUserSave.Singleton.BestOverallTournamentScore = CurrentScore;
                         GameUserSave.Singleton.RequestSave = true;
                         _log.Info("Best overall tournament");
+                        Paris.Game.Menu.TournamentLeaderboardMenu.PostScore(CurrentScore);
                         // True only when the overall best was beaten; a new best for the save
                         // alone still returns false.
                         return true;

@@ -1,5 +1,6 @@
 // Stand-in for the game's engine, which is not part of this code.
-// A leaderboard kept on this machine: Leaderboards/<name>.txt in the user folder, a header line then one "value<TAB>name" line per score.
+// A leaderboard kept on this machine: a file in Leaderboards/ in the user folder, a header line (display type, lower is
+// better, board name) then one "value<TAB>player" line per score.
 using System.Collections.Generic;
 using System.IO;
 using Paris.Engine.System.Leaderboards;
@@ -26,7 +27,7 @@ namespace Paris.Engine
 
         private string FilePath
         {
-            get { return Path.Combine(LeaderboardManagerBase.Folder, Name + ".txt"); }
+            get { return Path.Combine(LeaderboardManagerBase.Folder, string.Join("_", Name.Split(Path.GetInvalidFileNameChars())) + ".txt"); }
         }
 
         /// <summary>Posts the user's score; it is kept with every other score posted on this machine.</summary>
@@ -36,7 +37,7 @@ namespace Paris.Engine
             _entries.Add(entry);
             Directory.CreateDirectory(LeaderboardManagerBase.Folder);
             if (!File.Exists(FilePath))
-                File.WriteAllText(FilePath, (int)Display + "\t" + (LowerIsBetter ? 1 : 0) + "\n");
+                File.WriteAllText(FilePath, (int)Display + "\t" + (LowerIsBetter ? 1 : 0) + "\t" + Name + "\n");
             File.AppendAllText(FilePath, value + "\t" + entry.name + "\n");
             Log.Info("Score posted to {0}: {1} by {2}", Name, value, entry.name);
         }
@@ -53,8 +54,8 @@ namespace Paris.Engine
         internal static Leaderboard Load(string file)
         {
             string[] lines = File.ReadAllLines(file);
-            string[] header = lines.Length > 0 ? lines[0].Split('\t') : new[] { "0", "0" };
-            Leaderboard board = new Leaderboard(Path.GetFileNameWithoutExtension(file), (DisplayType)int.Parse(header[0]), header[1] == "1");
+            string[] header = lines[0].Split('\t', 3);
+            Leaderboard board = new Leaderboard(header[2], (DisplayType)int.Parse(header[0]), header[1] == "1");
             for (int i = 1; i < lines.Length; i++)
             {
                 string[] parts = lines[i].Split('\t', 2);
