@@ -24,7 +24,7 @@ namespace Paris.Game.Actor
 
         public bool IsEndOfStageBoss
         {
-            get { return false; }
+            get { return true; }
         }
 
         public DummyBoss()

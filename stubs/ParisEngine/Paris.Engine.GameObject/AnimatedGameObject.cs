@@ -109,7 +109,7 @@ namespace Paris.Engine.GameObject
 
         public override int GetAttackBoxCount()
         {
-            return _animator.GetAttackBoxCount();
+            return MasterVisibility ? _animator.GetAttackBoxCount() : 0;
         }
 
         public override Rectangle GetAttackBox(int index = 0)
@@ -120,7 +120,7 @@ namespace Paris.Engine.GameObject
 
         public override int GetVulnerabilityBoxCount()
         {
-            return _animator.GetVulnerabilityBoxCount();
+            return MasterVisibility ? _animator.GetVulnerabilityBoxCount() : 0;
         }
 
         public override Rectangle GetVulnerabilityBox(int index = 0)

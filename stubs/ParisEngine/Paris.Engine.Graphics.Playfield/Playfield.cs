@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris.Engine.Context;
 using Paris.Engine.Physic;
@@ -46,8 +47,22 @@ namespace Paris.Engine.Graphics.Playfield
         }
 
         public List<Layer> LayerList { get; set; } = new List<Layer>();
-        public TileLayer CollisionLayer { get; set; }
-        public GameObjectLayer GOLayer { get; set; }
+        private TileLayer _collisionLayer;
+        private GameObjectLayer _goLayer;
+
+        /// <summary>The collision tiles: when not set, the tile layer named "Collision".</summary>
+        public TileLayer CollisionLayer
+        {
+            get { return _collisionLayer ?? LayerList.OfType<TileLayer>().FirstOrDefault(l => l.Name == "Collision"); }
+            set { _collisionLayer = value; }
+        }
+
+        /// <summary>The objects' layer: when not set, the first object layer.</summary>
+        public GameObjectLayer GOLayer
+        {
+            get { return _goLayer ?? LayerList.OfType<GameObjectLayer>().FirstOrDefault(); }
+            set { _goLayer = value; }
+        }
         public List<Flash> Flashes { get; } = new List<Flash>();
 
         /// <summary>The area objects move in, in pixels.</summary>

@@ -15,7 +15,7 @@ namespace Paris.Engine.Menu.Control
         public SelectionCallback SelectCallback { get; set; }
 
         /// <summary>Played instead of the list's confirm sound when set.</summary>
-        public SoundID SelectSound { get; set; }
+        public SoundID SelectSound { get; set; } = new SoundID();
 
         public object Tag { get; set; }
 

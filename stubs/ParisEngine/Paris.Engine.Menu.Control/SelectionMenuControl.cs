@@ -174,7 +174,7 @@ namespace Paris.Engine.Menu.Control
             SelectionItem item = SelectedItem;
             if (item == null || item.Disabled || !item.CanAccept)
                 return;
-            SoundID sound = item.SelectSound ?? ConfirmSound;
+            SoundID sound = item.SelectSound != null && !item.SelectSound.IsEmpty ? item.SelectSound : ConfirmSound;
             if (sound != null && !sound.IsEmpty)
                 AudioManager.Singleton.PlaySound(sound);
             item.Select();

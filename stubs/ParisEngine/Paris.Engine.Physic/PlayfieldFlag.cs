@@ -32,10 +32,11 @@ namespace Paris.Engine.Physic
         AlwaysCollideFromAbove = 1 << 18,
         AlwaysCollideFromBelow = 1 << 19,
         AlwaysSnapToLane01 = 1 << 20,
+        LayerSolid = 1 << 21,
         All = ~0,
 
         // Groups.
-        LayerSolidAll = Solid | Platform,
+        LayerSolidAll = Solid | Platform | LayerSolid,
 
         // Other spellings the files use, each for one of the values above.
         NONE = None,
@@ -53,7 +54,6 @@ namespace Paris.Engine.Physic
         Obstacles = Solid,
         Foreground = Solid,
         ParallaxSolid = Solid,
-        LayerSolid = Solid,
         LayerSolidNonFallThru = Solid,
         LAYER3 = Solid,
         X = Solid,

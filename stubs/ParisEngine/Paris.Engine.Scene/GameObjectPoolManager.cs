@@ -47,7 +47,7 @@ namespace Paris.Engine.Scene
         private static GameObject2d CreateFromTemplate(string templatePath)
         {
             // Each pooled object is its own copy, read afresh from the template's file.
-            string file = Path.Combine(ContextManager.ContentFolder, templatePath.Replace('\\', '/'));
+            string file = Path.Combine(ContextManager.ContentFolder, "2d", "Actor2d", templatePath.Replace('\\', '/'));
             GameObject2d obj;
             try
             {
