@@ -504,8 +504,8 @@ namespace Paris.Game.Actor
             switch (stateStep)
             {
                 case FSM.StateStep.Init:
-                    // Releases the game from the custom boss fight that StateAppear started and starts the HUD's stage-end outro. Only
-                    // the Music path reaches this.
+                    // Releases the game from the custom boss fight that StateAppear started and
+                    // starts the HUD's stage-end outro. Only the Music path reaches this.
                     SendMessageAll(GameMessageType.BossIntroEnd);
                     SendMessageAll(GameMessageType.WeaponOutroTransition);
                     break;
