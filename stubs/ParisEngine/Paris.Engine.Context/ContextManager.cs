@@ -213,7 +213,8 @@ namespace Paris.Engine.Context
             }
             if (_pendingPath != null && (CurrentContext == null || Fadestate == FadeState.FadedOut))
                 DoSwitch();
-            if (CurrentContext != null)
+            // A context that is being faded out to a switch has done its part: it no longer ticks.
+            if (CurrentContext != null && _pendingPath == null)
             {
                 CurrentContext.Tick(deltaTime);
                 CurrentContext.PostTick(deltaTime);
