@@ -118,6 +118,13 @@ namespace Paris.Engine.GameObject
             return _animator.GetAttackBox(index);
         }
 
+        /// <summary>The name the current frame gives its attack box ("" when it has none).</summary>
+        public override string GetAttackBoxName(int index)
+        {
+            AnimatedObject2dData.Frame frame = _animator.CurrentFrame;
+            return frame != null && index >= 0 && index < frame.AttackBoxes.Count ? frame.AttackBoxes[index].Name ?? "" : "";
+        }
+
         public override int GetVulnerabilityBoxCount()
         {
             return MasterVisibility ? _animator.GetVulnerabilityBoxCount() : 0;
@@ -127,6 +134,12 @@ namespace Paris.Engine.GameObject
         {
             SyncAnimator();
             return _animator.GetVulnerabilityBox(index);
+        }
+
+        public override string GetVulnerabilityBoxName(int index)
+        {
+            AnimatedObject2dData.Frame frame = _animator.CurrentFrame;
+            return frame != null && index >= 0 && index < frame.VulnerabilityBoxes.Count ? frame.VulnerabilityBoxes[index].Name ?? "" : "";
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Paris.Engine.Physic
                 child.Reset();
         }
 
-        /// <summary>The scene's collision step, after every object's Tick.</summary>
+        /// <summary>The scene's collision step, after every object's Tick: bodies move, then contacts and attacks are delivered.</summary>
         public void Tick(float deltaTime)
         {
             Refresh();
@@ -93,10 +93,18 @@ namespace Paris.Engine.Physic
                 {
                     if (other.Owner == body.Owner || !other.IsActive || (body.CollisionMask & other.CollisionType) == 0)
                         continue;
-                    if (box.Intersects(other.GetCollisionAtWorldPos()))
+                    if (Touches(box, other.GetCollisionAtWorldPos()))
                         body.Owner.OnCollision(body, other);
                 }
             }
+        }
+
+        /// <summary>Boxes in contact: overlapping, or meeting along an edge (a body standing on another).</summary>
+        private static bool Touches(Rectangle a, Rectangle b)
+        {
+            bool overlapX = a.Left < b.Right && b.Left < a.Right;
+            bool overlapY = a.Top < b.Bottom && b.Top < a.Bottom;
+            return (overlapX && a.Top <= b.Bottom && b.Top <= a.Bottom) || (overlapY && a.Left <= b.Right && b.Left <= a.Right);
         }
 
         private void DeliverAttacks()

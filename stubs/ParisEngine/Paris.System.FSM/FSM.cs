@@ -209,7 +209,7 @@ namespace Paris.System.FSM
             return _currentState == Convert.ToInt32(state);
         }
 
-        /// <summary>Asks to leave the current state (Exit, Uninit) for another one (Init, Enter) on the next Tick.</summary>
+        /// <summary>Asks to leave the current state (Exit, Uninit) for another one (Init, Enter); Tick carries it out.</summary>
         public void ChangeState(byte state)
         {
             _nextState = state;
@@ -226,7 +226,7 @@ namespace Paris.System.FSM
             ChangeState(Convert.ToByte(state));
         }
 
-        /// <summary>Sets the state at once, without leaving the old one; it is entered on the next Tick.</summary>
+        /// <summary>Sets the state at once, without leaving the old one; Tick enters it.</summary>
         public void SetState(byte state)
         {
             _previousState = _currentState;
@@ -261,7 +261,20 @@ namespace Paris.System.FSM
             Init();
         }
 
+        /// <summary>
+        /// Carries out a change asked for since the last Tick, then ticks the current state. A change
+        /// that this Tick asks for is carried out at once and the new state gets this frame's Tick too
+        /// (a later change waits for the next Tick).
+        /// </summary>
         public void Tick(float deltaTime)
+        {
+            ApplyChange();
+            Call(StateStep.Tick, deltaTime);
+            if (ApplyChange())
+                Call(StateStep.Tick, deltaTime);
+        }
+
+        private bool ApplyChange()
         {
             if (_changePending)
             {
@@ -275,13 +288,12 @@ namespace Paris.System.FSM
                 _currentState = _nextState;
                 _enterPending = true;
             }
-            if (_enterPending)
-            {
-                _enterPending = false;
-                Call(StateStep.Init, 0f);
-                Call(StateStep.Enter, 0f);
-            }
-            Call(StateStep.Tick, deltaTime);
+            if (!_enterPending)
+                return false;
+            _enterPending = false;
+            Call(StateStep.Init, 0f);
+            Call(StateStep.Enter, 0f);
+            return true;
         }
 
         public void PostTick(float deltaTime)
