@@ -7,7 +7,7 @@ namespace Paris.Engine.Cutscenes
     /// <summary>Moves the cast in a straight line to Target over Duration seconds.</summary>
     public class TranslateCutsceneAction : CutsceneAction
     {
-        private Vector2 _start;
+        protected Vector2 _start;
 
         public float Duration;
         public Vector2 Target;
@@ -30,7 +30,7 @@ namespace Paris.Engine.Cutscenes
             Move();
         }
 
-        private void Move()
+        protected virtual void Move()
         {
             CastMember.Position = Vector2.Lerp(_start, Target, Progress(Duration));
         }
