@@ -31,7 +31,10 @@ namespace ContentBuilder
             new ContextManager();
             string source = Path.GetFullPath(args[0]);
             string target = Path.GetFullPath(args[1]);
-            foreach (string file in Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories))
+            // Content that loads other content while it is made (a weapon's spell) reads it from the target: the
+            // files are built in path order, so 2d\ (templates, animations) comes before Weapons\.
+            ContextManager.ContentFolder = target;
+            foreach (string file in Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
             {
                 string relative = Path.GetRelativePath(source, file);
                 string output = Path.Combine(target, Path.ChangeExtension(relative, ".pbn"));
