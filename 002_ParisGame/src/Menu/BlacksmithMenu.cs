@@ -30,6 +30,7 @@ namespace Paris.Game.Menu
 
     public class BlacksmithMenu : MenuBase
     {
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
         public Paladin _paladin;
 
         private CustomWeaponInfo _weaponInfo = new CustomWeaponInfo();
@@ -763,6 +764,8 @@ namespace Paris.Game.Menu
             _spellValue.Text = _weaponInfo.GetSpellName();
 
             RecalculatePointsLeft();
+            _log.Info("Weapon stats: damage {0}, speed {1}, throw {2}, durability {3}, {4}, spell {5}, points left {6}",
+                _dmgValue.Value, _speedValue.Value, _throwValue.Value, _durabilityValue.Value, _wpnTypeValue.Text.ID, _spellValue.Text.ID, _pointsLeft.Value);
         }
 
         private void OnPointValueChanged(int newValue)

@@ -266,6 +266,7 @@ namespace Paris.Game.System
 			// false when there is no spell.
 			if (_spell != null)
 			{
+				_log.Info("Spell {0} cast by {1} ({2})", _spell.SpellName, instigator.Name, Name);
 				_spell.Apply(instigator);
 				return _spell.PlayWeaponBreakSound;
 			}

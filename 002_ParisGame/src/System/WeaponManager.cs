@@ -111,6 +111,7 @@ namespace Paris.Game.System
 				return;
 			}
 			wpn.SetUGCItem(ugc);
+			_log.Info("Custom weapon {0} \"{1}\" listed, spell {2}", wpn.ID, wpn.Name, wpn.GetSpellName().ID);
 			if(_weapons.Keys.Contains(wpn.ID))
 			{
 				_customWeapons.Remove(_weapons[wpn.ID]);

@@ -16,6 +16,7 @@ namespace Paris.Engine.Menu.Control
     /// </summary>
     public class PaintCanvasControl : MenuObject
     {
+        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
         public int CanvasHeight;
         public int CanvasPixelScale;
         public int CanvasWidth;
@@ -100,6 +101,7 @@ namespace Paris.Engine.Menu.Control
             if (CursorPos.X < 0 || CursorPos.Y < 0 || CursorPos.X >= CanvasWidth || CursorPos.Y >= CanvasHeight)
                 return;
             Colors[CursorPos.Y * CanvasWidth + CursorPos.X] = color;
+            Log.Info("Canvas cell {0},{1}: {2}", CursorPos.X, CursorPos.Y, color.A == 0 ? "erased" : "painted " + color.PackedValue.ToString("X8"));
             PlaySound(sound);
             if (OnPaint != null)
                 OnPaint(new Vector2(CursorPos.X, CursorPos.Y), color);

@@ -12,10 +12,11 @@ namespace Paris.Engine.Menu.Control
 {
     /// <summary>
     /// A text field. While it has the focus: typed letters, digits and space are added (Backspace
-    /// deletes); up and down change the last character through A-Z, 0-9 (and space); right adds a character, left deletes one.
+    /// deletes), except the keys bound to a menu action (P opens a page, B goes back); up and down change the last character through A-Z, 0-9 (and space); right adds a character, left deletes one.
     /// </summary>
     public class TextEditControl : MenuObject
     {
+        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
         private const string CHARACTERS = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
 
         public SoundID AddSound;
@@ -66,7 +67,7 @@ namespace Paris.Engine.Menu.Control
             InputManager input = InputManager.Singleton;
             for (Keys key = Keys.A; key <= Keys.Z; key++)
             {
-                if (input.IsKeyJustPressed(key, false))
+                if (input.IsKeyJustPressed(key, false) && !IsMenuKey(key))
                     Add((char)('A' + (key - Keys.A)));
             }
             for (Keys key = Keys.D0; key <= Keys.D9; key++)
@@ -88,11 +89,18 @@ namespace Paris.Engine.Menu.Control
             base.Render();
         }
 
+        private static bool IsMenuKey(Keys key)
+        {
+            InputActionSet menu = InputActionManager.Singleton.GetActionSet("Menu");
+            return menu != null && menu.Actions.Exists(a => a.Inputs.Exists(i => i.Source == InputSource.Keyboard && i.InputID == (int)key));
+        }
+
         private void Add(char character)
         {
             if (MaxCharacters > 0 && _value.Length >= MaxCharacters)
                 return;
             _value += character;
+            Log.Info("Text {0}: {1}", Name, _value);
             PlaySound(AddSound);
         }
 
@@ -101,6 +109,7 @@ namespace Paris.Engine.Menu.Control
             if (_value.Length == 0)
                 return;
             _value = _value.Substring(0, _value.Length - 1);
+            Log.Info("Text {0}: {1}", Name, _value);
             PlaySound(DeleteSound);
         }
 
@@ -115,6 +124,7 @@ namespace Paris.Engine.Menu.Control
             int index = characters.IndexOf(char.ToUpperInvariant(_value[_value.Length - 1]));
             index = (Math.Max(index, 0) + step + characters.Length) % characters.Length;
             _value = _value.Substring(0, _value.Length - 1) + characters[index];
+            Log.Info("Text {0}: {1}", Name, _value);
             PlaySound(MoveSound);
         }
 

@@ -302,9 +302,10 @@ namespace Paris.System.FSM
                 Call(StateStep.PostTick, deltaTime);
         }
 
+        /// <summary>Renders the current state, unless a change is pending (the old state may already be past its last frame).</summary>
         public void Render()
         {
-            if (!_enterPending)
+            if (!_enterPending && !_changePending)
                 Call(StateStep.Render, 0f);
         }
 
