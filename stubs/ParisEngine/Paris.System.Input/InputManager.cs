@@ -101,10 +101,18 @@ namespace Paris.System.Input
             return pressed;
         }
 
-        /// <summary>Is this input (a key or a gamepad button, see ParisButton) held on that device now?</summary>
+        /// <summary>
+        /// Is this input (a key or a gamepad button, see ParisButton, or a key that the "Debug" action set binds to
+        /// it) held on that device, as part of a press made this frame? A combination of held buttons so counts
+        /// once: when its last button goes down.
+        /// </summary>
         public bool IsButtonPressed(ParisInputType type, ParisButton button)
         {
-            return IsDown(type, (int)button, 0.5f, false);
+            if (FirstDeviceWithJustPressed(false) == ParisInputType.None)
+                return false;
+            InputActionSet debug = InputActionManager.Singleton.GetActionSet("Debug");
+            return IsDown(type, (int)button, 0.5f, false)
+                || debug != null && debug.Actions.Exists(a => a.IsTriggered && Enum.TryParse(a.Name, out ParisButton b) && b == button);
         }
 
         /// <summary>
