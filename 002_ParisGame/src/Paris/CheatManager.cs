@@ -25,8 +25,12 @@ namespace Paris
         private bool _visible;
         private bool _initialized;
 
-        /// <summary>Turns the debug cheats on (a developer's switch; off for players).</summary>
-        public static bool DebugEnabled { get; set; }
+        /// <summary>Turns the debug cheats on (the engine's debug switch, +paris_debug; off for players).</summary>
+        public static bool DebugEnabled
+        {
+            get { return ParisGameHost.DebugEnabled; }
+            set { ParisGameHost.DebugEnabled = value; }
+        }
 
         public static CheatManager Singleton
         {
@@ -55,6 +59,10 @@ namespace Paris
                 {
                     Controller = PlayerManager.Singleton.GetLocalHost()?.Controller as MenuController;
                     Refresh();
+                }
+                if (_visible != (value && DebugEnabled))
+                {
+                    Log.Info("Cheat menu {0}", value && DebugEnabled ? "shown" : "hidden");
                 }
                 _visible = value && DebugEnabled;
             }
@@ -85,7 +93,10 @@ namespace Paris
             _values[id] = value;
             Log.Info("Cheat {0} = {1}", Enum.IsDefined(typeof(GameCheats), id) ? ((GameCheats)id).ToString() : id.ToString(), value);
             MessageSystem.Singleton.SendMessage(null, (int)GameMessageType.CheatChanged, new CheatMessageExtraInfo(id, value), false, false);
-            Refresh();
+            if (_visible)
+            {
+                Refresh();
+            }
         }
 
         /// <summary>Steps the cheat to its next value (back to 0 after its highest) and selects it in the menu.</summary>

@@ -104,6 +104,11 @@ namespace Paris
                             Renderer.ForcedScale = converted;
                         }
                     }
+                    else if (args[i] == "+paris_debug")
+                    {
+                        // The developer's switch: the debug menus and cheat buttons (see ParisGameHost).
+                        ParisGameHost.DebugEnabled = true;
+                    }
                     else if (args[i].StartsWith("+connect_lobby") && (args.Length > i + 1))
                     {
                         // Convert.ToUInt64 throws if the next argument is not an unsigned number.

@@ -10,11 +10,16 @@ using Paris.Engine.Data;
 using Paris.Engine.Graphics;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.System;
+using Paris.Engine.Context;
+using Paris.Game.Levels;
+using Paris.Game.System;
 
 namespace Paris.Game.Recorder
 {
     public class DebugRecSelect : GameMenu
     {
+        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+
         #region Constants
         private const string CONTENT_FOLDER = "Content";
         private const string REC_PATH = "Recordings";
@@ -49,7 +54,7 @@ namespace Paris.Game.Recorder
         {
             get => _visible;
 
-            private set
+            set
             {
                 var previous = _visible;
                 _visible = value;
@@ -61,6 +66,11 @@ namespace Paris.Game.Recorder
                     // The controller may be null when there is no local host or its controller is
                     // not a MenuController.
                     Controller = PlayerManager.Singleton.GetLocalHost()?.Controller as MenuController;
+                    BuildTree();
+                }
+                if (_visible != previous)
+                {
+                    Log.Info("Recording browser {0}", _visible ? "shown" : "hidden");
                 }
             }
         }
@@ -247,9 +257,28 @@ namespace Paris.Game.Recorder
             base.Render();
         }
 
+        /// <summary>Plays the selected recording back in its stage (the last part of its folder's name).</summary>
         protected override void Accept()
         {
             base.Accept();
+            RecSelectionItem item = _selection.SelectedItem as RecSelectionItem;
+            string[] parts = item != null ? item.Name.Split(new[] { '_' }, 4) : new string[0];
+            StageInfo stage = parts.Length == 4 ? StageManager.Singleton.GetStageByName(parts[3]) : null;
+            if (stage == null)
+            {
+                return;
+            }
+            // A replay plays by itself; the tournament's mode is the recorder's one that keeps a replay across the
+            // stage's start.
+            RecorderManager.Singleton.Reset();
+            RecorderManager.Singleton.RecorderMode = RecorderManager.RecorderModeType.Tournament;
+            RecorderManager.Singleton.GhostType = RecorderManager.GhostInteractionType.ReplayGhost;
+            RecorderManager.Singleton.Recorder.RecDirName = Path.Combine(Environment.CurrentDirectory, REC_PATH, item.Name, RecorderManager.RECORDING_FILE);
+            RecorderManager.Singleton.Recorder.StartLoading();
+            Log.Info("Playing back {0}", item.Name);
+            Visible = false;
+            StageManager.SetNextStageWithPath(stage.Path);
+            ContextManager.Singleton.SwitchToContext(typeof(Stage).AssemblyQualifiedName);
         }
 
         protected override void Cancel()
@@ -306,9 +335,20 @@ namespace Paris.Game.Recorder
         private void BuildTree()
         {
             // This empties the list and moves the cursor back to the first row. Entries are added
-            // afterwards through AddRec.
+            // afterwards through AddRec: one per saved recording, named by its folder under Recordings
+            // ("<date>_<time>_<duration>_<context>", the context a stage ID that may hold a folder).
             _selection.Items.Clear();
             _selection.Selection = 0;
+            string root = Path.Combine(Environment.CurrentDirectory, REC_PATH);
+            if (Directory.Exists(root))
+            {
+                foreach (string file in Directory.GetFiles(root, RecorderManager.RECORDING_FILE, SearchOption.AllDirectories))
+                {
+                    AddRec(Path.GetRelativePath(root, Path.GetDirectoryName(file)), true);
+                }
+            }
+            Log.Info("Recordings listed: {0}", _selection.Items.Count);
+            _selection.ResetSelection();
         }
 
         #region Public
@@ -336,6 +376,11 @@ namespace Paris.Game.Recorder
             {
                 Name = name;
                 IsDirectory = isDirectory;
+            }
+
+            public override string ToString()
+            {
+                return Name;
             }
 
             public override void Render(Vector2 pos, bool selected, bool centered, float renderPriority)

@@ -1,6 +1,8 @@
 // Stand-in for the game's engine, which is not part of this code.
 // The debug level select: browses the content's Stages folder. Accept opens a folder, Cancel goes
-// up (and closes the menu at the top); the game's subclass loads the selected stage.
+// up (and closes the menu at the top); the game's subclass loads the selected stage. A stage is an
+// entry of its own, as a folder is (the game's X action loads a folder entry as a stage): its file
+// and a folder of the same name are one entry.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,7 +89,7 @@ namespace Paris.Engine.Menu
         protected override void Accept()
         {
             LevelSelectionItem item = _selection.SelectedItem as LevelSelectionItem;
-            if (item == null || !item.IsDirectory)
+            if (item == null || !item.IsDirectory || !Directory.Exists(Path.Combine(ContextManager.ContentFolder, CurrentFolder, item.Name)))
                 return;
             _currentDirStack.Push(item.Name);
             List();
@@ -116,9 +118,13 @@ namespace Paris.Engine.Menu
                 foreach (string directory in Directory.GetDirectories(folder))
                     AddItem(Path.GetFileName(directory), true);
                 foreach (string file in Directory.GetFiles(folder))
-                    AddItem(Path.GetFileNameWithoutExtension(file), false);
+                {
+                    if (!Directory.Exists(Path.ChangeExtension(file, null)))
+                        AddItem(Path.GetFileNameWithoutExtension(file), true);
+                }
             }
             _selection.ResetSelection();
+            Log.Info("Debug level select: {0}, {1} entries", CurrentFolder, _selection.Items.Count);
         }
 
         private void AddItem(string name, bool isDirectory)

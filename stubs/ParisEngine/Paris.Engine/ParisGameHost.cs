@@ -4,6 +4,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
+using Paris.Engine.Controller;
 using Paris.Engine.Data;
 using Paris.Engine.Graphics;
 using Paris.Engine.Messaging;
@@ -20,6 +21,22 @@ namespace Paris.Engine
         public const float FrameTime = 1f / 60f;
 
         public GraphicsDeviceManager Graphics { get; private set; }
+
+        /// <summary>
+        /// Debug on (the developer's switch +paris_debug): the debug menus (content under Menu\Debug) open with the
+        /// buttons of the "Debug" input action set, one each, and the cheat buttons count. While one is shown the
+        /// game does not tick.
+        /// </summary>
+        public static bool DebugEnabled { get; set; }
+
+        private static readonly string[][] DEBUG_MENUS =
+        {
+            new[] { "DebugCheatMenu", "Menu\\Debug\\CheatManager" },
+            new[] { "DebugLevelSelect", "Menu\\Debug\\DebugLevelSelect" },
+            new[] { "DebugRecSelect", "Menu\\Debug\\DebugRecSelect" },
+        };
+
+        private GameMenu[] _debugMenus;
 
         /// <summary>
         /// Creates the window's device manager and the Renderer. The ContextManager (or the game's subclass of
@@ -52,7 +69,8 @@ namespace Paris.Engine
         protected override void Update(GameTime gameTime)
         {
             InputManager.Singleton.Update(FrameTime);
-            ContextManager.Singleton.Tick(FrameTime);
+            if (!DebugEnabled || !TickDebugMenus())
+                ContextManager.Singleton.Tick(FrameTime);
             MessageSystem.Singleton.Tick();
             AudioManager.Singleton.Update(FrameTime);
             SaveSystemBase.Singleton.Update();
@@ -66,7 +84,54 @@ namespace Paris.Engine
         {
             Renderer.Singleton.BeginFrame();
             ContextManager.Singleton.Render();
+            if (_debugMenus != null)
+            {
+                foreach (GameMenu menu in _debugMenus)
+                    menu.Render();
+            }
             base.Draw(gameTime);
+        }
+
+        /// <summary>Opens or closes the debug menus by their buttons and ticks the one shown; true while one is shown.</summary>
+        private bool TickDebugMenus()
+        {
+            if (_debugMenus == null)
+            {
+                _debugMenus = new GameMenu[DEBUG_MENUS.Length];
+                for (int i = 0; i < DEBUG_MENUS.Length; i++)
+                {
+                    _debugMenus[i] = ContextManager.Singleton.LoadContent<GameMenu>(DEBUG_MENUS[i][1], true, false);
+                    _debugMenus[i].Init();
+                }
+            }
+            InputActionSet buttons = InputActionManager.Singleton.GetActionSet("Debug");
+            GameMenu shown = Array.Find(_debugMenus, m => IsVisible(m));
+            for (int i = 0; i < _debugMenus.Length; i++)
+            {
+                GameMenu menu = _debugMenus[i];
+                InputAction button = buttons != null ? buttons.GetAction(DEBUG_MENUS[i][0]) : null;
+                if (button != null && button.IsJustTriggered && (shown == null || shown == menu))
+                {
+                    IsVisible(menu, shown == null);
+                    if (menu.Controller == null)
+                        menu.Controller = new MenuController();
+                    shown = IsVisible(menu) ? menu : null;
+                    InputManager.Singleton.Reset();
+                    break;
+                }
+            }
+            if (shown != null)
+                shown.Tick(FrameTime);
+            return shown != null;
+        }
+
+        /// <summary>The debug menus are the game's classes: each shows while its Visible is true.</summary>
+        private static bool IsVisible(GameMenu menu, bool? show = null)
+        {
+            global::System.Reflection.PropertyInfo visible = menu.GetType().GetProperty("Visible");
+            if (show.HasValue)
+                visible.SetValue(menu, show.Value);
+            return (bool)visible.GetValue(menu);
         }
     }
 }
