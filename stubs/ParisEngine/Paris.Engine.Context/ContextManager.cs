@@ -134,8 +134,8 @@ namespace Paris.Engine.Context
 
         /// <summary>
         /// Fades out, then unloads the current context and inits the one at contextPath: a context class's
-        /// (assembly qualified) name or a content path. An empty path goes back to the context kept by the
-        /// last switch made with keepReturnContext.
+        /// (assembly qualified) name or a content path. An empty path goes back to the menu kept by the
+        /// last switch made from a menu with keepReturnContext.
         /// </summary>
         public void SwitchToContext(string contextPath, float fadeDuration, Color fadeColor, bool keepReturnContext = false, bool fadeIn = true)
         {
@@ -146,7 +146,9 @@ namespace Paris.Engine.Context
                 Log.Warn("SwitchToContext: no context to go back to");
                 return;
             }
-            if (keepReturnContext)
+            // The context to come back to is a menu: a switch kept from anything else (a scene, a screen between
+            // two fights) leaves the menu there is as the one to go back to.
+            if (keepReturnContext && CurrentContext is Paris.Engine.Menu.Control.MenuBase)
                 _returnContextPath = CurrentContextPath;
             _pendingPath = contextPath;
             _pendingFadeDuration = fadeDuration;
