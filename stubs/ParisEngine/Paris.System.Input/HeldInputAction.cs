@@ -3,8 +3,11 @@ using System;
 
 namespace Paris.System.Input
 {
-    /// <summary>A button action that triggers again while held: after InitialDelay, then every RepeatDelay seconds.</summary>
-    public class HeldInputAction : InputAction
+    /// <summary>
+    /// A button action that triggers again while held: after InitialDelay, then every RepeatDelay seconds.
+    /// Recordable, so that a RecordableHeldInputAction is both a held action (its ReadWriter) and a recordable one (the recorder).
+    /// </summary>
+    public class HeldInputAction : RecordableInputAction
     {
         public float InitialDelay = 0.4f;
         public float RepeatDelay = 0.1f;

@@ -3,30 +3,8 @@ using System;
 
 namespace Paris.System.Input
 {
-    /// <summary>A HeldInputAction that the recorder records and plays back: while UseRecordedData is on, it reports RecordedData.</summary>
+    /// <summary>A HeldInputAction that the recorder records and plays back (see RecordableInputAction).</summary>
     public class RecordableHeldInputAction : HeldInputAction
     {
-        public bool UseRecordedData
-        {
-            get { return _useRecordedData; }
-            set { _useRecordedData = value; }
-        }
-
-        public RecordableInputActionData RecordedData
-        {
-            get { return RecordedDataInternal; }
-        }
-
-        /// <summary>Copies this frame's state into data.</summary>
-        public void Record(RecordableInputActionData data)
-        {
-            RecordInto(data);
-        }
-
-        /// <summary>Makes data the state reported while UseRecordedData is on.</summary>
-        public void Playback(RecordableInputActionData data)
-        {
-            PlaybackFrom(data);
-        }
     }
 }
