@@ -53,12 +53,13 @@ namespace Paris.Game.Levels
             {
                 base.AddMessageLinks();
                 LinkMessage((int)GameMessageType.LevelCompleted);
+                LinkMessage((int)GameMessageType.WeaponOutroTransition);
             }
 
             public override void ProcessMessage(ParisObject sender, int messageType, MessageExtraInfo param)
             {
                 base.ProcessMessage(sender, messageType, param);
-                if (messageType == (int)GameMessageType.LevelCompleted)
+                if (messageType == (int)GameMessageType.LevelCompleted || messageType == (int)GameMessageType.WeaponOutroTransition)
                 {
                     _stage.OnLevelCompleted();
                 }
@@ -137,6 +138,7 @@ namespace Paris.Game.Levels
             }
             _hud = CreateHUD(Scenes[0].HUDType);
             ActivateScene(Scenes[0]);
+            _hud?.Reset();
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
             PlayStageMusic(false);
@@ -297,15 +299,16 @@ namespace Paris.Game.Levels
                 scene.Reset();
             }
             ActivateScene(Scenes[0]);
+            _hud?.Reset();
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
             Log.Info("Stage {0} restarted", Info.ID);
         }
 
         /// <summary>
-        /// The stage's goal was reached. A speedrun or challenge ends here: its time (the stage time
-        /// without pauses) is recorded and play returns to the speedrun menu. Story stages end
-        /// through the stage-end weapon and the HUD.
+        /// The stage's goal was reached (a challenge's end, or the stage-end weapon's outro). A speedrun
+        /// or challenge ends here: its time (the stage time without pauses) is recorded and play returns
+        /// to the speedrun menu. Story stages end through the HUD's weapon outro.
         /// </summary>
         private void OnLevelCompleted()
         {

@@ -257,6 +257,8 @@ namespace Paris.Game.Recorder
             byte[] buffer;
             bool canBeSaved;
             Recorder.SaveCurrentRecording(out dirName, out contextName, out duration, out buffer, out canBeSaved);
+            // The saved recording is released: a ghost's playback, which recorded into it, stops too.
+            Recorder.Reset();
             if (canBeSaved)
             {
                 Log.Info("Recording saved: {0} ({1:F3} s)", dirName, duration);
