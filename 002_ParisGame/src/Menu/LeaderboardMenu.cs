@@ -26,6 +26,8 @@ namespace Paris.Game.Menu
 	/// </summary>
 	public abstract class LeaderboardMenu : MenuBase
 	{
+		private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+
 		#region Constants
 
 		private const float TURN_PAGE_TIMEOUT = 10f;
@@ -60,6 +62,7 @@ namespace Paris.Game.Menu
 		protected int _selectionIndexOffset;
 
 		protected bool _bChangedFilter;
+		private bool _selectUserRow;
 		protected int _requestedBaseRank;
 
 		protected bool _bMovedUp;
@@ -516,6 +519,7 @@ namespace Paris.Game.Menu
 				ClearSelection();
 
 				int currentFilter = (int)leaderboardManager.CurrentFilter;
+				Log.Info("Leaderboard {0} ({1}): {2} scores from rank {3}", lb.Name, leaderboardManager.CurrentFilter, lb.HighScores[currentFilter].Count, lb.FetchedBaseRank + 1);
 
 				// Lists at most 10 rows, starting at the window offset. With an offset of 5 and 12
 				// scores, rows 5 to 11 are shown.
@@ -538,6 +542,14 @@ namespace Paris.Game.Menu
 					CreateSelectionFromInfo(rank, onlineID, lb.HighScores[currentFilter][i].value);
 				}
 				_selectionControl.ResetSelection();
+				// The player's own row, chosen when the board or filter changed, can only be selected once the rows exist.
+				if(_selectUserRow)
+				{
+					_selectUserRow = false;
+					SelectUserSelection();
+					if(_selectionControl.SelectedItem is LeaderboardSelectionItem own && own.OnlineID == LeaderboardManagerBase.Singleton.Username)
+						Log.Info("Own row selected: {0} {1} {2}", own.Rank, own.OnlineID, own.Data);
+				}
 				
 				UpdateSelectionBox();
 				break;
@@ -644,6 +656,7 @@ namespace Paris.Game.Menu
 				{
 					_currentLeaderboard = _nextLeaderboard;
 					SelectUserSelection();
+					_selectUserRow = true;
 					_bChangedFilter = false;
 				}
 				break;

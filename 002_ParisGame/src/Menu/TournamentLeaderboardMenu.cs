@@ -69,13 +69,12 @@ namespace Paris.Game.Menu
                 Log.Info("Leaderboard row selected: {0} {1} {2}", item.Text, item.OnlineID, item.Data);
         }
 
-        /// <summary>Back to the main menu's game mode list.</summary>
+        /// <summary>Back to the tournament menu, which opens this board.</summary>
         public override bool Cancel()
         {
             if (!base.Cancel())
                 return false;
-            GameInfo.Singleton.ExitToMainMenuGameModeSelection = true;
-            ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextMainMenu, 1f, Color.Black, false, true);
+            ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextTournamentMenu, 1f, Color.Black, false, true);
             return true;
         }
     }
