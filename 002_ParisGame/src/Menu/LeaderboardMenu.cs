@@ -63,6 +63,7 @@ namespace Paris.Game.Menu
 
 		protected bool _bChangedFilter;
 		private bool _selectUserRow;
+		private int _pagedUpSelection = -1;
 		protected int _requestedBaseRank;
 
 		protected bool _bMovedUp;
@@ -542,14 +543,17 @@ namespace Paris.Game.Menu
 					CreateSelectionFromInfo(rank, onlineID, lb.HighScores[currentFilter][i].value);
 				}
 				_selectionControl.ResetSelection();
-				// The player's own row, chosen when the board or filter changed, can only be selected once the rows exist.
+				// The row a page turn chose (the one paged up to, or the player's own when the board or filter
+				// changed) can only be selected once the rows exist.
+				if(_pagedUpSelection >= 0)
+					_selectionControl.Selection = _pagedUpSelection - _selectionIndexOffset;
 				if(_selectUserRow)
-				{
-					_selectUserRow = false;
 					SelectUserSelection();
-					if(_selectionControl.SelectedItem is LeaderboardSelectionItem own && own.OnlineID == LeaderboardManagerBase.Singleton.Username)
-						Log.Info("Own row selected: {0} {1} {2}", own.Rank, own.OnlineID, own.Data);
-				}
+				if((_pagedUpSelection >= 0 || _selectUserRow) && _selectionControl.SelectedItem is LeaderboardSelectionItem selected)
+					Log.Info("Leaderboard row selected: {0} {1} {2}{3}", selected.Rank, selected.OnlineID, selected.Data,
+						selected.OnlineID == LeaderboardManagerBase.Singleton.Username ? " (own)" : "");
+				_pagedUpSelection = -1;
+				_selectUserRow = false;
 				
 				UpdateSelectionBox();
 				break;
@@ -643,6 +647,7 @@ namespace Paris.Game.Menu
 						newIndex = LeaderboardManagerBase.Singleton.Leaderboards[_nextLeaderboard].HighScores[filter].Count - 1;
 					}
 					_selectionControl.Selection = newIndex;
+					_pagedUpSelection = newIndex;
 					// Keeps the selected row at the bottom of the 10-row window. A selection of 9
 					// gives offset 0, and a selection of 14 gives offset 5.
 					_selectionIndexOffset = Math.Max(0, _selectionControl.Selection - 9);
