@@ -60,6 +60,7 @@ namespace Paris.Game.Menu
             {
                 lastTime.OverrideString = ToTimeString(GameInfo.Singleton.LastSpeedrunTime);
                 Log.Info("Last run: {0}", lastTime.OverrideString);
+                AchievementData.UnlockRankAchievements();
             }
             _menu.Focus = _stageSelection;
         }
