@@ -93,6 +93,7 @@ namespace Paris.Game.Recorder
             base.AddMessageLinks();
             LinkMessage((int)GameMessageType.WeaponOutroTransition);
             LinkMessage((int)GameMessageType.LevelCompleted);
+            LinkMessage((int)GameMessageType.GameRecorderPlaybackCompleted);
             LinkMessage((int)GameMessageType.RecordedPaladinPetrified);
             LinkMessage((int)GameMessageType.RecordedPaladinEjectSpell);
             LinkMessage((int)GameMessageType.RecordedFurfurSecondForm);
@@ -225,6 +226,16 @@ namespace Paris.Game.Recorder
                 if (RecorderMode == RecorderModeType.Speedrun && (Recorder.IsRecording || (Recorder.IsPlayback && IsPlayingAgainstGhost)))
                 {
                     SaveRecording();
+                }
+            }
+            else if (messageType == (int)GameMessageType.GameRecorderPlaybackCompleted)
+            {
+                // The ghost's recording could not be read: the run is recorded without a ghost.
+                if (RecorderMode == RecorderModeType.Speedrun && IsPlayingAgainstGhost && ((GameRecorderPlaybackCompletedMessageInfo)param).CausedByError)
+                {
+                    GhostType = GhostInteractionType.None;
+                    Recorder.SetInputStateRecording();
+                    Log.Info("Speedrun of {0} recorded without a ghost", _recordedStage.Info.ID);
                 }
             }
             else if (sender != this && _recorder != null && (_recorder.IsRecording || IsPlayingAgainstGhost))
