@@ -26,6 +26,8 @@ namespace Paris.Game.Menu
 	/// </summary>
 	public abstract class LeaderboardMenu : MenuBase
 	{
+		private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+
 		#region Constants
 
 		private const float TURN_PAGE_TIMEOUT = 10f;
@@ -60,6 +62,8 @@ namespace Paris.Game.Menu
 		protected int _selectionIndexOffset;
 
 		protected bool _bChangedFilter;
+		private bool _selectUserRow;
+		private int _pagedUpSelection = -1;
 		protected int _requestedBaseRank;
 
 		protected bool _bMovedUp;
@@ -516,6 +520,7 @@ namespace Paris.Game.Menu
 				ClearSelection();
 
 				int currentFilter = (int)leaderboardManager.CurrentFilter;
+				Log.Info("Leaderboard {0} ({1}): {2} scores from rank {3}", lb.Name, leaderboardManager.CurrentFilter, lb.HighScores[currentFilter].Count, lb.FetchedBaseRank + 1);
 
 				// Lists at most 10 rows, starting at the window offset. With an offset of 5 and 12
 				// scores, rows 5 to 11 are shown.
@@ -538,6 +543,17 @@ namespace Paris.Game.Menu
 					CreateSelectionFromInfo(rank, onlineID, lb.HighScores[currentFilter][i].value);
 				}
 				_selectionControl.ResetSelection();
+				// The row a page turn chose (the one paged up to, or the player's own when the board or filter
+				// changed) can only be selected once the rows exist.
+				if(_pagedUpSelection >= 0)
+					_selectionControl.Selection = _pagedUpSelection - _selectionIndexOffset;
+				if(_selectUserRow)
+					SelectUserSelection();
+				if((_pagedUpSelection >= 0 || _selectUserRow) && _selectionControl.SelectedItem is LeaderboardSelectionItem selected)
+					Log.Info("Leaderboard row selected: {0} {1} {2}{3}", selected.Rank, selected.OnlineID, selected.Data,
+						selected.OnlineID == LeaderboardManagerBase.Singleton.Username ? " (own)" : "");
+				_pagedUpSelection = -1;
+				_selectUserRow = false;
 				
 				UpdateSelectionBox();
 				break;
@@ -631,6 +647,7 @@ namespace Paris.Game.Menu
 						newIndex = LeaderboardManagerBase.Singleton.Leaderboards[_nextLeaderboard].HighScores[filter].Count - 1;
 					}
 					_selectionControl.Selection = newIndex;
+					_pagedUpSelection = newIndex;
 					// Keeps the selected row at the bottom of the 10-row window. A selection of 9
 					// gives offset 0, and a selection of 14 gives offset 5.
 					_selectionIndexOffset = Math.Max(0, _selectionControl.Selection - 9);
@@ -644,6 +661,7 @@ namespace Paris.Game.Menu
 				{
 					_currentLeaderboard = _nextLeaderboard;
 					SelectUserSelection();
+					_selectUserRow = true;
 					_bChangedFilter = false;
 				}
 				break;

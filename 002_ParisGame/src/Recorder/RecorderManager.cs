@@ -93,6 +93,7 @@ namespace Paris.Game.Recorder
             base.AddMessageLinks();
             LinkMessage((int)GameMessageType.WeaponOutroTransition);
             LinkMessage((int)GameMessageType.LevelCompleted);
+            LinkMessage((int)GameMessageType.GameRecorderPlaybackCompleted);
             LinkMessage((int)GameMessageType.RecordedPaladinPetrified);
             LinkMessage((int)GameMessageType.RecordedPaladinEjectSpell);
             LinkMessage((int)GameMessageType.RecordedFurfurSecondForm);
@@ -227,6 +228,16 @@ namespace Paris.Game.Recorder
                     SaveRecording();
                 }
             }
+            else if (messageType == (int)GameMessageType.GameRecorderPlaybackCompleted)
+            {
+                // The ghost's recording could not be read: the run is recorded without a ghost.
+                if (RecorderMode == RecorderModeType.Speedrun && IsPlayingAgainstGhost && ((GameRecorderPlaybackCompletedMessageInfo)param).CausedByError)
+                {
+                    GhostType = GhostInteractionType.None;
+                    Recorder.SetInputStateRecording();
+                    Log.Info("Speedrun of {0} recorded without a ghost", _recordedStage.Info.ID);
+                }
+            }
             else if (sender != this && _recorder != null && (_recorder.IsRecording || IsPlayingAgainstGhost))
             {
                 _recorder.RecordMessage(messageType);
@@ -257,6 +268,8 @@ namespace Paris.Game.Recorder
             byte[] buffer;
             bool canBeSaved;
             Recorder.SaveCurrentRecording(out dirName, out contextName, out duration, out buffer, out canBeSaved);
+            // The saved recording is released: a ghost's playback, which recorded into it, stops too.
+            Recorder.Reset();
             if (canBeSaved)
             {
                 Log.Info("Recording saved: {0} ({1:F3} s)", dirName, duration);
