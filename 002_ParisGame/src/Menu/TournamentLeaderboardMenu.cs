@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using Paris.Engine;
+using Paris.Engine.Audio;
 using Paris.Engine.Context;
 using Paris.Engine.System.Leaderboards;
 using Paris.Game.Data;
@@ -67,6 +68,18 @@ namespace Paris.Game.Menu
             LeaderboardSelectionItem item = _selectionControl.SelectedItem as LeaderboardSelectionItem;
             if (item != null && _selectionControl.Selection != previous)
                 Log.Info("Leaderboard row selected: {0} {1} {2}", item.Text, item.OnlineID, item.Data);
+        }
+
+        /// <summary>X (the board's "start"): the best tournament run recorded is played back from its first fight.</summary>
+        public override void MenuActionX()
+        {
+            if (!_isInputActive)
+                return;
+            _isInputActive = false;
+            AudioManager.Singleton.PlaySound(MenuSounds.CONFIRM_SOUND);
+            TournamentManager.Singleton.StartNewTournament(CurrentSave, true);
+            TournamentManager.Singleton.StartReplayFromLeaderboard();
+            TournamentManager.Singleton.StartFight();
         }
 
         /// <summary>Back to the tournament menu, which opens this board.</summary>
