@@ -532,7 +532,7 @@ namespace Paris.Game.Actor
                     if ((_localTimer <= 0 && (onGround || _fellOutsideScene)) || _localTimer <= -2)
                     {
                         if (ProcessDeath())
-                            _fsm.ChangeState((int)PlayerStates.Inactive);
+                            _fsm.ChangeState((int)CharacterStates.Dead);
                         else
                             _fsm.ChangeState((int)PlayerStates.GameOver);
                     }
