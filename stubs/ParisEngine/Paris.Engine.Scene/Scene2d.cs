@@ -65,7 +65,21 @@ namespace Paris.Engine.Scene
         public GameCamera2d CurrentCamera => GameCameras.Count > 0 ? GameCameras[0] : null;
         public SceneRegistry Registry { get; }
         public bool Started { get; private set; }
-        public bool Paused { get; set; }
+        private bool _paused;
+
+        /// <summary>The scene stops ticking while paused; its HUD is told, as it runs the pause menu.</summary>
+        public bool Paused
+        {
+            get { return _paused; }
+            set
+            {
+                if (_paused && !value)
+                    Log.Info("Scene resumed");
+                _paused = value;
+                if (HUD != null)
+                    HUD.Paused = value;
+            }
+        }
         public bool PauseDisabled { get; set; }
         public bool ShouldReset { get; set; }
 
