@@ -56,6 +56,12 @@ namespace Paris.Engine.Audio
             get { return _music != null; }
         }
 
+        /// <summary>
+        /// The music faded out with the picture (ContextManager.RequestFadeOut's fadeAudio); it comes back with the
+        /// picture's fade-in, and ends if the context is switched meanwhile.
+        /// </summary>
+        public bool MusicFaded { get; set; }
+
         /// <summary>Seconds since the current music started.</summary>
         public float MusicPlayTime { get; private set; }
 
@@ -96,6 +102,7 @@ namespace Paris.Engine.Audio
                 return;
             _music = music;
             _musicFadeOut = 0f;
+            MusicFaded = false;
             MusicPlayTime = 0f;
             Log.Info("Music started: {0}{1}", music.ID, loop ? " (looped)" : "");
         }

@@ -7,6 +7,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
+using Paris.Engine.Audio;
 using Paris.Engine.Data;
 using Paris.Engine.Graphics;
 using Paris.Engine.System.Popup;
@@ -160,14 +161,17 @@ namespace Paris.Engine.Context
             RequestFadeOut(duration, Color.Black, true);
         }
 
-        /// <summary>Covers the picture with the colour over duration seconds (the colour and audio flag are not drawn or heard here).</summary>
+        /// <summary>Covers the picture with the colour over duration seconds (the colour is not drawn here); with fadeAudio the music fades out with it.</summary>
         public void RequestFadeOut(float duration, Color color, bool fadeAudio = true)
         {
+            if (fadeAudio)
+                AudioManager.Singleton.MusicFaded = true;
             StartFade(duration, FadeState.FadingOut, FadeState.FadedOut);
         }
 
         public void RequestFadeIn(float duration = 1f)
         {
+            AudioManager.Singleton.MusicFaded = false;
             StartFade(duration, FadeState.FadingIn, FadeState.FadedIn);
         }
 
@@ -243,6 +247,8 @@ namespace Paris.Engine.Context
             if (CurrentContext != null)
                 CurrentContext.Uninit();
             _contextContent.Clear();
+            if (AudioManager.Singleton.MusicFaded)
+                AudioManager.Singleton.StopMusic();
             Context next = CreateContext(path);
             CurrentContext = next;
             CurrentContextPath = path;
