@@ -527,10 +527,10 @@ namespace Paris.Game.Actor
         protected virtual void DoHurt(DamageInfo dmg, int effectiveDamage)
         {
             Hurt(effectiveDamage);
-            Log.Debug("{0} hurt for {1}, HP {2}/{3}", Name, effectiveDamage, HP, MaxHP);
 
             if (!IsDead)
             {
+                Log.Info("{0} hit for {1}, HP {2}/{3}", Name, effectiveDamage, HP, MaxHP);
                 AudioManager.Singleton.PlaySound(HurtSound);
                 _damageTaker.StartInvulnerability();
             }
@@ -702,6 +702,7 @@ namespace Paris.Game.Actor
             switch (stateStep)
             {
                 case StateStart:
+                    Log.Info("{0} killed", Name);
                     CanDoDamage = false;
                     _damageTaker.StopInvulnerability();
                     InvisibleFromBlinking = false;

@@ -52,6 +52,8 @@ using WeaponType = Paris.Game.System.WeaponType;
 namespace Paris.Game.Actor {
 	public sealed class Paladin : Player, IPlayerActivationTarget
 	{
+		private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+
 		// Health stat that reads and writes the paladin values kept in the player status
 		public class PaladinHealthStat : IHealthStat {
 			private PlayerStatus _status;
@@ -1664,6 +1666,10 @@ namespace Paris.Game.Actor {
 		public void WeaponChanged(bool immediate)
 		{
 			Weapon weapon = Weapon;
+			if (weapon != (_weaponRenderer.Visible ? _weaponRenderer.Weapon : null))
+			{
+				Log.Info("Weapon: {0}", weapon != null ? weapon.Info.Name : "none");
+			}
 			if (weapon != null)
 			{
 				_weaponRenderer.Weapon = weapon;

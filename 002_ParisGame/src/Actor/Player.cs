@@ -47,6 +47,8 @@ namespace Paris.Game.Actor
     [TypeConverter(typeof(GameObject2dConverter))]
     public class Player : Character, IMultiLevelObject, IAnimatedRecordable
     {
+        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+
         protected enum PlayerAnimations
         {
             Idle,
@@ -2452,6 +2454,7 @@ namespace Paris.Game.Actor
 
         protected void ControllingPlayerChanged(PlayerType playerType, bool immediate)
         {
+            Log.Info("Playing as the {0}", playerType);
             SendMessageAll((int)GameMessageType.ControllingPlayerChanged, new ControllingPlayerChangedMessageInfo(playerType, immediate));
         }
 

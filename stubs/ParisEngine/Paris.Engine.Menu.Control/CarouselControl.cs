@@ -88,11 +88,9 @@ namespace Paris.Engine.Menu.Control
             get { return _selectedIndex; }
             set
             {
-                int index = ItemsInfo.Count == 0 ? 0 : Math.Max(0, Math.Min(value, ItemsInfo.Count - 1));
-                if (index == _selectedIndex)
-                    return;
-                _selectedIndex = index;
-                if (IsMenuFocus && SelectedInfo != null)
+                _selectedIndex = ItemsInfo.Count == 0 ? 0 : Math.Max(0, Math.Min(value, ItemsInfo.Count - 1));
+                // The cursor is logged whether or not the carousel has the menu focus: its menu may drive it directly.
+                if (SelectedInfo != null)
                     Log.Info("Menu focus: {0}", SelectedInfo.Name.IsEmpty ? SelectedInfo.SelectedAnim : SelectedInfo.Name.ID);
             }
         }
