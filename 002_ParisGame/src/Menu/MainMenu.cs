@@ -732,9 +732,9 @@ namespace Paris.Game.Menu
 			return base.Cancel();
 		}
 
-		public override void MenuActionX()
+		public override void MenuActionY()
 		{
-			base.MenuActionX();
+			base.MenuActionY();
 			if( _fsm.HasChanged ) return;
 
 			var currentState = (States)_fsm.CurrentState;
@@ -742,9 +742,9 @@ namespace Paris.Game.Menu
 				ResetAllControlsSelected();
 		}
 
-		public override void MenuActionY()
+		public override void MenuActionX()
 		{
-			base.MenuActionY();
+			base.MenuActionX();
 			
 			if( _fsm.HasChanged ) return;
 

@@ -145,20 +145,26 @@ namespace Paris.Engine.Menu.Control
                 PressedLeft();
             if (controller.MenuRight.IsJustTriggered)
                 PressedRight();
-            if (controller.MenuAccept.IsJustTriggered)
+            if (controller.MenuAccept.IsJustTriggered && Offers(MenuButtons.Ok))
                 Accept(false);
-            else if (controller.MenuCancel.IsJustTriggered)
+            else if (controller.MenuCancel.IsJustTriggered && Offers(MenuButtons.Cancel))
                 Cancel();
-            else if (controller.MenuActionX.IsJustTriggered)
+            else if (controller.MenuActionX.IsJustTriggered && Offers(MenuButtons.X))
                 MenuActionX();
-            else if (controller.MenuActionY.IsJustTriggered)
+            else if (controller.MenuActionY.IsJustTriggered && Offers(MenuButtons.Y))
                 MenuActionY();
-            else if (controller.MenuActionLB.IsJustTriggered)
+            else if (controller.MenuActionLB.IsJustTriggered && Offers(MenuButtons.LB_RB))
                 MenuActionLB();
-            else if (controller.MenuActionRB.IsJustTriggered)
+            else if (controller.MenuActionRB.IsJustTriggered && Offers(MenuButtons.LB_RB))
                 MenuActionRB();
             else if (controller.MenuBack.IsJustTriggered)
                 MenuActionBack();
+        }
+
+        /// <summary>A button is handed on when the menu shows it, or when it shows none (it reads every button then).</summary>
+        private bool Offers(MenuButtons button)
+        {
+            return _activeButtons == MenuButtons.None || (_activeButtons & button) != 0;
         }
 
         public virtual void PressedUp()
