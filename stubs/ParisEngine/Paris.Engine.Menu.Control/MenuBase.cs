@@ -145,10 +145,22 @@ namespace Paris.Engine.Menu.Control
                 PressedLeft();
             if (controller.MenuRight.IsJustTriggered)
                 PressedRight();
-            if (controller.MenuAccept.IsJustTriggered && Offers(MenuButtons.Ok))
-                Accept(false);
-            else if (controller.MenuCancel.IsJustTriggered && Offers(MenuButtons.Cancel))
-                Cancel();
+            // A button the menu does not show is not handed to the menu; Accept and Cancel still reach its focused
+            // control, whose items may refuse them.
+            if (controller.MenuAccept.IsJustTriggered)
+            {
+                if (Offers(MenuButtons.Ok))
+                    Accept(false);
+                else
+                    _menu.AcceptFocus();
+            }
+            else if (controller.MenuCancel.IsJustTriggered)
+            {
+                if (Offers(MenuButtons.Cancel))
+                    Cancel();
+                else
+                    _menu.CancelFocus();
+            }
             else if (controller.MenuActionX.IsJustTriggered && Offers(MenuButtons.X))
                 MenuActionX();
             else if (controller.MenuActionY.IsJustTriggered && Offers(MenuButtons.Y))
