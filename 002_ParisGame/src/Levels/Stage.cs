@@ -276,6 +276,7 @@ namespace Paris.Game.Levels
             }
             foreach (Player player in _checkpointScene.GetGameObjectsOfType<Player>())
             {
+                player.Reset();
                 player.TeleportTo(_checkpoint.PaladinRespawnPosition);
             }
             Log.Info("Restart from the checkpoint in {0}", _checkpointScene.PlayfieldPath);
