@@ -277,7 +277,7 @@ namespace Paris.Engine.Physic
             return true;
         }
 
-        /// <summary>Every vulnerability box of the scene's objects that the segment crosses.</summary>
+        /// <summary>Every vulnerability box of the scene's objects that the segment crosses (one holding its start only with TestStartContainedByBody, as for bodies).</summary>
         public bool RayCastHitBoxes(RayCastInfo ray, bool stopAtPlayfield, List<KeyValuePair<GameObject2d, int>> results)
         {
             Vector2 end = ray.End;
@@ -290,7 +290,8 @@ namespace Paris.Engine.Physic
                 int count = obj.GetVulnerabilityBoxCount();
                 for (int i = 0; i < count; i++)
                 {
-                    if (SegmentEntry(ray.Start, end, obj.GetVulnerabilityBox(i), out float _, out DirectionTests _))
+                    Rectangle box = obj.GetVulnerabilityBox(i);
+                    if (SegmentEntry(ray.Start, end, box, out float _, out DirectionTests _) && (ray.TestStartContainedByBody || !box.Contains(ray.Start)))
                         results.Add(new KeyValuePair<GameObject2d, int>(obj, i));
                 }
             }
