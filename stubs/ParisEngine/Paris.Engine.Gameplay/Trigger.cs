@@ -1,5 +1,5 @@
 // Stand-in for the game's engine, which is not part of this code.
-// A zone of the scene that actors touch; touching it tells the actor and activates the trigger's targets.
+// A zone of the scene that actors touch; touching it tells the actor, which activates the trigger (its targets).
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -60,11 +60,11 @@ namespace Paris.Engine.Gameplay
             return ZoneAtWorldPos;
         }
 
-        /// <summary>An actor touches the zone: the trigger activates when it can.</summary>
+        /// <summary>An actor touches the zone: it is told (PGMessageType.Trigger), and sets the trigger off (Activate) itself.</summary>
         public override bool OnCollision(RigidBody childBody, RigidBody otherBody)
         {
             if (otherBody.Owner is Actor2d && CanActivate)
-                ProcessActivation(otherBody.Owner);
+                SendMessage(otherBody.Owner, (int)PGMessageType.Trigger);
             return false;
         }
 
@@ -75,10 +75,9 @@ namespace Paris.Engine.Gameplay
                 ProcessActivation(activator);
         }
 
-        /// <summary>Tells the activator it touched this trigger (PGMessageType.Trigger) and turns the trigger's targets on.</summary>
+        /// <summary>Turns the trigger's targets on.</summary>
         protected virtual void ProcessActivation(GameObject2d activator)
         {
-            SendMessage(activator, (int)PGMessageType.Trigger);
             foreach (GameObjectHandle target in Targets)
             {
                 GameObject2d obj = target.GameObject;
