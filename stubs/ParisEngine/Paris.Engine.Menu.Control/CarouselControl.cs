@@ -92,7 +92,8 @@ namespace Paris.Engine.Menu.Control
                 if (index == _selectedIndex)
                     return;
                 _selectedIndex = index;
-                if (IsMenuFocus && SelectedInfo != null)
+                // A carousel that its menu drives itself (no control has the focus) shows its selection too.
+                if ((IsMenuFocus || (Menu != null && Menu.Focus == null)) && SelectedInfo != null)
                     Log.Info("Menu focus: {0}", SelectedInfo.Name.IsEmpty ? SelectedInfo.SelectedAnim : SelectedInfo.Name.ID);
             }
         }
