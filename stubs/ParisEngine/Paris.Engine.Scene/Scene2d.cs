@@ -61,6 +61,7 @@ namespace Paris.Engine.Scene
         public Playfield Playfield { get; set; }
         public CollisionManager CollisionManager { get; private set; }
         public GameHUD HUD { get; set; }
+        private GameHUD _ownHUD;
         public List<GameCamera2d> GameCameras { get; } = new List<GameCamera2d>();
         public GameCamera2d CurrentCamera => GameCameras.Count > 0 ? GameCameras[0] : null;
         public SceneRegistry Registry { get; }
@@ -99,6 +100,16 @@ namespace Paris.Engine.Scene
             Active = this;
             if (Playfield == null)
                 Playfield = Playfield.Load(PlayfieldPath);
+            // A scene played as a context of its own (a tournament fight) makes the HUD it names; a stage hands in its own.
+            if (HUD == null && !string.IsNullOrEmpty(HUDType))
+            {
+                Type hudType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(HUDType, false)).FirstOrDefault(t => t != null);
+                if (hudType != null)
+                {
+                    _ownHUD = HUD = (GameHUD)Activator.CreateInstance(hudType);
+                    HUD.Init();
+                }
+            }
             if (GameCameras.Count == 0)
             {
                 GameCamera2d camera = new GameCamera2d { Style = CameraType };
@@ -151,6 +162,9 @@ namespace Paris.Engine.Scene
             }
             _objects.Clear();
             GameObjectPoolManager.Singleton.Clear();
+            if (_ownHUD != null)
+                _ownHUD.Uninit();
+            _ownHUD = null;
             Started = false;
             if (Active == this)
                 Active = null;
@@ -315,6 +329,15 @@ namespace Paris.Engine.Scene
             UpdateVisibility();
             if (Playfield != null)
                 Playfield.Tick(deltaTime);
+            if (_ownHUD != null)
+                _ownHUD.Tick(deltaTime);
+        }
+
+        public override void PostTick(float deltaTime)
+        {
+            base.PostTick(deltaTime);
+            if (_ownHUD != null)
+                _ownHUD.PostTick(deltaTime);
         }
 
         private void FlushPending()
@@ -357,6 +380,8 @@ namespace Paris.Engine.Scene
                 obj.Render();
             foreach (GameObject2d obj in shown)
                 obj.RenderOverlay();
+            if (_ownHUD != null)
+                _ownHUD.Render();
         }
 
         public void LoseFocus()
