@@ -27,6 +27,7 @@ namespace ParisGame.Tests
         /// </summary>
         [Theory]
         [InlineData("Switzerland\\switzerland_boss")]
+        [InlineData("Tanzania\\tanzania_boss")]
         public void TheArenasBossFightsFromIntroToDeath(string arena)
         {
             MemoryTarget log = new MemoryTarget { Layout = "${message}" };
