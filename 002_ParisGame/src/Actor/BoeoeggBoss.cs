@@ -743,6 +743,7 @@ namespace Paris.Game.Actor {
                     // Without tile collisions the boss would fall through the floor while it waits.
                     BodyComponent.Displacement.Acceleration = Vector3.Zero;
                     BodyComponent.Displacement.Speed = Vector3.Zero;
+                    BodyComponent.Displacement.MaxSpeed = Vector3.Zero;
                     break;
 
                 case FSM.StateStep.Execute:
