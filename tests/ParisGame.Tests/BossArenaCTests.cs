@@ -28,6 +28,7 @@ namespace ParisGame.Tests
         [Theory]
         [InlineData("Switzerland\\switzerland_boss")]
         [InlineData("Tanzania\\tanzania_boss")]
+        [InlineData("USA\\usa_boss")]
         public void TheArenasBossFightsFromIntroToDeath(string arena)
         {
             MemoryTarget log = new MemoryTarget { Layout = "${message}" };
