@@ -61,6 +61,8 @@ namespace Paris.Engine.Scene
         public Playfield Playfield { get; set; }
         public CollisionManager CollisionManager { get; private set; }
         public GameHUD HUD { get; set; }
+        /// <summary>A scene loaded as a context of its own (a tournament fight) makes, ticks and draws the HUD its HUDType names.</summary>
+        private bool _ownsHUD;
         public List<GameCamera2d> GameCameras { get; } = new List<GameCamera2d>();
         public GameCamera2d CurrentCamera => GameCameras.Count > 0 ? GameCameras[0] : null;
         public SceneRegistry Registry { get; }
@@ -99,6 +101,14 @@ namespace Paris.Engine.Scene
             Active = this;
             if (Playfield == null)
                 Playfield = Playfield.Load(PlayfieldPath);
+            if (HUD == null && !string.IsNullOrEmpty(HUDType))
+            {
+                Type hudType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(HUDType, false)).FirstOrDefault(t => t != null);
+                HUD = hudType != null ? (GameHUD)Activator.CreateInstance(hudType) : null;
+                _ownsHUD = HUD != null;
+                if (_ownsHUD)
+                    HUD.Init();
+            }
             if (GameCameras.Count == 0)
             {
                 GameCamera2d camera = new GameCamera2d { Style = CameraType };
@@ -154,6 +164,12 @@ namespace Paris.Engine.Scene
             Started = false;
             if (Active == this)
                 Active = null;
+            if (_ownsHUD)
+            {
+                HUD.Uninit();
+                HUD = null;
+                _ownsHUD = false;
+            }
             base.Uninit();
         }
 
@@ -284,6 +300,8 @@ namespace Paris.Engine.Scene
         /// <summary>One step: objects, collisions and attacks, then post ticks, then cameras.</summary>
         public override void Tick(float deltaTime)
         {
+            if (_ownsHUD)
+                HUD.Tick(deltaTime);
             if (Paused)
                 return;
             if (DramaticPauseDuration > 0f)
@@ -357,6 +375,15 @@ namespace Paris.Engine.Scene
                 obj.Render();
             foreach (GameObject2d obj in shown)
                 obj.RenderOverlay();
+            if (_ownsHUD)
+                HUD.Render();
+        }
+
+        public override void PostTick(float deltaTime)
+        {
+            base.PostTick(deltaTime);
+            if (_ownsHUD)
+                HUD.PostTick(deltaTime);
         }
 
         public void LoseFocus()
