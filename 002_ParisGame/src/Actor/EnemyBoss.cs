@@ -143,7 +143,7 @@ namespace Paris.Game.Actor
         public override void ProcessMessage(ParisObject sender, int messageType, MessageExtraInfo param)
         {
             base.ProcessMessage(sender, messageType, param);
-            if (messageType == (int)GameMessageType.CutsceneStop && ShouldProcessBossIntroEnd)
+            if (messageType == (int)GameMessageType.CutsceneStop && !_fightStarted && ShouldProcessBossIntroEnd)
             {
                 OnIntroEnd();
             }
