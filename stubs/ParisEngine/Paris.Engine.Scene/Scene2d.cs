@@ -121,7 +121,13 @@ namespace Paris.Engine.Scene
             foreach (GameObjectData data in GameObject2dList)
             {
                 if (data.GameObject != null)
-                    AddObject(data.GameObject, true);
+                    AddObject(data.GameObject, true, false);
+            }
+            // Placed objects reset once all of them are in the scene, so that each finds the others (a boss and its weapon).
+            foreach (GameObjectData data in GameObject2dList)
+            {
+                if (data.GameObject != null)
+                    data.GameObject.Reset();
             }
             Log.Info("Scene loaded: playfield '{0}', {1} objects", PlayfieldPath, _objects.Count);
         }
@@ -173,7 +179,7 @@ namespace Paris.Engine.Scene
             base.Uninit();
         }
 
-        private void AddObject(GameObject2d obj, bool init)
+        private void AddObject(GameObject2d obj, bool init, bool reset = true)
         {
             if (obj == null || _objects.Contains(obj) || _toAdd.Contains(obj))
                 return;
@@ -182,7 +188,8 @@ namespace Paris.Engine.Scene
             {
                 obj.Active = obj.StartActive;
                 obj.Init();
-                obj.Reset();
+                if (reset)
+                    obj.Reset();
             }
             if (_ticking)
                 _toAdd.Add(obj);
