@@ -49,6 +49,7 @@ namespace ParisGame.Tests
         /// </summary>
         [Theory]
         [InlineData("Japan\\japan_boss")]
+        [InlineData("Mexico\\mexico_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
             using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
