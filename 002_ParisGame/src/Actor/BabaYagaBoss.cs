@@ -1952,8 +1952,10 @@ namespace Paris.Game.Actor
                     }
                     _localTimer = PHASE_CHANGE_DURATION + PHASE_CHANGE_EXTRA_PAUSE;
                     HP = (int)(Phase3RequiredHPRatio * MaxHP);
-                    // Only in the last form can the boss be brought down to zero.
+                    // Only in the last form can the boss be brought down to zero, and only the
+                    // last form is hit itself (its boxes show once it has dropped).
                     MinHP = 0;
+                    CanBeHurt = true;
                     break;
                 case FSM.StateStep.Update:
                     {
