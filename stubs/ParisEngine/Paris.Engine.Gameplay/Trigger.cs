@@ -71,14 +71,19 @@ namespace Paris.Engine.Gameplay
         /// <summary>An activator (a player) sets the trigger off itself.</summary>
         public void Activate(GameObject2d activator)
         {
-            if (CanActivate)
+            // An actor answering the message this trigger is sending it is already being activated.
+            if (CanActivate && !_telling)
                 ProcessActivation(activator);
         }
+
+        private bool _telling;
 
         /// <summary>Tells the activator it touched this trigger (PGMessageType.Trigger) and turns the trigger's targets on.</summary>
         protected virtual void ProcessActivation(GameObject2d activator)
         {
+            _telling = true;
             SendMessage(activator, (int)PGMessageType.Trigger);
+            _telling = false;
             foreach (GameObjectHandle target in Targets)
             {
                 GameObject2d obj = target.GameObject;
