@@ -51,6 +51,7 @@ namespace ParisGame.Tests
         [InlineData("Japan\\japan_boss")]
         [InlineData("Mexico\\mexico_boss")]
         [InlineData("Russia\\russia_boss")]
+        [InlineData("Scotland\\scotland_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
             using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
@@ -61,6 +62,8 @@ namespace ParisGame.Tests
                 SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
                 player.Save = save;
                 GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                // The tournament is the full game's (in the demo the dragon's roar ends the demo).
+                GameSettings.Singleton.ReleaseType = GameReleaseType.FullGame;
                 GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
                 TournamentManager tournament = TournamentManager.Singleton;
                 tournament.StartNewTournament(save, false);
