@@ -136,7 +136,13 @@ namespace Paris.Engine.Scene
             foreach (GameObjectData data in GameObject2dList)
             {
                 if (data.GameObject != null)
-                    AddObject(data.GameObject, true);
+                    AddObject(data.GameObject, true, false);
+            }
+            // Placed objects reset once all of them are in the scene, so that each finds the others (a boss and its weapon).
+            foreach (GameObjectData data in GameObject2dList)
+            {
+                if (data.GameObject != null)
+                    data.GameObject.Reset();
             }
             Log.Info("Scene loaded: playfield '{0}', {1} objects", PlayfieldPath, _objects.Count);
         }
@@ -177,7 +183,10 @@ namespace Paris.Engine.Scene
             _objects.Clear();
             GameObjectPoolManager.Singleton.Clear();
             if (_ownHUD != null)
+            {
                 _ownHUD.Uninit();
+                HUD = null;
+            }
             _ownHUD = null;
             Started = false;
             if (Active == this)
@@ -185,7 +194,7 @@ namespace Paris.Engine.Scene
             base.Uninit();
         }
 
-        private void AddObject(GameObject2d obj, bool init)
+        private void AddObject(GameObject2d obj, bool init, bool reset = true)
         {
             if (obj == null || _objects.Contains(obj) || _toAdd.Contains(obj))
                 return;
@@ -194,7 +203,8 @@ namespace Paris.Engine.Scene
             {
                 obj.Active = obj.StartActive;
                 obj.Init();
-                obj.Reset();
+                if (reset)
+                    obj.Reset();
             }
             if (_ticking)
                 _toAdd.Add(obj);
@@ -312,6 +322,9 @@ namespace Paris.Engine.Scene
         /// <summary>One step: objects, collisions and attacks, then post ticks, then cameras.</summary>
         public override void Tick(float deltaTime)
         {
+            // The HUD it made ticks even while the scene is paused: its pause menu resumes it.
+            if (_ownHUD != null)
+                _ownHUD.Tick(deltaTime);
             if (Paused)
                 return;
             if (DramaticPauseDuration > 0f)
@@ -343,8 +356,6 @@ namespace Paris.Engine.Scene
             UpdateVisibility();
             if (Playfield != null)
                 Playfield.Tick(deltaTime);
-            if (_ownHUD != null)
-                _ownHUD.Tick(deltaTime);
         }
 
         public override void PostTick(float deltaTime)
