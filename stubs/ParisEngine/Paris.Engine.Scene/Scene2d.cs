@@ -61,6 +61,8 @@ namespace Paris.Engine.Scene
         public Playfield Playfield { get; set; }
         public CollisionManager CollisionManager { get; private set; }
         public GameHUD HUD { get; set; }
+        /// <summary>The HUD the scene made itself, when it runs as a context of its own (no stage gave it one).</summary>
+        private GameHUD _ownHUD;
         public List<GameCamera2d> GameCameras { get; } = new List<GameCamera2d>();
         public GameCamera2d CurrentCamera => GameCameras.Count > 0 ? GameCameras[0] : null;
         public SceneRegistry Registry { get; }
@@ -99,6 +101,15 @@ namespace Paris.Engine.Scene
             Active = this;
             if (Playfield == null)
                 Playfield = Playfield.Load(PlayfieldPath);
+            if (HUD == null && !string.IsNullOrEmpty(HUDType))
+            {
+                Type hudType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(HUDType, false)).FirstOrDefault(t => t != null);
+                if (hudType != null)
+                {
+                    HUD = _ownHUD = (GameHUD)Activator.CreateInstance(hudType);
+                    _ownHUD.Init();
+                }
+            }
             if (GameCameras.Count == 0)
             {
                 GameCamera2d camera = new GameCamera2d { Style = CameraType };
@@ -154,6 +165,11 @@ namespace Paris.Engine.Scene
             Started = false;
             if (Active == this)
                 Active = null;
+            if (_ownHUD != null)
+            {
+                _ownHUD.Uninit();
+                HUD = _ownHUD = null;
+            }
             base.Uninit();
         }
 
@@ -284,6 +300,8 @@ namespace Paris.Engine.Scene
         /// <summary>One step: objects, collisions and attacks, then post ticks, then cameras.</summary>
         public override void Tick(float deltaTime)
         {
+            if (_ownHUD != null)
+                _ownHUD.Tick(deltaTime);
             if (Paused)
                 return;
             if (DramaticPauseDuration > 0f)
@@ -357,6 +375,8 @@ namespace Paris.Engine.Scene
                 obj.Render();
             foreach (GameObject2d obj in shown)
                 obj.RenderOverlay();
+            if (_ownHUD != null)
+                _ownHUD.Render();
         }
 
         public void LoseFocus()
