@@ -138,14 +138,24 @@ namespace Paris.Game.Actor
         {
             base.AddMessageLinks();
             LinkMessage((int)GameMessageType.CutsceneStop);
+            LinkMessage((int)GameMessageType.BossIntroEnd);
+            LinkMessage((int)GameMessageType.BossDeath);
         }
 
         public override void ProcessMessage(ParisObject sender, int messageType, MessageExtraInfo param)
         {
             base.ProcessMessage(sender, messageType, param);
-            if (messageType == (int)GameMessageType.CutsceneStop && ShouldProcessBossIntroEnd)
+            // The HUD ends a warning with BossIntroEnd and a gauge fill with CutsceneStop; a boss with
+            // a manual end sends BossIntroEnd itself. The first one starts the fight.
+            if ((messageType == (int)GameMessageType.CutsceneStop || messageType == (int)GameMessageType.BossIntroEnd)
+                && !_fightStarted && !IsDead && ShouldProcessBossIntroEnd)
             {
                 OnIntroEnd();
+            }
+            // Every boss tells of its own death, whichever dying state sends it.
+            if (messageType == (int)GameMessageType.BossDeath && sender == this)
+            {
+                Log.Info("Boss defeated: {0}", Name);
             }
         }
 
@@ -175,9 +185,9 @@ namespace Paris.Game.Actor
             _introPlayWarning = true;
             _fightStarted = true;
             _fightTimer = 0f;
+            Log.Info("Boss fight started: {0}", Name);
             GameInfo.Singleton.PlayMusic(BossMusic);
             SendMessageAll((int)GameMessageType.BossIntroEnd, null);
-            Log.Info("Boss fight started: {0}", Name);
         }
 
         /// <summary>Removes what the boss spawned (projectiles, minions); kill makes them die.</summary>
@@ -260,7 +270,6 @@ namespace Paris.Game.Actor
                         CheckEndOfStageBossDeathAchievements();
                     }
                     SendMessageAll((int)GameMessageType.BossDeath, null);
-                    Log.Info("Boss defeated: {0}", Name);
                     break;
 
                 case StateTick:

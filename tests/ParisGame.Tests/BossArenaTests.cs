@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Paris;
+using Paris.Damage;
+using Paris.Engine;
+using Paris.Engine.Audio;
+using Paris.Engine.Context;
+using Paris.Engine.Game.Data;
+using Paris.Engine.Messaging;
+using Paris.Engine.Save;
+using Paris.Engine.Scene;
+using Paris.Engine.System;
+using Paris.Game;
+using Paris.Game.Actor;
+using Paris.Game.Data;
+using Paris.Game.HUD;
+using Paris.Game.System;
+using Paris.System.Input;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace ParisGame.Tests
+{
+    [Collection("Game")]
+    public class BossArenaTests
+    {
+        /// <summary>Takes note of the boss messages that the HUD, the bosses and the stage-end weapon send.</summary>
+        private class BossMessages : ParisObject
+        {
+            public readonly List<int> Received = new List<int>();
+
+            public BossMessages()
+            {
+                LinkMessage((int)GameMessageType.BossIntroEnd);
+                LinkMessage((int)GameMessageType.BossDeath);
+            }
+
+            public override void ProcessMessage(ParisObject sender, int messageType, MessageExtraInfo param)
+            {
+                Received.Add(messageType);
+            }
+        }
+
+        /// <summary>
+        /// Each arena, loaded as the tournament loads its fight: the boss plays its intro until the fight starts (its
+        /// music), fights (its states change), is hurt by the Paladin's hits until it dies (BossDeath), and its
+        /// stage-end weapon hands on to the tournament's score screen.
+        /// </summary>
+        [Theory]
+        [InlineData("Canada\\canada_boss")]
+        public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
+        {
+            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            {
+                Assert.True(StartTests.RunUntil(game, c => c is Paris.Game.Menu.MainMenu, 60 * 30));
+                GameInfo.Singleton.FetchWeapons();
+                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
+                SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
+                player.Save = save;
+                GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
+                TournamentManager tournament = TournamentManager.Singleton;
+                tournament.StartNewTournament(save, false);
+                int index = Array.IndexOf(tournament.TOURNAMENT_LEVELS, arena);
+                for (int i = 0; i < index; i++)
+                    tournament.SetupNextFight();
+                BossMessages messages = new BossMessages();
+                tournament.StartFight();
+
+                Assert.True(StartTests.RunUntil(game, c => c is Scene2d && !ContextManager.Singleton.Loading, 60 * 5));
+                IBoss boss = Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss);
+                Character bossCharacter = (Character)boss.GameObject;
+
+                Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd) && boss.IsHUDVisible, 60 * 20));
+                Assert.True(AudioManager.Singleton.IsMusicPlaying);
+                // It attacks: its moves play one animation after another.
+                HashSet<string> moves = new HashSet<string>();
+                Assert.True(StartTests.RunUntil(game, c => moves.Add(bossCharacter.Animator.CurrentAnimationName) && moves.Count >= 3, 60 * 15));
+
+                // The Paladin's hits, as the engine delivers an attack box's damage.
+                Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+                int hits = 0;
+                Assert.True(StartTests.RunUntil(game, c =>
+                {
+                    if (!boss.IsDead && ++hits % 20 == 0)
+                    {
+                        DamageInfoEx hit = new DamageInfoEx(paladin, 3, WeaponType.Cut);
+                        hit.RefreshAttack();
+                        bossCharacter.ApplyAttack(paladin, 0, hit, 0);
+                    }
+                    return messages.Received.Contains((int)GameMessageType.BossDeath);
+                }, 60 * 60));
+                Assert.True(boss.IsDead);
+
+                Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
+            }
+        }
+    }
+}
