@@ -649,7 +649,8 @@ namespace Paris.Game.Actor
             ApplyAttackPushback(attackInfo != null ? attackInfo.Owner : null);
 
             _hitDuration = attackInfo != null ? attackInfo.HurtDuration : 0f;
-            _hitTimer = _hitDuration;
+            // A body that cannot be pushed back keeps its own speed (a boss on a scripted move).
+            _hitTimer = _pushback.CanBePushedBack ? _hitDuration : 0f;
             _hitSpeed = BodyComponent != null ? BodyComponent.Displacement.Speed : Vector3.Zero;
             if (_pushback.WasPushbackMirrored || !_pushback.CanBePushedBack)
             {
