@@ -49,6 +49,7 @@ namespace ParisGame.Tests
         /// </summary>
         [Theory]
         [InlineData("Canada\\canada_boss")]
+        [InlineData("China\\china_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
             using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))

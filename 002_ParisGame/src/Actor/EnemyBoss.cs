@@ -222,6 +222,13 @@ namespace Paris.Game.Actor
             {
                 case StateStart:
                     _introPlayWarning = false;
+                    // The boss waits where it is placed for its fight (on a platform, or clinging to
+                    // a wall or ceiling), whether or not it collides with the ground.
+                    if (BodyComponent != null)
+                    {
+                        BodyComponent.Displacement.ResetSpeed();
+                        BodyComponent.Displacement.Acceleration = Vector3.Zero;
+                    }
                     if (!HasCustonIntroAnimations)
                     {
                         PlayAnimation(Animator.HasAnimationByName(INTRO_ANIMATION) ? INTRO_ANIMATION : GetIdleAnimName());
@@ -248,6 +255,13 @@ namespace Paris.Game.Actor
                                 PlayAnimation(GetIdleAnimName());
                             }
                         }
+                    }
+                    break;
+
+                case StateEnd:
+                    if (BodyComponent != null)
+                    {
+                        BodyComponent.Displacement.Acceleration = new Vector3(0f, FallAcceleration, 0f);
                     }
                     break;
             }
