@@ -50,6 +50,7 @@ namespace ParisGame.Tests
         [Theory]
         [InlineData("Canada\\canada_boss")]
         [InlineData("China\\china_boss")]
+        [InlineData("Egypt\\egypt_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
             using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
