@@ -119,11 +119,19 @@ namespace Paris.Engine.Scene
                 camera.Position2D = new Vector2(bounds.Left, bounds.Top) + camera.Size;
                 GameCameras.Add(camera);
             }
-            foreach (GameObjectData data in GameObject2dList)
+            // Every placed object is in the scene before any is made ready, and all are made ready
+            // before any resets, so that an object finds the others (a boss and its weapon) whatever
+            // their order.
+            List<GameObject2d> placed = GameObject2dList.Where(d => d.GameObject != null).Select(d => d.GameObject).ToList();
+            foreach (GameObject2d obj in placed)
+                AddObject(obj, false);
+            foreach (GameObject2d obj in placed)
             {
-                if (data.GameObject != null)
-                    AddObject(data.GameObject, true);
+                obj.Active = obj.StartActive;
+                obj.Init();
             }
+            foreach (GameObject2d obj in placed)
+                obj.Reset();
             Log.Info("Scene loaded: playfield '{0}', {1} objects", PlayfieldPath, _objects.Count);
         }
 
