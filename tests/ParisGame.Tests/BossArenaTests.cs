@@ -51,6 +51,7 @@ namespace ParisGame.Tests
         [InlineData("Canada\\canada_boss")]
         [InlineData("China\\china_boss")]
         [InlineData("Egypt\\egypt_boss")]
+        [InlineData("Greece\\greece_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
             using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
