@@ -165,7 +165,17 @@ namespace ContentBuilder
         private static void SetValue(object obj, MemberInfo member, object value)
         {
             if (member is PropertyInfo p)
-                p.SetValue(obj, value);
+            {
+                // A path whose setter loads that content (a spell, a particle project) keeps the path;
+                // the game loads the content when it reads the object.
+                try
+                {
+                    p.SetValue(obj, value);
+                }
+                catch (TargetInvocationException e) when (e.InnerException is FileNotFoundException)
+                {
+                }
+            }
             else
                 ((FieldInfo)member).SetValue(obj, value);
         }
