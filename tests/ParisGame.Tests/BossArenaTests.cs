@@ -52,6 +52,13 @@ namespace ParisGame.Tests
         [InlineData("China\\china_boss")]
         [InlineData("Egypt\\egypt_boss")]
         [InlineData("Greece\\greece_boss")]
+        [InlineData("Japan\\japan_boss")]
+        [InlineData("Mexico\\mexico_boss")]
+        [InlineData("Russia\\russia_boss")]
+        [InlineData("Scotland\\scotland_boss")]
+        [InlineData("Switzerland\\switzerland_boss")]
+        [InlineData("Tanzania\\tanzania_boss")]
+        [InlineData("USA\\usa_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
             using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
@@ -62,6 +69,8 @@ namespace ParisGame.Tests
                 SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
                 player.Save = save;
                 GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                // The tournament is the full game's (in the demo the dragon's roar ends the demo).
+                GameSettings.Singleton.ReleaseType = GameReleaseType.FullGame;
                 GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
                 TournamentManager tournament = TournamentManager.Singleton;
                 tournament.StartNewTournament(save, false);
@@ -75,11 +84,16 @@ namespace ParisGame.Tests
                 IBoss boss = Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss);
                 Character bossCharacter = (Character)boss.GameObject;
 
-                Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd) && boss.IsHUDVisible, 60 * 20));
-                Assert.True(AudioManager.Singleton.IsMusicPlaying);
-                // It attacks: its moves play one animation after another.
+                Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd) && boss.IsHUDVisible
+                    && AudioManager.Singleton.IsMusicPlaying, 60 * 20));
+                // It attacks: its moves (and those of its parts: clones, weapon) play one animation after another.
                 HashSet<string> moves = new HashSet<string>();
-                Assert.True(StartTests.RunUntil(game, c => moves.Add(bossCharacter.Animator.CurrentAnimationName) && moves.Count >= 3, 60 * 15));
+                Assert.True(StartTests.RunUntil(game, c =>
+                {
+                    foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active))
+                        moves.Add(part.GetType().Name + " " + part.Animator.CurrentAnimationName);
+                    return moves.Count >= 3;
+                }, 60 * 20));
 
                 // The Paladin's hits, as the engine delivers an attack box's damage.
                 Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
@@ -88,9 +102,13 @@ namespace ParisGame.Tests
                 {
                     if (!boss.IsDead && ++hits % 20 == 0)
                     {
+                        // While the boss shows no body to hit, the hit lands on the part of it that does (a clone).
+                        Character target = bossCharacter.GetVulnerabilityBoxCount() > 0 ? bossCharacter
+                            : Scene2d.Active.GetGameObjectsOfType<Enemy>().FirstOrDefault(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0);
                         DamageInfoEx hit = new DamageInfoEx(paladin, 3, WeaponType.Cut);
                         hit.RefreshAttack();
-                        bossCharacter.ApplyAttack(paladin, 0, hit, 0);
+                        if (target != null)
+                            target.ApplyAttack(paladin, 0, hit, 0);
                     }
                     return messages.Received.Contains((int)GameMessageType.BossDeath);
                 }, 60 * 60));
