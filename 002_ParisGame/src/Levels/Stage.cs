@@ -96,7 +96,15 @@ namespace Paris.Game.Levels
             get { return _checkpointNoticeTimer > 0f; }
         }
 
-        public int ChallengePickupsCollected { get; private set; }
+        /// <summary>
+        /// Counted when read: a pickup tells the HUD before it goes inactive, so a count taken then would
+        /// miss it.
+        /// </summary>
+        public int ChallengePickupsCollected
+        {
+            get { return Scenes.SelectMany(s => s.GameObject2dList).Select(d => d.GameObject).OfType<ChallengePickup>().Count(p => !p.Active); }
+        }
+
         public int ChallengePickupsRequired { get; private set; }
 
         public override Color ClearColor
@@ -327,16 +335,14 @@ namespace Paris.Game.Levels
             ContextManager.Singleton.SwitchToContext(GameInfo.Singleton.SpeedrunReturnMenuContext, 1f, Color.Black, false, true);
         }
 
-        /// <summary>Counts the challenge pickups of every scene of the stage and those already taken.</summary>
+        /// <summary>Counts the challenge pickups of every scene of the stage.</summary>
         public void RecalculateChallengeProgress()
         {
-            List<ChallengePickup> pickups = Scenes
+            ChallengePickupsRequired = Scenes
                 .SelectMany(s => s.GameObject2dList)
                 .Select(d => d.GameObject)
                 .OfType<ChallengePickup>()
-                .ToList();
-            ChallengePickupsRequired = pickups.Count;
-            ChallengePickupsCollected = pickups.Count(p => !p.Active);
+                .Count();
         }
 
         public override void Pause()

@@ -14,8 +14,8 @@ using Paris.Game.System;
 namespace Paris.Game.Menu
 {
     /// <summary>
-    /// The speedrun and challenge menu: the stages that can be run in the current mode (challenges only in
-    /// Challenge mode), each with its best time and medal, and the last run's time when one has just finished.
+    /// The speedrun and challenge menu: the stages that can be run in the current mode (the challenges in
+    /// Challenge mode, the others in Speedrun mode), each with its best time and medal, and the last run's time when one has just finished.
     /// Accept starts the chosen stage, Y opens its leaderboard, Cancel goes back to the main menu's mode list.
     /// </summary>
     public class SpeedrunMenu : MenuBase
@@ -36,7 +36,7 @@ namespace Paris.Game.Menu
             SaveGame save = PlayerManager.Singleton.HostPlayer.Save as SaveGame;
             _stageSelection = (SelectionMenuControl)_menu.GetGameObjectByName("StageSelection");
             _stageSelection.Clear();
-            foreach (StageInfo stage in StageManager.Singleton.Stages.Where(s => s.SpeedRunnable && (!challenge || s.SpeedrunIsChallenge)))
+            foreach (StageInfo stage in StageManager.Singleton.Stages.Where(s => s.SpeedRunnable && s.SpeedrunIsChallenge == challenge))
             {
                 SaveGameStageInfo info = save.GetStageInfo(stage.ID);
                 float best = info != null ? info.BestSpeedrunTime : SaveGame.INVALID_SPEEDRUN_TIME;
@@ -94,6 +94,7 @@ namespace Paris.Game.Menu
         {
             AudioManager.Singleton.PlaySound(MenuSounds.CANCEL_SOUND);
             GameInfo.Singleton.ExitToMainMenuGameModeSelection = true;
+            GameInfo.Singleton.HasSuccessfullyFinishedSpeedrun = false;
             ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextMainMenu, 1f, Color.Black, false, true);
             return true;
         }

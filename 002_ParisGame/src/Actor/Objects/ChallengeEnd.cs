@@ -32,6 +32,8 @@ namespace Paris.Game.Actor.Objects;
 /// </summary>
 public class ChallengeEnd : Actor2d, IPlayerActivationTarget
 {
+    private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+
     public const float ACTIVATION_SUMMON_WAIT = 0.28f;
 
     public const float ACTIVATION_STOP_PARTICLE_WAIT = 0.32f;
@@ -344,6 +346,7 @@ public class ChallengeEnd : Actor2d, IPlayerActivationTarget
             case FSM.StateStep.Enter:
                 _idleParticleFX.StartEmitters();
                 this.PlayAnimation("Enabled");
+                Log.Info("Challenge end {0} lit", Name);
                 break;
             case FSM.StateStep.Tick:
                 if (!CheckIfLaunchPadEnabled()) {
@@ -377,6 +380,7 @@ public class ChallengeEnd : Actor2d, IPlayerActivationTarget
         {
             case FSM.StateStep.Enter:
                 this.PlayAnimation("Enabled");
+                Log.Info("Challenge end {0} activated by the {1}", Name, _player.GetType().Name);
                 _paletteFlashFX.Start(PaletteFlashAnimation.ACTIVATION);
                 SendMessageAll(GameMessageType.CutsceneStart);
                 SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested, new CutscenePlayerAnimationRequestedMessageInfo {
@@ -443,6 +447,7 @@ public class ChallengeEnd : Actor2d, IPlayerActivationTarget
         {
             case FSM.StateStep.Enter:
                 this.PlayAnimation("Disabled");
+                Log.Info("Challenge end {0} dark", Name);
                 break;
             case FSM.StateStep.Tick:
                 if (CheckIfLaunchPadEnabled()) {
