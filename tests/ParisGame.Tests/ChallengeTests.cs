@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using Paris;
+using Paris.Engine;
+using Paris.Engine.Save;
+using Paris.Engine.System;
+using Paris.Game;
+using Paris.Game.Actor.Objects;
+using Paris.Game.Actor.Pickups;
+using Paris.Game.HUD;
+using Paris.Game.Levels;
+using Paris.Game.Menu;
+using Paris.Game.System;
+using Paris.System.Input;
+using Xunit;
+
+namespace ParisGame.Tests
+{
+    [Collection("Game")]
+    public class ChallengeTests
+    {
+        /// <summary>
+        /// A challenge's end pad lights once the Paladin has taken every challenge pickup; activating it ends the
+        /// run, whose time becomes the slot's best, and play goes back to the challenge menu.
+        /// </summary>
+        [Fact]
+        public void TakingThePickupsLightsTheEndWhichSavesTheRunsTime()
+        {
+            string folder = Environment.CurrentDirectory;
+            string userFolder = SaveSystemBase.UserFolder;
+            SaveSystemBase.UserFolder = Path.Combine(userFolder, "Challenge");
+            Environment.CurrentDirectory = Directory.CreateDirectory(SaveSystemBase.UserFolder).FullName;
+            try
+            {
+                using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+                {
+                    Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
+                    GameInfo.Singleton.FetchWeapons();
+                    PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
+                    SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
+                    player.Save = save;
+                    GameInfo.Singleton.CurrentGameMode = GameMode.Challenge;
+                    StageInfo challenge = StageManager.Singleton.Stages.First(s => s.SpeedrunIsChallenge);
+
+                    StageManager.Singleton.SwitchToStage(challenge, save, false);
+                    Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+                    Stage stage = (Stage)Paris.Engine.Context.ContextManager.Singleton.CurrentContext;
+                    StartTests.RunUntil(game, c => false, 30);
+                    ChallengeEnd end = stage.Scenes[0].GetGameObjectsOfType<ChallengeEnd>().Single();
+                    Assert.False(end.CheckIfLaunchPadEnabled());
+                    foreach (ChallengePickup pickup in stage.Scenes[0].GetGameObjectsOfType<ChallengePickup>().ToList())
+                    {
+                        stage.Paladin.TeleportTo(pickup.Position);
+                        StartTests.RunUntil(game, c => false, 30);
+                    }
+                    Assert.True(end.CheckIfLaunchPadEnabled());
+
+                    stage.Paladin.TeleportTo(end.Position);
+                    StartTests.RunUntil(game, c => false, 10);
+                    end.Activate(stage.Paladin);
+                    Assert.True(StartTests.RunUntil(game, c => c is SpeedrunMenu, 60 * 5));
+                    Assert.True(GameInfo.Singleton.HasSuccessfullyFinishedSpeedrun);
+                    Assert.Equal(GameInfo.Singleton.LastSpeedrunTime, save.GetStageInfo(challenge.ID).BestSpeedrunTime);
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = folder;
+                SaveSystemBase.UserFolder = userFolder;
+                GameInfo.Singleton.CurrentGameMode = GameMode.Story;
+            }
+        }
+    }
+}
