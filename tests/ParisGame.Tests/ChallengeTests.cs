@@ -21,7 +21,7 @@ namespace ParisGame.Tests
     public class ChallengeTests
     {
         /// <summary>
-        /// A challenge's end pad lights once the Paladin has taken every challenge pickup; activating it ends the
+        /// The HUD counts a challenge's pickups, and its end pad lights once the Paladin has taken every challenge pickup; activating it ends the
         /// run, whose time becomes the slot's best, and play goes back to the challenge menu.
         /// </summary>
         [Fact]
@@ -49,6 +49,9 @@ namespace ParisGame.Tests
                     StartTests.RunUntil(game, c => false, 30);
                     ChallengeEnd end = stage.Scenes[0].GetGameObjectsOfType<ChallengeEnd>().Single();
                     Assert.False(end.CheckIfLaunchPadEnabled());
+                    // The HUD shows the challenge's count.
+                    object grp = typeof(MainHUD).GetField("_challengeGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Paris.Engine.Scene.Scene2d.Active.HUD);
+                    Assert.True((bool)grp.GetType().GetProperty("Visible").GetValue(grp));
                     foreach (ChallengePickup pickup in stage.Scenes[0].GetGameObjectsOfType<ChallengePickup>().ToList())
                     {
                         stage.Paladin.TeleportTo(pickup.Position);

@@ -147,6 +147,7 @@ namespace Paris.Game.Levels
             _hud = CreateHUD(Scenes[0].HUDType);
             ActivateScene(Scenes[0]);
             _hud?.Reset();
+            ShowChallengeProgress();
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
             PlayStageMusic(false);
@@ -308,6 +309,7 @@ namespace Paris.Game.Levels
             }
             ActivateScene(Scenes[0]);
             _hud?.Reset();
+            ShowChallengeProgress();
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
             Log.Info("Stage {0} restarted", Info.ID);
@@ -333,6 +335,21 @@ namespace Paris.Game.Levels
                 StageManager.Singleton.FinishSpeedrun(Info, time, save);
             }
             ContextManager.Singleton.SwitchToContext(GameInfo.Singleton.SpeedrunReturnMenuContext, 1f, Color.Black, false, true);
+        }
+
+        /// <summary>
+        /// The HUD's reset hides the challenge count that the scene's pickups asked for when they were reset
+        /// before it: they ask again.
+        /// </summary>
+        private void ShowChallengeProgress()
+        {
+            if (_hud is MainHUD hud)
+            {
+                foreach (ChallengePickup pickup in Scene2d.Active.GetGameObjectsOfType<ChallengePickup>())
+                {
+                    hud.AddChallengePickupRequirement(pickup);
+                }
+            }
         }
 
         /// <summary>Counts the challenge pickups of every scene of the stage.</summary>
