@@ -96,7 +96,15 @@ namespace Paris.Game.Levels
             get { return _checkpointNoticeTimer > 0f; }
         }
 
-        public int ChallengePickupsCollected { get; private set; }
+        /// <summary>
+        /// Counted when read: a pickup tells the HUD before it goes inactive, so a count taken then would
+        /// miss it.
+        /// </summary>
+        public int ChallengePickupsCollected
+        {
+            get { return Scenes.SelectMany(s => s.GameObject2dList).Select(d => d.GameObject).OfType<ChallengePickup>().Count(p => !p.Active); }
+        }
+
         public int ChallengePickupsRequired { get; private set; }
 
         public override Color ClearColor
@@ -139,6 +147,7 @@ namespace Paris.Game.Levels
             _hud = CreateHUD(Scenes[0].HUDType);
             ActivateScene(Scenes[0]);
             _hud?.Reset();
+            ShowChallengeProgress();
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
             PlayStageMusic(false);
@@ -301,6 +310,7 @@ namespace Paris.Game.Levels
             }
             ActivateScene(Scenes[0]);
             _hud?.Reset();
+            ShowChallengeProgress();
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
             Log.Info("Stage {0} restarted", Info.ID);
@@ -328,16 +338,29 @@ namespace Paris.Game.Levels
             ContextManager.Singleton.SwitchToContext(GameInfo.Singleton.SpeedrunReturnMenuContext, 1f, Color.Black, false, true);
         }
 
-        /// <summary>Counts the challenge pickups of every scene of the stage and those already taken.</summary>
+        /// <summary>
+        /// The HUD's reset hides the challenge count that the scene's pickups asked for when they were reset
+        /// before it: they ask again.
+        /// </summary>
+        private void ShowChallengeProgress()
+        {
+            if (_hud is MainHUD hud)
+            {
+                foreach (ChallengePickup pickup in Scene2d.Active.GetGameObjectsOfType<ChallengePickup>())
+                {
+                    hud.AddChallengePickupRequirement(pickup);
+                }
+            }
+        }
+
+        /// <summary>Counts the challenge pickups of every scene of the stage.</summary>
         public void RecalculateChallengeProgress()
         {
-            List<ChallengePickup> pickups = Scenes
+            ChallengePickupsRequired = Scenes
                 .SelectMany(s => s.GameObject2dList)
                 .Select(d => d.GameObject)
                 .OfType<ChallengePickup>()
-                .ToList();
-            ChallengePickupsRequired = pickups.Count;
-            ChallengePickupsCollected = pickups.Count(p => !p.Active);
+                .Count();
         }
 
         public override void Pause()
