@@ -35,6 +35,8 @@ namespace Paris.Engine.Scene
         private readonly List<GameObject2d> _toAdd = new List<GameObject2d>();
         private readonly List<GameObject2d> _toRemove = new List<GameObject2d>();
         private bool _ticking;
+        /// <summary>The scene runs as a context of its own (no stage gave it a HUD): it made the HUD it names.</summary>
+        private bool _ownsHUD;
 
         public static Scene2d Active { get; set; }
 
@@ -99,6 +101,13 @@ namespace Paris.Engine.Scene
             Active = this;
             if (Playfield == null)
                 Playfield = Playfield.Load(PlayfieldPath);
+            if (HUD == null && !string.IsNullOrEmpty(HUDType))
+            {
+                Type hudType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(HUDType, false)).FirstOrDefault(t => t != null);
+                HUD = hudType != null ? (GameHUD)Activator.CreateInstance(hudType) : null;
+                HUD?.Init();
+                _ownsHUD = HUD != null;
+            }
             if (GameCameras.Count == 0)
             {
                 GameCamera2d camera = new GameCamera2d { Style = CameraType };
@@ -284,6 +293,8 @@ namespace Paris.Engine.Scene
         /// <summary>One step: objects, collisions and attacks, then post ticks, then cameras.</summary>
         public override void Tick(float deltaTime)
         {
+            if (_ownsHUD)
+                HUD.Tick(deltaTime);
             if (Paused)
                 return;
             if (DramaticPauseDuration > 0f)
@@ -357,6 +368,8 @@ namespace Paris.Engine.Scene
                 obj.Render();
             foreach (GameObject2d obj in shown)
                 obj.RenderOverlay();
+            if (_ownsHUD)
+                HUD.Render();
         }
 
         public void LoseFocus()
