@@ -31,12 +31,32 @@ namespace ContentBuilder
             new ContextManager();
             string source = Path.GetFullPath(args[0]);
             string target = Path.GetFullPath(args[1]);
-            foreach (string file in Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories))
+            // Content that loads other content while it is filled (a particle project's path) reads it from the
+            // target, so it waits for a later pass when that content is not built yet.
+            ContextManager.ContentFolder = target;
+            List<string> files = Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories).ToList();
+            for (bool stuck = false; files.Count > 0;)
             {
-                string relative = Path.GetRelativePath(source, file);
-                string output = Path.Combine(target, Path.ChangeExtension(relative, ".pbn"));
-                BinaryContentManager.Singleton.Save(output, Build(XDocument.Load(file).Root));
-                Console.WriteLine("content: " + relative + " -> " + output);
+                int built = 0;
+                foreach (string file in files.ToList())
+                {
+                    string relative = Path.GetRelativePath(source, file);
+                    string output = Path.Combine(target, Path.ChangeExtension(relative, ".pbn"));
+                    object content;
+                    try
+                    {
+                        content = Build(XDocument.Load(file).Root);
+                    }
+                    catch (TargetInvocationException e) when (e.InnerException is FileNotFoundException && !stuck)
+                    {
+                        continue;
+                    }
+                    BinaryContentManager.Singleton.Save(output, content);
+                    Console.WriteLine("content: " + relative + " -> " + output);
+                    files.Remove(file);
+                    built++;
+                }
+                stuck = built == 0;
             }
             return 0;
         }
