@@ -251,8 +251,8 @@ namespace Paris.Game.HUD
                 case FSM.StateStep.Execute:
                     {
                         // Leaving this state depends on the tally machine reaching Done; after a
-                        // last-boss fight the outro is finished, otherwise the HUD goes back to
-                        // Idle.
+                        // last-boss fight the outro is finished, otherwise the HUD plays the weapon
+                        // outro, whose end hands on to the tournament's score screen.
                         if (_fsmTournamentTally.IsInState(TournamentTallyState.Done))
                         {
                             if (TournamentManager.Singleton.WasFightingLastBoss)
@@ -261,7 +261,7 @@ namespace Paris.Game.HUD
                             }
                             else
                             {
-                                _fsm.ChangeState(States.Idle);
+                                _fsm.ChangeState(States.WeaponOutro);
                             }
                         }
                     }
