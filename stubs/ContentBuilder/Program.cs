@@ -29,6 +29,9 @@ namespace ContentBuilder
                 Assembly.Load(name);
             // The game's classes read the context manager while they are made and filled.
             new ContextManager();
+            // So do the settings (a boss makes its damage info with the object): their defaults do here.
+            Paris.Engine.Data.EngineSettings.Singleton = new Paris.Engine.Data.EngineSettings();
+            Paris.Game.Data.GameSettings.Singleton = new Paris.Game.Data.GameSettings();
             string source = Path.GetFullPath(args[0]);
             string target = Path.GetFullPath(args[1]);
             // Content that loads other content while it is filled (a particle project's path) reads it from the
