@@ -34,6 +34,7 @@ namespace Paris.Engine.Physic
         public Vector2 PlayfieldCollision { get; set; }
         public bool HasCollidedWithPlayfieldOnX { get; private set; }
         public bool HasCollidedWithPlayfieldOnY { get; private set; }
+        private Vector3 _impactSpeed;
         public bool CollidingWithPlayfield => HasCollidedWithPlayfieldOnX || HasCollidedWithPlayfieldOnY;
         /// <summary>The tile-like body that stopped this one in the last step.</summary>
         public RigidBody PushedAgainst { get; private set; }
@@ -102,6 +103,12 @@ namespace Paris.Engine.Physic
         {
             if (!Enabled || Owner == null)
                 return;
+            // A speed stopped by the playfield is kept until this step (its owner reads the impact
+            // speed, e.g. to bounce); unless the owner set another, it is lost now.
+            if (HasCollidedWithPlayfieldOnX && Displacement.Speed.X == _impactSpeed.X)
+                Displacement.Speed.X = 0f;
+            if (HasCollidedWithPlayfieldOnY && Displacement.Speed.Y == _impactSpeed.Y)
+                Displacement.Speed.Y = 0f;
             Vector3 move = Displacement.UpdateSpeed(deltaTime) + PlayfieldPassiveSpeed * deltaTime;
             Move(move);
         }
@@ -124,7 +131,7 @@ namespace Paris.Engine.Physic
                 {
                     HasCollidedWithPlayfieldOnX = true;
                     PlayfieldCollision = new Vector2(-Math.Sign(delta.X), PlayfieldCollision.Y);
-                    Displacement.Speed.X = 0f;
+                    _impactSpeed.X = Displacement.Speed.X;
                     PushedAgainst = blocker ?? PushedAgainst;
                 }
                 pos.X += allowed;
@@ -136,7 +143,7 @@ namespace Paris.Engine.Physic
                 {
                     HasCollidedWithPlayfieldOnY = true;
                     PlayfieldCollision = new Vector2(PlayfieldCollision.X, -Math.Sign(delta.Y));
-                    Displacement.Speed.Y = 0f;
+                    _impactSpeed.Y = Displacement.Speed.Y;
                     PushedAgainst = blocker ?? PushedAgainst;
                     if (delta.Y > 0f)
                         landedOn = blocker;
