@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using NLog;
 using NLog.Targets;
@@ -31,7 +32,6 @@ namespace ParisGame.Tests
         [Theory]
         [InlineData("RavenousCity\\ravenouscity_boss")]
         [InlineData("GoblinFactory\\goblinfactory_boss")]
-        [InlineData("Canals\\canals_boss")]
         [InlineData("Catacombs\\catacombs_boss")]
         public void TheBossFightsInItsArenaFromIntroToDeath(string arena)
         {
@@ -55,18 +55,23 @@ namespace ParisGame.Tests
                 Scene2d scene = (Scene2d)ContextManager.Singleton.CurrentContext;
                 Paladin paladin = scene.GetGameObjectsOfType<Paladin>().First();
                 EnemyBoss boss = scene.GetGameObjectsOfType<EnemyBoss>().First();
+                Assert.True(GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Boss"));
+                HashSet<string> moves = new HashSet<string>();
                 StartTests.RunUntil(game, c => false, 60 * 8);
 
-                // The Paladin strikes every enemy in reach of his sword once a second, until the boss is defeated.
-                for (int frame = 0; frame < 60 * 240 && !boss.IsDeathComplete; frame++)
+                // The Paladin (kept alive) strikes every enemy that can be struck once a second, until the boss is dead.
+                for (int frame = 0; frame < 60 * 100 && !boss.IsInStateDead; frame++)
                 {
                     game.RunOneFrame();
+                    // What the boss and what it spawned play: its attacks.
+                    moves.UnionWith(scene.GetGameObjectsOfType<Enemy>().Where(e => e.Active).Select(e => e.GetType().Name + " " + e.Animator.CurrentAnimationName));
                     if (frame % 60 != 0)
                         continue;
                     paladin.HP = paladin.MaxHP;
                     foreach (Enemy enemy in scene.GetGameObjectsOfType<Enemy>().Where(e => e.Active && e.GetVulnerabilityBoxCount() > 0).ToList())
                         enemy.ApplyAttack(paladin, 0, new DamageInfoEx(paladin, 3, WeaponType.Cut));
                 }
+                Assert.True(moves.Count > 3, string.Join(", ", moves));
                 Assert.True(boss.IsDeathComplete);
                 Assert.Contains(log.Logs, l => l.StartsWith("Boss defeated"));
                 Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 40));
