@@ -34,15 +34,33 @@ namespace ContentBuilder
             Paris.Game.Data.GameSettings.Singleton = new Paris.Game.Data.GameSettings();
             string source = Path.GetFullPath(args[0]);
             string target = Path.GetFullPath(args[1]);
-            // Content that loads other content while it is made (a weapon's spell) reads it from the target: the
-            // files are built in path order, so 2d\ (templates, animations) comes before Weapons\.
+            // Content that loads other content while it is made (a weapon's spell, a particle project) reads it from
+            // the target: the files are built in path order, and one whose content is not built yet waits for a
+            // later pass.
             ContextManager.ContentFolder = target;
-            foreach (string file in Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
+            List<string> files = Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).ToList();
+            for (bool stuck = false; files.Count > 0;)
             {
-                string relative = Path.GetRelativePath(source, file);
-                string output = Path.Combine(target, Path.ChangeExtension(relative, ".pbn"));
-                BinaryContentManager.Singleton.Save(output, Build(XDocument.Load(file).Root));
-                Console.WriteLine("content: " + relative + " -> " + output);
+                int built = 0;
+                foreach (string file in files.ToList())
+                {
+                    string relative = Path.GetRelativePath(source, file);
+                    string output = Path.Combine(target, Path.ChangeExtension(relative, ".pbn"));
+                    object content;
+                    try
+                    {
+                        content = Build(XDocument.Load(file).Root);
+                    }
+                    catch (TargetInvocationException e) when (e.InnerException is FileNotFoundException && !stuck)
+                    {
+                        continue;
+                    }
+                    BinaryContentManager.Singleton.Save(output, content);
+                    Console.WriteLine("content: " + relative + " -> " + output);
+                    files.Remove(file);
+                    built++;
+                }
+                stuck = built == 0;
             }
             return 0;
         }

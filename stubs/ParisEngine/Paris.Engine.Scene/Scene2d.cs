@@ -184,12 +184,6 @@ namespace Paris.Engine.Scene
             }
             _objects.Clear();
             GameObjectPoolManager.Singleton.Clear();
-            if (_ownHUD != null)
-            {
-                _ownHUD.Uninit();
-                HUD = null;
-            }
-            _ownHUD = null;
             Started = false;
             if (Active == this)
                 Active = null;
