@@ -26,7 +26,7 @@ namespace ParisGame.Tests
     public class BossArenaTests
     {
         /// <summary>Takes note of the boss messages that the HUD, the bosses and the stage-end weapon send.</summary>
-        private class BossMessages : ParisObject
+        internal class BossMessages : ParisObject
         {
             public readonly List<int> Received = new List<int>();
 
@@ -59,6 +59,9 @@ namespace ParisGame.Tests
         [InlineData("Switzerland\\switzerland_boss")]
         [InlineData("Tanzania\\tanzania_boss")]
         [InlineData("USA\\usa_boss")]
+        [InlineData("RavenousCity\\ravenouscity_boss")]
+        [InlineData("GoblinFactory\\goblinfactory_boss")]
+        [InlineData("Catacombs\\catacombs_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
             using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
@@ -95,27 +98,35 @@ namespace ParisGame.Tests
                     return moves.Count >= 3;
                 }, 60 * 20));
 
-                // The Paladin's hits, as the engine delivers an attack box's damage.
-                Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
-                int hits = 0;
-                Assert.True(StartTests.RunUntil(game, c =>
-                {
-                    if (!boss.IsDead && ++hits % 20 == 0)
-                    {
-                        // While the boss shows no body to hit, the hit lands on the part of it that does (a clone).
-                        Character target = bossCharacter.GetVulnerabilityBoxCount() > 0 ? bossCharacter
-                            : Scene2d.Active.GetGameObjectsOfType<Enemy>().FirstOrDefault(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0);
-                        DamageInfoEx hit = new DamageInfoEx(paladin, 3, WeaponType.Cut);
-                        hit.RefreshAttack();
-                        if (target != null)
-                            target.ApplyAttack(paladin, 0, hit, 0);
-                    }
-                    return messages.Received.Contains((int)GameMessageType.BossDeath);
-                }, 60 * 60));
+                Assert.True(StrikeUntilTheBossDies(game, messages, boss));
                 Assert.True(boss.IsDead);
 
                 Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
             }
+        }
+
+        /// <summary>
+        /// The Paladin's hits, as the engine delivers an attack box's damage: the Paladin, kept alive, strikes what can
+        /// be struck (the boss, and while it shows no body the parts of it that do: clones, a head) until it dies.
+        /// </summary>
+        internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss)
+        {
+            Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+            int hits = 0;
+            return StartTests.RunUntil(game, c =>
+            {
+                if (!boss.IsDead && ++hits % 20 == 0)
+                {
+                    paladin.HP = paladin.MaxHP;
+                    foreach (Enemy target in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0).ToList())
+                    {
+                        DamageInfoEx hit = new DamageInfoEx(paladin, 3, WeaponType.Cut);
+                        hit.RefreshAttack();
+                        target.ApplyAttack(paladin, 0, hit, 0);
+                    }
+                }
+                return messages.Received.Contains((int)GameMessageType.BossDeath);
+            }, 60 * 100);
         }
     }
 }

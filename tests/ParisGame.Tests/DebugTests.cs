@@ -20,7 +20,7 @@ namespace ParisGame.Tests
     {
         /// <summary>
         /// With debug on, the debug level select the engine loads from content (the game's GameDebugLevelSelect) lists
-        /// the Stages folder; Accept opens World1 and X starts the selected stage.
+        /// the Stages folder by name; X starts the selected stage.
         /// </summary>
         [Fact]
         public void TheDebugLevelSelectStartsTheChosenStage()
@@ -39,13 +39,12 @@ namespace ParisGame.Tests
                     menu.Init();
                     menu.Visible = true;
 
-                    typeof(GameMenu).GetMethod("Accept", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, null);
-                    Assert.Equal("Stages/World1", menu.CurrentFolder);
+                    Assert.Equal("Stages", menu.CurrentFolder);
                     typeof(GameMenu).GetMethod("MenuActionX", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, null);
 
                     Assert.False(menu.Visible);
                     Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
-                    Assert.Equal("World1/Forest", ((Stage)ContextManager.Singleton.CurrentContext).Info.ID);
+                    Assert.Equal("Canada", ((Stage)ContextManager.Singleton.CurrentContext).Info.ID);
                 }
             }
             finally

@@ -170,7 +170,13 @@ namespace Paris.Game.Actor
 
         public override bool Hurt(DamageInfo damageInfo)
         {
+            int hpBefore = HP;
             bool hurt = base.Hurt(damageInfo);
+            // In a tournament the HP a boss loses counts to the score.
+            if (hurt && GameInfo.Singleton.CurrentGameMode == GameMode.Tournament)
+            {
+                TournamentManager.Singleton.OnBossHit(hpBefore - HP);
+            }
             DamageInfoEx damageInfoEx = damageInfo as DamageInfoEx;
             if (hurt && damageInfoEx != null && damageInfoEx.Owner is Player && damageInfoEx.DamageType != WeaponType.Punch)
             {

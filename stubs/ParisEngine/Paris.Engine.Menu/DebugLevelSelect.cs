@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris.Engine.Context;
 using Paris.Engine.Controller;
@@ -108,16 +109,16 @@ namespace Paris.Engine.Menu
             }
         }
 
-        /// <summary>Fills the list with the folders, then the files, of the current folder.</summary>
+        /// <summary>Fills the list with the folders, then the files, of the current folder, each by name.</summary>
         private void List()
         {
             _selection.Clear();
             string folder = Path.Combine(ContextManager.ContentFolder, CurrentFolder);
             if (Directory.Exists(folder))
             {
-                foreach (string directory in Directory.GetDirectories(folder))
+                foreach (string directory in Directory.GetDirectories(folder).OrderBy(d => d, StringComparer.Ordinal))
                     AddItem(Path.GetFileName(directory), true);
-                foreach (string file in Directory.GetFiles(folder))
+                foreach (string file in Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal))
                 {
                     if (!Directory.Exists(Path.ChangeExtension(file, null)))
                         AddItem(Path.GetFileNameWithoutExtension(file), true);

@@ -1,0 +1,69 @@
+using System.Linq;
+using Paris;
+using Paris.Engine;
+using Paris.Engine.Context;
+using Paris.Engine.Game.Data;
+using Paris.Engine.Save;
+using Paris.Engine.Scene;
+using Paris.Engine.System;
+using Paris.Game;
+using Paris.Game.Actor;
+using Paris.Game.Data;
+using Paris.Game.HUD;
+using Paris.Game.Menu;
+using Paris.Game.System;
+using Paris.System.Input;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace ParisGame.Tests
+{
+    [Collection("Game")]
+    public class TournamentTests
+    {
+        /// <summary>
+        /// A tournament started from its menu: two fights follow one another with the score screen between them, the
+        /// score grows with each (the boss's HP lost and the bonuses), and at its end the save keeps the best score,
+        /// which a lower score does not replace.
+        /// </summary>
+        [Fact]
+        public void TheScoreGrowsFightByFightAndTheBestIsKept()
+        {
+            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            {
+                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
+                GameInfo.Singleton.FetchWeapons();
+                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
+                SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
+                player.Save = save;
+                GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
+                ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextTournamentMenu, 0f, Microsoft.Xna.Framework.Color.Black, true, true);
+                Assert.True(StartTests.RunUntil(game, c => c is TournamentMenu && !ContextManager.Singleton.Loading, 60 * 5));
+                ((TournamentMenu)ContextManager.Singleton.CurrentContext).Accept(false);
+
+                TournamentManager tournament = TournamentManager.Singleton;
+                int score = 0;
+                for (int fight = 0; fight < 2; fight++)
+                {
+                    BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
+                    Assert.True(StartTests.RunUntil(game, c => c is Scene2d && !ContextManager.Singleton.Loading, 60 * 10));
+                    Assert.Equal(fight, tournament.CurrentLevelIndex);
+                    IBoss boss = Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss);
+                    Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 20));
+                    Assert.True(BossArenaTests.StrikeUntilTheBossDies(game, messages, boss));
+                    Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
+                    Assert.True(tournament.CurrentScore > score);
+                    score = tournament.CurrentScore;
+                }
+
+                tournament.FinishTournament(save);
+                Assert.Equal(score, save.BestTournamentScore);
+                tournament.StartNewTournament(save, false);
+                tournament.OnBossHit(1);
+                tournament.FinishTournament(save);
+                Assert.Equal(score, save.BestTournamentScore);
+            }
+        }
+    }
+}
