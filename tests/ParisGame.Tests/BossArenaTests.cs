@@ -89,33 +89,29 @@ namespace ParisGame.Tests
 
                 Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd) && boss.IsHUDVisible
                     && AudioManager.Singleton.IsMusicPlaying, 60 * 20));
-                // It attacks: its moves (and those of its parts: clones, weapon) play one animation after another.
+                // It attacks while it is struck: its moves (and those of its parts: clones, weapon) play one animation after another.
                 HashSet<string> moves = new HashSet<string>();
-                Assert.True(StartTests.RunUntil(game, c =>
-                {
-                    foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active))
-                        moves.Add(part.GetType().Name + " " + part.Animator.CurrentAnimationName);
-                    return moves.Count >= 3;
-                }, 60 * 20));
-
-                Assert.True(StrikeUntilTheBossDies(game, messages, boss));
+                Assert.True(StrikeUntilTheBossDies(game, messages, boss, moves));
                 Assert.True(boss.IsDead);
+                Assert.True(moves.Count >= 3, string.Join(", ", moves));
 
                 Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
             }
         }
 
         /// <summary>
-        /// The Paladin's hits, as the engine delivers an attack box's damage: the Paladin, kept alive, strikes what can
+        /// The Paladin's hits, as the engine delivers an attack box's damage: the Paladin, kept alive, strikes once a second what can
         /// be struck (the boss, and while it shows no body the parts of it that do: clones, a head) until it dies.
         /// </summary>
-        internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss)
+        internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss, HashSet<string> moves = null)
         {
             Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
             int hits = 0;
             return StartTests.RunUntil(game, c =>
             {
-                if (!boss.IsDead && ++hits % 20 == 0)
+                foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && moves != null))
+                    moves.Add(part.GetType().Name + " " + part.Animator.CurrentAnimationName);
+                if (!boss.IsDead && ++hits % 60 == 0)
                 {
                     paladin.HP = paladin.MaxHP;
                     foreach (Enemy target in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0).ToList())
@@ -126,7 +122,7 @@ namespace ParisGame.Tests
                     }
                 }
                 return messages.Received.Contains((int)GameMessageType.BossDeath);
-            }, 60 * 100);
+            }, 60 * 150);
         }
     }
 }

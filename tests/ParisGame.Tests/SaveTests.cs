@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Game.Data;
@@ -29,40 +30,50 @@ namespace ParisGame.Tests
         public void ASaveSlotIsReadBackAsWrittenAndEmptiedWhenDeleted()
         {
             TestGame.Setup();
-            SaveSystemBase system = new SaveSystemBase();
-            SaveGame save = system.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
-            system.Update();
-            Assert.False(save.Loaded);
+            // Slot 0 of the shared user folder is played in by other tests: this one starts from an empty folder.
+            string userFolder = SaveSystemBase.UserFolder;
+            SaveSystemBase.UserFolder = Path.Combine(userFolder, "Slots");
+            try
+            {
+                SaveSystemBase system = new SaveSystemBase();
+                SaveGame save = system.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
+                system.Update();
+                Assert.False(save.Loaded);
 
-            save.StagesInfo.Add(new SaveGameStageInfo { StageName = "World1/Forest", HighestDifficulty = Difficulty.Hard, WasCompletedWithMaxBurden = true, BestSpeedrunTime = 83.5f });
-            save.LastSelectedStage = "World1/Forest";
-            save.LastStoryDifficulty = Difficulty.Hard;
-            save.InvertedTowerProgress = 2;
-            save.BestTournamentScore = 4200;
-            save.DemonsSlayed = 12;
-            save.HiddenTreasuresPickedUp = 0b1011;
-            save.HasViewedPopupWorkshop = true;
-            save.Status.PaladinHealthUpgradeCount = 3;
-            save.Tick(95f);
-            save.RequestSave = true;
-            system.Update();
+                save.StagesInfo.Add(new SaveGameStageInfo { StageName = "World1/Forest", HighestDifficulty = Difficulty.Hard, WasCompletedWithMaxBurden = true, BestSpeedrunTime = 83.5f });
+                save.LastSelectedStage = "World1/Forest";
+                save.LastStoryDifficulty = Difficulty.Hard;
+                save.InvertedTowerProgress = 2;
+                save.BestTournamentScore = 4200;
+                save.DemonsSlayed = 12;
+                save.HiddenTreasuresPickedUp = 0b1011;
+                save.HasViewedPopupWorkshop = true;
+                save.Status.PaladinHealthUpgradeCount = 3;
+                save.Tick(95f);
+                save.RequestSave = true;
+                system.Update();
 
-            SaveGame read = Reload(save);
-            Assert.True(read.Loaded);
-            SaveGameStageInfo stage = Assert.Single(read.StagesInfo);
-            Assert.Equal(("World1/Forest", Difficulty.Hard, true, false, 83.5f),
-                (stage.StageName, stage.HighestDifficulty, stage.WasCompletedWithMaxBurden, stage.BeatOnHardAtMaxBurden, stage.BestSpeedrunTime));
-            Assert.Equal(("World1/Forest", Difficulty.Hard, 2, 4200, 12, 3, true, 3),
-                (read.LastSelectedStage, read.LastStoryDifficulty, read.InvertedTowerProgress, read.BestTournamentScore,
-                 read.DemonsSlayed, read.HiddenTreasuresPickedUpCount, read.HasViewedPopupWorkshop, read.Status.PaladinHealthUpgradeCount));
-            Assert.Equal(95f, read.TimePlayed);
-            Assert.Equal(save.Timestamp, read.Timestamp);
+                SaveGame read = Reload(save);
+                Assert.True(read.Loaded);
+                SaveGameStageInfo stage = Assert.Single(read.StagesInfo);
+                Assert.Equal(("World1/Forest", Difficulty.Hard, true, false, 83.5f),
+                    (stage.StageName, stage.HighestDifficulty, stage.WasCompletedWithMaxBurden, stage.BeatOnHardAtMaxBurden, stage.BestSpeedrunTime));
+                Assert.Equal(("World1/Forest", Difficulty.Hard, 2, 4200, 12, 3, true, 3),
+                    (read.LastSelectedStage, read.LastStoryDifficulty, read.InvertedTowerProgress, read.BestTournamentScore,
+                     read.DemonsSlayed, read.HiddenTreasuresPickedUpCount, read.HasViewedPopupWorkshop, read.Status.PaladinHealthUpgradeCount));
+                Assert.Equal(95f, read.TimePlayed);
+                Assert.Equal(save.Timestamp, read.Timestamp);
 
-            save.RequestDelete = true;
-            system.Update();
-            Assert.Empty(save.StagesInfo);
-            Assert.Equal(0, save.DemonsSlayed);
-            Assert.False(Reload(save).Loaded);
+                save.RequestDelete = true;
+                system.Update();
+                Assert.Empty(save.StagesInfo);
+                Assert.Equal(0, save.DemonsSlayed);
+                Assert.False(Reload(save).Loaded);
+            }
+            finally
+            {
+                SaveSystemBase.UserFolder = userFolder;
+            }
         }
 
         [Fact]

@@ -128,6 +128,11 @@ namespace Paris.Game.Recorder
                 // The stage was left without finishing: the run is dropped.
                 Reset();
             }
+            else if (RecorderMode == RecorderModeType.Tournament && mode != GameMode.Tournament)
+            {
+                // The tournament was left for another mode: its run is dropped.
+                Reset();
+            }
             if (RecorderMode != RecorderModeType.None)
             {
                 Recorder.Tick(deltaTime);
