@@ -59,6 +59,7 @@ namespace ParisGame.Tests
         [InlineData("Switzerland\\switzerland_boss")]
         [InlineData("Tanzania\\tanzania_boss")]
         [InlineData("USA\\usa_boss")]
+        [InlineData("SkyGate\\skygate_boss")]
         [InlineData("RavenousCity\\ravenouscity_boss")]
         [InlineData("GoblinFactory\\goblinfactory_boss")]
         [InlineData("Catacombs\\catacombs_boss")]
