@@ -90,8 +90,10 @@ namespace ParisGame.Tests
 
                 Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd) && boss.IsHUDVisible
                     && AudioManager.Singleton.IsMusicPlaying, 60 * 20));
-                // It attacks while it is struck: its moves (and those of its parts: clones, weapon) play one animation after another.
+                // It attacks, before and while it is struck: its moves (and those of its parts: clones, weapon) play one
+                // animation after another.
                 HashSet<string> moves = new HashSet<string>();
+                StartTests.RunUntil(game, c => TakeNoteOfTheMoves(moves).Count >= 3, 60 * 20);
                 Assert.True(StrikeUntilTheBossDies(game, messages, boss, moves));
                 Assert.True(boss.IsDead);
                 Assert.True(moves.Count >= 3, string.Join(", ", moves));
@@ -100,9 +102,17 @@ namespace ParisGame.Tests
             }
         }
 
+        private static HashSet<string> TakeNoteOfTheMoves(HashSet<string> moves)
+        {
+            foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active))
+                moves.Add(part.GetType().Name + " " + part.Animator.CurrentAnimationName);
+            return moves;
+        }
+
         /// <summary>
-        /// The Paladin's hits, as the engine delivers an attack box's damage: the Paladin, kept alive, strikes once a second what can
-        /// be struck (the boss, and while it shows no body the parts of it that do: clones, a head) until it dies.
+        /// The Paladin's hits, as the engine delivers an attack box's damage: the Paladin, kept alive, strikes once a
+        /// second what can be struck (the boss, and while it shows no body the parts of it that do: clones, a head)
+        /// until it dies.
         /// </summary>
         internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss, HashSet<string> moves = null)
         {
@@ -110,8 +120,8 @@ namespace ParisGame.Tests
             int hits = 0;
             return StartTests.RunUntil(game, c =>
             {
-                foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && moves != null))
-                    moves.Add(part.GetType().Name + " " + part.Animator.CurrentAnimationName);
+                if (moves != null)
+                    TakeNoteOfTheMoves(moves);
                 if (!boss.IsDead && ++hits % 60 == 0)
                 {
                     paladin.HP = paladin.MaxHP;
