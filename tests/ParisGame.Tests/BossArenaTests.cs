@@ -61,6 +61,7 @@ namespace ParisGame.Tests
         [InlineData("USA\\usa_boss")]
         [InlineData("RavenousCity\\ravenouscity_boss")]
         [InlineData("GoblinFactory\\goblinfactory_boss")]
+        [InlineData("Canals\\canals_boss")]
         [InlineData("Catacombs\\catacombs_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
