@@ -76,6 +76,11 @@ namespace Paris.Game.Actor
             get { return false; }
         }
 
+        /// <summary>A hand waits and sinks below the canal's bottom: it is not a fall to its death.</summary>
+        public override void OnMovedOutsideScene()
+        {
+        }
+
         protected override void AddStates()
         {
             base.AddStates();
