@@ -62,6 +62,7 @@ namespace ParisGame.Tests
         [InlineData("SkyGate\\skygate_boss")]
         [InlineData("RavenousCity\\ravenouscity_boss")]
         [InlineData("GoblinFactory\\goblinfactory_boss")]
+        [InlineData("Canals\\canals_boss")]
         [InlineData("Catacombs\\catacombs_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
