@@ -111,23 +111,26 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
-        /// The Paladin's hits, as the engine delivers an attack box's damage: the Paladin, kept alive, strikes once a
-        /// second what can be struck (the boss, and while it shows no body the parts of it that do: clones, a head)
-        /// until it dies.
+        /// The Paladin's hits, as the engine delivers an attack box's damage: the Paladin, kept alive, strikes what can
+        /// be struck (the boss, and while it shows no body the parts of it that do: clones, a head), each at most once a
+        /// second, until it dies.
         /// </summary>
         internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss, HashSet<string> moves = null)
         {
             Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
-            int hits = 0;
+            Dictionary<Enemy, int> struck = new Dictionary<Enemy, int>();
+            int frame = 0;
             return StartTests.RunUntil(game, c =>
             {
                 if (moves != null)
                     TakeNoteOfTheMoves(moves);
-                if (!boss.IsDead && ++hits % 60 == 0)
+                if (!boss.IsDead && ++frame % 20 == 0)
                 {
                     paladin.HP = paladin.MaxHP;
-                    foreach (Enemy target in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0).ToList())
+                    foreach (Enemy target in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0
+                        && (!struck.TryGetValue(e, out int last) || frame - last >= 60)).ToList())
                     {
+                        struck[target] = frame;
                         DamageInfoEx hit = new DamageInfoEx(paladin, 3, WeaponType.Cut);
                         hit.RefreshAttack();
                         target.ApplyAttack(paladin, 0, hit, 0);
