@@ -62,6 +62,7 @@ namespace ParisGame.Tests
         [InlineData("RavenousCity\\ravenouscity_boss")]
         [InlineData("GoblinFactory\\goblinfactory_boss")]
         [InlineData("Catacombs\\catacombs_boss")]
+        [InlineData("SpiritForge\\spiritforge_boss")]
         public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
             using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
@@ -84,7 +85,7 @@ namespace ParisGame.Tests
                 tournament.StartFight();
 
                 Assert.True(StartTests.RunUntil(game, c => c is Scene2d && !ContextManager.Singleton.Loading, 60 * 5));
-                IBoss boss = Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss);
+                IBoss boss = Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss || b is RavenousBoss);
                 Character bossCharacter = (Character)boss.GameObject;
 
                 Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd) && boss.IsHUDVisible
@@ -101,7 +102,15 @@ namespace ParisGame.Tests
                 Assert.True(StrikeUntilTheBossDies(game, messages, boss));
                 Assert.True(boss.IsDead);
 
-                Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
+                // The last boss rises in his final form and dies again; then the tournament finishes, its score kept.
+                if (tournament.WasFightingLastBoss)
+                {
+                    save.BestTournamentScore = TournamentManager.HIGH_SCORE_NOT_SET;
+                    messages.Received.Clear();
+                    Assert.True(StrikeUntilTheBossDies(game, messages, boss) && StartTests.RunUntil(game, c => save.BestTournamentScore == tournament.CurrentScore, 60 * 30));
+                }
+                else
+                    Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
             }
         }
 
