@@ -274,26 +274,33 @@ namespace Paris.System.FSM
                 Call(StateStep.Tick, deltaTime);
         }
 
+        /// <summary>
+        /// A change asked for while a state is entered is carried out at once: that state is left before it
+        /// ticks (a state may be entered only to hand on, e.g. from Dead, which no longer ticks).
+        /// </summary>
         private bool ApplyChange()
         {
-            if (_changePending)
+            bool entered = false;
+            for (int changes = 0; changes < 16 && (_changePending || _enterPending); changes++)
             {
-                _changePending = false;
-                if (!_enterPending)
+                if (_changePending)
                 {
-                    Call(StateStep.Exit, 0f);
-                    Call(StateStep.Uninit, 0f);
+                    _changePending = false;
+                    if (!_enterPending)
+                    {
+                        Call(StateStep.Exit, 0f);
+                        Call(StateStep.Uninit, 0f);
+                    }
+                    _previousState = _currentState;
+                    _currentState = _nextState;
+                    _enterPending = true;
                 }
-                _previousState = _currentState;
-                _currentState = _nextState;
-                _enterPending = true;
+                _enterPending = false;
+                Call(StateStep.Init, 0f);
+                Call(StateStep.Enter, 0f);
+                entered = true;
             }
-            if (!_enterPending)
-                return false;
-            _enterPending = false;
-            Call(StateStep.Init, 0f);
-            Call(StateStep.Enter, 0f);
-            return true;
+            return entered;
         }
 
         public void PostTick(float deltaTime)
