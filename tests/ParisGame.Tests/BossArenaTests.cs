@@ -108,7 +108,9 @@ namespace ParisGame.Tests
                     Assert.True(StrikeUntilTheBossDies(game, messages, boss) && StartTests.RunUntil(game, c => save.BestTournamentScore == tournament.CurrentScore, 60 * 30));
                 }
                 else
+                {
                     Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
+                }
             }
         }
 
