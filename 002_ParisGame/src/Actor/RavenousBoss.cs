@@ -3224,6 +3224,8 @@ namespace Paris.Game.Actor
                 case FSM.StateStep.ENTER:
                     // Remove the Horseman's lightning effects.
                     SendMessageAll(GameMessageType.EndgameHorsemanDone);
+                    // The players, held since the stage-end weapon appeared, are free to choose.
+                    SendMessageAll(GameMessageType.BossIntroEnd);
                     break;
 
                 case FSM.StateStep.UPDATE:
