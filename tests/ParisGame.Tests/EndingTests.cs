@@ -1,0 +1,65 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Paris;
+using Paris.Engine.Context;
+using Paris.Engine.Game.Data;
+using Paris.Engine.Save;
+using Paris.Engine.Scene;
+using Paris.Engine.System;
+using Paris.Game;
+using Paris.Game.Actor;
+using Paris.Game.Data;
+using Paris.Game.HUD;
+using Paris.Game.Levels;
+using Paris.Game.Menu;
+using Paris.Game.System;
+using Paris.System.Input;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace ParisGame.Tests
+{
+    [Collection("Game")]
+    public class EndingTests
+    {
+        /// <summary>
+        /// The story's last boss, beaten in his two forms: after the Horseman has spoken, the Paladin walks off to the
+        /// right leaving the dropped weapon (the lawful choice); the lawful ending plays, then the credits, then the
+        /// main menu opens.
+        /// </summary>
+        [Fact]
+        public void TheLastBossEndsThroughTheEndingAndTheCreditsToTheMainMenu()
+        {
+            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            {
+                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
+                GameInfo.Singleton.FetchWeapons();
+                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
+                SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
+                player.Save = save;
+                GameInfo.Singleton.CurrentGameMode = GameMode.Story;
+                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
+                save.StartGameMode(GameMode.Story, Difficulty.Normal);
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("SpiritForge"), save, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
+                ((Stage)ContextManager.Singleton.CurrentContext).RequestLevelSwitch("2d\\Level\\Scene2d\\Stage\\SpiritForge\\spiritforge_boss", "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().Any(), 60 * 5));
+                RavenousBoss boss = Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().First();
+                BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
+
+                Assert.True(BossArenaTests.StrikeUntilTheBossDies(game, messages, boss));
+                messages.Received.Clear();
+                Assert.True(BossArenaTests.StrikeUntilTheBossDies(game, messages, boss));
+
+                // Once the Horseman has spoken and gone, the players are free to choose.
+                messages.Received.Clear();
+                Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+                Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd) && paladin.HasControl, 60 * 60));
+                paladin.Position = new Vector3(316, paladin.Position.Y, 0);
+                Assert.True(StartTests.RunUntil(game, c => c is CutsceneContext, 60 * 60));
+                Assert.Equal(new[] { GameSettings.Singleton.EndOfGameLawfulCutscenePath, GameSettings.Singleton.CreditsCutscenePath }, CutsceneContext.CutscenesToLoad);
+                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
+            }
+        }
+    }
+}
