@@ -51,7 +51,7 @@ namespace ParisGame.Tests
                 messages.Received.Clear();
                 Assert.True(BossArenaTests.StrikeUntilTheBossDies(game, messages, boss));
 
-                // Once the Horseman has spoken and gone, the players are free to choose.
+                // Once the weapon drops, the players are free to take it or leave it.
                 messages.Received.Clear();
                 Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
                 Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd) && paladin.HasControl, 60 * 60));

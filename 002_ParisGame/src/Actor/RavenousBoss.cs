@@ -3091,6 +3091,8 @@ namespace Paris.Game.Actor
                     _endingWeaponPickup.StartDropImpulse();
                     _endingWeaponPickup.Weapon = new Weapon(WeaponDrop.GetWeaponInfo());
                     _endingWeaponPickup.StageClearedOnPickup = false;
+                    // The players, held since the stage-end weapon appeared, are free to take it or leave it.
+                    SendMessageAll(GameMessageType.BossIntroEnd);
 
                     _stateTimer = EndingWeaponDropDuration;
                     break;
@@ -3224,8 +3226,6 @@ namespace Paris.Game.Actor
                 case FSM.StateStep.ENTER:
                     // Remove the Horseman's lightning effects.
                     SendMessageAll(GameMessageType.EndgameHorsemanDone);
-                    // The players, held since the stage-end weapon appeared, are free to choose.
-                    SendMessageAll(GameMessageType.BossIntroEnd);
                     break;
 
                 case FSM.StateStep.UPDATE:
