@@ -3091,6 +3091,8 @@ namespace Paris.Game.Actor
                     _endingWeaponPickup.StartDropImpulse();
                     _endingWeaponPickup.Weapon = new Weapon(WeaponDrop.GetWeaponInfo());
                     _endingWeaponPickup.StageClearedOnPickup = false;
+                    // The players, held since the stage-end weapon appeared, are free to take it or leave it.
+                    SendMessageAll(GameMessageType.BossIntroEnd);
 
                     _stateTimer = EndingWeaponDropDuration;
                     break;
