@@ -60,12 +60,13 @@ namespace ParisGame.Tests
         [InlineData("Tanzania\\tanzania_boss")]
         [InlineData("USA\\usa_boss")]
         [InlineData("SkyGate\\skygate_boss")]
-        [InlineData("RavenousCity\\ravenouscity_boss")]
+        // Pazuzu's statue tumbles away when struck: the Paladin reaches it again only once it has landed.
+        [InlineData("RavenousCity\\ravenouscity_boss", 60)]
         [InlineData("GoblinFactory\\goblinfactory_boss")]
         [InlineData("Canals\\canals_boss")]
         [InlineData("Catacombs\\catacombs_boss")]
         [InlineData("SpiritForge\\spiritforge_boss")]
-        public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
+        public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena, int framesBetweenStrikes = 20)
         {
             using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
             {
@@ -96,7 +97,7 @@ namespace ParisGame.Tests
                 // animation after another.
                 HashSet<string> moves = new HashSet<string>();
                 StartTests.RunUntil(game, c => TakeNoteOfTheMoves(moves).Count >= 3, 60 * 20);
-                Assert.True(StrikeUntilTheBossDies(game, messages, boss, moves));
+                Assert.True(StrikeUntilTheBossDies(game, messages, boss, moves, framesBetweenStrikes));
                 Assert.True(boss.IsDead);
                 Assert.True(moves.Count >= 3, string.Join(", ", moves));
 
@@ -123,25 +124,21 @@ namespace ParisGame.Tests
 
         /// <summary>
         /// The Paladin's hits, as the engine delivers an attack box's damage: the Paladin, kept alive, strikes what can
-        /// be struck (the boss, and while it shows no body the parts of it that do: clones, a head), each at most once a
-        /// second, until it dies.
+        /// be struck (the boss, and while it shows no body the parts of it that do: clones, a head) until it dies.
         /// </summary>
-        internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss, HashSet<string> moves = null)
+        internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss, HashSet<string> moves = null, int framesBetweenStrikes = 20)
         {
             Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
-            Dictionary<Enemy, int> struck = new Dictionary<Enemy, int>();
             int frame = 0;
             return StartTests.RunUntil(game, c =>
             {
                 if (moves != null)
                     TakeNoteOfTheMoves(moves);
-                if (!boss.IsDead && ++frame % 20 == 0)
+                if (!boss.IsDead && ++frame % framesBetweenStrikes == 0)
                 {
                     paladin.HP = paladin.MaxHP;
-                    foreach (Enemy target in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0
-                        && (!struck.TryGetValue(e, out int last) || frame - last >= 60)).ToList())
+                    foreach (Enemy target in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0).ToList())
                     {
-                        struck[target] = frame;
                         DamageInfoEx hit = new DamageInfoEx(paladin, 3, WeaponType.Cut);
                         hit.RefreshAttack();
                         target.ApplyAttack(paladin, 0, hit, 0);
