@@ -234,6 +234,7 @@ namespace Paris.Game.Actor
                     {
                         BodyComponent.Displacement.ResetSpeed();
                         BodyComponent.Displacement.Acceleration = Vector3.Zero;
+                        BodyComponent.Displacement.MaxSpeed = Vector3.Zero;
                     }
                     if (!HasCustonIntroAnimations)
                     {
@@ -268,6 +269,7 @@ namespace Paris.Game.Actor
                     if (BodyComponent != null)
                     {
                         BodyComponent.Displacement.Acceleration = new Vector3(0f, FallAcceleration, 0f);
+                        BodyComponent.Displacement.MaxSpeed = new Vector3(0f, FallMaxSpeed, 0f);
                     }
                     break;
             }
