@@ -961,7 +961,7 @@ namespace Paris.Game.Actor
 
 							if (totalTime > 0)
 							{
-								float forwardSpeed = Math.Abs(x1) / totalTime;
+								float forwardSpeed = x1 / totalTime;
 								// Solves y = v*t + a*t²/2 for the starting vertical speed, so
 								// gravity brings the boss to the target height at totalTime.
 								float upSpeed = (y1 - (FallAcceleration * 0.5f) * totalTime * totalTime) / totalTime;
