@@ -1,10 +1,18 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Paris;
 using Paris.Engine.Data;
+using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
+using Paris.Engine.System;
 using Paris.Game;
 using Paris.Game.Data;
+using Paris.Game.HUD;
+using Paris.Game.Menu;
+using Paris.Game.System;
+using Paris.System.Input;
+using Xunit;
 
 namespace ParisGame.Tests
 {
@@ -27,6 +35,58 @@ namespace ParisGame.Tests
                 GameSettings.Singleton = contextManager.LoadContent<GameSettings>(GameContextManager.GAME_SETTINGS_PATH, true, false);
             }
             return GameContextManager.Singleton;
+        }
+
+        /// <summary>Starts the game as Program does (windowed, no sound, and the given switches) and steps it to the main menu.</summary>
+        public static Start.ParisGame StartToMainMenu(params string[] switches)
+        {
+            string[] args = new string[switches.Length + 2];
+            args[0] = "-windowed";
+            args[1] = "-nosound";
+            switches.CopyTo(args, 2);
+            Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(args));
+            Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
+            return game;
+        }
+
+        /// <summary>
+        /// What the title screen's press and the choice of a slot do: the weapons fetched and the host player holding
+        /// the slot's save, begun in story mode on normal.
+        /// </summary>
+        public static SaveGame TakeSlot(SaveSlot slot = SaveSlot.Story)
+        {
+            GameInfo.Singleton.FetchWeapons();
+            PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
+            SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, slot);
+            player.Save = save;
+            GameInfo.Singleton.CurrentGameMode = GameMode.Story;
+            GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
+            save.StartGameMode(GameMode.Story, Difficulty.Normal);
+            return save;
+        }
+
+        /// <summary>Steps the game for the given number of frames.</summary>
+        public static void Wait(Start.ParisGame game, int frames)
+        {
+            StartTests.RunUntil(game, c => false, frames);
+        }
+
+        /// <summary>Runs the test with the user folder and the current folder (recordings) in a folder of its own.</summary>
+        public static void InOwnFolders(string name, Action test)
+        {
+            string folder = Environment.CurrentDirectory;
+            string userFolder = SaveSystemBase.UserFolder;
+            SaveSystemBase.UserFolder = Path.Combine(userFolder, name);
+            Environment.CurrentDirectory = Directory.CreateDirectory(SaveSystemBase.UserFolder).FullName;
+            try
+            {
+                test();
+            }
+            finally
+            {
+                Environment.CurrentDirectory = folder;
+                SaveSystemBase.UserFolder = userFolder;
+            }
         }
     }
 }
