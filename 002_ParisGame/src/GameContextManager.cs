@@ -19,7 +19,7 @@ namespace Paris.Game
     /// </summary>
     public class GameContextManager : ContextManager
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         public const string GAME_SETTINGS_PATH = "Settings\\GameSettings";
         public const string PALETTE_FLASH_SHADER_PATH = "Shaders\\PaletteFlash";
@@ -86,7 +86,7 @@ namespace Paris.Game
         public void SetLoadingCutscene(GameLoadingCutscene loadingCutscene)
         {
             LoadingCutscene = loadingCutscene;
-            Log.Info("Loading cutscene: {0}", loadingCutscene);
+            _log.Info("Loading cutscene: {0}", loadingCutscene);
         }
 
         public void ApplyDisplayFilter(int filterType)
@@ -94,14 +94,14 @@ namespace Paris.Game
             if (DisplayFilterType != filterType)
             {
                 DisplayFilterType = filterType;
-                Log.Info("Display filter: {0}", filterType);
+                _log.Info("Display filter: {0}", filterType);
             }
         }
 
         public void PaletteShift(byte red, byte green, byte blue)
         {
             PaletteShiftColor = new Color(red, green, blue);
-            Log.Info("Palette shift: {0} {1} {2}", red, green, blue);
+            _log.Info("Palette shift: {0} {1} {2}", red, green, blue);
         }
 
         public void PaletteUnshift()
@@ -109,7 +109,7 @@ namespace Paris.Game
             if (PaletteShiftColor.HasValue)
             {
                 PaletteShiftColor = null;
-                Log.Info("Palette shift removed");
+                _log.Info("Palette shift removed");
             }
         }
 

@@ -64,7 +64,7 @@ namespace Paris.Game.Actor
 
         private const float INVULNERABILITY_BLINK_INTERVAL = 0.05f;
 
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         private readonly CharacterHealthStat _ownHealthStat = new CharacterHealthStat();
         private bool _repulseDownStab;
@@ -374,7 +374,7 @@ namespace Paris.Game.Actor
         public void Unspawn()
         {
             Active = false;
-            Log.Debug("{0} unspawned", Name);
+            _log.Debug("{0} unspawned", Name);
         }
 
         /// <summary>The recorder sets the HP it recorded; a recorded death starts the death here.</summary>
@@ -530,7 +530,7 @@ namespace Paris.Game.Actor
 
             if (!IsDead)
             {
-                Log.Info("{0} hit for {1}, HP {2}/{3}", Name, effectiveDamage, HP, MaxHP);
+                _log.Info("{0} hit for {1}, HP {2}/{3}", Name, effectiveDamage, HP, MaxHP);
                 AudioManager.Singleton.PlaySound(HurtSound);
                 _damageTaker.StartInvulnerability();
             }
@@ -583,7 +583,7 @@ namespace Paris.Game.Actor
             }
             _damageTaker.StopInvulnerability();
             InvisibleFromBlinking = false;
-            Log.Debug("{0} killed", Name);
+            _log.Debug("{0} killed", Name);
         }
 
         protected void PlayDeathSound()
@@ -703,7 +703,7 @@ namespace Paris.Game.Actor
             switch (stateStep)
             {
                 case StateStart:
-                    Log.Info("{0} killed", Name);
+                    _log.Info("{0} killed", Name);
                     CanDoDamage = false;
                     _damageTaker.StopInvulnerability();
                     InvisibleFromBlinking = false;
@@ -724,7 +724,7 @@ namespace Paris.Game.Actor
                     {
                         Animator.Visible = false;
                     }
-                    Log.Debug("{0} dead", Name);
+                    _log.Debug("{0} dead", Name);
                     break;
             }
         }

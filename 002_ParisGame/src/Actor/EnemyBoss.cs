@@ -37,7 +37,7 @@ namespace Paris.Game.Actor
         private const float SMALL_EXPLOSION_INTERVAL = 0.25f;
         private const string INTRO_ANIMATION = "Intro";
 
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         protected bool _introPlayWarning;
         protected bool _bossDeathFXStarted;
@@ -155,7 +155,7 @@ namespace Paris.Game.Actor
             // Every boss tells of its own death, whichever dying state sends it.
             if (messageType == (int)GameMessageType.BossDeath && sender == this)
             {
-                Log.Info("Boss defeated: {0}", Name);
+                _log.Info("Boss defeated: {0}", Name);
             }
         }
 
@@ -191,7 +191,7 @@ namespace Paris.Game.Actor
             _introPlayWarning = true;
             _fightStarted = true;
             _fightTimer = 0f;
-            Log.Info("Boss fight started: {0}", Name);
+            _log.Info("Boss fight started: {0}", Name);
             GameInfo.Singleton.PlayMusic(BossMusic);
             SendMessageAll((int)GameMessageType.BossIntroEnd, null);
         }

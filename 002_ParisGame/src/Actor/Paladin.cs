@@ -52,7 +52,7 @@ using WeaponType = Paris.Game.System.WeaponType;
 namespace Paris.Game.Actor {
 	public sealed class Paladin : Player, IPlayerActivationTarget
 	{
-		private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+		private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
 		// Health stat that reads and writes the paladin values kept in the player status
 		public class PaladinHealthStat : IHealthStat {
@@ -1668,7 +1668,7 @@ namespace Paris.Game.Actor {
 			Weapon weapon = Weapon;
 			if (weapon != (_weaponRenderer.Visible ? _weaponRenderer.Weapon : null))
 			{
-				Log.Info("Weapon: {0}", weapon != null ? weapon.Info.Name : "none");
+				_log.Info("Weapon: {0}", weapon != null ? weapon.Info.Name : "none");
 			}
 			if (weapon != null)
 			{

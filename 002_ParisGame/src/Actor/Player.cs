@@ -47,7 +47,7 @@ namespace Paris.Game.Actor
     [TypeConverter(typeof(GameObject2dConverter))]
     public class Player : Character, IMultiLevelObject, IAnimatedRecordable
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         protected enum PlayerAnimations
         {
@@ -2454,7 +2454,7 @@ namespace Paris.Game.Actor
 
         protected void ControllingPlayerChanged(PlayerType playerType, bool immediate)
         {
-            Log.Info("Playing as the {0}", playerType);
+            _log.Info("Playing as the {0}", playerType);
             SendMessageAll((int)GameMessageType.ControllingPlayerChanged, new ControllingPlayerChangedMessageInfo(playerType, immediate));
         }
 

@@ -24,7 +24,7 @@ namespace Paris.Game.Levels
     /// </summary>
     public class Stage : Context
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         /// <summary>Seconds the HUD keeps a checkpoint notice after the checkpoint changed.</summary>
         public const float CHECKPOINT_NOTICE_DURATION = 3f;
@@ -124,7 +124,7 @@ namespace Paris.Game.Levels
             Info = StageManager.Singleton.NextStage;
             if (Info == null)
             {
-                Log.Error("No stage to play; back to level select");
+                _log.Error("No stage to play; back to level select");
                 ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextLevelSelect);
                 return;
             }
@@ -139,7 +139,7 @@ namespace Paris.Game.Levels
                 Scenes.Add(scene);
                 _scenePaths.Add(level.Path);
             }
-            Log.Info("Stage {0} loaded: {1} scenes", Info.ID, Scenes.Count);
+            _log.Info("Stage {0} loaded: {1} scenes", Info.ID, Scenes.Count);
             if (Scenes.Count == 0)
             {
                 return;
@@ -186,7 +186,7 @@ namespace Paris.Game.Levels
             }
             Scene2d.Active = scene;
             scene.Start();
-            Log.Info("Scene {0} of stage {1} entered", scene.PlayfieldPath, Info.ID);
+            _log.Info("Scene {0} of stage {1} entered", scene.PlayfieldPath, Info.ID);
         }
 
         public void PlayStageMusic(bool restart)
@@ -211,7 +211,7 @@ namespace Paris.Game.Levels
             int index = _scenePaths.FindIndex(p => string.Equals(p, request.ScenePath, StringComparison.OrdinalIgnoreCase));
             if (index < 0)
             {
-                Log.Warn("Level switch to {0}: not a scene of stage {1}", request.ScenePath, Info.ID);
+                _log.Warn("Level switch to {0}: not a scene of stage {1}", request.ScenePath, Info.ID);
                 return;
             }
             Scene2d scene = Scenes[index];
@@ -219,7 +219,7 @@ namespace Paris.Game.Levels
             GameObject2d entrance = scene.GetGameObject2dByName(request.Entrance);
             if (entrance == null)
             {
-                Log.Warn("Level switch: no entrance {0} in {1}", request.Entrance, request.ScenePath);
+                _log.Warn("Level switch: no entrance {0} in {1}", request.Entrance, request.ScenePath);
                 return;
             }
             Vector3 position = entrance.Position + request.Offset;
@@ -247,7 +247,7 @@ namespace Paris.Game.Levels
             {
                 obj.ActivatedCheckpoint(checkpoint);
             }
-            Log.Info("Checkpoint activated in {0}", Scene2d.Active.PlayfieldPath);
+            _log.Info("Checkpoint activated in {0}", Scene2d.Active.PlayfieldPath);
         }
 
         public void DeactivateCheckpoint(Checkpoint checkpoint)
@@ -263,7 +263,7 @@ namespace Paris.Game.Levels
             {
                 obj.DeactivatedCheckpoint(checkpoint);
             }
-            Log.Info("Checkpoint deactivated");
+            _log.Info("Checkpoint deactivated");
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace Paris.Game.Levels
                 player.Reset();
                 player.TeleportTo(_checkpoint.PaladinRespawnPosition);
             }
-            Log.Info("Restart from the checkpoint in {0}", _checkpointScene.PlayfieldPath);
+            _log.Info("Restart from the checkpoint in {0}", _checkpointScene.PlayfieldPath);
         }
 
         /// <summary>Starts the stage over: every scene back to its start, the first scene entered.</summary>
@@ -313,7 +313,7 @@ namespace Paris.Game.Levels
             ShowChallengeProgress();
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
-            Log.Info("Stage {0} restarted", Info.ID);
+            _log.Info("Stage {0} restarted", Info.ID);
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace Paris.Game.Levels
                 return;
             }
             float time = GameInfo.Singleton.TimeInLevel;
-            Log.Info("{0} of {1} finished in {2:F3} s", mode, Info.ID, time);
+            _log.Info("{0} of {1} finished in {2:F3} s", mode, Info.ID, time);
             SaveGame save = PlayerManager.Singleton.HostPlayer?.Save as SaveGame;
             if (save != null)
             {
@@ -375,7 +375,7 @@ namespace Paris.Game.Levels
             {
                 scene.HUD.Paused = true;
             }
-            Log.Info("Stage paused");
+            _log.Info("Stage paused");
         }
 
         public override void Tick(float deltaTime)

@@ -15,7 +15,7 @@ namespace Paris.Game.Menu
     /// </summary>
     public class AchievementsMenu : MenuBase
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         public const string HIDDEN_TEXT = "achHidden";
 
@@ -41,7 +41,7 @@ namespace Paris.Game.Menu
             {
                 string text = GetRowText((AchievementID)i);
                 list.Add(new TextSelectionItem(text, new FontID(), PanzerPaladinColors.TextSelected, PanzerPaladinColors.TextDeselected, PanzerPaladinColors.TextDisabled));
-                Log.Info("Achievement shown: {0}", text);
+                _log.Info("Achievement shown: {0}", text);
             }
             _menu.Focus = list;
         }

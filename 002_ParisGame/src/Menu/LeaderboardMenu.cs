@@ -26,7 +26,7 @@ namespace Paris.Game.Menu
 	/// </summary>
 	public abstract class LeaderboardMenu : MenuBase
 	{
-		private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+		private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
 		#region Constants
 
@@ -520,7 +520,7 @@ namespace Paris.Game.Menu
 				ClearSelection();
 
 				int currentFilter = (int)leaderboardManager.CurrentFilter;
-				Log.Info("Leaderboard {0} ({1}): {2} scores from rank {3}", lb.Name, leaderboardManager.CurrentFilter, lb.HighScores[currentFilter].Count, lb.FetchedBaseRank + 1);
+				_log.Info("Leaderboard {0} ({1}): {2} scores from rank {3}", lb.Name, leaderboardManager.CurrentFilter, lb.HighScores[currentFilter].Count, lb.FetchedBaseRank + 1);
 
 				// Lists at most 10 rows, starting at the window offset. With an offset of 5 and 12
 				// scores, rows 5 to 11 are shown.
@@ -550,7 +550,7 @@ namespace Paris.Game.Menu
 				if(_selectUserRow)
 					SelectUserSelection();
 				if((_pagedUpSelection >= 0 || _selectUserRow) && _selectionControl.SelectedItem is LeaderboardSelectionItem selected)
-					Log.Info("Leaderboard row selected: {0} {1} {2}{3}", selected.Rank, selected.OnlineID, selected.Data,
+					_log.Info("Leaderboard row selected: {0} {1} {2}{3}", selected.Rank, selected.OnlineID, selected.Data,
 						selected.OnlineID == LeaderboardManagerBase.Singleton.Username ? " (own)" : "");
 				_pagedUpSelection = -1;
 				_selectUserRow = false;

@@ -16,7 +16,7 @@ namespace Paris.Game.Menu
     /// </summary>
     public class SpeedrunLeaderboardMenu : LeaderboardMenu
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         /// <summary>The stage's board; times are kept in milliseconds, the lowest first.</summary>
         public static Leaderboard GetStageLeaderboard(StageInfo stage)
@@ -54,7 +54,7 @@ namespace Paris.Game.Menu
         {
             string time = string.Format("{0:mm\\:ss\\.ff}", TimeSpan.FromMilliseconds(score));
             AddSelection(new LeaderboardSelectionItem(rank, onlineID, time));
-            Log.Info("Leaderboard row shown: {0} {1} {2}", rank, onlineID, time);
+            _log.Info("Leaderboard row shown: {0} {1} {2}", rank, onlineID, time);
         }
 
         public override void PressedUp()
@@ -75,7 +75,7 @@ namespace Paris.Game.Menu
         {
             LeaderboardSelectionItem item = _selectionControl.SelectedItem as LeaderboardSelectionItem;
             if (item != null && _selectionControl.Selection != previous)
-                Log.Info("Leaderboard row selected: {0} {1} {2}", item.Text, item.OnlineID, item.Data);
+                _log.Info("Leaderboard row selected: {0} {1} {2}", item.Text, item.OnlineID, item.Data);
         }
 
         /// <summary>Back to the speedrun menu.</summary>

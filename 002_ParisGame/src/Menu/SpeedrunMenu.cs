@@ -20,7 +20,7 @@ namespace Paris.Game.Menu
     /// </summary>
     public class SpeedrunMenu : MenuBase
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         private SelectionMenuControl _stageSelection;
 
@@ -59,7 +59,7 @@ namespace Paris.Game.Menu
             if (lastTime.Visible)
             {
                 lastTime.OverrideString = ToTimeString(GameInfo.Singleton.LastSpeedrunTime);
-                Log.Info("Last run: {0}", lastTime.OverrideString);
+                _log.Info("Last run: {0}", lastTime.OverrideString);
                 AchievementData.UnlockRankAchievements();
             }
             _menu.Focus = _stageSelection;

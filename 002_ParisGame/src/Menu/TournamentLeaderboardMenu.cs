@@ -12,7 +12,7 @@ namespace Paris.Game.Menu
     /// <summary>The tournament scores: the one tournament board, highest first.</summary>
     public class TournamentLeaderboardMenu : LeaderboardMenu
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         public static Leaderboard GetTournamentLeaderboard()
         {
@@ -46,7 +46,7 @@ namespace Paris.Game.Menu
         {
             string text = TournamentManager.ToScoreString(score);
             AddSelection(new LeaderboardSelectionItem(rank, onlineID, text));
-            Log.Info("Leaderboard row shown: {0} {1} {2}", rank, onlineID, text);
+            _log.Info("Leaderboard row shown: {0} {1} {2}", rank, onlineID, text);
         }
 
         public override void PressedUp()
@@ -67,7 +67,7 @@ namespace Paris.Game.Menu
         {
             LeaderboardSelectionItem item = _selectionControl.SelectedItem as LeaderboardSelectionItem;
             if (item != null && _selectionControl.Selection != previous)
-                Log.Info("Leaderboard row selected: {0} {1} {2}", item.Text, item.OnlineID, item.Data);
+                _log.Info("Leaderboard row selected: {0} {1} {2}", item.Text, item.OnlineID, item.Data);
         }
 
         /// <summary>X (the board's "start"): the best tournament run recorded is played back from its first fight.</summary>

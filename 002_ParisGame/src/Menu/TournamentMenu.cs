@@ -18,7 +18,7 @@ namespace Paris.Game.Menu
     /// </summary>
     public class TournamentMenu : MenuBase
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         private bool _leaving;
 
@@ -54,7 +54,7 @@ namespace Paris.Game.Menu
             int best = Save.BestTournamentScore;
             string text = best == TournamentManager.HIGH_SCORE_NOT_SET ? "-" : TournamentManager.ToScoreString(best);
             ((FloatTextControl)_menu.GetGameObjectByName("BestScore")).StringValue = text;
-            Log.Info("Tournament best score: {0}", text);
+            _log.Info("Tournament best score: {0}", text);
         }
 
         public override bool Accept(bool mouseClick)

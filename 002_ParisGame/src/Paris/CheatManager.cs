@@ -17,7 +17,7 @@ namespace Paris
     /// </summary>
     public class CheatManager : GameMenu
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
         private static CheatManager _singleton;
 
         private readonly Dictionary<int, int> _values = new Dictionary<int, int>();
@@ -62,7 +62,7 @@ namespace Paris
                 }
                 if (_visible != (value && DebugEnabled))
                 {
-                    Log.Info("Cheat menu {0}", value && DebugEnabled ? "shown" : "hidden");
+                    _log.Info("Cheat menu {0}", value && DebugEnabled ? "shown" : "hidden");
                 }
                 _visible = value && DebugEnabled;
             }
@@ -91,7 +91,7 @@ namespace Paris
                 return;
             }
             _values[id] = value;
-            Log.Info("Cheat {0} = {1}", Enum.IsDefined(typeof(GameCheats), id) ? ((GameCheats)id).ToString() : id.ToString(), value);
+            _log.Info("Cheat {0} = {1}", Enum.IsDefined(typeof(GameCheats), id) ? ((GameCheats)id).ToString() : id.ToString(), value);
             MessageSystem.Singleton.SendMessage(null, (int)GameMessageType.CheatChanged, new CheatMessageExtraInfo(id, value), false, false);
             if (_visible)
             {

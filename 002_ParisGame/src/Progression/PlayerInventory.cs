@@ -13,7 +13,7 @@ namespace Paris.Game.Progression
     /// </summary>
     public class PlayerInventory
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         public enum SubInventoryType
         {
@@ -160,7 +160,7 @@ namespace Paris.Game.Progression
                 result = SubInventoryType.Storage;
             }
             _burdenDirty = true;
-            Log.Info("Weapon {0} added to {1}", weapon.Info.ID, result);
+            _log.Info("Weapon {0} added to {1}", weapon.Info.ID, result);
             return result;
         }
 
@@ -320,7 +320,7 @@ namespace Paris.Game.Progression
                 WeaponInfo info = new WeaponID(id).GetWeaponInfo();
                 if (info == null)
                 {
-                    Log.Warn("Saved weapon {0} is unknown; dropped", id);
+                    _log.Warn("Saved weapon {0} is unknown; dropped", id);
                     continue;
                 }
                 weapons.Add(new Weapon(info) { Durability = durability });

@@ -12,7 +12,7 @@ namespace Paris.Game.Progression
     /// </summary>
     public class PlayerStatus
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         public enum StatusEffect
         {
@@ -103,7 +103,7 @@ namespace Paris.Game.Progression
             if (!CurrentStatusEffects.Contains(effect))
             {
                 CurrentStatusEffects.Add(effect);
-                Log.Info("Status effect added: {0}", effect);
+                _log.Info("Status effect added: {0}", effect);
                 MessageSystem.Singleton.SendMessage(null, (int)GameMessageType.StatusEffectAdded, new StatusEffectMessageInfo(effect), false, false);
             }
         }
@@ -112,14 +112,14 @@ namespace Paris.Game.Progression
         {
             if (CurrentStatusEffects.Remove(effect))
             {
-                Log.Info("Status effect removed: {0}", effect);
+                _log.Info("Status effect removed: {0}", effect);
                 MessageSystem.Singleton.SendMessage(null, (int)GameMessageType.StatusEffectRemoved, new StatusEffectMessageInfo(effect), false, false);
             }
         }
 
         private void SendLivesChanged()
         {
-            Log.Info("Lives: {0}", LifeCount);
+            _log.Info("Lives: {0}", LifeCount);
             MessageSystem.Singleton.SendMessage(null, (int)GameMessageType.LivesChanged, null, false, false);
         }
 

@@ -18,7 +18,7 @@ namespace Paris.Game.Recorder
 {
     public class DebugRecSelect : GameMenu
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         #region Constants
         private const string CONTENT_FOLDER = "Content";
@@ -70,7 +70,7 @@ namespace Paris.Game.Recorder
                 }
                 if (_visible != previous)
                 {
-                    Log.Info("Recording browser {0}", _visible ? "shown" : "hidden");
+                    _log.Info("Recording browser {0}", _visible ? "shown" : "hidden");
                 }
             }
         }
@@ -275,7 +275,7 @@ namespace Paris.Game.Recorder
             RecorderManager.Singleton.GhostType = RecorderManager.GhostInteractionType.ReplayGhost;
             RecorderManager.Singleton.Recorder.RecDirName = Path.Combine(Environment.CurrentDirectory, REC_PATH, item.Name, RecorderManager.RECORDING_FILE);
             RecorderManager.Singleton.Recorder.StartLoading();
-            Log.Info("Playing back {0}", item.Name);
+            _log.Info("Playing back {0}", item.Name);
             Visible = false;
             StageManager.SetNextStageWithPath(stage.Path);
             ContextManager.Singleton.SwitchToContext(typeof(Stage).AssemblyQualifiedName);
@@ -347,7 +347,7 @@ namespace Paris.Game.Recorder
                     AddRec(Path.GetRelativePath(root, Path.GetDirectoryName(file)), true);
                 }
             }
-            Log.Info("Recordings listed: {0}", _selection.Items.Count);
+            _log.Info("Recordings listed: {0}", _selection.Items.Count);
             _selection.ResetSelection();
         }
 

@@ -19,7 +19,7 @@ namespace Paris.Game.Recorder
     /// </summary>
     public class RecorderManager : ParisObject
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
         private static RecorderManager _singleton;
 
         public const string RECORDINGS_FOLDER = "Recordings";
@@ -150,13 +150,13 @@ namespace Paris.Game.Recorder
                 GhostType = GhostInteractionType.RaceGhost;
                 Recorder.RecDirName = ghost;
                 Recorder.StartLoading();
-                Log.Info("Speedrun of {0} against ghost {1}", stage.Info.ID, ghost);
+                _log.Info("Speedrun of {0} against ghost {1}", stage.Info.ID, ghost);
             }
             else
             {
                 GhostType = GhostInteractionType.None;
                 Recorder.SetInputStateRecording();
-                Log.Info("Speedrun of {0} recorded", stage.Info.ID);
+                _log.Info("Speedrun of {0} recorded", stage.Info.ID);
             }
         }
 
@@ -170,13 +170,13 @@ namespace Paris.Game.Recorder
                 GhostType = GhostInteractionType.ReplayGhost;
                 Recorder.RecDirName = best;
                 Recorder.StartLoading();
-                Log.Info("Tournament replay {0}", best);
+                _log.Info("Tournament replay {0}", best);
             }
             else
             {
                 GhostType = GhostInteractionType.None;
                 Recorder.SetInputStateRecording();
-                Log.Info("Tournament recorded");
+                _log.Info("Tournament recorded");
             }
         }
 
@@ -193,7 +193,7 @@ namespace Paris.Game.Recorder
             {
                 Recorder.SetInputStateRecording();
             }
-            Log.Info("Speedrun restarted");
+            _log.Info("Speedrun restarted");
         }
 
         /// <summary>The last fight is over: the run is saved when it set the best score.</summary>
@@ -240,7 +240,7 @@ namespace Paris.Game.Recorder
                 {
                     GhostType = GhostInteractionType.None;
                     Recorder.SetInputStateRecording();
-                    Log.Info("Speedrun of {0} recorded without a ghost", _recordedStage.Info.ID);
+                    _log.Info("Speedrun of {0} recorded without a ghost", _recordedStage.Info.ID);
                 }
             }
             else if (sender != this && _recorder != null && (_recorder.IsRecording || IsPlayingAgainstGhost))
@@ -277,11 +277,11 @@ namespace Paris.Game.Recorder
             Recorder.Reset();
             if (canBeSaved)
             {
-                Log.Info("Recording saved: {0} ({1:F3} s)", dirName, duration);
+                _log.Info("Recording saved: {0} ({1:F3} s)", dirName, duration);
             }
             else
             {
-                Log.Warn("Recording of {0} could not be saved", contextName);
+                _log.Warn("Recording of {0} could not be saved", contextName);
             }
         }
 

@@ -11,7 +11,7 @@ namespace Paris.Game.System
     /// </summary>
     public class TournamentScoreScreen : Context
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         public static readonly string CONTEXT_PATH = typeof(TournamentScoreScreen).AssemblyQualifiedName;
 
@@ -25,7 +25,7 @@ namespace Paris.Game.System
             base.Init();
             _timer = 0f;
             _leaving = false;
-            Log.Info("Tournament score: {0} after fight {1}", TournamentManager.ToScoreString(TournamentManager.Singleton.CurrentScore), TournamentManager.Singleton.CurrentLevelIndex + 1);
+            _log.Info("Tournament score: {0} after fight {1}", TournamentManager.ToScoreString(TournamentManager.Singleton.CurrentScore), TournamentManager.Singleton.CurrentLevelIndex + 1);
         }
 
         public override void Tick(float deltaTime)

@@ -32,7 +32,7 @@ namespace Paris.Game.Actor.Objects;
 /// </summary>
 public class ChallengeEnd : Actor2d, IPlayerActivationTarget
 {
-    private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+    private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
     public const float ACTIVATION_SUMMON_WAIT = 0.28f;
 
@@ -346,7 +346,7 @@ public class ChallengeEnd : Actor2d, IPlayerActivationTarget
             case FSM.StateStep.Enter:
                 _idleParticleFX.StartEmitters();
                 this.PlayAnimation("Enabled");
-                Log.Info("Challenge end {0} lit", Name);
+                _log.Info("Challenge end {0} lit", Name);
                 break;
             case FSM.StateStep.Tick:
                 if (!CheckIfLaunchPadEnabled()) {
@@ -380,7 +380,7 @@ public class ChallengeEnd : Actor2d, IPlayerActivationTarget
         {
             case FSM.StateStep.Enter:
                 this.PlayAnimation("Enabled");
-                Log.Info("Challenge end {0} activated by the {1}", Name, _player.GetType().Name);
+                _log.Info("Challenge end {0} activated by the {1}", Name, _player.GetType().Name);
                 _paletteFlashFX.Start(PaletteFlashAnimation.ACTIVATION);
                 SendMessageAll(GameMessageType.CutsceneStart);
                 SendMessageAll(GameMessageType.CutscenePlayerAnimationRequested, new CutscenePlayerAnimationRequestedMessageInfo {
@@ -447,7 +447,7 @@ public class ChallengeEnd : Actor2d, IPlayerActivationTarget
         {
             case FSM.StateStep.Enter:
                 this.PlayAnimation("Disabled");
-                Log.Info("Challenge end {0} dark", Name);
+                _log.Info("Challenge end {0} dark", Name);
                 break;
             case FSM.StateStep.Tick:
                 if (CheckIfLaunchPadEnabled()) {

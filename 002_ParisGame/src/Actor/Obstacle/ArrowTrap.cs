@@ -17,7 +17,7 @@ namespace Paris.Game.Actor.Obstacle
         /// <summary>Width of the lane in front of the trap in which players are seen.</summary>
         private const int DETECTION_THICKNESS = 32;
 
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         private float _cooldown;
 
@@ -110,7 +110,7 @@ namespace Paris.Game.Actor.Obstacle
             AudioManager.Singleton.PlaySound(ShootSound);
             EnemyProjectile projectile = (EnemyProjectile)GameObjectPoolManager.Singleton.SpawnObject(ProjectilePath, Position + spawnOffset, true, true);
             projectile.Throw(Vector3.Zero, Vector3.Zero, normal * ProjectileSpeed);
-            Log.Debug("{0} shot {1}", Name, ProjectilePath);
+            _log.Debug("{0} shot {1}", Name, ProjectilePath);
         }
     }
 }

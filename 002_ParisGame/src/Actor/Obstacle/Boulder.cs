@@ -23,7 +23,7 @@ namespace Paris.Game.Actor.Obstacle
         private const float GRAVITY = 900f;
         private const float FALL_MAX_SPEED = 400f;
 
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         private Direction _direction;
         private float _startDelay;
@@ -144,7 +144,7 @@ namespace Paris.Game.Actor.Obstacle
             {
                 Animator.CurrentAnimationID = DeathAnimation.GetAnimID();
             }
-            Log.Debug("{0} broke", Name);
+            _log.Debug("{0} broke", Name);
         }
 
         public override void OnMovedOutsideScene()

@@ -15,7 +15,7 @@ namespace Paris.Game.Actor.Obstacle
     /// </summary>
     public class BoulderSpawner : Obstacle
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         private float _timer;
 
@@ -110,7 +110,7 @@ namespace Paris.Game.Actor.Obstacle
                 Boulder boulder = (Boulder)GameObjectPoolManager.Singleton.SpawnObject(ProjectilePath, Position + new Vector3(offset, 0f), true, true);
                 boulder.StartRolling(SpawnDirection, SpawnFallDelay);
                 AudioManager.Singleton.PlaySound(SpawnSound);
-                Log.Debug("{0} let out a boulder", Name);
+                _log.Debug("{0} let out a boulder", Name);
             }
         }
 

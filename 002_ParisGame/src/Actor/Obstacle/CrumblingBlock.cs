@@ -27,7 +27,7 @@ namespace Paris.Game.Actor.Obstacle
         private const float FALL_MAX_SPEED = 400f;
         private const float SHAKE_AMPLITUDE = 1f;
 
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         private BlockState _state;
         private float _timer;
@@ -104,7 +104,7 @@ namespace Paris.Game.Actor.Obstacle
                 BodyComponent.Enabled = false;
             }
             AudioManager.Singleton.PlaySound(FallSound);
-            Log.Debug("{0} falls", Name);
+            _log.Debug("{0} falls", Name);
         }
 
         private void SetIdle(BlockState state)

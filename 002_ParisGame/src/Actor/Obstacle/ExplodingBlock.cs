@@ -30,7 +30,7 @@ namespace Paris.Game.Actor.Obstacle
             Gone
         }
 
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         private Phase _phase;
         private float _timer;
@@ -191,7 +191,7 @@ namespace Paris.Game.Actor.Obstacle
             AudioManager.Singleton.PlaySound(ExplodeSound);
             Play(AnimationExplosion);
             DamageInfo?.RefreshAttack(false);
-            Log.Debug("{0} exploded", Name);
+            _log.Debug("{0} exploded", Name);
         }
 
         private Rectangle GetWorldBox()

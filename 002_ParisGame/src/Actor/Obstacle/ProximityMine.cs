@@ -17,7 +17,7 @@ namespace Paris.Game.Actor.Obstacle
     {
         private const int BURST_COUNT = 8;
 
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         private bool _armed;
         private float _timer;
@@ -134,7 +134,7 @@ namespace Paris.Game.Actor.Obstacle
                     projectile.Throw(Vector3.Zero, direction * ProjectileSpeed, direction * ProjectileSpeed);
                 }
             }
-            Log.Debug("{0} burst", Name);
+            _log.Debug("{0} burst", Name);
             Active = false;
         }
     }

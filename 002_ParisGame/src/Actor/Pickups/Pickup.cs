@@ -14,7 +14,7 @@ namespace Paris.Game.Actor.Pickups
 {
     public class Pickup : Actor2d
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
 
         protected enum States
         {
@@ -208,7 +208,7 @@ namespace Paris.Game.Actor.Pickups
 
         public virtual void CompletePickup()
         {
-            Log.Info("Picked up: {0}", string.IsNullOrEmpty(Name) ? GetType().Name : Name);
+            _log.Info("Picked up: {0}", string.IsNullOrEmpty(Name) ? GetType().Name : Name);
             // The stage-cleared message is sent before the pickup is deactivated.
             if (StageClearedOnPickup)
                 SendMessageAll(GameMessageType.WeaponOutroTransition, null);
