@@ -178,9 +178,7 @@ namespace Paris.Game.Menu
                 {
                     bool hasCode = true;
 
-                    // This loop is bounded by CODE_ENTRIES_SIZE rather than CODE_VALUES_SIZE, so
-                    // it only checks every slot of an entry when the two sizes agree.
-                    for (int valueIndex = 0; valueIndex < GameGoblin.CODE_ENTRIES_SIZE; ++valueIndex)
+                    for (int valueIndex = 0; valueIndex < CODE_VALUES_SIZE; ++valueIndex)
                     {
                         if (_codes[entryIndex][valueIndex] < 0)
                         {
