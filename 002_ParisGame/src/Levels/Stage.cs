@@ -291,6 +291,7 @@ namespace Paris.Game.Levels
                 player.TeleportTo(_checkpoint.PaladinRespawnPosition);
             }
             _log.Info("Restart from the checkpoint in {0}", _checkpointScene.PlayfieldPath);
+            PlayStageMusic(false);
         }
 
         /// <summary>Starts the stage over: every scene back to its start, the first scene entered.</summary>
@@ -314,6 +315,7 @@ namespace Paris.Game.Levels
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
             _log.Info("Stage {0} restarted", Info.ID);
+            PlayStageMusic(false);
         }
 
         /// <summary>
