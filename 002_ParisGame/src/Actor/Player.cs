@@ -869,7 +869,8 @@ namespace Paris.Game.Actor
 
             if (GameGoblin.Singleton.ShouldGiveAllWeapons)
             {
-                MessageSystem.Singleton.SendMessage(null, (int)GameMessageType.CheatChanged, new CheatMessageExtraInfo((int)GameCheats.GiveAllWeapons, 0), false, false);
+                // Delivered in the next message step, once every player (the Paladin with his save) is set up.
+                MessageSystem.Singleton.SendMessage(null, (int)GameMessageType.CheatChanged, new CheatMessageExtraInfo((int)GameCheats.GiveAllWeapons, 0), true, false);
                 // The flag is cleared so the weapons cheat fires only once.
                 GameGoblin.Singleton.ShouldGiveAllWeapons = false;
             }
