@@ -390,7 +390,7 @@ namespace Paris.Game.HUD
 						SetupInventoryWeaponInfo();
 					}
 					break;
-				case (byte)States.TournamentTally:
+				case (byte)States.GameOver:
 					if(GameInfo.Singleton.CurrentGameMode == GameMode.Speedrun || GameInfo.Singleton.CurrentGameMode == GameMode.Challenge)
 					{
 						RecorderManager.Singleton.Reset();

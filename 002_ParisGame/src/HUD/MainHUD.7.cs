@@ -50,6 +50,8 @@ namespace Paris.Game.HUD
                                 {
                                     // No GAMEOVER selection screen -> Show immediately
                                     _gameOverSelection.Visible = false;
+                                    // Accept from this controller leads back to the speedrun menu.
+                                    PauseOwner = PlayerManager.Singleton.Players.FirstOrDefault().Controller;
                                     // A null focus also keeps Execute from giving the menu focus,
                                     // because Execute skips these two modes.
                                     _gameOverMenu.Focus = null;
