@@ -11,6 +11,7 @@ using Paris.Engine.Graphics;
 using Paris.Engine.Menu.Control;
 using Paris.Engine.System;
 using Paris.Engine.Context;
+using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.System;
 
@@ -54,7 +55,7 @@ namespace Paris.Game.Recorder
         {
             get => _visible;
 
-            set
+            private set
             {
                 var previous = _visible;
                 _visible = value;
@@ -268,13 +269,11 @@ namespace Paris.Game.Recorder
             {
                 return;
             }
-            // A replay plays by itself; the tournament's mode is the recorder's one that keeps a replay across the
-            // stage's start.
+            // The recording is a speedrun's (or a challenge's) of that stage: the stage is run in its mode and the
+            // recorder plays the recording back by itself when the run starts.
             RecorderManager.Singleton.Reset();
-            RecorderManager.Singleton.RecorderMode = RecorderManager.RecorderModeType.Tournament;
-            RecorderManager.Singleton.GhostType = RecorderManager.GhostInteractionType.ReplayGhost;
-            RecorderManager.Singleton.Recorder.RecDirName = Path.Combine(Environment.CurrentDirectory, REC_PATH, item.Name, RecorderManager.RECORDING_FILE);
-            RecorderManager.Singleton.Recorder.StartLoading();
+            RecorderManager.Singleton.ReplayRecording = Path.Combine(Environment.CurrentDirectory, REC_PATH, item.Name, RecorderManager.RECORDING_FILE);
+            GameInfo.Singleton.CurrentGameMode = stage.SpeedrunIsChallenge ? GameMode.Challenge : GameMode.Speedrun;
             _log.Info("Playing back {0}", item.Name);
             Visible = false;
             StageManager.SetNextStageWithPath(stage.Path);

@@ -69,6 +69,9 @@ namespace Paris.Game.Recorder
         public GhostInteractionType GhostType { get; set; }
         public int RandomSeed { get; set; }
 
+        /// <summary>The recording that the next speedrun plays back by itself instead of racing the best one (the recording browser's choice).</summary>
+        public string ReplayRecording { get; set; }
+
         /// <summary>True while the ghost being raced plays in another scene than the player.</summary>
         public bool IsGhostInDifferentLevel { get; private set; }
 
@@ -93,7 +96,6 @@ namespace Paris.Game.Recorder
             base.AddMessageLinks();
             LinkMessage((int)GameMessageType.WeaponOutroTransition);
             LinkMessage((int)GameMessageType.LevelCompleted);
-            LinkMessage((int)GameMessageType.GameRecorderPlaybackCompleted);
             LinkMessage((int)GameMessageType.RecordedPaladinPetrified);
             LinkMessage((int)GameMessageType.RecordedPaladinEjectSpell);
             LinkMessage((int)GameMessageType.RecordedFurfurSecondForm);
@@ -144,13 +146,13 @@ namespace Paris.Game.Recorder
             RecorderMode = RecorderModeType.Speedrun;
             _recordedStage = stage;
             RandomSeed = stage.Info.SpeedrunSeed;
-            string ghost = FindBestRecording(stage.Info.ID);
+            string ghost = ReplayRecording ?? FindBestRecording(stage.Info.ID);
             if (ghost != null)
             {
-                GhostType = GhostInteractionType.RaceGhost;
+                GhostType = ReplayRecording != null ? GhostInteractionType.ReplayGhost : GhostInteractionType.RaceGhost;
                 Recorder.RecDirName = ghost;
                 Recorder.StartLoading();
-                _log.Info("Speedrun of {0} against ghost {1}", stage.Info.ID, ghost);
+                _log.Info(ReplayRecording != null ? "Speedrun of {0} played back from {1}" : "Speedrun of {0} against ghost {1}", stage.Info.ID, ghost);
             }
             else
             {
@@ -233,16 +235,6 @@ namespace Paris.Game.Recorder
                     SaveRecording();
                 }
             }
-            else if (messageType == (int)GameMessageType.GameRecorderPlaybackCompleted)
-            {
-                // The ghost's recording could not be read: the run is recorded without a ghost.
-                if (RecorderMode == RecorderModeType.Speedrun && IsPlayingAgainstGhost && ((GameRecorderPlaybackCompletedMessageInfo)param).CausedByError)
-                {
-                    GhostType = GhostInteractionType.None;
-                    Recorder.SetInputStateRecording();
-                    _log.Info("Speedrun of {0} recorded without a ghost", _recordedStage.Info.ID);
-                }
-            }
             else if (sender != this && _recorder != null && (_recorder.IsRecording || IsPlayingAgainstGhost))
             {
                 _recorder.RecordMessage(messageType);
@@ -260,6 +252,7 @@ namespace Paris.Game.Recorder
             }
             RecorderMode = RecorderModeType.None;
             GhostType = GhostInteractionType.None;
+            ReplayRecording = null;
             IsGhostInDifferentLevel = false;
             _recordedStage = null;
         }
