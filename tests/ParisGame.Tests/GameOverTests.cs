@@ -1,0 +1,109 @@
+using System.Linq;
+using Paris;
+using Paris.Engine;
+using ContextManager = Paris.Engine.Context.ContextManager;
+using Paris.Engine.Controller;
+using Paris.Engine.Game.Data;
+using Paris.Engine.System;
+using Paris.Game;
+using Paris.Game.Actor;
+using Paris.Game.Data;
+using Paris.Game.HUD;
+using Paris.Game.Levels;
+using Paris.Game.Menu;
+using Paris.Game.System;
+using Paris.System.Input;
+using Xunit;
+
+namespace ParisGame.Tests
+{
+    [Collection("Game")]
+    public class GameOverTests
+    {
+        /// <summary>An action that counts as just pressed while Down is set: a key press without a keyboard.</summary>
+        private class PressedAction : InputAction
+        {
+            public static bool Down;
+
+            public override bool IsJustTriggered
+            {
+                get { return Down; }
+            }
+        }
+
+        private static Stage StartFirstStage(Start.ParisGame game, SaveGame save)
+        {
+            StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart), save, false, false);
+            Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+            TestGame.Wait(game, 60 * 2);
+            return (Stage)ContextManager.Singleton.CurrentContext;
+        }
+
+        private static void KillPaladinThenSquire(Start.ParisGame game, Stage stage)
+        {
+            stage.Paladin.Kill();
+            Assert.True(StartTests.RunUntil(game, c => stage.Squire.IsActivePlayerObject, 60 * 3));
+            stage.Squire.Kill();
+        }
+
+        /// <summary>A speedrun has no lives: its game over waits on the game-over music until Accept leads back to the speedrun menu.</summary>
+        [Fact]
+        public void ASpeedrunsGameOverLeadsBackToTheSpeedrunMenu()
+        {
+            TestGame.InOwnFolders("GameOver", () =>
+            {
+                using (Start.ParisGame game = TestGame.StartToMainMenu())
+                {
+                    SaveGame save = TestGame.TakeSlot();
+                    MenuController controller = (MenuController)PlayerManager.Singleton.Players[0].Controller;
+                    InputActionSet keys = new InputActionSet();
+                    keys.JsonActions.Add(new PressedAction { Name = controller.MenuAccept.ID });
+                    try
+                    {
+                        GameInfo.Singleton.CurrentGameMode = GameMode.Speedrun;
+                        Stage stage = StartFirstStage(game, save);
+                        KillPaladinThenSquire(game, stage);
+                        Assert.True(StartTests.RunUntil(game, c => GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Gameover_Long"), 60 * 8));
+
+                        controller.MenuAccept.Set = keys;
+                        PressedAction.Down = true;
+                        game.RunOneFrame();
+                        PressedAction.Down = false;
+                        Assert.True(StartTests.RunUntil(game, c => c is SpeedrunMenu, 60 * 3));
+                    }
+                    finally
+                    {
+                        PressedAction.Down = false;
+                        controller.MenuAccept.Set = null;
+                        GameInfo.Singleton.CurrentGameMode = GameMode.Story;
+                    }
+                }
+            });
+        }
+
+        /// <summary>A death that restarts the stage brings back the enemies killed before it, the frog with the crawlers.</summary>
+        [Fact]
+        public void ARestartBringsTheKilledEnemiesBack()
+        {
+            TestGame.InOwnFolders("Restart", () =>
+            {
+                using (Start.ParisGame game = TestGame.StartToMainMenu())
+                {
+                    Stage stage = StartFirstStage(game, TestGame.TakeSlot());
+                    Enemy[] enemies = stage.Scenes[0].GetGameObjectsOfType<Enemy>().Where(e => e is Frog || e is Crawler).ToArray();
+                    Assert.Contains(enemies, e => e is Frog);
+                    foreach (Enemy enemy in enemies)
+                    {
+                        enemy.Kill();
+                    }
+                    TestGame.Wait(game, 60 * 2);
+
+                    KillPaladinThenSquire(game, stage);
+                    TestGame.Wait(game, 60 * 6);
+
+                    Assert.All(enemies, e => Assert.False(e.IsDead || e.IsInStateDyingOrDead, e.Name + " is still dead"));
+                }
+            });
+        }
+    }
+}
