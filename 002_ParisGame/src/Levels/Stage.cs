@@ -36,6 +36,7 @@ namespace Paris.Game.Levels
         private Scene2d _checkpointScene;
         private float _checkpointNoticeTimer;
         private PendingSwitch _pendingSwitch;
+        private bool _stageMusicPending;
 
         private readonly StageMessages _messages;
 
@@ -291,7 +292,7 @@ namespace Paris.Game.Levels
                 player.TeleportTo(_checkpoint.PaladinRespawnPosition);
             }
             _log.Info("Restart from the checkpoint in {0}", _checkpointScene.PlayfieldPath);
-            PlayStageMusic(false);
+            _stageMusicPending = true;
         }
 
         /// <summary>Starts the stage over: every scene back to its start, the first scene entered.</summary>
@@ -315,7 +316,7 @@ namespace Paris.Game.Levels
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
             _log.Info("Stage {0} restarted", Info.ID);
-            PlayStageMusic(false);
+            _stageMusicPending = true;
         }
 
         /// <summary>
@@ -408,6 +409,13 @@ namespace Paris.Game.Levels
             if (_hud != null)
             {
                 _hud.Tick(deltaTime);
+            }
+            // A restart (a death's) comes in the middle of a scene's tick: the stage's music starts once the tick
+            // is over, so that what is left of the scene left behind (a boss waiting for its fight) cannot stop it.
+            if (_stageMusicPending)
+            {
+                _stageMusicPending = false;
+                PlayStageMusic(false);
             }
         }
 
