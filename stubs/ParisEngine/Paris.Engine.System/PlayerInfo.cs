@@ -26,6 +26,18 @@ namespace Paris.Engine.System
 
         public MainController Controller { get; set; }
 
-        public PlayerSave Save { get; set; }
+        /// <summary>The save the player plays on; taking it marks it used.</summary>
+        public PlayerSave Save
+        {
+            get { return _save; }
+            set
+            {
+                _save = value;
+                if (_save != null)
+                    _save.Used = true;
+            }
+        }
+
+        private PlayerSave _save;
     }
 }
