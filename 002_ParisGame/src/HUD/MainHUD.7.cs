@@ -323,7 +323,9 @@ namespace Paris.Game.HUD
                         _tutorialText.TextSoundEnabled = CurrentTutorial != null;
                         // With no current tutorial the completion message is shown; otherwise the
                         // key is "tut" followed by the tutorial's value.
-                        _tutorialText.PlayText(playerController, CurrentTutorial.HasValue ? "tut" + CurrentTutorial.ToString() : "tutCompleteMessage");
+                        string tutorialText = CurrentTutorial.HasValue ? "tut" + CurrentTutorial.ToString() : "tutCompleteMessage";
+                        _tutorialText.PlayText(playerController, tutorialText);
+                        _log.Info("Tutorial shown: {0}", tutorialText);
                     }
                     break;
 

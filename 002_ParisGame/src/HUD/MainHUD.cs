@@ -28,6 +28,8 @@ namespace Paris.Game.HUD
 {
 	public partial class MainHUD : GameHUD
 	{
+		private static readonly NLog.Logger _log = NLog.LogManager.GetCurrentClassLogger();
+
 		private const int INVENTORY_WEAPON_INDICATOR_SPACING = 5;
 
 		/// <summary>

@@ -1,0 +1,43 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Paris.Engine.Scene;
+using Paris.Game.Data;
+using Paris.Game.HUD;
+using Paris.Game.Levels;
+using Paris.Game.System;
+using Paris.Game.Triggers;
+using Xunit;
+
+namespace ParisGame.Tests
+{
+    [Collection("Game")]
+    public class ObjectTests
+    {
+        /// <summary>
+        /// The story's first stage holds a tutorial trigger for each tutorial type; as the Paladin reaches each one, from
+        /// left to right, the HUD shows its tutorial.
+        /// </summary>
+        [Fact]
+        public void TheFirstStageShowsItsTutorialsOneAfterTheOtherAsThePlayerReachesThem()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart), TestGame.TakeSlot(), false, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+                TestGame.Wait(game, 30);
+                Stage stage = (Stage)Paris.Engine.Context.ContextManager.Singleton.CurrentContext;
+                FieldInfo currentTutorial = typeof(MainHUD).GetField("CurrentTutorial", BindingFlags.NonPublic | BindingFlags.Instance);
+
+                var triggers = Scene2d.Active.GetGameObjectsOfType<TutorialTrigger>().OrderBy(t => t.Position.X).ToList();
+                Assert.Equal(Enum.GetValues<TutorialType>().OrderBy(t => t), triggers.Select(t => t.Tutorial).OrderBy(t => t));
+                foreach (TutorialTrigger trigger in triggers)
+                {
+                    stage.Paladin.Position = trigger.Position;
+                    TestGame.Wait(game, 3);
+                    Assert.Equal(trigger.Tutorial, (TutorialType?)currentTutorial.GetValue(Scene2d.Active.HUD));
+                }
+            }
+        }
+    }
+}
