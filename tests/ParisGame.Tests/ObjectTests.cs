@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Paris.Engine.Scene;
+using Paris.Game;
+using Paris.Game.Actor.Objects;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
@@ -37,6 +39,26 @@ namespace ParisGame.Tests
                     TestGame.Wait(game, 3);
                     Assert.Equal(trigger.Tutorial, (TutorialType?)currentTutorial.GetValue(Scene2d.Active.HUD));
                 }
+            }
+        }
+
+        /// <summary>
+        /// Once the story's released spirits reach GameSettings.SpiritsReleasedForUltimateSword, the ultimate checkpoint
+        /// of a first scene calls up the ultimate weapon and holds it for the Paladin.
+        /// </summary>
+        [Fact]
+        public void AfterEnoughSpiritsAreReleasedTheUltimateCheckpointHoldsTheUltimateWeapon()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                SaveGame save = TestGame.TakeSlot();
+                save.SpiritsReleasedClassic = GameSettings.Singleton.SpiritsReleasedForUltimateSword;
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Japan"), save, false, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+                CheckpointUltimate checkpoint = Scene2d.Active.GetGameObjectsOfType<CheckpointUltimate>().Single();
+
+                Assert.True(StartTests.RunUntil(game, c => checkpoint.Weapon != null, 60 * 10));
+                Assert.True(checkpoint.Weapon.Info.IsUltimate);
             }
         }
     }

@@ -66,7 +66,8 @@ namespace Paris.Engine.Physic
         public Vector3 Position
         {
             get { return Owner.Position; }
-            set { Owner.Position = value; }
+            // An owner whose Position setter moves its body back to its position stops here.
+            set { if (Owner.Position != value) Owner.Position = value; }
         }
 
         public RigidBody(GameObject2d owner, Rectangle collisionRect)
