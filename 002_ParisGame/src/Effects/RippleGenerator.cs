@@ -187,6 +187,8 @@ namespace Paris.Game.Effects
         public override void Init()
         {
             base.Init();
+            // Width is read before WaveSpacing, so the arrays are sized again once both are set.
+            Width = _width;
             // Give ourselves a nice set of reusable wave objects
             GameObjectPoolManager.Singleton.AddPool(SplashEffectPath, SplashCellCount * 2);
             if (ContextManager.Singleton.EditorMode)
