@@ -313,6 +313,7 @@ namespace Paris.Game.HUD
                         // ignored. CurrentTutorialInstigator is told first and then cleared.
                         if (tutorialInfo.Tutorial == CurrentTutorial)
                         {
+                            _log.Info("Tutorial done: tut{0}", tutorialInfo.Tutorial);
                             CurrentTutorialInstigator.OnTutorialDone();
                             CurrentTutorialInstigator = null;
                             CurrentTutorial = null;
