@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Damage;
 using Paris.Engine;
@@ -60,25 +61,19 @@ namespace ParisGame.Tests
         [InlineData("Tanzania\\tanzania_boss")]
         [InlineData("USA\\usa_boss")]
         [InlineData("SkyGate\\skygate_boss")]
-        // Pazuzu's statue tumbles away when struck: the Paladin reaches it again only once it has landed.
-        [InlineData("RavenousCity\\ravenouscity_boss", 60)]
+        [InlineData("RavenousCity\\ravenouscity_boss")]
         [InlineData("GoblinFactory\\goblinfactory_boss")]
         [InlineData("Canals\\canals_boss")]
         [InlineData("Catacombs\\catacombs_boss")]
         [InlineData("SpiritForge\\spiritforge_boss")]
-        public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena, int framesBetweenStrikes = 20)
+        public void TheArenaBossFightsFromItsIntroToItsDeathAndHandsOn(string arena)
         {
-            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                Assert.True(StartTests.RunUntil(game, c => c is Paris.Game.Menu.MainMenu, 60 * 30));
-                GameInfo.Singleton.FetchWeapons();
-                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
-                SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
-                player.Save = save;
+                SaveGame save = TestGame.TakeSlot();
                 GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
                 // The tournament is the full game's (in the demo the dragon's roar ends the demo).
                 GameSettings.Singleton.ReleaseType = GameReleaseType.FullGame;
-                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
                 TournamentManager tournament = TournamentManager.Singleton;
                 tournament.StartNewTournament(save, false);
                 int index = Array.IndexOf(tournament.TOURNAMENT_LEVELS, arena);
@@ -97,7 +92,7 @@ namespace ParisGame.Tests
                 // animation after another.
                 HashSet<string> moves = new HashSet<string>();
                 StartTests.RunUntil(game, c => TakeNoteOfTheMoves(moves).Count >= 3, 60 * 20);
-                Assert.True(StrikeUntilTheBossDies(game, messages, boss, moves, framesBetweenStrikes));
+                Assert.True(StrikeUntilTheBossDies(game, messages, boss, moves));
                 Assert.True(boss.IsDead);
                 Assert.True(moves.Count >= 3, string.Join(", ", moves));
 
@@ -123,29 +118,41 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
-        /// The Paladin's hits, as the engine delivers an attack box's damage: the Paladin, kept alive, strikes what can
-        /// be struck (the boss, and while it shows no body the parts of it that do: clones, a head) until it dies.
+        /// The Paladin's hits: set beside what can be struck (the boss, and while it shows no body the parts of it that
+        /// do: clones, a head), facing it, he presses attack four times a second until the boss dies; the debug cheat
+        /// Invincible keeps him standing.
         /// </summary>
-        internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss, HashSet<string> moves = null, int framesBetweenStrikes = 20)
+        internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss, HashSet<string> moves = null)
         {
             Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+            int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+            CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
             int frame = 0;
-            return StartTests.RunUntil(game, c =>
+            bool died = false;
+            try
             {
-                if (moves != null)
-                    TakeNoteOfTheMoves(moves);
-                if (!boss.IsDead && ++frame % framesBetweenStrikes == 0)
+                TestGame.WithPressedAction("Player", "Attack", attack => died = StartTests.RunUntil(game, c =>
                 {
-                    paladin.HP = paladin.MaxHP;
-                    foreach (Enemy target in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0).ToList())
+                    if (moves != null)
+                        TakeNoteOfTheMoves(moves);
+                    attack.Pressed = false;
+                    List<Enemy> targets = Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0).ToList();
+                    if (!boss.IsDead && ++frame % 15 == 0 && targets.Count > 0)
                     {
-                        DamageInfoEx hit = new DamageInfoEx(paladin, 3, WeaponType.Cut);
-                        hit.RefreshAttack();
-                        target.ApplyAttack(paladin, 0, hit, 0);
+                        Rectangle body = targets[frame / 15 % targets.Count].GetVulnerabilityBox(0);
+                        bool fromLeft = paladin.Position.X <= body.Center.X;
+                        paladin.Position = new Vector3(body.Center.X + (fromLeft ? -20 : 20), Math.Min(body.Bottom, body.Center.Y + 14), 0f);
+                        paladin.HorizontalFlipped = !fromLeft;
+                        attack.Pressed = true;
                     }
-                }
-                return messages.Received.Contains((int)GameMessageType.BossDeath);
-            }, 60 * 150);
+                    return messages.Received.Contains((int)GameMessageType.BossDeath);
+                }, 60 * 150));
+            }
+            finally
+            {
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+            }
+            return died;
         }
     }
 }

@@ -27,50 +27,43 @@ namespace ParisGame.Tests
         [Fact]
         public void TakingThePickupsLightsTheEndWhichSavesTheRunsTime()
         {
-            string folder = Environment.CurrentDirectory;
-            string userFolder = SaveSystemBase.UserFolder;
-            SaveSystemBase.UserFolder = Path.Combine(userFolder, "Challenge");
-            Environment.CurrentDirectory = Directory.CreateDirectory(SaveSystemBase.UserFolder).FullName;
             try
             {
-                using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+                TestGame.InOwnFolders("Challenge", () =>
                 {
-                    Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
-                    GameInfo.Singleton.FetchWeapons();
-                    PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
-                    SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
-                    player.Save = save;
-                    GameInfo.Singleton.CurrentGameMode = GameMode.Challenge;
-                    StageInfo challenge = StageManager.Singleton.Stages.First(s => s.SpeedrunIsChallenge);
-
-                    StageManager.Singleton.SwitchToStage(challenge, save, false);
-                    Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
-                    Stage stage = (Stage)Paris.Engine.Context.ContextManager.Singleton.CurrentContext;
-                    StartTests.RunUntil(game, c => false, 30);
-                    ChallengeEnd end = stage.Scenes[0].GetGameObjectsOfType<ChallengeEnd>().Single();
-                    Assert.False(end.CheckIfLaunchPadEnabled());
-                    // The HUD shows the challenge's count.
-                    object grp = typeof(MainHUD).GetField("_challengeGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Paris.Engine.Scene.Scene2d.Active.HUD);
-                    Assert.True((bool)grp.GetType().GetProperty("Visible").GetValue(grp));
-                    foreach (ChallengePickup pickup in stage.Scenes[0].GetGameObjectsOfType<ChallengePickup>().ToList())
+                    using (Start.ParisGame game = TestGame.StartToMainMenu())
                     {
-                        stage.Paladin.TeleportTo(pickup.Position);
-                        StartTests.RunUntil(game, c => false, 30);
-                    }
-                    Assert.True(end.CheckIfLaunchPadEnabled());
+                        SaveGame save = TestGame.TakeSlot();
+                        GameInfo.Singleton.CurrentGameMode = GameMode.Challenge;
+                        StageInfo challenge = StageManager.Singleton.Stages.First(s => s.SpeedrunIsChallenge);
 
-                    stage.Paladin.TeleportTo(end.Position);
-                    StartTests.RunUntil(game, c => false, 10);
-                    end.Activate(stage.Paladin);
-                    Assert.True(StartTests.RunUntil(game, c => c is SpeedrunMenu, 60 * 5));
-                    Assert.True(GameInfo.Singleton.HasSuccessfullyFinishedSpeedrun);
-                    Assert.Equal(GameInfo.Singleton.LastSpeedrunTime, save.GetStageInfo(challenge.ID).BestSpeedrunTime);
-                }
+                        StageManager.Singleton.SwitchToStage(challenge, save, false);
+                        Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+                        Stage stage = (Stage)Paris.Engine.Context.ContextManager.Singleton.CurrentContext;
+                        TestGame.Wait(game, 30);
+                        ChallengeEnd end = stage.Scenes[0].GetGameObjectsOfType<ChallengeEnd>().Single();
+                        Assert.False(end.CheckIfLaunchPadEnabled());
+                        // The HUD shows the challenge's count.
+                        object grp = typeof(MainHUD).GetField("_challengeGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Paris.Engine.Scene.Scene2d.Active.HUD);
+                        Assert.True((bool)grp.GetType().GetProperty("Visible").GetValue(grp));
+                        foreach (ChallengePickup pickup in stage.Scenes[0].GetGameObjectsOfType<ChallengePickup>().ToList())
+                        {
+                            stage.Paladin.TeleportTo(pickup.Position);
+                            TestGame.Wait(game, 30);
+                        }
+                        Assert.True(end.CheckIfLaunchPadEnabled());
+
+                        stage.Paladin.TeleportTo(end.Position);
+                        TestGame.Wait(game, 10);
+                        TestGame.Press(game, "Player", "Throw");
+                        Assert.True(StartTests.RunUntil(game, c => c is SpeedrunMenu, 60 * 5));
+                        Assert.True(GameInfo.Singleton.HasSuccessfullyFinishedSpeedrun);
+                        Assert.Equal(GameInfo.Singleton.LastSpeedrunTime, save.GetStageInfo(challenge.ID).BestSpeedrunTime);
+                    }
+                });
             }
             finally
             {
-                Environment.CurrentDirectory = folder;
-                SaveSystemBase.UserFolder = userFolder;
                 GameInfo.Singleton.CurrentGameMode = GameMode.Story;
             }
         }

@@ -30,16 +30,9 @@ namespace ParisGame.Tests
         [Fact]
         public void TheLastBossEndsThroughTheEndingAndTheCreditsToTheMainMenu()
         {
-            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
-                GameInfo.Singleton.FetchWeapons();
-                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
-                SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
-                player.Save = save;
-                GameInfo.Singleton.CurrentGameMode = GameMode.Story;
-                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
-                save.StartGameMode(GameMode.Story, Difficulty.Normal);
+                SaveGame save = TestGame.TakeSlot();
                 StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("SpiritForge"), save, false);
                 Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
                 ((Stage)ContextManager.Singleton.CurrentContext).RequestLevelSwitch("2d\\Level\\Scene2d\\Stage\\SpiritForge\\spiritforge_boss", "Start", Vector3.Zero, Vector3.UnitX);

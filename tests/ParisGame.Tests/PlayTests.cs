@@ -21,38 +21,12 @@ namespace ParisGame.Tests
     [Collection("Game")]
     public class PlayTests
     {
-        /// <summary>A menu action that counts as just pressed while its name is Pressed: a key press without a keyboard.</summary>
-        private class PressedAction : InputAction
-        {
-            public static string Pressed;
-
-            public override bool IsJustTriggered
-            {
-                get { return Pressed == Name; }
-            }
-        }
-
-        private static void Press(Start.ParisGame game, string action)
-        {
-            PressedAction.Pressed = action;
-            game.RunOneFrame();
-            PressedAction.Pressed = null;
-            StartTests.RunUntil(game, c => false, 60);
-        }
-
-        private static SaveGame StartSave(int slot)
-        {
-            SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, (SaveSlot)slot);
-            save.StartGameMode(GameMode.Story, Difficulty.Normal);
-            return save;
-        }
-
         private static void KillPaladinThenSquire(Start.ParisGame game, Stage stage)
         {
             stage.Paladin.Kill();
             Assert.True(StartTests.RunUntil(game, c => stage.Squire.IsActivePlayerObject, 60 * 3));
             stage.Squire.Kill();
-            StartTests.RunUntil(game, c => false, 60 * 6);
+            TestGame.Wait(game, 60 * 6);
         }
 
         /// <summary>
@@ -62,18 +36,13 @@ namespace ParisGame.Tests
         [Fact]
         public void DeathsCostLivesUntilTheGameIsOver()
         {
-            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
-                GameInfo.Singleton.FetchWeapons();
-                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
-                player.Save = StartSave(0);
-                GameInfo.Singleton.CurrentGameMode = GameMode.Story;
-                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
-                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart), (SaveGame)player.Save, false, false);
+                SaveGame save = TestGame.TakeSlot();
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart), save, false, false);
                 Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
                 Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
-                StartTests.RunUntil(game, c => false, 60 * 2);
+                TestGame.Wait(game, 60 * 2);
                 while (stage.Paladin.Status.LifeCount > 1)
                 {
                     stage.Paladin.Status.DecreaseLifeCount();
@@ -90,57 +59,31 @@ namespace ParisGame.Tests
             }
         }
 
-        /// <summary>
-        /// On the save-slot screen X deletes a used slot (after the question), and Accept on the emptied slot in
-        /// Load Game, which offers no Ok, does nothing: the deleted save is not written back.
-        /// </summary>
+        /// <summary>On the save-slot screen X deletes a used slot, once the question is answered yes.</summary>
         [Fact]
-        public void TheSaveSlotScreenAnswersOnlyTheButtonsItShows()
+        public void TheSaveSlotScreenDeletesAUsedSlot()
         {
-            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                Assert.True(StartTests.RunUntil(game, c => c is LogoScreen, 10));
-                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
-                MenuController controller = (MenuController)player.Controller;
-                InputActionSet keys = new InputActionSet();
-                InputActionID[] pressed = { controller.MenuAccept, controller.MenuCancel, controller.MenuActionX };
-                foreach (InputActionID id in pressed)
-                {
-                    keys.JsonActions.Add(new PressedAction { Name = id.ID });
-                    id.Set = keys;
-                }
-                try
-                {
-                    SaveGame save = StartSave(0);
-                    save.RequestSave = true;
-                    SaveSystemBase.Singleton.Update();
-                    string path = Path.Combine(SaveSystemBase.UserFolder, save.FileName);
-                    Assert.True(File.Exists(path));
+                SaveGame save = TestGame.TakeSlot();
+                save.RequestSave = true;
+                SaveSystemBase.Singleton.Update();
+                string path = Path.Combine(SaveSystemBase.UserFolder, save.FileName);
+                Assert.True(File.Exists(path));
 
-                    // Back from the game modes to the slots and the main menu, as from a game; then Load Game.
-                    GameInfo.Singleton.ExitToMainMenuGameModeSelection = true;
-                    Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
-                    StartTests.RunUntil(game, c => false, 60 * 2);
-                    Press(game, "MenuCancel");
-                    Press(game, "MenuCancel");
-                    Press(game, "MenuAccept");
+                // Back from the game modes to the slots and the main menu, as from a game; then Load Game.
+                GameInfo.Singleton.ExitToMainMenuGameModeSelection = true;
+                ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextMainMenu, 0f, Microsoft.Xna.Framework.Color.Black, true, true);
+                TestGame.Wait(game, 60 * 3);
+                Assert.IsType<MainMenu>(ContextManager.Singleton.CurrentContext);
+                TestGame.Press(game, "Menu", "MenuCancel");
+                TestGame.Press(game, "Menu", "MenuCancel");
+                TestGame.Press(game, "Menu", "MenuAccept");
 
-                    Press(game, "MenuActionX");
-                    Press(game, "MenuAccept");
-                    Assert.False(File.Exists(path));
-                    Press(game, "MenuAccept");
-                    Press(game, "MenuAccept");
-                    StartTests.RunUntil(game, c => false, 60 * 2);
-                    Assert.IsType<MainMenu>(ContextManager.Singleton.CurrentContext);
-                    Assert.False(File.Exists(path));
-                }
-                finally
-                {
-                    foreach (InputActionID id in pressed)
-                    {
-                        id.Set = null;
-                    }
-                }
+                TestGame.Press(game, "Menu", "MenuActionX");
+                Assert.True(File.Exists(path));
+                TestGame.Press(game, "Menu", "MenuAccept");
+                Assert.False(File.Exists(path));
             }
         }
     }

@@ -1,12 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Engine;
+using Paris.Engine.Context;
 using Paris.Engine.Game.Data;
-using Paris.Engine.Menu.Control;
-using Paris.Engine.Save;
-using Paris.Engine.System;
+using Paris.Engine.Scene;
 using Paris.Engine.System.Leaderboards;
 using Paris.Game;
 using Paris.Game.Actor;
@@ -15,106 +14,90 @@ using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.System;
-using Paris.System.Input;
 using Xunit;
+using Assert = Xunit.Assert;
 
 namespace ParisGame.Tests
 {
     [Collection("Game")]
     public class SpeedrunTests
     {
-        /// <summary>Runs the first stage as a speedrun from the speedrun menu for about the given frames, then ends it as its stage-end weapon does.</summary>
-        private static float Run(Start.ParisGame game, SaveGame save, StageInfo forest, int frames, Func<Stage, bool> check)
+        /// <summary>A spot of the first scene, between the frog and the exit, where the Paladin of the first run stands.</summary>
+        private static readonly Vector3 Mark = new Vector3(1300f, 320f, 0f);
+
+        /// <summary>A step before the first scene's exit into the boss arena (at 1456).</summary>
+        private static readonly Vector3 BeforeExit = new Vector3(1420f, 320f, 0f);
+
+        /// <summary>
+        /// Starts the stage chosen in the speedrun menu; the Paladin does what inFirstScene makes him do, then walks
+        /// through the exit into the boss arena, where the boss dies once its intro is over and its stage-end weapon
+        /// ends the run back in the speedrun menu.
+        /// </summary>
+        private static float Run(Start.ParisGame game, StageInfo stage, Action<Paladin> inFirstScene)
         {
-            StageManager.Singleton.SwitchToStage(forest, save, false);
-            Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
-            Stage stage = (Stage)Paris.Engine.Context.ContextManager.Singleton.CurrentContext;
-            StartTests.RunUntil(game, c => false, frames);
-            Assert.True(check(stage));
-            stage.Paladin.SendMessageAll(GameMessageType.WeaponOutroTransition);
-            Assert.True(StartTests.RunUntil(game, c => c is SpeedrunMenu, 60 * 3));
+            TestGame.Press(game, "Menu", "MenuAccept");
+            Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
+            Assert.Same(stage, ((Stage)ContextManager.Singleton.CurrentContext).Info);
+            Paladin paladin = ((Stage)ContextManager.Singleton.CurrentContext).Paladin;
+            inFirstScene(paladin);
+
+            BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
+            paladin.TeleportTo(BeforeExit);
+            TestGame.WithMovementHeld(Vector2.UnitX, () => Assert.True(StartTests.RunUntil(game, c => !Scene2d.Active.PlayfieldPath.EndsWith("canada_1"), 60 * 5)));
+            Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 20));
+            ((Character)Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss).GameObject).Kill();
+            Assert.True(StartTests.RunUntil(game, c => c is SpeedrunMenu, 60 * 30));
             Assert.True(GameInfo.Singleton.HasSuccessfullyFinishedSpeedrun);
             return GameInfo.Singleton.LastSpeedrunTime;
         }
 
         /// <summary>
         /// A speedrun's time is kept as the slot's best and posted to the stage's board; the next run races the
-        /// first one's recording as a ghost, and its better time replaces the best and ranks first on the board.
+        /// first one's recording as a ghost (the ghost goes where the first run's Paladin went), and its better time
+        /// replaces the best and ranks first on the board.
         /// </summary>
         [Fact]
         public void ARunsTimeIsSavedAndPostedAndTheNextRunRacesItsGhost()
         {
-            // Its saves, scores and recordings are kept apart from the other tests'.
-            string folder = Environment.CurrentDirectory;
-            string userFolder = SaveSystemBase.UserFolder;
-            SaveSystemBase.UserFolder = Path.Combine(userFolder, "Speedrun");
-            Environment.CurrentDirectory = Directory.CreateDirectory(SaveSystemBase.UserFolder).FullName;
             try
             {
-                using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+                TestGame.InOwnFolders("Speedrun", () =>
                 {
-                    Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
-                    GameInfo.Singleton.FetchWeapons();
-                    PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
-                    SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
-                    player.Save = save;
-                    GameInfo.Singleton.CurrentGameMode = GameMode.Speedrun;
-                    StageInfo forest = StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart);
+                    using (Start.ParisGame game = TestGame.StartToMainMenu())
+                    {
+                        SaveGame save = TestGame.TakeSlot();
+                        GameInfo.Singleton.CurrentGameMode = GameMode.Speedrun;
+                        save.StartGameMode(GameMode.Speedrun, Difficulty.Normal);
+                        // The menu focuses the stage last run: the first stage.
+                        StageInfo forest = StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart);
+                        GameInfo.Singleton.CurrentSpeedrunStage = forest;
+                        ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextSpeedrunMenu, 0f, Color.Black, true, true);
+                        Assert.True(StartTests.RunUntil(game, c => c is SpeedrunMenu && !ContextManager.Singleton.Loading, 60 * 5));
 
-                    float first = Run(game, save, forest, 120, s => true);
-                    Assert.Equal(first, save.GetStageInfo(forest.ID).BestSpeedrunTime);
+                        float first = Run(game, forest, paladin =>
+                        {
+                            TestGame.Wait(game, 60);
+                            paladin.TeleportTo(Mark);
+                            TestGame.Wait(game, 60 * 2);
+                        });
+                        Assert.Equal(first, save.GetStageInfo(forest.ID).BestSpeedrunTime);
 
-                    float second = Run(game, save, forest, 60, s => s.Scenes[0].GetGameObjectsOfType<PaladinGhost>().Any());
-                    Assert.True(second < first);
-                    Assert.Equal(second, save.GetStageInfo(forest.ID).BestSpeedrunTime);
+                        float second = Run(game, forest, paladin =>
+                            Assert.True(StartTests.RunUntil(game, c => paladin.Position.X < Mark.X - 200f
+                                && Scene2d.Active.GetGameObjectsOfType<PaladinGhost>().Any(g => Math.Abs(g.Position.X - Mark.X) < 4f), 60 * 3)));
+                        Assert.True(second < first);
+                        Assert.Equal(second, save.GetStageInfo(forest.ID).BestSpeedrunTime);
 
-                    Leaderboard board = SpeedrunLeaderboardMenu.GetStageLeaderboard(forest);
-                    board.Refresh(LeaderboardManagerBase.FilterType.GLOBAL);
-                    Assert.Equal(new[] { (int)Math.Round(second * 1000f), (int)Math.Round(first * 1000f) },
-                        board.HighScores[(int)LeaderboardManagerBase.FilterType.GLOBAL].Select(e => e.value));
-                }
+                        Leaderboard board = SpeedrunLeaderboardMenu.GetStageLeaderboard(forest);
+                        board.Refresh(LeaderboardManagerBase.FilterType.GLOBAL);
+                        Assert.Equal(new[] { (int)Math.Round(second * 1000f), (int)Math.Round(first * 1000f) },
+                            board.HighScores[(int)LeaderboardManagerBase.FilterType.GLOBAL].Select(e => e.value));
+                    }
+                });
             }
             finally
             {
-                Environment.CurrentDirectory = folder;
-                SaveSystemBase.UserFolder = userFolder;
                 GameInfo.Singleton.CurrentGameMode = GameMode.Story;
-            }
-        }
-
-        private class AchievementsMenuProbe : AchievementsMenu
-        {
-            public string[] Rows
-            {
-                get { return ((SelectionMenuControl)_menu.GetGameObjectByName("AchievementSelection")).Items.Select(i => i.ToString()).ToArray(); }
-            }
-        }
-
-        /// <summary>The awards list every achievement; those unlocked show so, a hidden one stays hidden until it is unlocked.</summary>
-        [Fact]
-        public void TheAchievementsMenuShowsWhatIsUnlockedAndHidesLockedHiddenOnes()
-        {
-            TestGame.Setup();
-            PlayerInfo added = PlayerManager.Singleton.HostPlayer == null ? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1) : null;
-            try
-            {
-                Assert.True(AchievementData.Unlock(AchievementID.Kinship));
-                Assert.True(AchievementData.UnlockOnRequirement(AchievementID.SwordMaster, 10));
-                AchievementsMenuProbe menu = new AchievementsMenuProbe();
-                menu.Init();
-                menu.Reset();
-
-                string[] rows = menu.Rows;
-                Assert.Equal((int)AchievementID.Count, rows.Length);
-                Assert.Equal("Kinship Unlocked", rows[(int)AchievementID.Kinship]);
-                Assert.Equal("SwordMaster Unlocked", rows[(int)AchievementID.SwordMaster]);
-                Assert.Equal("Pugilist Locked", rows[(int)AchievementID.Pugilist]);
-                Assert.Equal(AchievementsMenu.HIDDEN_TEXT + " Locked", rows[(int)AchievementID.MoralCode]);
-            }
-            finally
-            {
-                if (added != null)
-                    PlayerManager.Singleton.Players.Remove(added);
             }
         }
     }

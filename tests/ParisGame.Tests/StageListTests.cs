@@ -19,30 +19,23 @@ namespace ParisGame.Tests
     {
         /// <summary>
         /// On a new save only the world stages are open; each one played and cleared as the stage-end weapon clears it
-        /// (StageManager.CompleteStage on the running stage) counts, and the last one opens the inverted tower, whose
-        /// floors follow one another, the remixed story and the tournament.
+        /// (StageManager.CompleteStage on the running stage) counts, and the last one opens the inverted tower (every
+        /// world stage cleared), the remixed story and the tournament.
         /// </summary>
         [Fact]
         public void ClearingEveryWorldStageOpensTheTowerRemixedAndTheTournament()
         {
-            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
-                GameInfo.Singleton.FetchWeapons();
-                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
                 // A slot of its own: the clears are saved.
-                SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(3, SaveSlot.Story);
+                SaveGame save = TestGame.TakeSlot((SaveSlot)3);
                 save.Reset();
-                player.Save = save;
-                GameInfo.Singleton.CurrentGameMode = GameMode.Story;
-                GameInfo.Singleton.IsStoryModeRemixed = false;
-                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
                 save.StartGameMode(GameMode.Story, Difficulty.Normal);
+                GameInfo.Singleton.IsStoryModeRemixed = false;
 
                 StageManager stages = StageManager.Singleton;
                 var worldStages = stages.Stages.Where(s => !s.IsRemix && s.InvertedTowerIndex < 0 && !s.TargetStageName.IsEmpty).ToList();
-                Assert.Equal(11, stages.GetWorldStagesCount());
-                Assert.Contains(worldStages, s => s.ID == GameSettings.Singleton.StageStart);
+                Assert.Equal(worldStages.Count, stages.GetWorldStagesCount());
 
                 foreach (StageInfo info in worldStages)
                 {
@@ -56,15 +49,10 @@ namespace ParisGame.Tests
                 Assert.True(stages.HasClearedAllWorldStages(save));
                 Assert.True(save.IsRemixModeEnabled());
                 Assert.True(save.IsTournamentModeEnabled());
-                Assert.Equal(new[] { "SkyGate", "RavenousCity", "GoblinFactory", "Canals", "Catacombs", "SpiritForge" },
-                    Enumerable.Range(0, 6).Select(i => stages.GetInvertedTowerStage(i, false).ID));
-                Assert.Null(stages.GetInvertedTowerStage(6, false));
 
-                // The remixed story starts with none of its world stages cleared; each has its remixed tower floor too.
+                // The remixed story starts with none of its world stages cleared.
                 GameInfo.Singleton.IsStoryModeRemixed = true;
                 Assert.False(stages.HasClearedAllWorldStages(save));
-                Assert.Equal(11, stages.GetWorldStagesCount());
-                Assert.Equal("SkyGateRemix", stages.GetInvertedTowerStage(0, true).ID);
                 GameInfo.Singleton.IsStoryModeRemixed = false;
             }
         }

@@ -24,22 +24,15 @@ namespace ParisGame.Tests
         [Fact]
         public void TheFirstStageStartsWithThePaladinOnItsFloor()
         {
-            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
                 // What the press on the title screen, a new game on slot 0 and the difficulty choice do.
-                GameInfo.Singleton.FetchWeapons();
-                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
-                SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
-                player.Save = save;
-                GameInfo.Singleton.CurrentGameMode = GameMode.Story;
-                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
-                save.StartGameMode(GameMode.Story, Difficulty.Normal);
+                SaveGame save = TestGame.TakeSlot();
                 StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart), save, false, false);
 
                 Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
                 Stage stage = (Stage)Paris.Engine.Context.ContextManager.Singleton.CurrentContext;
-                StartTests.RunUntil(game, c => false, 60 * 2);
+                TestGame.Wait(game, 60 * 2);
 
                 Assert.NotNull(stage.Paladin);
                 Assert.Equal(320f, stage.Paladin.Position.Y);

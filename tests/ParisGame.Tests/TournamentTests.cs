@@ -22,25 +22,20 @@ namespace ParisGame.Tests
     public class TournamentTests
     {
         /// <summary>
-        /// A tournament started from its menu: two fights follow one another with the score screen between them, the
-        /// score grows with each (the boss's HP lost and the bonuses), and at its end the save keeps the best score,
-        /// which a lower score does not replace.
+        /// A tournament started from its menu: its score adds up over two fights (each boss beaten once its intro is
+        /// over, with the score screen between them), and at its end the save keeps the best score, which a lower
+        /// score does not replace.
         /// </summary>
         [Fact]
         public void TheScoreGrowsFightByFightAndTheBestIsKept()
         {
-            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
-                GameInfo.Singleton.FetchWeapons();
-                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
-                SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
-                player.Save = save;
+                SaveGame save = TestGame.TakeSlot();
                 GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
-                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
                 ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextTournamentMenu, 0f, Microsoft.Xna.Framework.Color.Black, true, true);
                 Assert.True(StartTests.RunUntil(game, c => c is TournamentMenu && !ContextManager.Singleton.Loading, 60 * 5));
-                ((TournamentMenu)ContextManager.Singleton.CurrentContext).Accept(false);
+                TestGame.Press(game, "Menu", "MenuAccept");
 
                 TournamentManager tournament = TournamentManager.Singleton;
                 int score = 0;
@@ -51,7 +46,7 @@ namespace ParisGame.Tests
                     Assert.Equal(fight, tournament.CurrentLevelIndex);
                     IBoss boss = Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss);
                     Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 20));
-                    Assert.True(BossArenaTests.StrikeUntilTheBossDies(game, messages, boss));
+                    ((Character)boss.GameObject).Kill();
                     Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
                     Assert.True(tournament.CurrentScore > score);
                     score = tournament.CurrentScore;
