@@ -1,8 +1,6 @@
-using Paris;
 using Paris.Engine.System.UGC;
 using Paris.Game.Data;
 using Paris.Game.HUD;
-using Paris.Game.Menu;
 using Paris.Game.System;
 using Paris.Game.System.Weapons;
 using Xunit;
@@ -19,9 +17,8 @@ namespace ParisGame.Tests
         [Fact]
         public void AForgedWeaponReadsBackWithItsSpell()
         {
-            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
                 GameInfo.Singleton.FetchWeapons();
 
                 CustomWeaponInfo forged = new CustomWeaponInfo();

@@ -3,21 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris;
-using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Context;
-using Paris.Engine.Game.Data;
 using Paris.Engine.Messaging;
-using Paris.Engine.Save;
 using Paris.Engine.Scene;
-using Paris.Engine.System;
 using Paris.Game;
 using Paris.Game.Actor;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.System;
-using Paris.System.Input;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -136,7 +131,9 @@ namespace ParisGame.Tests
                     if (moves != null)
                         TakeNoteOfTheMoves(moves);
                     attack.Pressed = false;
-                    List<Enemy> targets = Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0).ToList();
+                    // What is knocked flying (Pazuzu's statue) is struck again once it has come to rest.
+                    List<Enemy> targets = Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0
+                        && (e.IsOnGround || e.BodyComponent == null || e.BodyComponent.Displacement.Speed.Y == 0f)).ToList();
                     if (!boss.IsDead && ++frame % 15 == 0 && targets.Count > 0)
                     {
                         Rectangle body = targets[frame / 15 % targets.Count].GetVulnerabilityBox(0);

@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using System.Linq;
-using Paris;
 using Paris.Engine;
 using Paris.Engine.Save;
 using Paris.Engine.System;
@@ -12,7 +10,6 @@ using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.System;
-using Paris.System.Input;
 using Xunit;
 
 namespace ParisGame.Tests

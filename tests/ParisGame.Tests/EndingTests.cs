@@ -2,18 +2,14 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Engine.Context;
-using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
 using Paris.Engine.Scene;
-using Paris.Engine.System;
 using Paris.Game;
 using Paris.Game.Actor;
 using Paris.Game.Data;
-using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.System;
-using Paris.System.Input;
 using Xunit;
 using Assert = Xunit.Assert;
 

@@ -1,19 +1,14 @@
 using System.IO;
-using Paris;
 using Paris.Engine;
 using ContextManager = Paris.Engine.Context.ContextManager;
-using Paris.Engine.Controller;
 using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
-using Paris.Engine.System;
 using Paris.Game;
-using Paris.Game.Actor;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.System;
-using Paris.System.Input;
 using Xunit;
 
 namespace ParisGame.Tests

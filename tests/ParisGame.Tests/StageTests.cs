@@ -1,15 +1,11 @@
-using Paris;
 using Paris.Engine;
 using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
 using Paris.Engine.System;
 using Paris.Game;
 using Paris.Game.Data;
-using Paris.Game.HUD;
 using Paris.Game.Levels;
-using Paris.Game.Menu;
 using Paris.Game.System;
-using Paris.System.Input;
 using Xunit;
 
 namespace ParisGame.Tests

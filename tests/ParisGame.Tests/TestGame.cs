@@ -11,7 +11,6 @@ using Paris.Game;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Menu;
-using Paris.Game.System;
 using Paris.System.Input;
 using Xunit;
 
