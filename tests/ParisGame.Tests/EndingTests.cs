@@ -2,18 +2,14 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Engine.Context;
-using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
 using Paris.Engine.Scene;
-using Paris.Engine.System;
 using Paris.Game;
 using Paris.Game.Actor;
 using Paris.Game.Data;
-using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.System;
-using Paris.System.Input;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -30,16 +26,9 @@ namespace ParisGame.Tests
         [Fact]
         public void TheLastBossEndsThroughTheEndingAndTheCreditsToTheMainMenu()
         {
-            using (Start.ParisGame game = new Start.ParisGame(ParamManager.ParseParams(new[] { "-windowed", "-nosound" })))
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                Assert.True(StartTests.RunUntil(game, c => c is MainMenu, 60 * 30));
-                GameInfo.Singleton.FetchWeapons();
-                PlayerInfo player = PlayerManager.Singleton.HostPlayer ?? PlayerManager.Singleton.AddPlayer(ParisInputType.Paris1);
-                SaveGame save = SaveSystemBase.Singleton.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
-                player.Save = save;
-                GameInfo.Singleton.CurrentGameMode = GameMode.Story;
-                GameInfo.Singleton.DifficultySetting = Difficulty.Normal;
-                save.StartGameMode(GameMode.Story, Difficulty.Normal);
+                SaveGame save = TestGame.TakeSlot();
                 StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("SpiritForge"), save, false);
                 Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
                 ((Stage)ContextManager.Singleton.CurrentContext).RequestLevelSwitch("2d\\Level\\Scene2d\\Stage\\SpiritForge\\spiritforge_boss", "Start", Vector3.Zero, Vector3.UnitX);
