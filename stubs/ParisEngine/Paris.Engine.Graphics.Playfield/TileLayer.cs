@@ -55,14 +55,14 @@ namespace Paris.Engine.Graphics.Playfield
             return tile;
         }
 
-        /// <summary>Position in pixels of the top left corner of a tile cell.</summary>
+        /// <summary>Position in pixels of the centre of a tile cell (the Looper and the Wizard take half a tile off it).</summary>
         public Vector2 ConvertTileToCoord(Vector2 tile, Vector2 offset = default(Vector2), bool clamp = true)
         {
             if (clamp)
             {
                 tile = Vector2.Clamp(tile, Vector2.Zero, new Vector2(Math.Max(0, Width - 1), Math.Max(0, Height - 1)));
             }
-            return tile * TileScale + offset;
+            return tile * TileScale + new Vector2(TileScale / 2f) + offset;
         }
 
         /// <summary>
