@@ -14,6 +14,7 @@ using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.System;
+using Paris.Game.Triggers;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -24,9 +25,6 @@ namespace ParisGame.Tests
     {
         /// <summary>A spot of the first scene, between the frog and the exit, where the Paladin of the first run stands.</summary>
         private static readonly Vector3 Mark = new Vector3(1300f, 320f, 0f);
-
-        /// <summary>A step before the first scene's exit into the boss arena (at 1456).</summary>
-        private static readonly Vector3 BeforeExit = new Vector3(1420f, 320f, 0f);
 
         /// <summary>
         /// Starts the stage chosen in the speedrun menu; the Paladin does what inFirstScene makes him do, then walks
@@ -42,7 +40,8 @@ namespace ParisGame.Tests
             inFirstScene(paladin);
 
             BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
-            paladin.TeleportTo(BeforeExit);
+            // A step before the first scene's exit into the boss arena.
+            paladin.TeleportTo(Scene2d.Active.GetGameObjectsOfType<LevelSwitchTrigger>().First().Position - new Vector3(36f, 0f, 0f));
             TestGame.WithMovementHeld(Vector2.UnitX, () => Assert.True(StartTests.RunUntil(game, c => !Scene2d.Active.PlayfieldPath.EndsWith("canada_1"), 60 * 5)));
             Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 20));
             ((Character)Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss).GameObject).Kill();
