@@ -429,7 +429,7 @@ namespace Paris.Engine.Graphics.Animations
             return Vector2.Zero;
         }
 
-        /// <summary>The area all attack boxes of an animation's frames cover, around the object as it faces now.</summary>
+        /// <summary>The area all attack boxes of an animation's frames cover, as drawn (facing right): the game mirrors it by facing.</summary>
         public Rectangle GetAttackBoxReach(int animationID)
         {
             Rectangle reach = Rectangle.Empty;
@@ -441,8 +441,7 @@ namespace Paris.Engine.Graphics.Animations
             {
                 foreach (AnimatedObject2dData.HitBox box in frame.AttackBoxes)
                 {
-                    Rectangle world = ToWorld(box.Box, false);
-                    reach = reach.IsEmpty ? world : Rectangle.Union(reach, world);
+                    reach = reach.IsEmpty ? box.Box : Rectangle.Union(reach, box.Box);
                 }
             }
             return reach;
