@@ -1,0 +1,72 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Paris;
+using Paris.Damage;
+using Paris.Engine.Scene;
+using Paris.Game;
+using Paris.Game.Actor;
+using Paris.Game.Levels;
+using Paris.Game.System;
+using Xunit;
+
+namespace ParisGame.Tests
+{
+    [Collection("Game")]
+    public class EnemyTests
+    {
+        private static readonly string[] STAGES =
+        {
+            "Canada", "Canals", "Catacombs", "China", "Egypt", "GoblinFactory", "Greece", "Japan", "Mexico",
+            "RavenousCity", "Russia", "Scotland", "SkyGate", "SpiritForge", "Switzerland", "Tanzania", "USA",
+        };
+
+        /// <summary>
+        /// Each stage's first scene, loaded as the stage loads it: each enemy placed there (every one that is not a boss),
+        /// with the Paladin beside it, acts (its animation or its place changes) and dies to the Paladin's sword hits,
+        /// taken as the engine delivers an attack box's damage on the body (never on a shield).
+        /// </summary>
+        [Fact]
+        public void EachPlacedEnemyActsAndDiesToThePaladinsHits()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                SaveGame save = TestGame.TakeSlot();
+                foreach (string stageName in STAGES)
+                {
+                    Scene2d previous = Scene2d.Active;
+                    StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(stageName), save, false, false);
+                    Assert.True(StartTests.RunUntil(game, c => c is Stage && Scene2d.Active != null && Scene2d.Active != previous
+                        && Scene2d.Active.GetGameObjectsOfType<Paladin>().Any(), 60 * 5), stageName);
+                    Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+                    foreach (Enemy enemy in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => !(e is EnemyBoss) && !e.PoolObject).ToList())
+                    {
+                        string name = stageName + " " + enemy.Name;
+                        paladin.Position = new Vector3(enemy.InitialPosition.X - 32f, 320f, 0f);
+                        string animation = enemy.Animator.CurrentAnimationName;
+                        Vector3 position = enemy.Position;
+                        Assert.True(StartTests.RunUntil(game, c =>
+                        {
+                            paladin.HP = paladin.MaxHP;
+                            return enemy.Animator.CurrentAnimationName != animation || Vector3.Distance(enemy.Position, position) > 2f;
+                        }, 60 * 8), name + " never acted");
+
+                        int frame = 0;
+                        Assert.True(StartTests.RunUntil(game, c =>
+                        {
+                            paladin.HP = paladin.MaxHP;
+                            if (++frame % 5 == 0 && enemy.Active)
+                            {
+                                int body = Enumerable.Range(0, enemy.GetVulnerabilityBoxCount())
+                                    .FirstOrDefault(i => enemy.GetVulnerabilityBoxName(i) != Character.VULNERABILITY_BOX_NAME_SHIELD);
+                                DamageInfoEx hit = new DamageInfoEx(paladin, 30, WeaponType.Cut);
+                                hit.RefreshAttack();
+                                enemy.ApplyAttack(paladin, 0, hit, body);
+                            }
+                            return enemy.IsDead;
+                        }, 60 * 10), name + " never died");
+                    }
+                }
+            }
+        }
+    }
+}
