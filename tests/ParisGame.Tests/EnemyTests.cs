@@ -22,7 +22,7 @@ namespace ParisGame.Tests
 
         /// <summary>
         /// Each stage's first scene, loaded as the stage loads it: each enemy placed there (every one that is not a boss),
-        /// with the Paladin beside it, acts (its animation or its place changes) and dies to the Paladin's sword hits,
+        /// with the Paladin beside it, acts (its animation or its place changes) and dies to the Paladin's sword hits (cuts and down stabs),
         /// taken as the engine delivers an attack box's damage on the body (never on a shield).
         /// </summary>
         [Fact]
@@ -31,6 +31,8 @@ namespace ParisGame.Tests
             using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
                 SaveGame save = TestGame.TakeSlot();
+                // The debug cheat Invincible keeps the Paladin standing among them.
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
                 foreach (string stageName in STAGES)
                 {
                     Scene2d previous = Scene2d.Active;
@@ -41,24 +43,24 @@ namespace ParisGame.Tests
                     foreach (Enemy enemy in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => !(e is EnemyBoss) && !e.PoolObject).ToList())
                     {
                         string name = stageName + " " + enemy.Name;
-                        paladin.Position = new Vector3(enemy.InitialPosition.X - 32f, 320f, 0f);
+                        paladin.Position = new Vector3(enemy.InitialPosition.X - 6f, 320f, 0f);
                         string animation = enemy.Animator.CurrentAnimationName;
                         Vector3 position = enemy.Position;
                         Assert.True(StartTests.RunUntil(game, c =>
                         {
-                            paladin.HP = paladin.MaxHP;
                             return enemy.Animator.CurrentAnimationName != animation || Vector3.Distance(enemy.Position, position) > 2f;
                         }, 60 * 8), name + " never acted");
 
                         int frame = 0;
                         Assert.True(StartTests.RunUntil(game, c =>
                         {
-                            paladin.HP = paladin.MaxHP;
                             if (++frame % 5 == 0 && enemy.Active)
                             {
                                 int body = Enumerable.Range(0, enemy.GetVulnerabilityBoxCount())
                                     .FirstOrDefault(i => enemy.GetVulnerabilityBoxName(i) != Character.VULNERABILITY_BOX_NAME_SHIELD);
                                 DamageInfoEx hit = new DamageInfoEx(paladin, 30, WeaponType.Cut);
+                                // Cuts and down stabs by turns: each enemy's shell or spikes let one of them through.
+                                hit.IsDownAttack = frame % 10 == 0;
                                 hit.RefreshAttack();
                                 enemy.ApplyAttack(paladin, 0, hit, body);
                             }
@@ -66,6 +68,7 @@ namespace ParisGame.Tests
                         }, 60 * 10), name + " never died");
                     }
                 }
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 0);
             }
         }
     }
