@@ -302,6 +302,12 @@ namespace Paris.Engine.Scene
             return false;
         }
 
+        /// <summary>A scene run as a context of its own (a tournament fight) can be paused as a stage can.</summary>
+        public override bool IsPausable
+        {
+            get { return true; }
+        }
+
         public override void Pause()
         {
             if (!PauseDisabled)
