@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework;
 
 namespace Paris.System.Input
 {
-    /// <summary>A direction made of four actions of the same set: Actions = { up, down, left, right }. Y grows downwards.</summary>
+    /// <summary>A direction made of four actions of the same set: Actions = { up, down, left, right }. Y grows upwards, as a stick's does.</summary>
     public class InputDirectionAction : BaseInputAction
     {
         public string[] Actions = new string[0];
@@ -23,9 +23,9 @@ namespace Paris.System.Input
         {
             Vector2 direction = Vector2.Zero;
             if (IsOn(0))
-                direction.Y -= 1f;
-            if (IsOn(1))
                 direction.Y += 1f;
+            if (IsOn(1))
+                direction.Y -= 1f;
             if (IsOn(2))
                 direction.X -= 1f;
             if (IsOn(3))
