@@ -298,7 +298,7 @@ namespace Paris.Engine.Physic
             return results.Count > 0;
         }
 
-        /// <summary>The nearest vulnerability box the segment crosses.</summary>
+        /// <summary>The nearest vulnerability box the segment crosses (a box that holds the start is not crossed).</summary>
         public bool RayCastHitBox(RayCastInfo ray, bool stopAtPlayfield, out Vector2 contact, out KeyValuePair<GameObject2d, int> hit)
         {
             Vector2 end = stopAtPlayfield ? TilesContact(ray) : ray.End;
@@ -312,7 +312,8 @@ namespace Paris.Engine.Physic
                 int count = obj.GetVulnerabilityBoxCount();
                 for (int i = 0; i < count; i++)
                 {
-                    if (SegmentEntry(ray.Start, end, obj.GetVulnerabilityBox(i), out float t, out DirectionTests _) && t < best)
+                    Rectangle box = obj.GetVulnerabilityBox(i);
+                    if (SegmentEntry(ray.Start, end, box, out float t, out DirectionTests _) && t < best && !box.Contains(ray.Start))
                     {
                         best = t;
                         hit = new KeyValuePair<GameObject2d, int>(obj, i);
