@@ -1495,11 +1495,6 @@ namespace Paris.Game.Actor
 			BodyComponent.Displacement.MaxSpeed = BodyComponent.Displacement.MaxSpeed.WithX(PlayerSettings.PALADIN_WALK_MAX_SPEED_X).InvertFacing(IsFacingRight);
 			BodyComponent.Displacement.Speed = BodyComponent.Displacement.MaxSpeed;
 			
-			// The floor contact is cleared, as StartFallthrough does, so that the Jump state does
-			// not read it and land on the frame it starts.
-			if(BodyComponent.PlayfieldCollision.Y < 0)
-				BodyComponent.PlayfieldCollision = BodyComponent.PlayfieldCollision.WithY(0);
-			
 			_fsm.ChangeState((byte)PutridPaladinStates.Jump);
 		}
 

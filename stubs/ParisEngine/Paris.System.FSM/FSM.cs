@@ -144,6 +144,7 @@ namespace Paris.System.FSM
         private byte _nextState = NoState;
         private bool _changePending;
         private bool _enterPending;
+        private int _stepsRunning;
 
         public byte CurrentState
         {
@@ -209,11 +210,16 @@ namespace Paris.System.FSM
             return _currentState == Convert.ToInt32(state);
         }
 
-        /// <summary>Asks to leave the current state (Exit, Uninit) for another one (Init, Enter); Tick carries it out.</summary>
+        /// <summary>
+        /// Leaves the current state (Exit, Uninit) for another one (Init, Enter) at once. A change asked for
+        /// while one of this machine's state steps runs is carried out as soon as that step returns.
+        /// </summary>
         public void ChangeState(byte state)
         {
             _nextState = state;
             _changePending = true;
+            if (_stepsRunning == 0)
+                ApplyChange();
         }
 
         public void ChangeState(int state)
@@ -262,26 +268,24 @@ namespace Paris.System.FSM
         }
 
         /// <summary>
-        /// Carries out a change asked for since the last Tick, then ticks the current state. A change
-        /// that this Tick asks for is carried out at once and the new state gets this frame's Tick too
-        /// (a later change waits for the next Tick).
+        /// Enters a state set since the last Tick, then ticks the current state. A change that this Tick
+        /// asks for is carried out when it returns (the new state is entered in this frame and ticks from
+        /// the next).
         /// </summary>
         public void Tick(float deltaTime)
         {
             ApplyChange();
             Call(StateStep.Tick, deltaTime);
-            if (ApplyChange())
-                Call(StateStep.Tick, deltaTime);
+            ApplyChange();
         }
 
         /// <summary>
-        /// A change asked for while a state is entered is carried out at once: that state is left before it
-        /// ticks (a state may be entered only to hand on, e.g. from Dead, which no longer ticks).
+        /// Carries out the asked change and the set state's entry. A change asked for while a state is
+        /// left or entered follows at once: a state may be entered only to hand on.
         /// </summary>
-        private bool ApplyChange()
+        private void ApplyChange()
         {
-            bool entered = false;
-            for (int changes = 0; changes < 16 && (_changePending || _enterPending); changes++)
+            while (_changePending || _enterPending)
             {
                 if (_changePending)
                 {
@@ -298,15 +302,15 @@ namespace Paris.System.FSM
                 _enterPending = false;
                 Call(StateStep.Init, 0f);
                 Call(StateStep.Enter, 0f);
-                entered = true;
             }
-            return entered;
         }
 
         public void PostTick(float deltaTime)
         {
             if (!_enterPending)
                 Call(StateStep.PostTick, deltaTime);
+            if (_changePending)
+                ApplyChange();
         }
 
         /// <summary>Renders the current state, unless a change is pending (the old state may already be past its last frame).</summary>
@@ -314,12 +318,24 @@ namespace Paris.System.FSM
         {
             if (!_enterPending && !_changePending)
                 Call(StateStep.Render, 0f);
+            if (_changePending)
+                ApplyChange();
         }
 
         private void Call(StateStep step, float deltaTime)
         {
             if (_currentState < _states.Count && _states[_currentState] != null)
-                _states[_currentState].Call(step, deltaTime);
+            {
+                _stepsRunning++;
+                try
+                {
+                    _states[_currentState].Call(step, deltaTime);
+                }
+                finally
+                {
+                    _stepsRunning--;
+                }
+            }
         }
     }
 }
