@@ -739,11 +739,6 @@ namespace Paris.Game.Actor {
                     // The intro animation is held on its first frame until the intro timer runs
                     // out.
                     Animator.Paused = true;
-
-                    // Without tile collisions the boss would fall through the floor while it waits.
-                    BodyComponent.Displacement.Acceleration = Vector3.Zero;
-                    BodyComponent.Displacement.Speed = Vector3.Zero;
-                    BodyComponent.Displacement.MaxSpeed = Vector3.Zero;
                     break;
 
                 case FSM.StateStep.Execute:

@@ -264,14 +264,6 @@ namespace Paris.Game.Actor
                         }
                     }
                     break;
-
-                case StateEnd:
-                    if (BodyComponent != null)
-                    {
-                        BodyComponent.Displacement.Acceleration = new Vector3(0f, FallAcceleration, 0f);
-                        BodyComponent.Displacement.MaxSpeed = new Vector3(0f, FallMaxSpeed, 0f);
-                    }
-                    break;
             }
         }
 

@@ -330,10 +330,6 @@ namespace Paris.Game.Actor
                 case FSM.FSM.StateStep.ON_ENTER:
                     {
                         PlayAnimation("Idle");
-                        // Without tile collisions she would fall while she waits.
-                        BodyComponent.Displacement.Acceleration = Vector3.Zero;
-                        BodyComponent.Displacement.Speed = Vector3.Zero;
-                        BodyComponent.Displacement.MaxSpeed = Vector3.Zero;
                         break;
                     }
             }

@@ -1,7 +1,7 @@
 // Stand-in for the game's engine, which is not part of this code.
 // A moving point: each tick its speed goes towards MaxSpeed (per axis, at the rate of
-// Acceleration; an axis with no acceleration takes its MaxSpeed at once, as a thrown projectile's does) and its
-// position moves by the speed.
+// Acceleration; an axis with no acceleration takes its MaxSpeed at once, zero or not, as a thrown projectile's
+// does) and its position moves by the speed.
 using System;
 using Microsoft.Xna.Framework;
 
@@ -64,7 +64,7 @@ namespace Paris.Engine
         private static float Approach(float value, float target, float step)
         {
             if (step <= 0f)
-                return target != 0f ? target : value;
+                return target;
             if (value < target)
                 return Math.Min(value + step, target);
             return Math.Max(value - step, target);
