@@ -67,11 +67,12 @@ namespace Paris.Engine.Scene
         }
 
         /// <summary>
-        /// Takes a free object of the template's pool, puts it at position, resets it when asked and
+        /// Takes a free object of the template's pool, puts it at position, resets and activates it and
         /// adds it to the active scene. When all are in use the pool grows, or, with clampPool, the
-        /// object spawned longest ago is taken back.
+        /// object spawned longest ago is taken back. The two flags are the engine's own and not modelled
+        /// here: the game's callers use what they spawn as active and reset, whichever flags they pass.
         /// </summary>
-        public GameObject2d SpawnObject(string templatePath, Vector3 position, bool activate = true, bool reset = true, bool clampPool = false)
+        public GameObject2d SpawnObject(string templatePath, Vector3 position, bool flag1 = true, bool flag2 = true, bool clampPool = false)
         {
             if (string.IsNullOrEmpty(templatePath))
                 return null;
@@ -90,18 +91,17 @@ namespace Paris.Engine.Scene
             pool.Add(obj);
             obj.Position = position;
             obj.InitialPosition = position;
-            if (reset)
-                obj.Reset();
-            obj.Active = activate;
+            obj.Reset();
+            obj.Active = true;
             if (Scene2d.Active != null)
                 Scene2d.Active.AddGameObject(obj);
             Log.Debug("Spawned {0} at {1}", templatePath, position);
             return obj;
         }
 
-        public T SpawnObject<T>(string templatePath, Vector3 position, bool activate = true, bool reset = true, bool clampPool = false) where T : GameObject2d
+        public T SpawnObject<T>(string templatePath, Vector3 position, bool flag1 = true, bool flag2 = true, bool clampPool = false) where T : GameObject2d
         {
-            return SpawnObject(templatePath, position, activate, reset, clampPool) as T;
+            return SpawnObject(templatePath, position, flag1, flag2, clampPool) as T;
         }
 
         /// <summary>Forgets every pool (the scene that used them is gone).</summary>

@@ -919,7 +919,7 @@ namespace Paris.Game.Actor.Bosses.PopoBawa
                             // Summon positions are used in order. Any summons beyond the list
                             // reuse the last entry.
                             Vector3 pos = SummonPosition[Math.Min(SummonPosition.Count - 1, _summonsCount - _summonsLeft)].Vector.ToVector3();
-                            EnemySpawnFX fx = (EnemySpawnFX)GameObjectPoolManager.Singleton.SpawnObject("FX\\EnemySpawnFX", pos);
+                            EnemySpawnFX fx = (EnemySpawnFX)GameObjectPoolManager.Singleton.SpawnObject("FX\\EnemySpawnFX", pos, false, false);
                             fx.SpawnPath = SummonedEnemy;
                             fx.SpawnFinished = OnSummonFinished;
                             _localTimer = SummonDuration / _summonsCount;
