@@ -3091,8 +3091,10 @@ namespace Paris.Game.Actor
                     _endingWeaponPickup.StartDropImpulse();
                     _endingWeaponPickup.Weapon = new Weapon(WeaponDrop.GetWeaponInfo());
                     _endingWeaponPickup.StageClearedOnPickup = false;
-                    // The players, held since the stage-end weapon appeared, are free to take it or leave it.
-                    SendMessageAll(GameMessageType.BossIntroEnd);
+                    // The players, held since the stage-end weapon appeared, are free to take it or leave it:
+                    // each is told alone, so that no boss reads it as its fight's start.
+                    foreach (Player player in Scene.GetGameObjectsOfType<Player>())
+                        SendMessage(player, GameMessageType.BossIntroEnd);
 
                     _stateTimer = EndingWeaponDropDuration;
                     break;
