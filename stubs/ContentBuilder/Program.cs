@@ -34,33 +34,19 @@ namespace ContentBuilder
             Paris.Game.Data.GameSettings.Singleton = new Paris.Game.Data.GameSettings();
             string source = Path.GetFullPath(args[0]);
             string target = Path.GetFullPath(args[1]);
-            // Content that loads other content while it is made (a weapon's spell, a particle project) reads it from
-            // the target: the files are built in path order, and one whose content is not built yet waits for a
-            // later pass.
+            // Content that loads other content while it is made (a weapon's spell, a template's particle project)
+            // reads it from the target: the files are built in path order, the templates and scenes (which load
+            // particle projects) after the rest, and the weapons (which load spell templates) last.
             ContextManager.ContentFolder = target;
-            List<string> files = Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).ToList();
-            for (bool stuck = false; files.Count > 0;)
+            string[] loaders = { Path.Combine(source, "2d", "Actor2d"), Path.Combine(source, "2d", "Level"), Path.Combine(source, "Weapons") };
+            foreach (string file in Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories)
+                .OrderBy(f => Array.FindLastIndex(loaders, l => f.StartsWith(l + Path.DirectorySeparatorChar)))
+                .ThenBy(f => f, StringComparer.Ordinal))
             {
-                int built = 0;
-                foreach (string file in files.ToList())
-                {
-                    string relative = Path.GetRelativePath(source, file);
-                    string output = Path.Combine(target, Path.ChangeExtension(relative, ".pbn"));
-                    object content;
-                    try
-                    {
-                        content = Build(XDocument.Load(file).Root);
-                    }
-                    catch (TargetInvocationException e) when (e.InnerException is FileNotFoundException && !stuck)
-                    {
-                        continue;
-                    }
-                    BinaryContentManager.Singleton.Save(output, content);
-                    Console.WriteLine("content: " + relative + " -> " + output);
-                    files.Remove(file);
-                    built++;
-                }
-                stuck = built == 0;
+                string relative = Path.GetRelativePath(source, file);
+                string output = Path.Combine(target, Path.ChangeExtension(relative, ".pbn"));
+                BinaryContentManager.Singleton.Save(output, Build(XDocument.Load(file).Root));
+                Console.WriteLine("content: " + relative + " -> " + output);
             }
             return 0;
         }
@@ -189,17 +175,7 @@ namespace ContentBuilder
         private static void SetValue(object obj, MemberInfo member, object value)
         {
             if (member is PropertyInfo p)
-            {
-                // A path whose setter loads that content (a spell, a particle project) keeps the path;
-                // the game loads the content when it reads the object.
-                try
-                {
-                    p.SetValue(obj, value);
-                }
-                catch (TargetInvocationException e) when (e.InnerException is FileNotFoundException)
-                {
-                }
-            }
+                p.SetValue(obj, value);
             else
                 ((FieldInfo)member).SetValue(obj, value);
         }
