@@ -145,38 +145,32 @@ namespace Paris.Engine.Menu.Control
                 PressedLeft();
             if (controller.MenuRight.IsJustTriggered)
                 PressedRight();
-            // A button the menu does not show is not handed to the menu; Accept and Cancel still reach its focused
-            // control, whose items may refuse them.
+            // Every button is handed to the menu, which checks the buttons it offers where that matters; Accept is
+            // refused by a selected item that is disabled or cannot be accepted.
             if (controller.MenuAccept.IsJustTriggered)
             {
-                if (Offers(MenuButtons.Ok))
+                if (!FocusRefusesAccept())
                     Accept(false);
-                else
-                    _menu.AcceptFocus();
             }
             else if (controller.MenuCancel.IsJustTriggered)
-            {
-                if (Offers(MenuButtons.Cancel))
-                    Cancel();
-                else
-                    _menu.CancelFocus();
-            }
-            else if (controller.MenuActionX.IsJustTriggered && Offers(MenuButtons.X))
+                Cancel();
+            else if (controller.MenuActionX.IsJustTriggered)
                 MenuActionX();
-            else if (controller.MenuActionY.IsJustTriggered && Offers(MenuButtons.Y))
+            else if (controller.MenuActionY.IsJustTriggered)
                 MenuActionY();
-            else if (controller.MenuActionLB.IsJustTriggered && Offers(MenuButtons.LB_RB))
+            else if (controller.MenuActionLB.IsJustTriggered)
                 MenuActionLB();
-            else if (controller.MenuActionRB.IsJustTriggered && Offers(MenuButtons.LB_RB))
+            else if (controller.MenuActionRB.IsJustTriggered)
                 MenuActionRB();
             else if (controller.MenuBack.IsJustTriggered)
                 MenuActionBack();
         }
 
-        /// <summary>A button is handed on when the menu shows it, or when it shows none (it reads every button then).</summary>
-        private bool Offers(MenuButtons button)
+        private bool FocusRefusesAccept()
         {
-            return _activeButtons == MenuButtons.None || (_activeButtons & button) != 0;
+            SelectionMenuControl selection = _menu.Focus as SelectionMenuControl;
+            SelectionItem item = selection != null ? selection.SelectedItem : null;
+            return item != null && (item.Disabled || !item.CanAccept);
         }
 
         public virtual void PressedUp()
