@@ -12,7 +12,7 @@ namespace Paris.Engine.Menu.Control
 {
     /// <summary>
     /// A text field. While it has the focus: typed letters, digits and space are added (Backspace
-    /// deletes), except the keys bound to a menu action (P opens a page, B goes back); up and down change the last character through A-Z, 0-9 (and space); right adds a character, left deletes one.
+    /// deletes); up and down change the last character through A-Z, 0-9 (and space); right adds a character, left deletes one.
     /// </summary>
     public class TextEditControl : MenuObject
     {
@@ -32,6 +32,7 @@ namespace Paris.Engine.Menu.Control
         public Color WatermarkColor;
 
         private string _value = "";
+        private bool _hadFocus;
 
         public string Value
         {
@@ -62,12 +63,15 @@ namespace Paris.Engine.Menu.Control
         public override void Tick(float deltaTime)
         {
             base.Tick(deltaTime);
-            if (!IsMenuFocus)
+            // Keys count from the frame after the field gets the focus (the key that moved the focus here is not typed).
+            bool hadFocus = _hadFocus;
+            _hadFocus = IsMenuFocus;
+            if (!IsMenuFocus || !hadFocus)
                 return;
             InputManager input = InputManager.Singleton;
             for (Keys key = Keys.A; key <= Keys.Z; key++)
             {
-                if (input.IsKeyJustPressed(key, false) && !IsMenuKey(key))
+                if (input.IsKeyJustPressed(key, false))
                     Add((char)('A' + (key - Keys.A)));
             }
             for (Keys key = Keys.D0; key <= Keys.D9; key++)
@@ -87,12 +91,6 @@ namespace Paris.Engine.Menu.Control
             string text = empty && Watermark != null && !Watermark.IsEmpty ? Watermark.GetString() : _value;
             Renderer.Singleton.DrawText(TextFont.GetFontIndex(), ScreenPosition, text, empty ? WatermarkColor : TextColor, Color.Transparent, GetRenderPriority());
             base.Render();
-        }
-
-        private static bool IsMenuKey(Keys key)
-        {
-            InputActionSet menu = InputActionManager.Singleton.GetActionSet("Menu");
-            return menu != null && menu.Actions.Exists(a => a.Inputs.Exists(i => i.Source == InputSource.Keyboard && i.InputID == (int)key));
         }
 
         private void Add(char character)
