@@ -219,7 +219,7 @@ namespace Paris.Engine.Context
             }
             if (_pendingPath != null && (CurrentContext == null || Fadestate == FadeState.FadedOut))
                 DoSwitch();
-            // A context that is being faded out to a switch has done its part: it no longer ticks.
+            // A context that is being faded out to a switch has done its part: it does not tick.
             if (CurrentContext != null && _pendingPath == null)
             {
                 CurrentContext.Tick(deltaTime);

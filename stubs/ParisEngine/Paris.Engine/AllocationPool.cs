@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Paris.Engine
 {
-    /// <summary>Hands out objects again once they are no longer active.</summary>
+    /// <summary>Hands out objects again once they are inactive.</summary>
     public class AllocationPool<T> where T : class, IPoolable, new()
     {
         private readonly List<T> _objects;
