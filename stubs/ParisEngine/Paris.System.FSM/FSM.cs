@@ -145,6 +145,7 @@ namespace Paris.System.FSM
         private bool _changePending;
         private bool _enterPending;
         private int _stepsRunning;
+        private bool _enteredSinceTick;
 
         public byte CurrentState
         {
@@ -212,10 +213,14 @@ namespace Paris.System.FSM
 
         /// <summary>
         /// Leaves the current state (Exit, Uninit) for another one (Init, Enter) at once. A change asked for
-        /// while one of this machine's state steps runs is carried out as soon as that step returns.
+        /// while one of this machine's state steps runs is carried out as soon as that step returns. A change
+        /// to the state entered since the last Tick, asked for from outside the machine's steps, is carried
+        /// out already (a character's death asked for by each class of its Hurt enters Dying once).
         /// </summary>
         public void ChangeState(byte state)
         {
+            if (_stepsRunning == 0 && _enteredSinceTick && state == _currentState && !_changePending)
+                return;
             _nextState = state;
             _changePending = true;
             if (_stepsRunning == 0)
@@ -259,6 +264,7 @@ namespace Paris.System.FSM
             _nextState = NoState;
             _changePending = false;
             _enterPending = false;
+            _enteredSinceTick = false;
         }
 
         /// <summary>Stops the machine (its owner is being torn down: no state step runs).</summary>
@@ -274,6 +280,7 @@ namespace Paris.System.FSM
         /// </summary>
         public void Tick(float deltaTime)
         {
+            _enteredSinceTick = false;
             ApplyChange();
             Call(StateStep.Tick, deltaTime);
             ApplyChange();
@@ -300,6 +307,7 @@ namespace Paris.System.FSM
                     _enterPending = true;
                 }
                 _enterPending = false;
+                _enteredSinceTick = true;
                 Call(StateStep.Init, 0f);
                 Call(StateStep.Enter, 0f);
             }
