@@ -47,6 +47,8 @@ namespace Paris.Game.Actor
         private float _fightTimer;
         private bool _hitOnlyByFists;
         private float _smallExplosionTimer;
+        private Vector3 _introHeldAcceleration;
+        private Vector3 _introHeldMaxSpeed;
 
         [GameObjectAttributes(GameObjectAttributes.PropertyScope.PropertyEditor)]
         [Category("Boss"), Description("Time the small explosions go on once the boss is defeated")]
@@ -229,9 +231,12 @@ namespace Paris.Game.Actor
                 case StateStart:
                     _introPlayWarning = false;
                     // The boss waits where it is placed for its fight (on a platform, or clinging to
-                    // a wall or ceiling), whether or not it collides with the ground.
+                    // a wall or ceiling), whether or not it collides with the ground; its own
+                    // acceleration and target speed are given back when the intro ends.
                     if (BodyComponent != null)
                     {
+                        _introHeldAcceleration = BodyComponent.Displacement.Acceleration;
+                        _introHeldMaxSpeed = BodyComponent.Displacement.MaxSpeed;
                         BodyComponent.Displacement.ResetSpeed();
                         BodyComponent.Displacement.Acceleration = Vector3.Zero;
                         BodyComponent.Displacement.MaxSpeed = Vector3.Zero;
@@ -262,6 +267,14 @@ namespace Paris.Game.Actor
                                 PlayAnimation(GetIdleAnimName());
                             }
                         }
+                    }
+                    break;
+
+                case StateEnd:
+                    if (BodyComponent != null)
+                    {
+                        BodyComponent.Displacement.Acceleration = _introHeldAcceleration;
+                        BodyComponent.Displacement.MaxSpeed = _introHeldMaxSpeed;
                     }
                     break;
             }
