@@ -62,8 +62,6 @@ namespace Paris.Game.Menu
 		protected int _selectionIndexOffset;
 
 		protected bool _bChangedFilter;
-		private bool _selectUserRow;
-		private int _pagedUpSelection = -1;
 		protected int _requestedBaseRank;
 
 		protected bool _bMovedUp;
@@ -127,7 +125,6 @@ namespace Paris.Game.Menu
 			public LeaderboardSelectionItem(int rank, string onlineID, string data)
 				: base(rank.ToString(), new FontID(), PanzerPaladinColors.TextSelected, PanzerPaladinColors.TextDeselected, PanzerPaladinColors.TextDisabled)
 			{
-				Rank = rank;
 				OnlineID = onlineID;
 				Data = data;
 				Alignement = Alignment.RIGHT;
@@ -543,17 +540,6 @@ namespace Paris.Game.Menu
 					CreateSelectionFromInfo(rank, onlineID, lb.HighScores[currentFilter][i].value);
 				}
 				_selectionControl.ResetSelection();
-				// The row a page turn chose (the one paged up to, or the player's own when the board or filter
-				// changed) can only be selected once the rows exist.
-				if(_pagedUpSelection >= 0)
-					_selectionControl.Selection = _pagedUpSelection - _selectionIndexOffset;
-				if(_selectUserRow)
-					SelectUserSelection();
-				if((_pagedUpSelection >= 0 || _selectUserRow) && _selectionControl.SelectedItem is LeaderboardSelectionItem selected)
-					_log.Info("Leaderboard row selected: {0} {1} {2}{3}", selected.Rank, selected.OnlineID, selected.Data,
-						selected.OnlineID == LeaderboardManagerBase.Singleton.Username ? " (own)" : "");
-				_pagedUpSelection = -1;
-				_selectUserRow = false;
 				
 				UpdateSelectionBox();
 				break;
@@ -647,7 +633,6 @@ namespace Paris.Game.Menu
 						newIndex = LeaderboardManagerBase.Singleton.Leaderboards[_nextLeaderboard].HighScores[filter].Count - 1;
 					}
 					_selectionControl.Selection = newIndex;
-					_pagedUpSelection = newIndex;
 					// Keeps the selected row at the bottom of the 10-row window. A selection of 9
 					// gives offset 0, and a selection of 14 gives offset 5.
 					_selectionIndexOffset = Math.Max(0, _selectionControl.Selection - 9);
@@ -661,7 +646,6 @@ namespace Paris.Game.Menu
 				{
 					_currentLeaderboard = _nextLeaderboard;
 					SelectUserSelection();
-					_selectUserRow = true;
 					_bChangedFilter = false;
 				}
 				break;

@@ -17,6 +17,7 @@ namespace Paris.Engine.Menu.Control
         private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
 
         private int _selection = -1;
+        private int _selectionForRefill = -1;
         private bool _hasChanged;
         private long _changeFrame = -1;
 
@@ -69,6 +70,9 @@ namespace Paris.Engine.Menu.Control
             get { return _selection; }
             set
             {
+                // A selection asked for while the list is empty is the row ResetSelection selects once it is refilled.
+                if (Items.Count == 0)
+                    _selectionForRefill = value;
                 int selection = Items.Count == 0 ? -1 : Math.Max(-1, Math.Min(value, Items.Count - 1));
                 if (selection == _selection)
                     return;
@@ -98,7 +102,7 @@ namespace Paris.Engine.Menu.Control
             if (item is TextSelectionItem && Case != TextCase.Default && ((TextSelectionItem)item).Case == TextCase.Default)
                 ((TextSelectionItem)item).Case = Case;
             if (_selection < 0)
-                ResetSelection();
+                SelectFirst();
             RefreshPositioning();
             return item;
         }
@@ -123,8 +127,21 @@ namespace Paris.Engine.Menu.Control
             BasePosition = 0;
         }
 
-        /// <summary>Selects the first item that can be selected.</summary>
+        /// <summary>Selects the row asked for while the list was empty, if it can be selected; else the first item that can be.</summary>
         public void ResetSelection()
+        {
+            int asked = _selectionForRefill;
+            _selectionForRefill = -1;
+            if (asked >= 0 && asked < Items.Count && CanSelect(asked))
+            {
+                BasePosition = 0;
+                Selection = asked;
+            }
+            else
+                SelectFirst();
+        }
+
+        private void SelectFirst()
         {
             BasePosition = 0;
             int first = -1;
