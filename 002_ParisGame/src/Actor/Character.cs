@@ -527,7 +527,7 @@ namespace Paris.Game.Actor
         protected virtual void DoHurt(DamageInfo dmg, int effectiveDamage)
         {
             Hurt(effectiveDamage);
-            _log.Debug("{0} hurt for {1}, HP {2}/{3}", Name, effectiveDamage, HP, MaxHP);
+            _log.Info("{0} hurt for {1}, HP {2}/{3}", Name, effectiveDamage, HP, MaxHP);
 
             if (!IsDead)
             {
