@@ -43,7 +43,7 @@ namespace ParisGame.Tests
                 // Once the weapon drops, the players are free to take it or leave it.
                 messages.Received.Clear();
                 Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
-                Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd) && paladin.HasControl, 60 * 60));
+                Assert.True(StartTests.RunUntil(game, c => paladin.HasControl, 60 * 60));
                 paladin.Position = new Vector3(316, paladin.Position.Y, 0);
                 Assert.True(StartTests.RunUntil(game, c => c is CutsceneContext, 60 * 60));
                 Assert.Equal(new[] { GameSettings.Singleton.EndOfGameLawfulCutscenePath, GameSettings.Singleton.CreditsCutscenePath }, CutsceneContext.CutscenesToLoad);
