@@ -115,7 +115,7 @@ namespace ParisGame.Tests
         /// <summary>
         /// The Paladin's hits: set beside what can be struck (the boss, and while it shows no body the parts of it that
         /// do: clones, a head), facing it, he presses attack four times a second until the boss dies; the debug cheat
-        /// Invincible keeps him standing.
+        /// Invincible keeps him standing. Petrified or thrown out of him, the Squire frees him and boards him again.
         /// </summary>
         internal static bool StrikeUntilTheBossDies(Start.ParisGame game, BossMessages messages, IBoss boss, HashSet<string> moves = null)
         {
@@ -126,15 +126,29 @@ namespace ParisGame.Tests
             bool died = false;
             try
             {
-                TestGame.WithPressedAction("Player", "Attack", attack => died = StartTests.RunUntil(game, c =>
+                TestGame.WithPressedAction("Player", "Attack", attack => TestGame.WithPressedAction("Player", "Eject", eject => died = StartTests.RunUntil(game, c =>
                 {
                     if (moves != null)
                         TakeNoteOfTheMoves(moves);
                     attack.Pressed = false;
-                    // What is knocked flying (Pazuzu's statue) is struck again once it has come to rest.
+                    eject.Pressed = false;
+                    // What is knocked flying (Pazuzu's statue) is struck again once it has come to rest; a segment of a body
+                    // (Pazuzu's giant body) blocks every hit: its head is struck.
                     List<Enemy> targets = Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0
-                        && (e.IsOnGround || e.BodyComponent == null || e.BodyComponent.Displacement.Speed.Y == 0f)).ToList();
-                    if (!boss.IsDead && ++frame % 15 == 0 && targets.Count > 0)
+                        && !(e is SegmentedEnemyPart) && (e.IsOnGround || e.BodyComponent == null || e.BodyComponent.Displacement.Speed.Y == 0f)).ToList();
+                    Squire squire = Scene2d.Active.GetGameObjectsOfType<Squire>().First();
+                    bool whip = squire.HasControl && Scene2d.Active.GetGameObjectsOfType<PaladinPetrifiedBreakable>().Any(r => r.Active && !r.IsInStateDead);
+                    if (!boss.IsDead && ++frame % 15 == 0 && (paladin.IsPetrified || squire.HasControl))
+                    {
+                        // Petrified (Medusa's spell) or thrown out (Anubis's), the Paladin is left by the Squire, who whips the rock
+                        // he is shut in from beside it and jumps back into him.
+                        bool fromLeft = squire.Position.X <= paladin.Position.X;
+                        squire.Position = whip ? paladin.Position + new Vector3(fromLeft ? -16 : 16, 0f, 0f) : paladin.Position;
+                        squire.HorizontalFlipped = !fromLeft;
+                        attack.Pressed = whip;
+                        eject.Pressed = !whip;
+                    }
+                    else if (!boss.IsDead && frame % 15 == 0 && targets.Count > 0)
                     {
                         Rectangle body = targets[frame / 15 % targets.Count].GetVulnerabilityBox(0);
                         bool fromLeft = paladin.Position.X <= body.Center.X;
@@ -143,7 +157,7 @@ namespace ParisGame.Tests
                         attack.Pressed = true;
                     }
                     return messages.Received.Contains((int)GameMessageType.BossDeath);
-                }, 60 * 150));
+                }, 60 * 150)));
             }
             finally
             {
