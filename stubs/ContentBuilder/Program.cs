@@ -35,12 +35,13 @@ namespace ContentBuilder
             string source = Path.GetFullPath(args[0]);
             string target = Path.GetFullPath(args[1]);
             // Content that loads other content while it is made (a weapon's spell, a template's particle project)
-            // reads it from the target: the files are built in path order, the templates and scenes (which load
-            // particle projects) after the rest, and the weapons (which load spell templates) last.
+            // reads it from the target: the files are built in path order, the spell templates, then the other
+            // templates and the scenes (which load spells and particle projects) after the rest, and the weapons
+            // (which load spell templates) last; a file goes with the longest of these folders that holds it.
             ContextManager.ContentFolder = target;
-            string[] loaders = { Path.Combine(source, "2d", "Actor2d"), Path.Combine(source, "2d", "Level"), Path.Combine(source, "Weapons") };
+            string[] loaders = { Path.Combine(source, "2d", "Actor2d", "Spells"), Path.Combine(source, "2d", "Actor2d"), Path.Combine(source, "2d", "Level"), Path.Combine(source, "Weapons") };
             foreach (string file in Directory.GetFiles(source, "*.xml", SearchOption.AllDirectories)
-                .OrderBy(f => Array.FindLastIndex(loaders, l => f.StartsWith(l + Path.DirectorySeparatorChar)))
+                .OrderBy(f => Array.IndexOf(loaders, loaders.Where(l => f.StartsWith(l + Path.DirectorySeparatorChar)).OrderByDescending(l => l.Length).FirstOrDefault()))
                 .ThenBy(f => f, StringComparer.Ordinal))
             {
                 string relative = Path.GetRelativePath(source, file);
