@@ -33,42 +33,46 @@ namespace ParisGame.Tests
                 SaveGame save = TestGame.TakeSlot();
                 // The debug cheat Invincible keeps the Paladin standing among them.
                 CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
-                foreach (string stageName in STAGES)
+                try
                 {
-                    Scene2d previous = Scene2d.Active;
-                    StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(stageName), save, false, false);
-                    Assert.True(StartTests.RunUntil(game, c => c is Stage && Scene2d.Active != null && Scene2d.Active != previous
-                        && Scene2d.Active.GetGameObjectsOfType<Paladin>().Any(), 60 * 5), stageName);
-                    Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
-                    foreach (Enemy enemy in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => !(e is EnemyBoss) && !e.PoolObject).ToList())
+                    foreach (string stageName in STAGES)
                     {
-                        string name = stageName + " " + enemy.Name;
-                        paladin.Position = new Vector3(enemy.InitialPosition.X - 6f, 320f, 0f);
-                        string animation = enemy.Animator.CurrentAnimationName;
-                        Vector3 position = enemy.Position;
-                        Assert.True(StartTests.RunUntil(game, c =>
+                        Scene2d previous = Scene2d.Active;
+                        StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(stageName), save, false, false);
+                        Assert.True(StartTests.RunUntil(game, c => c is Stage && Scene2d.Active != null && Scene2d.Active != previous
+                            && Scene2d.Active.GetGameObjectsOfType<Paladin>().Any(), 60 * 5), stageName);
+                        Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+                        foreach (Enemy enemy in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => !(e is EnemyBoss) && !e.PoolObject).ToList())
                         {
-                            return enemy.Animator.CurrentAnimationName != animation || Vector3.Distance(enemy.Position, position) > 2f;
-                        }, 60 * 8), name + " never acted");
+                            string name = stageName + " " + enemy.Name;
+                            paladin.Position = new Vector3(enemy.InitialPosition.X - 6f, 320f, 0f);
+                            string animation = enemy.Animator.CurrentAnimationName;
+                            Vector3 position = enemy.Position;
+                            Assert.True(StartTests.RunUntil(game, c => enemy.Animator.CurrentAnimationName != animation
+                                || Vector3.Distance(enemy.Position, position) > 2f, 60 * 8), name + " never acted");
 
-                        int frame = 0;
-                        Assert.True(StartTests.RunUntil(game, c =>
-                        {
-                            if (++frame % 5 == 0 && enemy.Active)
+                            int frame = 0;
+                            Assert.True(StartTests.RunUntil(game, c =>
                             {
-                                int body = Enumerable.Range(0, enemy.GetVulnerabilityBoxCount())
-                                    .FirstOrDefault(i => enemy.GetVulnerabilityBoxName(i) != Character.VULNERABILITY_BOX_NAME_SHIELD);
-                                DamageInfoEx hit = new DamageInfoEx(paladin, 30, WeaponType.Cut);
-                                // Cuts and down stabs by turns: each enemy's shell or spikes let one of them through.
-                                hit.IsDownAttack = frame % 10 == 0;
-                                hit.RefreshAttack();
-                                enemy.ApplyAttack(paladin, 0, hit, body);
-                            }
-                            return enemy.IsDead;
-                        }, 60 * 10), name + " never died");
+                                if (++frame % 5 == 0 && enemy.Active)
+                                {
+                                    int body = Enumerable.Range(0, enemy.GetVulnerabilityBoxCount())
+                                        .FirstOrDefault(i => enemy.GetVulnerabilityBoxName(i) != Character.VULNERABILITY_BOX_NAME_SHIELD);
+                                    DamageInfoEx hit = new DamageInfoEx(paladin, 30, WeaponType.Cut);
+                                    // Cuts and down stabs by turns: each enemy's shell or spikes let one of them through.
+                                    hit.IsDownAttack = frame % 10 == 0;
+                                    hit.RefreshAttack();
+                                    enemy.ApplyAttack(paladin, 0, hit, body);
+                                }
+                                return enemy.IsDead;
+                            }, 60 * 10), name + " never died");
+                        }
                     }
                 }
-                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 0);
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 0);
+                }
             }
         }
     }

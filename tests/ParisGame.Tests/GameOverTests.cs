@@ -2,9 +2,7 @@ using System.Linq;
 using Paris;
 using Paris.Engine;
 using ContextManager = Paris.Engine.Context.ContextManager;
-using Paris.Engine.Controller;
 using Paris.Engine.Game.Data;
-using Paris.Engine.System;
 using Paris.Game;
 using Paris.Game.Actor;
 using Paris.Game.Data;
@@ -12,7 +10,6 @@ using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.System;
-using Paris.System.Input;
 using Xunit;
 
 namespace ParisGame.Tests
@@ -20,18 +17,8 @@ namespace ParisGame.Tests
     [Collection("Game")]
     public class GameOverTests
     {
-        /// <summary>An action that counts as just pressed while Down is set: a key press without a keyboard.</summary>
-        private class PressedAction : InputAction
-        {
-            public static bool Down;
-
-            public override bool IsJustTriggered
-            {
-                get { return Down; }
-            }
-        }
-
-        private static Stage StartFirstStage(Start.ParisGame game, SaveGame save)
+        /// <summary>Starts the story's first stage on the save, as the difficulty choice does, and lets the players land.</summary>
+        internal static Stage StartFirstStage(Start.ParisGame game, SaveGame save)
         {
             StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart), save, false, false);
             Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
@@ -39,7 +26,8 @@ namespace ParisGame.Tests
             return (Stage)ContextManager.Singleton.CurrentContext;
         }
 
-        private static void KillPaladinThenSquire(Start.ParisGame game, Stage stage)
+        /// <summary>Kills the Paladin, then the Squire he ejects: a life lost.</summary>
+        internal static void KillPaladinThenSquire(Start.ParisGame game, Stage stage)
         {
             stage.Paladin.Kill();
             Assert.True(StartTests.RunUntil(game, c => stage.Squire.IsActivePlayerObject, 60 * 3));
@@ -55,9 +43,6 @@ namespace ParisGame.Tests
                 using (Start.ParisGame game = TestGame.StartToMainMenu())
                 {
                     SaveGame save = TestGame.TakeSlot();
-                    MenuController controller = (MenuController)PlayerManager.Singleton.Players[0].Controller;
-                    InputActionSet keys = new InputActionSet();
-                    keys.JsonActions.Add(new PressedAction { Name = controller.MenuAccept.ID });
                     try
                     {
                         GameInfo.Singleton.CurrentGameMode = GameMode.Speedrun;
@@ -65,16 +50,11 @@ namespace ParisGame.Tests
                         KillPaladinThenSquire(game, stage);
                         Assert.True(StartTests.RunUntil(game, c => GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Gameover_Long"), 60 * 8));
 
-                        controller.MenuAccept.Set = keys;
-                        PressedAction.Down = true;
-                        game.RunOneFrame();
-                        PressedAction.Down = false;
+                        TestGame.Press(game, "Menu", "MenuAccept");
                         Assert.True(StartTests.RunUntil(game, c => c is SpeedrunMenu, 60 * 3));
                     }
                     finally
                     {
-                        PressedAction.Down = false;
-                        controller.MenuAccept.Set = null;
                         GameInfo.Singleton.CurrentGameMode = GameMode.Story;
                     }
                 }

@@ -18,9 +18,7 @@ namespace ParisGame.Tests
     {
         private static void KillPaladinThenSquire(Start.ParisGame game, Stage stage)
         {
-            stage.Paladin.Kill();
-            Assert.True(StartTests.RunUntil(game, c => stage.Squire.IsActivePlayerObject, 60 * 3));
-            stage.Squire.Kill();
+            GameOverTests.KillPaladinThenSquire(game, stage);
             TestGame.Wait(game, 60 * 6);
         }
 
@@ -33,11 +31,7 @@ namespace ParisGame.Tests
         {
             using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                SaveGame save = TestGame.TakeSlot();
-                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart), save, false, false);
-                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
-                Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
-                TestGame.Wait(game, 60 * 2);
+                Stage stage = GameOverTests.StartFirstStage(game, TestGame.TakeSlot());
                 while (stage.Paladin.Status.LifeCount > 1)
                 {
                     stage.Paladin.Status.DecreaseLifeCount();
