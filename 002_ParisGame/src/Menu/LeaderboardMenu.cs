@@ -561,6 +561,8 @@ namespace Paris.Game.Menu
 			case FSM.StateStep.INIT:
 				_turnPageTimer = 0f;
 
+				ClearSelection();
+
 				LeaderboardBase leaderboard = LeaderboardManagerBase.Singleton.Leaderboards[_nextLeaderboard];
 				_leaderboardName.OverrideString = leaderboard.Name;
 
@@ -589,7 +591,6 @@ namespace Paris.Game.Menu
 
 				// The cursor goes back to the top while data loads. END may then move it to the
 				// remembered rank or to the player's own entry.
-				ClearSelection();
 				_selectionControl.Selection = 0;
 				_selectionIndexOffset = 0;
 				UpdateSelectionBox();

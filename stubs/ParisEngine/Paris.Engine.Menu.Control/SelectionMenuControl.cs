@@ -101,8 +101,11 @@ namespace Paris.Engine.Menu.Control
             Items.Add(item);
             if (item is TextSelectionItem && Case != TextCase.Default && ((TextSelectionItem)item).Case == TextCase.Default)
                 ((TextSelectionItem)item).Case = Case;
-            if (_selection < 0)
+            if (_selection < 0 || Items.Count == 1)
+            {
+                _selection = -1;
                 SelectFirst();
+            }
             RefreshPositioning();
             return item;
         }
@@ -120,10 +123,10 @@ namespace Paris.Engine.Menu.Control
             RefreshPositioning();
         }
 
+        /// <summary>Empties the list; the selected index stays readable until the list is refilled.</summary>
         public void Clear()
         {
             Items.Clear();
-            _selection = -1;
             BasePosition = 0;
         }
 
