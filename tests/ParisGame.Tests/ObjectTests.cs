@@ -1,12 +1,15 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Microsoft.Xna.Framework;
 using Paris.Engine.Scene;
 using Paris.Game;
+using Paris.Game.Actor;
 using Paris.Game.Actor.Objects;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
+using Paris.Game.Progression;
 using Paris.Game.System;
 using Paris.Game.Triggers;
 using Xunit;
@@ -44,10 +47,10 @@ namespace ParisGame.Tests
 
         /// <summary>
         /// Once the story's released spirits reach GameSettings.SpiritsReleasedForUltimateSword, the ultimate checkpoint
-        /// of a first scene calls up the ultimate weapon and holds it for the Paladin.
+        /// of a first scene calls up the ultimate weapon and holds it; the Paladin standing on it takes it (Throw).
         /// </summary>
         [Fact]
-        public void AfterEnoughSpiritsAreReleasedTheUltimateCheckpointHoldsTheUltimateWeapon()
+        public void AfterEnoughSpiritsAreReleasedTheUltimateCheckpointGivesTheUltimateWeapon()
         {
             using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
@@ -59,6 +62,17 @@ namespace ParisGame.Tests
 
                 Assert.True(StartTests.RunUntil(game, c => checkpoint.Weapon != null, 60 * 10));
                 Assert.True(checkpoint.Weapon.Info.IsUltimate);
+
+                // Once its spirit has spoken and gone, the checkpoint offers the weapon.
+                Spirit spirit = Scene2d.Active.GetGameObjectsOfType<Spirit>().Single();
+                Assert.True(StartTests.RunUntil(game, c => spirit.IsDone, 60 * 15));
+                Stage stage = (Stage)Paris.Engine.Context.ContextManager.Singleton.CurrentContext;
+                stage.Paladin.TeleportTo(new Vector3(checkpoint.Position.X, checkpoint.BodyComponent.GetCollisionAtWorldPos().Top, 0f));
+                TestGame.Wait(game, 30);
+                TestGame.Press(game, "Player", "Throw");
+                PlayerInventory inventory = stage.Paladin.Inventory;
+                Assert.Contains(Enumerable.Range(0, inventory.GetEquippedWeaponCount()), i => inventory.GetEquippedWeapon(i).Info.IsUltimate);
+                Assert.True(save.HasPickedUpUltimateWeaponClassic);
             }
         }
     }

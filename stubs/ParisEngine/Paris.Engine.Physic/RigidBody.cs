@@ -284,7 +284,8 @@ namespace Paris.Engine.Physic
             Scene2d scene = Owner.Scene ?? Scene2d.Active;
             if (scene == null)
                 yield break;
-            bool tiles = (CollisionMask & CollisionFlag.Tile) != 0;
+            // Tile or Playfield in the mask: the body meets the playfield's tiles (with Playfield its edges too, in Sweep).
+            bool tiles = (CollisionMask & (CollisionFlag.Tile | CollisionFlag.Playfield)) != 0;
             if (tiles && scene.Playfield != null && CollideWithTiles != PlayfieldFlag.None)
             {
                 PlayfieldFlag solid = CollideWithTiles & ~PlayfieldFlag.Platform;

@@ -310,7 +310,7 @@ namespace Paris.Game.Actor.Objects
                         // again right away.
                         _activationCooldown = ACTIVATION_COOLDOWN_GOT_ULTIMATE_WEAPON;
                         _wasDisabledByPlayer = false;
-                        _fsm.ChangeState((byte)States.Idle);
+                        _fsm.ChangeState((byte)States.Disabled);
                     }
                     break;
                 case FSM.StateStep.Leave:
