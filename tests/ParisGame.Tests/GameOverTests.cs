@@ -1,10 +1,5 @@
-using System.Linq;
-using Paris;
-using Paris.Engine;
 using ContextManager = Paris.Engine.Context.ContextManager;
-using Paris.Engine.Game.Data;
 using Paris.Game;
-using Paris.Game.Actor;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
@@ -57,31 +52,6 @@ namespace ParisGame.Tests
                     {
                         GameInfo.Singleton.CurrentGameMode = GameMode.Story;
                     }
-                }
-            });
-        }
-
-        /// <summary>A death that restarts the stage brings back the enemies killed before it, the frog with the crawlers.</summary>
-        [Fact]
-        public void ARestartBringsTheKilledEnemiesBack()
-        {
-            TestGame.InOwnFolders("Restart", () =>
-            {
-                using (Start.ParisGame game = TestGame.StartToMainMenu())
-                {
-                    Stage stage = StartFirstStage(game, TestGame.TakeSlot());
-                    Enemy[] enemies = stage.Scenes[0].GetGameObjectsOfType<Enemy>().Where(e => e is Frog || e is Crawler).ToArray();
-                    Assert.Contains(enemies, e => e is Frog);
-                    foreach (Enemy enemy in enemies)
-                    {
-                        enemy.Kill();
-                    }
-                    TestGame.Wait(game, 60 * 2);
-
-                    KillPaladinThenSquire(game, stage);
-                    TestGame.Wait(game, 60 * 6);
-
-                    Assert.All(enemies, e => Assert.False(e.IsDead || e.IsInStateDyingOrDead, e.Name + " is still dead"));
                 }
             });
         }

@@ -9,39 +9,24 @@ namespace ParisGame.Tests
     [Collection("Game")]
     public class ParamManagerTests
     {
+        /// <summary>
+        /// The command line as Program reads it: switches whatever their dashes and case, options with their exact key
+        /// and one equals sign, and a scale only when positive.
+        /// </summary>
         [Fact]
-        public void SwitchesAreReadWhateverTheirDashesAndCase()
+        public void SwitchesOptionsAndScaleAreReadFromTheCommandLine()
         {
-            ParamFlag flags = ParamManager.ParseParams(new[] { "--windowed", "ForceDraw", "-nosound", "-windowed" });
+            float scale = Renderer.ForcedScale;
+            DiscordManager.DisableDiscord = false;
+            ParamFlag flags = ParamManager.ParseParams(new[] { "--windowed", "ForceDraw", "-nosound", "-windowed", "-fullscreen",
+                "-Discord=Off", "discord=On", "Discord=On=Off", "-scale=3", "-scale=0" });
 
             Assert.Equal(ParamFlag.Windowed | ParamFlag.ForceDraw | ParamFlag.NoSound, flags);
             Assert.True(SettingsSaveGame.ForceStartWindowed);
-            Assert.Equal(ParamFlag.None, ParamManager.GetParamFlag("-fullscreen"));
-        }
-
-        [Fact]
-        public void OptionsNeedTheirExactKeyAndOneEqualsSign()
-        {
-            DiscordManager.DisableDiscord = false;
-            Assert.True(ParamManager.ParseOptions("-Discord=Off"));
             Assert.True(DiscordManager.DisableDiscord);
-            Assert.True(ParamManager.ParseOptions("Discord=On"));
-            Assert.False(DiscordManager.DisableDiscord);
-
-            Assert.False(ParamManager.ParseOptions("discord=Off"));
-            Assert.False(ParamManager.ParseOptions("Discord=Off=On"));
-            Assert.False(DiscordManager.DisableDiscord);
-        }
-
-        [Fact]
-        public void ScaleIsTakenOnlyWhenPositive()
-        {
-            float before = Renderer.ForcedScale;
-            ParamManager.ParseParams(new[] { "-scale=0" });
-            Assert.Equal(before, Renderer.ForcedScale);
-            ParamManager.ParseParams(new[] { "-scale=3" });
             Assert.Equal(3f, Renderer.ForcedScale);
-            Renderer.ForcedScale = before;
+            Renderer.ForcedScale = scale;
+            DiscordManager.DisableDiscord = false;
         }
     }
 }

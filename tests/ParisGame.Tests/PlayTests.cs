@@ -1,9 +1,10 @@
 using System.IO;
-using Paris.Engine;
+using System.Linq;
 using ContextManager = Paris.Engine.Context.ContextManager;
 using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
 using Paris.Game;
+using Paris.Game.Actor;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
@@ -23,8 +24,9 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
-        /// The Paladin's death ejects the Squire and the Squire's death costs a life; with the last life lost the
-        /// stage is not restarted but the game-over menu comes, with its music.
+        /// The Paladin's death ejects the Squire and the Squire's death costs a life: the stage restarts with the enemies
+        /// killed before it (the frog with the crawlers) back; with the last life lost the stage is not restarted but the
+        /// game-over menu comes, with its music.
         /// </summary>
         [Fact]
         public void DeathsCostLivesUntilTheGameIsOver()
@@ -36,10 +38,18 @@ namespace ParisGame.Tests
                 {
                     stage.Paladin.Status.DecreaseLifeCount();
                 }
+                Enemy[] enemies = stage.Scenes[0].GetGameObjectsOfType<Enemy>().Where(e => e is Frog || e is Crawler).ToArray();
+                Assert.Contains(enemies, e => e is Frog);
+                foreach (Enemy enemy in enemies)
+                {
+                    enemy.Kill();
+                }
+                TestGame.Wait(game, 60 * 2);
 
                 KillPaladinThenSquire(game, stage);
                 Assert.Equal(0, stage.Paladin.Status.LifeCount);
                 Assert.Equal(stage.Paladin.MaxHP, stage.Paladin.HP);
+                Assert.All(enemies, e => Assert.False(e.IsDead || e.IsInStateDyingOrDead, e.Name + " is still dead"));
                 Assert.False(GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Gameover_Long"));
 
                 KillPaladinThenSquire(game, stage);

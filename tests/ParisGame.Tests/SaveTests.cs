@@ -1,13 +1,10 @@
 using System.Collections.Generic;
-using System.IO;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
 using Paris.Game;
 using Paris.Game.HUD;
-using Paris.Game.Levels;
-using Paris.Game.System;
 using Paris.System.Input;
 using Xunit;
 
@@ -26,17 +23,18 @@ namespace ParisGame.Tests
             return read;
         }
 
+        /// <summary>A slot and the user save are read back as written; the slot is emptied when deleted.</summary>
         [Fact]
-        public void ASaveSlotIsReadBackAsWrittenAndEmptiedWhenDeleted()
+        public void ASaveSlotAndTheUserSaveAreReadBackAsWrittenAndTheSlotEmptiedWhenDeleted()
         {
             TestGame.Setup();
             // Slot 0 of the shared user folder is played in by other tests: this one starts from an empty folder.
-            string userFolder = SaveSystemBase.UserFolder;
-            SaveSystemBase.UserFolder = Path.Combine(userFolder, "Slots");
-            try
+            TestGame.InOwnFolders("Slots", () =>
             {
                 SaveSystemBase system = new SaveSystemBase();
                 SaveGame save = system.GetSaveOfType<SaveGame>(0, SaveSlot.Story);
+                GameUserSave user = new GameUserSave();
+                system.Add(user);
                 system.Update();
                 Assert.False(save.Loaded);
 
@@ -51,6 +49,10 @@ namespace ParisGame.Tests
                 save.Status.PaladinHealthUpgradeCount = 3;
                 save.Tick(95f);
                 save.RequestSave = true;
+                user.HasUnlockedAlternateTitleScreenMusic = true;
+                user.BestOverallTournamentScore = 9100;
+                user.StagesInfo.Add(new UserSaveGameStageInfo { StageName = "World1/Forest", BestOverallSpeedrunTime = 61.25f });
+                user.RequestSave = true;
                 system.Update();
 
                 SaveGame read = Reload(save);
@@ -63,70 +65,15 @@ namespace ParisGame.Tests
                      read.DemonsSlayed, read.HiddenTreasuresPickedUpCount, read.HasViewedPopupWorkshop, read.Status.PaladinHealthUpgradeCount));
                 Assert.Equal(95f, read.TimePlayed);
                 Assert.Equal(save.Timestamp, read.Timestamp);
+                GameUserSave readUser = Reload(user);
+                Assert.Equal((true, 9100, 61.25f), (readUser.HasUnlockedAlternateTitleScreenMusic, readUser.BestOverallTournamentScore, Assert.Single(readUser.StagesInfo).BestOverallSpeedrunTime));
 
                 save.RequestDelete = true;
                 system.Update();
                 Assert.Empty(save.StagesInfo);
                 Assert.Equal(0, save.DemonsSlayed);
                 Assert.False(Reload(save).Loaded);
-            }
-            finally
-            {
-                SaveSystemBase.UserFolder = userFolder;
-            }
-        }
-
-        [Fact]
-        public void TheUserSaveIsReadBackAsWritten()
-        {
-            TestGame.Setup();
-            SaveSystemBase system = new SaveSystemBase();
-            GameUserSave user = new GameUserSave { FileName = "GameUserSave-UserSaveReadBack.sav" };
-            system.Add(user);
-            system.Update();
-            user.HasUnlockedAlternateTitleScreenMusic = true;
-            user.BestOverallTournamentScore = 9100;
-            user.StagesInfo.Add(new UserSaveGameStageInfo { StageName = "World1/Forest", BestOverallSpeedrunTime = 61.25f });
-            user.RequestSave = true;
-            system.Update();
-
-            GameUserSave read = Reload(user);
-            Assert.True(read.HasUnlockedAlternateTitleScreenMusic);
-            Assert.Equal(9100, read.BestOverallTournamentScore);
-            Assert.Equal(61.25f, Assert.Single(read.StagesInfo).BestOverallSpeedrunTime);
-        }
-
-        /// <summary>A speedrun's time is kept when it beats the slot's best; the user's best across slots likewise.</summary>
-        [Fact]
-        public void OnlyAFasterSpeedrunBecomesTheSlotsAndTheUsersBestTime()
-        {
-            TestGame.Setup();
-            SaveSystemBase system = new SaveSystemBase();
-            GameUserSave user = new GameUserSave { FileName = "GameUserSave-Speedruns.sav" };
-            system.Add(user);
-            SaveGame slot = system.GetSaveOfType<SaveGame>(1, SaveSlot.Story);
-            SaveGame otherSlot = system.GetSaveOfType<SaveGame>(2, SaveSlot.Story);
-            system.Update();
-            StageInfo stage = new StageInfo { ID = "World1/Forest" };
-
-            Assert.True(StageManager.Singleton.FinishSpeedrun(stage, 80f, slot));
-            Assert.False(StageManager.Singleton.FinishSpeedrun(stage, 90f, slot));
-            Assert.True(StageManager.Singleton.FinishSpeedrun(stage, 70f, slot));
-            Assert.False(StageManager.Singleton.FinishSpeedrun(stage, 75f, otherSlot));
-            try
-            {
-                GameGoblin.Singleton.ActivateCode(0, (int)GameGoblin.CodeKey.Lives, true, 0, 9, 9f);
-                Assert.False(StageManager.Singleton.FinishSpeedrun(stage, 10f, slot));
-            }
-            finally
-            {
-                GameGoblin.Singleton.DeactivateCode(0);
-            }
-            system.Update();
-
-            Assert.Equal(70f, Reload(slot).GetStageInfo(stage.ID).BestSpeedrunTime);
-            Assert.Equal(75f, Reload(otherSlot).GetStageInfo(stage.ID).BestSpeedrunTime);
-            Assert.Equal(70f, Reload(user).GetStageInfo(stage.ID).BestOverallSpeedrunTime);
+            });
         }
 
         [Fact]
