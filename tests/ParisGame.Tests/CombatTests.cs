@@ -1,8 +1,10 @@
 using Microsoft.Xna.Framework;
+using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Scene;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Obstacle;
+using Paris.Game.System;
 using Xunit;
 
 namespace ParisGame.Tests
@@ -26,6 +28,28 @@ namespace ParisGame.Tests
             enemy.Reset();
             enemy.Tick(Frame);
             return enemy;
+        }
+
+        [Fact]
+        public void AnEnemyTakesEachAttackOnceAndDiesAtZeroHP()
+        {
+            TestGame.Setup();
+            Enemy enemy = NewEnemy(150);
+            DamageInfoEx sword = new DamageInfoEx(null, 100, WeaponType.Cut);
+
+            Assert.Equal(AttackResult.Outcome.Hit, enemy.ApplyAttack(null, 0, sword).Result);
+            Assert.Equal(50, enemy.HP);
+            Assert.Equal(AttackResult.Outcome.Unaffected, enemy.ApplyAttack(null, 0, sword).Result);
+            Assert.Equal(50, enemy.HP);
+
+            sword.RefreshAttack();
+            Assert.Equal(AttackResult.Outcome.Hit, enemy.ApplyAttack(null, 0, sword).Result);
+            Assert.Equal(0, enemy.HP);
+            enemy.Tick(Frame);
+            Assert.True(enemy.IsInStateDyingOrDead);
+            Assert.Null(enemy.GetAttackBoxDamageInfo(0));
+            sword.RefreshAttack();
+            Assert.Equal(AttackResult.Outcome.Unaffected, enemy.ApplyAttack(null, 0, sword).Result);
         }
 
         [Fact]

@@ -5,6 +5,8 @@ using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
 using Paris.Game;
 using Paris.Game.HUD;
+using Paris.Game.Levels;
+using Paris.Game.System;
 using Paris.System.Input;
 using Xunit;
 
@@ -74,6 +76,39 @@ namespace ParisGame.Tests
                 Assert.Equal(0, save.DemonsSlayed);
                 Assert.False(Reload(save).Loaded);
             });
+        }
+
+        /// <summary>A speedrun's time is kept when it beats the slot's best; the user's best across slots likewise.</summary>
+        [Fact]
+        public void OnlyAFasterSpeedrunBecomesTheSlotsAndTheUsersBestTime()
+        {
+            TestGame.Setup();
+            SaveSystemBase system = new SaveSystemBase();
+            GameUserSave user = new GameUserSave { FileName = "GameUserSave-Speedruns.sav" };
+            system.Add(user);
+            SaveGame slot = system.GetSaveOfType<SaveGame>(1, SaveSlot.Story);
+            SaveGame otherSlot = system.GetSaveOfType<SaveGame>(2, SaveSlot.Story);
+            system.Update();
+            StageInfo stage = new StageInfo { ID = "World1/Forest" };
+
+            Assert.True(StageManager.Singleton.FinishSpeedrun(stage, 80f, slot));
+            Assert.False(StageManager.Singleton.FinishSpeedrun(stage, 90f, slot));
+            Assert.True(StageManager.Singleton.FinishSpeedrun(stage, 70f, slot));
+            Assert.False(StageManager.Singleton.FinishSpeedrun(stage, 75f, otherSlot));
+            try
+            {
+                GameGoblin.Singleton.ActivateCode(0, (int)GameGoblin.CodeKey.Lives, true, 0, 9, 9f);
+                Assert.False(StageManager.Singleton.FinishSpeedrun(stage, 10f, slot));
+            }
+            finally
+            {
+                GameGoblin.Singleton.DeactivateCode(0);
+            }
+            system.Update();
+
+            Assert.Equal(70f, Reload(slot).GetStageInfo(stage.ID).BestSpeedrunTime);
+            Assert.Equal(75f, Reload(otherSlot).GetStageInfo(stage.ID).BestSpeedrunTime);
+            Assert.Equal(70f, Reload(user).GetStageInfo(stage.ID).BestOverallSpeedrunTime);
         }
 
         [Fact]
