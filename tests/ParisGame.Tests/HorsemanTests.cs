@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Engine.Context;
 using Paris.Engine.Scene;
@@ -52,6 +53,34 @@ namespace ParisGame.Tests
                 {
                     CheatManager.Singleton.SetValue((int)GameCheats.PlayerSpiritBurden, (int)PlayerSpiritBurdenCheatValues.Off);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The remixed Canada's arena: the Horseman, its end-of-stage boss, stays up while the Wendigo lives; his spear
+        /// strikes the Wendigo down, he comes down and fights; beaten, he hands the stage-end weapon to the Avalon ship,
+        /// which sends it out.
+        /// </summary>
+        [Fact]
+        public void AsTheRemixedCanadasBossTheHorsemanWaitsForTheWendigoAndHandsHisWeaponToTheShip()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("CanadaRemix"), TestGame.TakeSlot(), false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
+                Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
+                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<Horseman>().Any(), 60));
+                Horseman horseman = Scene2d.Active.GetGameObjectsOfType<Horseman>().Single();
+                Wendigo wendigo = Scene2d.Active.GetGameObjectsOfType<Wendigo>().Single();
+                BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
+
+                Assert.True(StartTests.RunUntil(game, c => wendigo.IsDead, 60 * 20));
+                Assert.False(horseman.IsHUDVisible);
+                Assert.True(StartTests.RunUntil(game, c => horseman.IsHUDVisible, 60 * 20));
+                Assert.True(BossArenaTests.StrikeUntilTheBossDies(game, messages, horseman));
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<StageEndWeapon>()
+                    .Any(w => w.Active && w.Weapon != null && w.Weapon.Info.Name == "CanadaSword"), 60 * 20));
             }
         }
     }

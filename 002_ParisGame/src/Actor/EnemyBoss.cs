@@ -147,10 +147,12 @@ namespace Paris.Game.Actor
         public override void ProcessMessage(ParisObject sender, int messageType, MessageExtraInfo param)
         {
             base.ProcessMessage(sender, messageType, param);
-            // The HUD ends a warning with BossIntroEnd and a gauge fill with CutsceneStop; a boss with
-            // a manual end sends BossIntroEnd itself. The first one starts the fight.
+            // The HUD ends a warning with BossIntroEnd and a gauge fill with CutsceneStop, for the boss
+            // whose HUD it shows; a boss with a manual end sends BossIntroEnd itself. The first one
+            // starts the fight.
             if ((messageType == (int)GameMessageType.CutsceneStop || messageType == (int)GameMessageType.BossIntroEnd)
-                && !_fightStarted && !IsDead && ShouldProcessBossIntroEnd)
+                && !_fightStarted && !IsDead && ShouldProcessBossIntroEnd
+                && (sender == this || !(this is IBoss boss) || boss.IsHUDVisible))
             {
                 OnIntroEnd();
             }
