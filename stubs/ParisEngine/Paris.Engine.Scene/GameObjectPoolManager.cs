@@ -95,11 +95,7 @@ namespace Paris.Engine.Scene
             obj.Active = true;
             if (Scene2d.Active != null)
                 Scene2d.Active.AddGameObject(obj);
-            // An actor that comes into play (a projectile, a pickup, an enemy) is seen; other objects (effects) are not told.
-            if (obj is Actor2d)
-                Log.Info("Spawned {0} at {1}", templatePath, position);
-            else
-                Log.Debug("Spawned {0} at {1}", templatePath, position);
+            Log.Debug("Spawned {0} at {1}", templatePath, position);
             return obj;
         }
 

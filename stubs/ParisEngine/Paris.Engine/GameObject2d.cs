@@ -11,10 +11,8 @@ namespace Paris.Engine
 {
     public class GameObject2d : ParisObject, IGameObject
     {
-        private static readonly NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
         private Vector3 _position;
         private bool _active = true;
-        private bool _switchedOn;
         private readonly List<RigidBody> _bodies = new List<RigidBody>();
         private GameObject2d _link;
         private Vector3 _linkLastPosition;
@@ -84,16 +82,7 @@ namespace Paris.Engine
         public virtual bool Active
         {
             get { return _active; }
-            set
-            {
-                // A pooled actor that leaves play after a spawn switched it on (a projectile caught or spent, a pickup
-                // taken) is told, as its spawn is.
-                if (_active && !value && _switchedOn && PoolObject && this is Actor2d)
-                    Log.Info("{0} gone", TemplatePath);
-                if (!_active && value)
-                    _switchedOn = true;
-                _active = value;
-            }
+            set { _active = value; }
         }
 
         public virtual bool ShouldTick => Active;
