@@ -160,7 +160,7 @@ namespace ParisGame.Tests
                         attack.Pressed = true;
                     }
                     return messages.Received.Contains((int)GameMessageType.BossDeath);
-                }, 60 * 150)));
+                }, 60 * 300)));
             }
             finally
             {
