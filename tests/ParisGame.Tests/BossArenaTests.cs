@@ -136,9 +136,6 @@ namespace ParisGame.Tests
                     // (Pazuzu's giant body) blocks every hit: its head is struck.
                     List<Enemy> targets = Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active && !e.IsDead && e.GetVulnerabilityBoxCount() > 0
                         && !(e is SegmentedEnemyPart) && (e.IsOnGround || e.BodyComponent == null || e.BodyComponent.Displacement.Speed.Y == 0f)).ToList();
-                    // The boss itself, when it can be struck; its summons (a chariot that blocks all but a down stab) only meanwhile.
-                    if (targets.Contains(boss.GameObject))
-                        targets = new List<Enemy> { (Enemy)boss.GameObject };
                     Squire squire = Scene2d.Active.GetGameObjectsOfType<Squire>().First();
                     bool whip = squire.HasControl && Scene2d.Active.GetGameObjectsOfType<PaladinPetrifiedBreakable>().Any(r => r.Active && !r.IsInStateDead);
                     if (!boss.IsDead && ++frame % 15 == 0 && (paladin.IsPetrified || squire.HasControl))
