@@ -63,8 +63,9 @@ namespace Paris.Game
         }
 
         /// <summary>
-        /// Reads the game settings, registers the settings, user and slot saves, and switches to the
-        /// settings' entry point context.
+        /// Reads the game settings, registers the settings, user and slot saves, fetches the weapons (the
+        /// players and checkpoints of every stage wait for them), and switches to the settings' entry
+        /// point context.
         /// </summary>
         public void Start()
         {
@@ -80,6 +81,7 @@ namespace Paris.Game
                     saves.GetSaveOfType<SaveGame>(player, (SaveSlot)slot);
                 }
             }
+            GameInfo.Singleton.FetchWeapons();
             SwitchToContext(GameSettings.Singleton.GameContextEntryPoint);
         }
 

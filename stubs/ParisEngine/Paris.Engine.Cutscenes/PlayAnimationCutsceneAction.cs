@@ -8,7 +8,6 @@ namespace Paris.Engine.Cutscenes
     public class PlayAnimationCutsceneAction : CutsceneAction
     {
         private int _loops;
-        private int _lastFrame;
 
         public AnimationID Animation = new AnimationID();
         public int Loop;
@@ -26,7 +25,6 @@ namespace Paris.Engine.Cutscenes
             animator.Replay();
             animator.Paused = false;
             _loops = 0;
-            _lastFrame = 0;
             bool cycles = animator.CurrentAnimation.CycleOnLastFrame;
             Finished = cycles && Loop <= 0;
         }
@@ -35,17 +33,16 @@ namespace Paris.Engine.Cutscenes
         {
             base.Tick(deltaTime);
             AnimatedObject2d animator = CastMember.Animator;
-            if (animator.CurrentAnimationName != Animation.ID || animator.Finished)
+            if (animator.CurrentAnimationName != Animation.ID)
             {
                 Finished = true;
                 return;
             }
-            // A looping animation has played once more each time it comes back to its first frame.
-            if (animator.CurrentFrameID < _lastFrame && ++_loops >= Loop)
+            // A looping animation is finished once at the end of each cycle.
+            if (animator.Finished && (!animator.CurrentAnimation.CycleOnLastFrame || ++_loops >= Loop))
             {
                 Finished = true;
             }
-            _lastFrame = animator.CurrentFrameID;
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Paris.Engine.Cutscenes
         {
             base.Tick(deltaTime);
             AnimatedObject2d animator = CastMember.Animator;
-            if (animator.Finished || (animator.CurrentAnimation != null && animator.CurrentAnimation.CycleOnLastFrame && animator.HasJustChangedFrame && animator.CurrentFrameID == 0))
+            if (animator.Finished)
             {
                 PlayNext();
             }

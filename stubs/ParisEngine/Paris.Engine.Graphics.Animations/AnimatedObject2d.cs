@@ -1,6 +1,7 @@
 // Stand-in for the game's engine, which is not part of this code.
 // AnimatedObject2d: plays the animations of an animation set over time: frames advance by their
-// durations, animations loop or finish, frame messages are sent, boxes are those of the current frame.
+// durations, animations finish (a looping one for the tick on which it starts a new cycle), frame
+// messages are sent, boxes are those of the current frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,6 +30,7 @@ namespace Paris.Engine.Graphics.Animations
         public AnimatedObject2dData AnimationData { get; set; }
         public bool Visible { get; set; } = true;
         public bool Paused { get; set; }
+        /// <summary>The animation has played to its end; a looping one only for the tick on which it begins its next cycle.</summary>
         public bool Finished { get; private set; }
         public bool IsPlayingReversed { get; private set; }
         public bool HasJustChangedFrame { get; private set; }
@@ -246,6 +248,11 @@ namespace Paris.Engine.Graphics.Animations
                 BlinkTime = Math.Max(0f, BlinkTime - deltaTime);
             }
             Animation animation = CurrentAnimation;
+            // A looping animation is finished for the one tick on which it has come back to its first frame.
+            if (Finished && animation != null && animation.CycleOnLastFrame && !IsPlayingReversed)
+            {
+                Finished = false;
+            }
             if (Paused || Finished || animation == null || animation.Frames.Count == 0)
             {
                 return;
@@ -273,6 +280,7 @@ namespace Paris.Engine.Graphics.Animations
                 if (animation.CycleOnLastFrame && !IsPlayingReversed)
                 {
                     _frameID = 0;
+                    Finished = true;
                 }
                 else
                 {

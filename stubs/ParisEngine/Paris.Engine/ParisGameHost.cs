@@ -9,6 +9,7 @@ using Paris.Engine.Data;
 using Paris.Engine.Graphics;
 using Paris.Engine.Messaging;
 using Paris.Engine.Save;
+using Paris.Engine.System;
 using Paris.System.Input;
 
 namespace Paris.Engine
@@ -112,6 +113,10 @@ namespace Paris.Engine
                 InputAction button = buttons != null ? buttons.GetAction(DEBUG_MENUS[i][0]) : null;
                 if (button != null && button.IsJustTriggered && (shown == null || shown == menu))
                 {
+                    // The debug menus are the local host's: when no one has joined yet, the keyboard that pressed the
+                    // button joins as the host, as a press at the title screen does.
+                    if (shown == null && PlayerManager.Singleton.GetLocalHost() == null)
+                        PlayerManager.Singleton.AddPlayer(ParisInputType.KEYBOARD);
                     IsVisible(menu, shown == null);
                     if (menu.Controller == null)
                         menu.Controller = new MenuController();

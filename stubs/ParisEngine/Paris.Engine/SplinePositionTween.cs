@@ -4,7 +4,13 @@ using Microsoft.Xna.Framework;
 
 namespace Paris.Engine
 {
-    /// <summary>A position going from CurveStart to CurveEnd along a curve bent towards a control point.</summary>
+    /// <summary>
+    /// A position going from CurveStart to CurveEnd along a Catmull-Rom spline whose outer points (before the start
+    /// and after the end) are both the control point: the curve leaves the start in the direction from the control
+    /// point to the end and reaches the end in the direction from the start to the control point. A control point
+    /// below the end (a larger Y) makes a hop that rises an eighth of that offset above a level line from start to
+    /// end; a control point on the end makes a straight line.
+    /// </summary>
     public class SplinePositionTween
     {
         private float _time;
@@ -34,9 +40,7 @@ namespace Paris.Engine
                 return;
             _time += deltaTime;
             Progress = MathHelper.Clamp(_time / _duration, 0f, 1f);
-            float t = Progress;
-            float u = 1f - t;
-            Position = u * u * CurveStart + 2f * u * t * Control + t * t * CurveEnd;
+            Position = Vector2.CatmullRom(Control, CurveStart, CurveEnd, Control, Progress);
         }
     }
 }
