@@ -64,7 +64,7 @@ namespace Paris.Engine.Menu.Control
             }
         }
 
-        /// <summary>Index of the selected item, -1 when there is none.</summary>
+        /// <summary>Index of the selected item, -1 when there is none; set on a list that has items, it stays within the list.</summary>
         public int Selection
         {
             get { return _selection; }
@@ -73,7 +73,7 @@ namespace Paris.Engine.Menu.Control
                 // A selection asked for while the list is empty is the row ResetSelection selects once it is refilled.
                 if (Items.Count == 0)
                     _selectionForRefill = value;
-                int selection = Items.Count == 0 ? -1 : Math.Max(-1, Math.Min(value, Items.Count - 1));
+                int selection = Items.Count == 0 ? -1 : Math.Max(0, Math.Min(value, Items.Count - 1));
                 if (selection == _selection)
                     return;
                 _selection = selection;
