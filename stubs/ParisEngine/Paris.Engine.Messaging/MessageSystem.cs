@@ -1,5 +1,6 @@
 // Stand-in for the game's engine, which is not part of this code.
-// Delivers messages to the objects linked to their type, at once or in the host's message step.
+// Delivers messages to the objects linked to their type, at once or in the host's message step. A game object
+// belongs to the context that was current when it linked: once that context is left, it gets no messages.
 using System;
 using System.Collections.Generic;
 
@@ -19,6 +20,7 @@ namespace Paris.Engine.Messaging
 
         private readonly Dictionary<int, List<ParisObject>> _links = new Dictionary<int, List<ParisObject>>();
         private readonly List<PendingMessage> _pending = new List<PendingMessage>();
+        private readonly Dictionary<ParisObject, Context.Context> _contexts = new Dictionary<ParisObject, Context.Context>();
 
         public static MessageSystem Singleton
         {
@@ -32,6 +34,8 @@ namespace Paris.Engine.Messaging
                 _links[messageType] = list = new List<ParisObject>();
             if (!list.Contains(receiver))
                 list.Add(receiver);
+            if (receiver is GameObject2d && !_contexts.ContainsKey(receiver))
+                _contexts[receiver] = Context.ContextManager.Singleton?.CurrentContext;
         }
 
         public void Unlink(int messageType, ParisObject receiver)
@@ -39,6 +43,8 @@ namespace Paris.Engine.Messaging
             List<ParisObject> list;
             if (_links.TryGetValue(messageType, out list))
                 list.Remove(receiver);
+            if (receiver.LinkedMessages.Count == 0)
+                _contexts.Remove(receiver);
         }
 
         /// <summary>Sends to one receiver, or to every object linked to the type when receiver is null.</summary>
@@ -46,7 +52,8 @@ namespace Paris.Engine.Messaging
         {
             if (receiver != null)
             {
-                receiver.ProcessMessage(sender, messageType, param);
+                if (!InContextLeft(receiver))
+                    receiver.ProcessMessage(sender, messageType, param);
                 return;
             }
             List<ParisObject> list;
@@ -54,7 +61,16 @@ namespace Paris.Engine.Messaging
                 return;
             // A receiver may link or unlink while it handles the message.
             foreach (ParisObject linked in list.ToArray())
-                linked.ProcessMessage(sender, messageType, param);
+            {
+                if (!InContextLeft(linked))
+                    linked.ProcessMessage(sender, messageType, param);
+            }
+        }
+
+        private bool InContextLeft(ParisObject receiver)
+        {
+            Context.Context context;
+            return _contexts.TryGetValue(receiver, out context) && context != null && context != Context.ContextManager.Singleton?.CurrentContext;
         }
 
         /// <summary>
