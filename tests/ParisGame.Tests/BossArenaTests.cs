@@ -10,8 +10,10 @@ using Paris.Engine.Messaging;
 using Paris.Engine.Scene;
 using Paris.Game;
 using Paris.Game.Actor;
+using Paris.Game.Actor.Objects;
 using Paris.Game.Data;
 using Paris.Game.HUD;
+using Paris.Game.Levels;
 using Paris.Game.System;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -101,6 +103,40 @@ namespace ParisGame.Tests
                 else
                 {
                     Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Canada, played as the story plays it: the Paladin plants the stage's first sword in the first checkpoint, walks
+        /// into the arena, where the Wendigo's fight starts, and dies there; restarted at the checkpoint, he walks in again
+        /// and the fight starts again, with its intro and its music.
+        /// </summary>
+        [Fact]
+        public void AfterADeathInTheArenaTheBossFightStartsAgain()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Stage stage = GameOverTests.StartFirstStage(game, TestGame.TakeSlot());
+                Paladin paladin = stage.Paladin;
+                paladin.TeleportTo(Scene2d.Active.GetGameObject2dByName("FirstSword").Position);
+                Assert.True(StartTests.RunUntil(game, c => paladin.Weapon != null, 60 * 2));
+                Checkpoint checkpoint = Scene2d.Active.GetGameObjectsOfType<Checkpoint>().First();
+                paladin.TeleportTo(new Vector3(checkpoint.Position.X, checkpoint.BodyComponent.GetCollisionAtWorldPos().Top, 0f));
+                TestGame.Wait(game, 10);
+                TestGame.Press(game, "Player", "Throw");
+                Assert.True(stage.CheckpointJustChanged, "the checkpoint took the sword");
+
+                BossMessages messages = new BossMessages();
+                string arena = stage.Info.LevelsToLoad.Last().Path;
+                for (int fight = 0; fight < 2; fight++)
+                {
+                    stage.RequestLevelSwitch(arena, "Start", Vector3.Zero, Vector3.UnitX);
+                    messages.Received.Clear();
+                    Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd)
+                        && GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Boss"), 60 * 20), "fight " + fight);
+                    GameOverTests.KillPaladinThenSquire(game, stage);
+                    Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes[0] && stage.Paladin.HasControl, 60 * 10));
                 }
             }
         }

@@ -269,7 +269,8 @@ namespace Paris.Game.Levels
 
         /// <summary>
         /// After a death: back to the active checkpoint's scene with its objects in their checkpoint
-        /// state and the players at the checkpoint; without a checkpoint, the stage starts over.
+        /// state and the players at the checkpoint, every other scene back to its start (a boss arena
+        /// to its intro); without a checkpoint, the stage starts over.
         /// </summary>
         public void ResetCheckpoint()
         {
@@ -277,6 +278,10 @@ namespace Paris.Game.Levels
             {
                 Reset();
                 return;
+            }
+            foreach (Scene2d scene in _initializedScenes.Where(s => s != _checkpointScene))
+            {
+                scene.Reset();
             }
             if (Scene2d.Active != _checkpointScene)
             {
