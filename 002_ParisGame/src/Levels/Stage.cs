@@ -20,7 +20,8 @@ namespace Paris.Game.Levels
     /// <summary>
     /// The context that plays a stage: it loads the stage's scenes (one per LevelInfo), plays the one
     /// the players are in, switches scenes when a level switch trigger asks, keeps the active checkpoint
-    /// and plays the stage music. One HUD serves every scene of the stage.
+    /// and plays the stage music; it starts the level as the stage switch asked (the Paladin's landing,
+    /// or at once). One HUD serves every scene of the stage.
     /// </summary>
     public class Stage : Context
     {
@@ -37,6 +38,9 @@ namespace Paris.Game.Levels
         private float _checkpointNoticeTimer;
         private PendingSwitch _pendingSwitch;
         private bool _stageMusicPending;
+        private bool _levelStartPending;
+        private bool _levelStarted;
+        private Paladin _landingPaladin;
 
         private readonly StageMessages _messages;
 
@@ -152,6 +156,33 @@ namespace Paris.Game.Levels
             GameInfo.Singleton.TimeInLevel = 0f;
             RecalculateChallengeProgress();
             PlayStageMusic(false);
+            StartIntro();
+        }
+
+        /// <summary>
+        /// The start the stage switch recorded: after a level intro (a stage chosen on the level select),
+        /// with the default stage intro, the Paladin lands (the HUD hidden meanwhile) and starts the level
+        /// once he is down; any other start starts the level as soon as the players are in. The intro type
+        /// is used up: the switches that want none set it again.
+        /// </summary>
+        private void StartIntro()
+        {
+            GameContextManager manager = GameContextManager.Singleton;
+            bool levelIntro = manager.LoadingCutscene == GameLoadingCutscene.LevelIntro || manager.LoadingCutscene == GameLoadingCutscene.LevelIntroNoCutscene;
+            Paladin paladin = Paladin;
+            bool land = levelIntro && GameInfo.Singleton.StageIntroType == StageIntroTypes.Default && paladin != null;
+            GameInfo.Singleton.StageIntroType = StageIntroTypes.Default;
+            _log.Info("Stage {0} starts after the {1} loading screen: {2}", Info.ID, manager.LoadingCutscene,
+                !land ? "no intro" : manager.SkippedLevelIntro ? "the Paladin lands at once (level intro skipped), HUD hidden" : "the Paladin lands, HUD hidden");
+            if (land)
+            {
+                _landingPaladin = paladin;
+                paladin.DoIntroLand();
+            }
+            else
+            {
+                _levelStartPending = true;
+            }
         }
 
         /// <summary>The HUD named by the first scene: a content path, or a class name.</summary>
@@ -311,6 +342,7 @@ namespace Paris.Game.Levels
             _checkpoint = null;
             _checkpointScene = null;
             _pendingSwitch = null;
+            _landingPaladin = null;
             foreach (Scene2d scene in _initializedScenes)
             {
                 scene.Reset();
@@ -322,6 +354,7 @@ namespace Paris.Game.Levels
             RecalculateChallengeProgress();
             _log.Info("Stage {0} restarted", Info.ID);
             _stageMusicPending = true;
+            _levelStartPending = true;
         }
 
         /// <summary>
@@ -415,12 +448,44 @@ namespace Paris.Game.Levels
             {
                 _hud.Tick(deltaTime);
             }
+            UpdateLevelStart(scene);
             // A restart (a death's) comes in the middle of a scene's tick: the stage's music starts once the tick
             // is over, so that what is left of the scene left behind (a boss waiting for its fight) cannot stop it.
             if (_stageMusicPending)
             {
                 _stageMusicPending = false;
                 PlayStageMusic(false);
+            }
+        }
+
+        /// <summary>
+        /// A start without the Paladin's landing starts the level (its "to arms" display) once a player is
+        /// in; the level's start is told, whoever started it.
+        /// </summary>
+        private void UpdateLevelStart(Scene2d scene)
+        {
+            MainHUD hud = _hud as MainHUD;
+            if (hud == null)
+            {
+                return;
+            }
+            if (_landingPaladin != null && _landingPaladin.MasterVisibility)
+            {
+                _landingPaladin = null;
+                _log.Info("The Paladin has landed");
+            }
+            if (_levelStartPending && scene.GetGameObjectsOfType<Player>().Any(p => p.IsActivePlayerObject))
+            {
+                _levelStartPending = false;
+                hud.StartLevel();
+            }
+            if (_levelStarted != hud.LevelStarted)
+            {
+                _levelStarted = hud.LevelStarted;
+                if (_levelStarted)
+                {
+                    _log.Info("Level started: HUD shown, \"to arms\"");
+                }
             }
         }
 
