@@ -63,6 +63,8 @@ namespace Paris.Engine.GameObject
             _animator.Reset();
             _animator.HorizontalFlipped = !FaceRightOnStart;
             _animator.Visible = true;
+            // Anchors and boxes read in a Reset (before the first tick) are where the object is.
+            SyncAnimator();
         }
 
         public override void Tick(float deltaTime)
