@@ -466,9 +466,11 @@ namespace Paris.Engine.Graphics.Animations
             return ToWorld(new Rectangle((int)frame.Pos.X, (int)frame.Pos.Y, frame.Rect.Width, frame.Rect.Height), global);
         }
 
+        /// <summary>Rectangle the current frame's picture covers, in world space (around the animator's position, which
+        /// its object keeps in step; synchPosition asks for that position, so it changes nothing here).</summary>
         public Rectangle GetCurrentFrameRect(bool synchPosition = false)
         {
-            return GetFrameRect(_animationID, _frameID, synchPosition);
+            return GetFrameRect(_animationID, _frameID, true);
         }
 
         // Drawing: the stand-in renderer draws nothing.
