@@ -65,7 +65,7 @@ namespace Paris.Game.Actor.Obstacle
 
             _resizedAttackBox = Animator.CurrentFrame.AttackBoxes.Count > 0
                 ? Animator.CurrentFrame.AttackBoxes[0].Box
-                : Animator.GetCurrentFrameRect();
+                : Animator.GetFrameRect(Animator.CurrentAnimationID, Animator.CurrentFrameID, false);
             int extension = RenderWidth * (CurrentSize - 1);
             _resizedAttackBox.Y -= extension;
             _resizedAttackBox.Height += extension;

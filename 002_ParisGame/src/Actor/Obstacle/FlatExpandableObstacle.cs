@@ -26,7 +26,7 @@ namespace Paris.Game.Actor.Obstacle
 
             _resizedAttackBox = Animator.CurrentFrame.AttackBoxes.Count > 0
                 ? Animator.CurrentFrame.AttackBoxes[0].Box
-                : Animator.GetCurrentFrameRect();
+                : Animator.GetFrameRect(Animator.CurrentAnimationID, Animator.CurrentFrameID, false);
             _resizedAttackBox.Width += _resizedAttackBox.Width * (Size - 1);
             RotateAndTranslateAttackBox();
         }

@@ -100,7 +100,7 @@ namespace Paris.Game.Actor.Platforms
             {
                 return CustomCollisionBox;
             }
-            Rectangle frame = Animator.GetCurrentFrameRect();
+            Rectangle frame = Animator.GetFrameRect(Animator.CurrentAnimationID, Animator.CurrentFrameID, false);
             frame.Width *= Math.Max(1, Size);
             return frame;
         }
