@@ -78,10 +78,13 @@ namespace Paris.Game.Actor
             get { return false; }
         }
 
-        /// <summary>Whether the end-of-cutscene message now ends this boss's intro.</summary>
+        /// <summary>
+        /// Whether the end-of-cutscene message now ends this boss's intro. A boss whose intro ends manually
+        /// ends it itself: the HUD's warning end does not cut its appearance short.
+        /// </summary>
         protected virtual bool ShouldProcessBossIntroEnd
         {
-            get { return _fsm.IsInState((byte)EnemyBossStates.Intro); }
+            get { return _fsm.IsInState((byte)EnemyBossStates.Intro) && !(this is IBoss boss && (boss.BossIntroType == BossIntroTypes.WarningManualEnd || boss.BossIntroType == BossIntroTypes.NoWarningManualEnd)); }
         }
 
         protected virtual string BossMusic
