@@ -111,6 +111,12 @@ namespace Paris.Engine.Physic
             if (HasCollidedWithPlayfieldOnY && Displacement.Speed.Y == _impactSpeed.Y)
                 Displacement.Speed.Y = 0f;
             Vector3 move = Displacement.UpdateSpeed(deltaTime) + PlayfieldPassiveSpeed * deltaTime;
+            // A speed that is not a number (a zero vector normalised) moves nothing and is dropped.
+            if (float.IsNaN(move.X + move.Y + move.Z))
+            {
+                Displacement.Speed = Vector3.Zero;
+                move = Vector3.Zero;
+            }
             Move(move);
         }
 
