@@ -35,6 +35,7 @@ namespace Paris.Engine.Graphics.Playfield
                 case TileIds.Solid:
                     return PlayfieldFlag.Solid;
                 case TileIds.Platform:
+                case (TileIds)9: // The game's ladder tops (Ladder) and floor covers (BabaYagaBoss): one-way floors.
                     return PlayfieldFlag.Platform;
                 default:
                     return PlayfieldFlag.None;
