@@ -370,6 +370,9 @@ namespace Paris.Engine.Physic
                 return false;
             if (!Slab(start.Y, d.Y, rect.Top, rect.Bottom, ref tMin, ref tMax, ref entry, DirectionTests.Down, DirectionTests.Up))
                 return false;
+            // A segment that starts on the box's edge and goes away from it leaves it at once: no entry.
+            if (tMax <= 0f)
+                return false;
             t = tMin;
             side = entry == DirectionTests.None ? DirectionTests.All : entry;
             return true;
