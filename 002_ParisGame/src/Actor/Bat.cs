@@ -116,6 +116,8 @@ namespace Paris.Game.Actor
             if (BodyComponent != null)
             {
                 BodyComponent.Displacement.ResetSpeed();
+                // It hangs where it is placed (no fall) until it starts flying.
+                BodyComponent.Displacement.MaxSpeed = Vector3.Zero;
                 BodyComponent.Displacement.Acceleration = new Vector3(FlyHorizontalAccel, FallAcceleration, 0f);
                 // Terrain and boundary collision are all disabled, so the bat flies through walls
                 // and may leave the scene; OnMovedOutsideScene handles that case.
