@@ -429,7 +429,6 @@ namespace Paris.Game.Actor
             }
 
             DamageInfoEx info = dmg as DamageInfoEx;
-            AddHitToProcessed(dmg.AttackID);
 
             AttackResultEx result = new AttackResultEx(info);
             result.Victim = this;
@@ -437,6 +436,7 @@ namespace Paris.Game.Actor
 
             if (info != null && vulnerabilityBoxIndex >= 0 && IsBlocking(info, vulnerabilityBoxIndex))
             {
+                AddHitToProcessed(dmg.AttackID);
                 result.Result = AttackResult.Outcome.Clash;
                 OnAttackBlock(info, result);
                 StartBlockedHit(info, result);
@@ -449,6 +449,8 @@ namespace Paris.Game.Actor
                 return result;
             }
 
+            // Only a hit taken (or blocked) is remembered: one refused (an invincible player) hurts later.
+            AddHitToProcessed(dmg.AttackID);
             result.Result = AttackResult.Outcome.Hit;
             StartHit(info, GetHitNormal(sourcePosition));
             return result;
