@@ -31,12 +31,16 @@ namespace ParisGame.Tests
         }
 
         [Fact]
-        public void AnEnemyTakesEachAttackOnceAndDiesAtZeroHP()
+        public void AnEnemyTakesEachAttackOnceOnlyWhenItCanBeHurtAndDiesAtZeroHP()
         {
             TestGame.Setup();
             Enemy enemy = NewEnemy(150);
             DamageInfoEx sword = new DamageInfoEx(null, 100, WeaponType.Cut);
 
+            // An attack refused while it can't be hurt (as under the Invincible cheat) is not taken: it hits once it can be.
+            enemy.CanBeHurt = false;
+            Assert.Equal(AttackResult.Outcome.Evaded, enemy.ApplyAttack(null, 0, sword).Result);
+            enemy.CanBeHurt = true;
             Assert.Equal(AttackResult.Outcome.Hit, enemy.ApplyAttack(null, 0, sword).Result);
             Assert.Equal(50, enemy.HP);
             Assert.Equal(AttackResult.Outcome.Unaffected, enemy.ApplyAttack(null, 0, sword).Result);
