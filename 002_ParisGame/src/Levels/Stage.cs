@@ -355,6 +355,7 @@ namespace Paris.Game.Levels
             _log.Info("Stage {0} restarted", Info.ID);
             _stageMusicPending = true;
             _levelStartPending = true;
+            _levelStarted = false;
         }
 
         /// <summary>
