@@ -3066,6 +3066,7 @@ namespace Paris.Game.Actor {
 							else if (_introLandFX.Animator.CurrentFrameID == 10) // Show the paladin now
 							{
 								MasterVisibility = true;
+								_log.Info("The Paladin has landed");
 							}
 						}
 					}

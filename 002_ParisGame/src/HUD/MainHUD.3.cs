@@ -172,6 +172,7 @@ namespace Paris.Game.HUD
       public void StartLevel(Single toArmsDelay = 0.0f)
       {
          LevelStarted = true;
+         _log.Info("Level started: HUD shown, \"to arms\"");
          _toArmsDelayTimer = toArmsDelay;
          if (_toArmsDelayTimer <= 0.0f)
          {

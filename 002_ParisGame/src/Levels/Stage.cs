@@ -39,8 +39,6 @@ namespace Paris.Game.Levels
         private PendingSwitch _pendingSwitch;
         private bool _stageMusicPending;
         private bool _levelStartPending;
-        private bool _levelStarted;
-        private Paladin _landingPaladin;
 
         private readonly StageMessages _messages;
 
@@ -176,7 +174,6 @@ namespace Paris.Game.Levels
                 !land ? "no intro" : manager.SkippedLevelIntro ? "the Paladin lands at once (level intro skipped), HUD hidden" : "the Paladin lands, HUD hidden");
             if (land)
             {
-                _landingPaladin = paladin;
                 paladin.DoIntroLand();
             }
             else
@@ -342,7 +339,6 @@ namespace Paris.Game.Levels
             _checkpoint = null;
             _checkpointScene = null;
             _pendingSwitch = null;
-            _landingPaladin = null;
             foreach (Scene2d scene in _initializedScenes)
             {
                 scene.Reset();
@@ -355,7 +351,6 @@ namespace Paris.Game.Levels
             _log.Info("Stage {0} restarted", Info.ID);
             _stageMusicPending = true;
             _levelStartPending = true;
-            _levelStarted = false;
         }
 
         /// <summary>
@@ -459,34 +454,13 @@ namespace Paris.Game.Levels
             }
         }
 
-        /// <summary>
-        /// A start without the Paladin's landing starts the level (its "to arms" display) once a player is
-        /// in; the level's start is told, whoever started it.
-        /// </summary>
+        /// <summary>A start without the Paladin's landing starts the level (its "to arms" display) once a player is in.</summary>
         private void UpdateLevelStart(Scene2d scene)
         {
-            MainHUD hud = _hud as MainHUD;
-            if (hud == null)
-            {
-                return;
-            }
-            if (_landingPaladin != null && _landingPaladin.MasterVisibility)
-            {
-                _landingPaladin = null;
-                _log.Info("The Paladin has landed");
-            }
-            if (_levelStartPending && scene.GetGameObjectsOfType<Player>().Any(p => p.IsActivePlayerObject))
+            if (_levelStartPending && _hud is MainHUD hud && scene.GetGameObjectsOfType<Player>().Any(p => p.IsActivePlayerObject))
             {
                 _levelStartPending = false;
                 hud.StartLevel();
-            }
-            if (_levelStarted != hud.LevelStarted)
-            {
-                _levelStarted = hud.LevelStarted;
-                if (_levelStarted)
-                {
-                    _log.Info("Level started: HUD shown, \"to arms\"");
-                }
             }
         }
 
