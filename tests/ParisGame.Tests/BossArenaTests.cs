@@ -141,6 +141,26 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>
+        /// Canada with no checkpoint: a death in the arena starts the stage over; back in the first scene, the Paladin
+        /// ejects his own Squire, who takes control.
+        /// </summary>
+        [Fact]
+        public void AfterARestartFromADeathInTheArenaThePaladinEjectsHisSquire()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Stage stage = GameOverTests.StartFirstStage(game, TestGame.TakeSlot());
+                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Paladin.HasControl, 60 * 20));
+                GameOverTests.KillPaladinThenSquire(game, stage);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes[0] && stage.Paladin.HasControl, 60 * 10));
+
+                TestGame.Press(game, "Player", "Eject");
+                Assert.True(stage.Squire.HasControl);
+            }
+        }
+
         private static HashSet<string> TakeNoteOfTheMoves(HashSet<string> moves)
         {
             foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active))

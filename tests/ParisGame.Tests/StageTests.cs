@@ -1,5 +1,10 @@
+using Paris.Engine.Context;
+using Paris.Game.Data;
+using Paris.Game.HUD;
 using Paris.Game.Levels;
+using Paris.Game.System;
 using Xunit;
+using Assert = Xunit.Assert;
 
 namespace ParisGame.Tests
 {
@@ -21,6 +26,25 @@ namespace ParisGame.Tests
                 Assert.NotNull(stage.Paladin);
                 Assert.Equal(320f, stage.Paladin.Position.Y);
                 Assert.Equal(stage.Paladin.MaxHP, stage.Paladin.HP);
+            }
+        }
+
+        /// <summary>
+        /// A stage chosen on the level select starts with the Paladin's landing, the HUD hidden; the game over's Continue
+        /// after it starts the stage again at once, the HUD shown.
+        /// </summary>
+        [Fact]
+        public void AContinueAfterALevelSelectStartStartsAtOnce()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(GameSettings.Singleton.StageStart), TestGame.TakeSlot(), true, true);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage s && !((MainHUD)s.Scenes[0].HUD).HUDVisible, 60 * 5));
+                Stage landed = (Stage)ContextManager.Singleton.CurrentContext;
+
+                ContextManager.Singleton.SwitchToContext(ContextManager.Singleton.CurrentContextPath);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage s && s != landed, 60 * 5));
+                Assert.True(((MainHUD)((Stage)ContextManager.Singleton.CurrentContext).Scenes[0].HUD).HUDVisible);
             }
         }
     }

@@ -161,7 +161,8 @@ namespace Paris.Game.Levels
         /// The start the stage switch recorded: after a level intro (a stage chosen on the level select),
         /// with the default stage intro, the Paladin lands (the HUD hidden meanwhile) and starts the level
         /// once he is down; any other start starts the level as soon as the players are in. The intro type
-        /// is used up: the switches that want none set it again.
+        /// and the loading screen are used up: the switches that want none set them again, and the starts that
+        /// don't go through the stage switch (a Continue, the debug level select) have none.
         /// </summary>
         private void StartIntro()
         {
@@ -172,6 +173,7 @@ namespace Paris.Game.Levels
             GameInfo.Singleton.StageIntroType = StageIntroTypes.Default;
             _log.Info("Stage {0} starts after the {1} loading screen: {2}", Info.ID, manager.LoadingCutscene,
                 !land ? "no intro" : manager.SkippedLevelIntro ? "the Paladin lands at once (level intro skipped), HUD hidden" : "the Paladin lands, HUD hidden");
+            manager.SetLoadingCutscene(GameLoadingCutscene.None);
             if (land)
             {
                 paladin.DoIntroLand();
@@ -307,10 +309,7 @@ namespace Paris.Game.Levels
                 Reset();
                 return;
             }
-            foreach (Scene2d scene in _initializedScenes.Where(s => s != _checkpointScene))
-            {
-                scene.Reset();
-            }
+            ResetScenes(_initializedScenes.Where(s => s != _checkpointScene));
             if (Scene2d.Active != _checkpointScene)
             {
                 ActivateScene(_checkpointScene);
@@ -328,6 +327,21 @@ namespace Paris.Game.Levels
             _stageMusicPending = true;
         }
 
+        /// <summary>
+        /// Each scene is reset as the active one, as its load resets it: its objects look up their partners in the
+        /// active scene (the Paladin his Squire), not in the scene the players were in.
+        /// </summary>
+        private static void ResetScenes(IEnumerable<Scene2d> scenes)
+        {
+            Scene2d active = Scene2d.Active;
+            foreach (Scene2d scene in scenes)
+            {
+                Scene2d.Active = scene;
+                scene.Reset();
+            }
+            Scene2d.Active = active;
+        }
+
         /// <summary>Starts the stage over: every scene back to its start, the first scene entered.</summary>
         public override void Reset()
         {
@@ -339,10 +353,7 @@ namespace Paris.Game.Levels
             _checkpoint = null;
             _checkpointScene = null;
             _pendingSwitch = null;
-            foreach (Scene2d scene in _initializedScenes)
-            {
-                scene.Reset();
-            }
+            ResetScenes(_initializedScenes);
             ActivateScene(Scenes[0]);
             _hud?.Reset();
             ShowChallengeProgress();
