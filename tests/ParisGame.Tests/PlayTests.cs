@@ -1,10 +1,12 @@
 using System.IO;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using ContextManager = Paris.Engine.Context.ContextManager;
 using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
 using Paris.Game;
 using Paris.Game.Actor;
+using Paris.Game.Actor.Objects;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
@@ -83,6 +85,27 @@ namespace ParisGame.Tests
                 Assert.True(File.Exists(path));
                 TestGame.Press(game, "Menu", "MenuAccept");
                 Assert.False(File.Exists(path));
+            }
+        }
+
+        /// <summary>Latched to the ring at the edge of the whip's reach, the Squire swings, and Jump lets her go.</summary>
+        [Fact]
+        public void TheSquireJumpsOffTheRingSheLatchedAtTheEdgeOfReach()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Stage stage = GameOverTests.StartFirstStage(game, TestGame.TakeSlot());
+                Ring ring = stage.Scenes[0].GetGameObjectsOfType<Ring>().First();
+                Whip whip = stage.Scenes[0].GetGameObjectsOfType<Whip>().First();
+                stage.Paladin.TeleportTo(new Vector3(ring.Position.X - 80, 320, 0));
+                TestGame.Press(game, "Player", "Eject");
+                TestGame.Wait(game, 60);
+                stage.Squire.TeleportTo(new Vector3(ring.Position.X - 40, 320, 0));
+                TestGame.WithMovementHeld(Vector2.UnitX, () => TestGame.Press(game, "Player", "Attack"));
+                Assert.True(whip.IsAttached);
+
+                TestGame.Press(game, "Player", "Jump");
+                Assert.False(whip.IsAttached);
             }
         }
     }
