@@ -75,5 +75,34 @@ namespace ParisGame.Tests
                 Assert.True(save.HasPickedUpUltimateWeaponClassic);
             }
         }
+
+        /// <summary>
+        /// Restarted at the checkpoint that holds his sword, the Paladin stands on the block: Throw takes the sword back and
+        /// he walks off.
+        /// </summary>
+        [Fact]
+        public void AfterACheckpointRestartThePaladinStandsOnTheCheckpointAndTakesHisSwordBack()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Stage stage = GameOverTests.StartFirstStage(game, TestGame.TakeSlot());
+                stage.Paladin.TeleportTo(Scene2d.Active.GetGameObject2dByName("FirstSword").Position);
+                Assert.True(StartTests.RunUntil(game, c => stage.Paladin.Weapon != null, 60 * 2));
+                Checkpoint checkpoint = (Checkpoint)Scene2d.Active.GetGameObject2dByName("Checkpoint2");
+                stage.Paladin.TeleportTo(new Vector3(checkpoint.Position.X, checkpoint.BodyComponent.GetCollisionAtWorldPos().Top, 0f));
+                TestGame.Wait(game, 10);
+                TestGame.Press(game, "Player", "Throw");
+                Assert.NotNull(checkpoint.Weapon);
+
+                stage.Paladin.TeleportTo(checkpoint.Position - 64 * Vector3.UnitX);
+                GameOverTests.KillPaladinThenSquire(game, stage);
+                Assert.True(StartTests.RunUntil(game, c => stage.Paladin.HasControl && stage.Paladin.Position.X == checkpoint.Position.X, 60 * 10));
+                TestGame.Wait(game, 60 * 4);
+                TestGame.Press(game, "Player", "Throw");
+                Assert.Null(checkpoint.Weapon);
+                TestGame.WithMovementHeld(Vector2.UnitX, () => TestGame.Wait(game, 30));
+                Assert.True(stage.Paladin.Position.X > checkpoint.Position.X + 16, "he walks off the block");
+            }
+        }
     }
 }
