@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Paris;
 using Paris.Engine.Context;
 using Paris.Engine.Save;
@@ -54,6 +55,42 @@ namespace ParisGame.Tests
                 tournament.OnBossHit(1);
                 tournament.FinishTournament(save);
                 Assert.Equal(score, save.BestTournamentScore);
+            }
+        }
+
+        /// <summary>
+        /// A fight's timer stands until a player is hurt, then runs until a player respawns or a character (the boss)
+        /// dies.
+        /// </summary>
+        [Fact]
+        public void TheFightTimerRunsFromAPlayersHurtToARespawnOrADeath()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                SaveGame save = TestGame.TakeSlot();
+                GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                TournamentManager tournament = TournamentManager.Singleton;
+                tournament.StartNewTournament(save, false);
+                tournament.StartFight();
+                BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
+                Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 30));
+                float timer = tournament.CurrentTimer;
+                TestGame.Wait(game, 30);
+                Assert.Equal(timer, tournament.CurrentTimer);
+                for (int step = 0; step < 2; step++)
+                {
+                    Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+                    paladin.HurtDirect(1);
+                    TestGame.Wait(game, 60);
+                    Assert.InRange(tournament.CurrentTimer, timer - 1.1f, timer - 0.9f);
+                    if (step == 0)
+                        typeof(Player).GetMethod("DeathAndRespawn", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(paladin, null);
+                    else
+                        ((Character)Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss).GameObject).Kill();
+                    timer = tournament.CurrentTimer;
+                    TestGame.Wait(game, 60);
+                    Assert.Equal(timer, tournament.CurrentTimer);
+                }
             }
         }
     }

@@ -7,6 +7,7 @@ using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Graphics.Animations;
+using Paris.Engine.Messaging;
 using Paris.Game.Effects;
 using Paris.Game.Recorder;
 using Paris.Game.System;
@@ -576,7 +577,7 @@ namespace Paris.Game.Actor
             }
         }
 
-        /// <summary>Marks the character dead (HP 0); the dying state calls this.</summary>
+        /// <summary>Marks the character dead (HP 0) and tells it (BasicMessage.Die); the dying state calls this.</summary>
         protected void Die()
         {
             if (_damageTaker.HealthStat.HP > 0)
@@ -586,6 +587,7 @@ namespace Paris.Game.Actor
             _damageTaker.StopInvulnerability();
             InvisibleFromBlinking = false;
             _log.Debug("{0} killed", Name);
+            SendMessageAll((int)BasicMessage.Die);
         }
 
         protected void PlayDeathSound()

@@ -1928,6 +1928,7 @@ namespace Paris.Game.Actor
             if (wasHurt)
             {
                 HasBeenHurt = true;
+                SendMessageAll((int)BasicMessage.OnPlayerHurt);
 
                 // The DeathOneHit key sends any successful hit straight to Dying, whatever HP
                 // remains. Only the object with damage authority changes state.
@@ -1967,6 +1968,7 @@ namespace Paris.Game.Actor
             }
 
             base.HurtDirect(damage);
+            SendMessageAll((int)BasicMessage.OnPlayerHurt);
 
             if (GameInfo.Singleton.CurrentGameMode == GameMode.Tournament)
             {
@@ -2364,6 +2366,7 @@ namespace Paris.Game.Actor
             {
                 Scene2d.Active.ShouldReset = true;
             }
+            SendMessageAll((int)BasicMessage.OnPlayerRespawned);
         }
 
         public void SetupHUD()

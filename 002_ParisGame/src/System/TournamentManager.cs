@@ -92,9 +92,9 @@ namespace Paris.Game.System
 
         public TournamentManager()
         {
-            LinkMessage((int)GameMessageType.DidDamage);
-            LinkMessage((int)GameMessageType.BossDeath);
-            LinkMessage((int)GameMessageType.StartingMission);
+            LinkMessage((int)BasicMessage.OnPlayerHurt);
+            LinkMessage((int)BasicMessage.Die);
+            LinkMessage((int)BasicMessage.OnPlayerRespawned);
         }
 
         public void FinishedPlayback()
@@ -257,13 +257,13 @@ namespace Paris.Game.System
 
             switch (messageType)
             {
-                case (int)GameMessageType.DidDamage:
+                case (int)BasicMessage.OnPlayerHurt:
                     // The fight timer starts on the first hurt message, not when the fight loads.
                     IsTimerStarted = true;
                     break;
 
-                case (int)GameMessageType.BossDeath:
-                case (int)GameMessageType.StartingMission:
+                case (int)BasicMessage.Die:
+                case (int)BasicMessage.OnPlayerRespawned:
                     IsTimerStarted = false;
                     break;
             }
