@@ -5,6 +5,7 @@ using Paris.Damage;
 using Paris.Engine.Scene;
 using Paris.Game;
 using Paris.Game.Actor;
+using Paris.Game.Actor.Projectiles;
 using Paris.Game.Levels;
 using Paris.Game.System;
 using Xunit;
@@ -73,6 +74,33 @@ namespace ParisGame.Tests
                 {
                     CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 0);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The throw knight (GoblinFactory's first scene) strikes a Paladin standing in its sword's reach without throwing:
+        /// its Shoot frame holds the throw back when the target's main (unnamed) vulnerability box is in the sword's box.
+        /// </summary>
+        [Fact]
+        public void TheThrowKnightStrikesWithoutThrowingAtAPaladinInItsReach()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                SaveGame save = TestGame.TakeSlot();
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("GoblinFactory"), save, false, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage && Scene2d.Active != null && Scene2d.Active.GetGameObjectsOfType<Paladin>().Any(), 60 * 5));
+                Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+                ThrowKnight knight = Scene2d.Active.GetGameObjectsOfType<ThrowKnight>().First();
+                paladin.Position = new Vector3(knight.Position.X - 24f, knight.Position.Y, 0f);
+                bool struck = false, thrown = false;
+                Assert.True(StartTests.RunUntil(game, c =>
+                {
+                    bool striking = knight.Animator.CurrentAnimationName.StartsWith("Attack");
+                    thrown |= Scene2d.Active.GetGameObjectsOfType<EnemyProjectile>().Any(p => p.Active);
+                    struck |= striking;
+                    return struck && !striking;
+                }, 60 * 8));
+                Assert.False(thrown);
             }
         }
     }
