@@ -70,6 +70,17 @@ namespace Paris.Game.Menu
                 _log.Info("Leaderboard row selected: {0} {1} {2}", item.Text, item.OnlineID, item.Data);
         }
 
+        /// <summary>A continue after a game over of the fight X started comes back here (the fight's return context): the same fight starts again.</summary>
+        public override void Reset()
+        {
+            base.Reset();
+            if (TournamentManager.Singleton.IsRestartingFromContinue)
+            {
+                TournamentManager.Singleton.SetupNextFight();
+                TournamentManager.Singleton.StartFight();
+            }
+        }
+
         /// <summary>X (the board's "start"): the best tournament run recorded is played back from its first fight.</summary>
         public override void MenuActionX()
         {
