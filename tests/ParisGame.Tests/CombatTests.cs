@@ -1,10 +1,13 @@
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris.Damage;
 using Paris.Engine;
 using Paris.Engine.Scene;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Obstacle;
+using Paris.Game.Levels;
 using Paris.Game.System;
+using Paris.Game.Triggers;
 using Xunit;
 
 namespace ParisGame.Tests
@@ -82,6 +85,28 @@ namespace ParisGame.Tests
             Run(crusher, 0.75f);
             Assert.Equal(50f, crusher.Position.Y);
             Assert.Equal(100f, crusher.Position.X);
+        }
+
+        /// <summary>
+        /// Canada's scout stays put while the Paladin, in its sight past the second checkpoint, is short of the Shield
+        /// tutorial; once he reaches it, it comes to him, and a cut on his shield (he stands facing it) does the tutorial.
+        /// </summary>
+        [Fact]
+        public void CanadasScoutComesToThePaladinAtTheShieldTutorialWhereACutOnTheShieldDoesIt()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Stage stage = GameOverTests.StartFirstStage(game, TestGame.TakeSlot());
+                Scout scout = Scene2d.Active.GetGameObjectsOfType<Scout>().First();
+                TutorialTrigger shield = (TutorialTrigger)Scene2d.Active.GetGameObject2dByName("TutorialShield");
+                Vector3 start = scout.Position;
+                stage.Paladin.TeleportTo(Scene2d.Active.GetGameObject2dByName("TutorialBreakWeapon").Position);
+                TestGame.Wait(game, 60 * 3);
+                Assert.Equal(start, scout.Position);
+
+                stage.Paladin.TeleportTo(shield.Position);
+                Assert.True(StartTests.RunUntil(game, c => shield.IsTutorialDone, 60 * 30));
+            }
         }
     }
 }
