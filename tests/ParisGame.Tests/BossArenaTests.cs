@@ -93,12 +93,15 @@ namespace ParisGame.Tests
                 Assert.True(boss.IsDead);
                 Assert.True(moves.Count >= 3, string.Join(", ", moves));
 
-                // The last boss rises in his final form and dies again; then the tournament finishes, its score kept.
+                // The last boss rises in his final form and dies again; then the tournament finishes, its score kept, and
+                // the game goes back to the menu it was started from.
                 if (tournament.WasFightingLastBoss)
                 {
                     save.BestTournamentScore = TournamentManager.HIGH_SCORE_NOT_SET;
                     messages.Received.Clear();
-                    Assert.True(StrikeUntilTheBossDies(game, messages, boss) && StartTests.RunUntil(game, c => save.BestTournamentScore == tournament.CurrentScore, 60 * 30));
+                    Assert.True(StrikeUntilTheBossDies(game, messages, boss) && StartTests.RunUntil(game, c => c is Paris.Engine.Menu.Control.MenuBase, 60 * 30));
+                    Assert.True(save.BestTournamentScore > 0);
+                    Assert.Equal(TournamentManager.TournamentState.Inactive, tournament.State);
                 }
                 else
                 {

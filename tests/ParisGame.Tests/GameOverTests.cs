@@ -7,6 +7,7 @@ using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
+using Paris.Game.Recorder;
 using Paris.Game.System;
 using Xunit;
 
@@ -59,37 +60,42 @@ namespace ParisGame.Tests
             });
         }
 
-        /// <summary>A tournament fight started by X on the tournament leaderboard: Continue at its game over starts the same fight again (not the board).</summary>
+        /// <summary>A tournament fight started by X on the tournament leaderboard: Continue at its game over starts the same fight again (not the board), still recorded.</summary>
         [Fact]
         public void ContinueStartsTheFightTheLeaderboardStartedAgain()
         {
-            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            // In folders of its own, where no tournament run is saved: X starts a run of the player's own (not a replay).
+            TestGame.InOwnFolders("TournamentBoard", () =>
             {
-                TestGame.TakeSlot();
-                GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
-                try
+                using (Start.ParisGame game = TestGame.StartToMainMenu())
                 {
-                    ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextTournamentLeaderboard, 0f, Microsoft.Xna.Framework.Color.Black, true, true);
-                    Assert.True(StartTests.RunUntil(game, c => c is TournamentLeaderboardMenu, 60 * 5));
-                    TestGame.Wait(game, 60);
-                    TestGame.Press(game, "Menu", "MenuActionX");
-                    Assert.True(StartTests.RunUntil(game, c => c is Scene2d && !ContextManager.Singleton.Loading, 60 * 10));
-                    TestGame.Wait(game, 60);
-                    object fight = ContextManager.Singleton.CurrentContext;
-                    Scene2d.Active.GetGameObjectsOfType<Paladin>().First().Kill();
-                    Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<Squire>().First().IsActivePlayerObject, 60 * 3));
-                    Scene2d.Active.GetGameObjectsOfType<Squire>().First().Kill();
-                    Assert.True(StartTests.RunUntil(game, c => GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Gameover_Long"), 60 * 8));
-                    TestGame.Wait(game, 2);
+                    TestGame.TakeSlot();
+                    GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                    try
+                    {
+                        ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextTournamentLeaderboard, 0f, Microsoft.Xna.Framework.Color.Black, true, true);
+                        Assert.True(StartTests.RunUntil(game, c => c is TournamentLeaderboardMenu, 60 * 5));
+                        TestGame.Wait(game, 60);
+                        TestGame.Press(game, "Menu", "MenuActionX");
+                        Assert.True(StartTests.RunUntil(game, c => c is Scene2d && !ContextManager.Singleton.Loading, 60 * 10));
+                        TestGame.Wait(game, 60);
+                        object fight = ContextManager.Singleton.CurrentContext;
+                        Scene2d.Active.GetGameObjectsOfType<Paladin>().First().Kill();
+                        Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<Squire>().First().IsActivePlayerObject, 60 * 3));
+                        Scene2d.Active.GetGameObjectsOfType<Squire>().First().Kill();
+                        Assert.True(StartTests.RunUntil(game, c => GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Gameover_Long"), 60 * 8));
+                        TestGame.Wait(game, 2);
 
-                    TestGame.Press(game, "Menu", "MenuAccept");
-                    Assert.True(StartTests.RunUntil(game, c => c is Scene2d && c != fight && !ContextManager.Singleton.Loading, 60 * 5));
+                        TestGame.Press(game, "Menu", "MenuAccept");
+                        Assert.True(StartTests.RunUntil(game, c => c is Scene2d && c != fight && !ContextManager.Singleton.Loading, 60 * 5));
+                        Assert.True(StartTests.RunUntil(game, c => RecorderManager.Singleton.Recorder.IsRecording, 60 * 2), "the fight is recorded");
+                    }
+                    finally
+                    {
+                        GameInfo.Singleton.CurrentGameMode = GameMode.Story;
+                    }
                 }
-                finally
-                {
-                    GameInfo.Singleton.CurrentGameMode = GameMode.Story;
-                }
-            }
+            });
         }
     }
 }

@@ -45,7 +45,6 @@ namespace Paris.Game.Recorder
 
         private GameRecorder _recorder;
         private Stage _recordedStage;
-        private bool _tournamentDone;
 
         public static RecorderManager Singleton
         {
@@ -107,10 +106,6 @@ namespace Paris.Game.Recorder
             GameMode mode = GameInfo.Singleton.CurrentGameMode;
             Stage stage = ContextManager.Singleton.CurrentContext as Stage;
             TournamentManager.TournamentState tournamentState = TournamentManager.Singleton.State;
-            if (mode != GameMode.Tournament || tournamentState == TournamentManager.TournamentState.Inactive)
-            {
-                _tournamentDone = false;
-            }
             FadeState fade = ContextManager.Singleton.Fadestate;
             bool leaving = fade == FadeState.FadingOut || fade == FadeState.FadedOut;
             if (RecorderMode == RecorderModeType.None && !leaving)
@@ -119,7 +114,7 @@ namespace Paris.Game.Recorder
                 {
                     StartSpeedrun(stage);
                 }
-                else if (mode == GameMode.Tournament && !_tournamentDone
+                else if (mode == GameMode.Tournament
                     && (tournamentState == TournamentManager.TournamentState.Started || tournamentState == TournamentManager.TournamentState.StartedReplayFromLeaderboard))
                 {
                     StartTournament(tournamentState == TournamentManager.TournamentState.StartedReplayFromLeaderboard);
@@ -198,19 +193,19 @@ namespace Paris.Game.Recorder
             _log.Info("Speedrun restarted");
         }
 
-        /// <summary>The last fight is over: the run is saved when it set the best score.</summary>
+        /// <summary>
+        /// The last fight is over: the run is saved when it set the best score, and the tournament ends where it was
+        /// started (the menu or the board), as a quit from the pause menu does.
+        /// </summary>
         public void OnTournamentCompleted(bool hasPlayerSetBestScore)
         {
-            if (RecorderMode != RecorderModeType.Tournament)
-            {
-                return;
-            }
-            if (Recorder.IsRecording && hasPlayerSetBestScore)
+            if (RecorderMode == RecorderModeType.Tournament && Recorder.IsRecording && hasPlayerSetBestScore)
             {
                 SaveRecording();
             }
             Reset();
-            _tournamentDone = true;
+            TournamentManager.Singleton.Reset();
+            ContextManager.Singleton.SwitchToContext("", 1f, Microsoft.Xna.Framework.Color.Black, false, true);
         }
 
         public void NotifyGhostInDifferentLevel()

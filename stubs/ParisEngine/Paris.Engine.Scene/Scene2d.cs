@@ -147,6 +147,12 @@ namespace Paris.Engine.Scene
             foreach (GameObject2d obj in placed)
                 obj.Reset();
             Log.Info("Scene loaded: playfield '{0}', {1} objects", PlayfieldPath, _objects.Count);
+            // A scene played as a context of its own starts at once, with its HUD reset, as a stage starts its scenes.
+            if (Paris.Engine.Context.ContextManager.Singleton.CurrentContext == this)
+            {
+                Start();
+                _ownHUD?.Reset();
+            }
         }
 
         public void Start()
