@@ -164,6 +164,47 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>
+        /// The Wendigo's charge from the arena's edge: with the Paladin at the right edge, its stomp lands it 16 px from
+        /// the edge, its body across it; its charge at him from there meets the wall at once (RamEnd) and it stays in the
+        /// arena.
+        /// </summary>
+        [Fact]
+        public void TheWendigosChargeFromTheArenasEdgeEndsAtTheWall()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                SaveGame save = TestGame.TakeSlot();
+                GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                GameSettings.Singleton.ReleaseType = GameReleaseType.FullGame;
+                TournamentManager.Singleton.StartNewTournament(save, false);
+                TournamentManager.Singleton.StartFight();
+                Assert.True(StartTests.RunUntil(game, c => c is Scene2d && !ContextManager.Singleton.Loading, 60 * 5));
+                Wendigo wendigo = Scene2d.Active.GetGameObjectsOfType<Wendigo>().First();
+                Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+                float edge = Scene2d.Active.PlayfieldSize.X;
+                // Its first attack, a stomp at the Paladin where he stands after its intro; then he is held at the right edge.
+                Assert.True(StartTests.RunUntil(game, c => wendigo.Animator.CurrentAnimationName == "Jumpantic", 60 * 20));
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    Assert.True(StartTests.RunUntil(game, c =>
+                    {
+                        paladin.Position = new Vector3(edge - 8f, paladin.Position.Y, 0f);
+                        return wendigo.Animator.CurrentAnimationName == "RamAntic" && wendigo.BodyComponent.GetCollisionAtWorldPos().Right > edge;
+                    }, 60 * 60));
+                    Assert.True(StartTests.RunUntil(game, c => wendigo.Animator.CurrentAnimationName == "RamEnd" || wendigo.Position.X > edge, 60 * 5));
+                    Assert.Equal("RamEnd", wendigo.Animator.CurrentAnimationName);
+                    Assert.True(wendigo.Position.X <= edge, "the Wendigo at x " + wendigo.Position.X);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
         private static HashSet<string> TakeNoteOfTheMoves(HashSet<string> moves)
         {
             foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active))

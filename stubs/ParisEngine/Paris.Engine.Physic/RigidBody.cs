@@ -209,7 +209,8 @@ namespace Paris.Engine.Physic
 
         /// <summary>
         /// How far the box at pos can go along one axis (by amount) before it meets a tile, a
-        /// tile-like body or the playfield's edge. Things the box already overlaps do not stop it.
+        /// tile-like body or the playfield's edge. Tiles and bodies the box already overlaps do not
+        /// stop it; an edge it is already across does.
         /// </summary>
         private float Sweep(Vector2 pos, float amount, bool horizontal, out RigidBody blocker)
         {
@@ -253,20 +254,21 @@ namespace Paris.Engine.Physic
                 Rectangle bounds = scene.Playfield.Bounds;
                 if (!bounds.IsEmpty)
                 {
+                    // An edge stops any move out across it; a box already across it stays where it is.
                     float limit = allowed;
                     if (horizontal)
                     {
-                        if (amount > 0f && right <= bounds.Right)
-                            limit = Math.Min(allowed, bounds.Right - right);
-                        else if (amount < 0f && left >= bounds.Left)
-                            limit = Math.Max(allowed, bounds.Left - left);
+                        if (amount > 0f)
+                            limit = Math.Min(allowed, Math.Max(0f, bounds.Right - right));
+                        else if (amount < 0f)
+                            limit = Math.Max(allowed, Math.Min(0f, bounds.Left - left));
                     }
                     else
                     {
-                        if (amount > 0f && bottom <= bounds.Bottom)
-                            limit = Math.Min(allowed, bounds.Bottom - bottom);
-                        else if (amount < 0f && top >= bounds.Top)
-                            limit = Math.Max(allowed, bounds.Top - top);
+                        if (amount > 0f)
+                            limit = Math.Min(allowed, Math.Max(0f, bounds.Bottom - bottom));
+                        else if (amount < 0f)
+                            limit = Math.Max(allowed, Math.Min(0f, bounds.Top - top));
                     }
                     if (limit != allowed)
                     {
