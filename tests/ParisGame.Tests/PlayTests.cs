@@ -12,6 +12,7 @@ using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.Menu;
 using Paris.Game.System;
+using Paris.Game.Triggers;
 using Xunit;
 
 namespace ParisGame.Tests
@@ -106,6 +107,29 @@ namespace ParisGame.Tests
 
                 TestGame.Press(game, "Player", "Jump");
                 Assert.False(whip.IsAttached);
+            }
+        }
+
+        /// <summary>On Japan's ladder the Squire's attack ends and she climbs on.</summary>
+        [Fact]
+        public void TheSquiresAttackOnALadderEndsAndSheClimbsOn()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Japan"), TestGame.TakeSlot(), false, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage s && s.Paladin.HasControl, 60 * 10));
+                Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
+                Ladder ladder = stage.Scenes[0].GetGameObjectsOfType<Ladder>().First();
+                stage.Paladin.TeleportTo(new Vector3(ladder.Position.X - 32, 320, 0));
+                TestGame.Press(game, "Player", "Eject");
+                stage.Squire.TeleportTo(new Vector3(ladder.Position.X + 32, 320, 0));
+                TestGame.Wait(game, 10);
+                TestGame.WithMovementHeld(Vector2.UnitY, () => TestGame.Wait(game, 30));
+
+                TestGame.Press(game, "Player", "Attack");
+                float y = stage.Squire.Position.Y;
+                TestGame.WithMovementHeld(Vector2.UnitY, () => TestGame.Wait(game, 30));
+                Assert.True(stage.Squire.Position.Y < y - 16, "she climbs on");
             }
         }
     }
