@@ -66,6 +66,9 @@ namespace Paris.Engine.Graphics.Playfield
             int objectsIndex = reader.ReadInt32();
             playfield.CollisionLayer = collisionIndex >= 0 ? (TileLayer)playfield.LayerList[collisionIndex] : null;
             playfield.GOLayer = objectsIndex >= 0 ? (GameObjectLayer)playfield.LayerList[objectsIndex] : null;
+            // An objects' layer given no bounds has the collision layer's extent.
+            if (playfield.GOLayer != null && playfield.GOLayer.CollisionLayerBounds.IsEmpty && playfield.CollisionLayer != null)
+                playfield.GOLayer.CollisionLayerBounds = playfield.CollisionLayer.GetLayerRect();
         }
 
         public override void Write(BinaryWriter writer, object obj, bool writeType = true)
