@@ -9,6 +9,7 @@ using Paris.Game.Actor;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Menu;
+using Paris.Game.Recorder;
 using Paris.Game.System;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -92,6 +93,53 @@ namespace ParisGame.Tests
                     Assert.Equal(timer, tournament.CurrentTimer);
                 }
             }
+        }
+
+        /// <summary>
+        /// X on the board replays the saved tournament run; when its recording ends before the tournament does (as a run
+        /// saved after a continue, which holds only the fights from the continue on), the game goes back to the board.
+        /// </summary>
+        [Fact]
+        public void AReplayWhoseRecordingEndsFirstGoesBackToTheBoard()
+        {
+            TestGame.InOwnFolders("TournamentReplay", () =>
+            {
+                using (Start.ParisGame game = TestGame.StartToMainMenu())
+                {
+                    TestGame.TakeSlot();
+                    GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                    // No run or tournament left from an earlier test.
+                    RecorderManager.Singleton.Reset();
+                    TournamentManager.Singleton.Reset();
+                    try
+                    {
+                        // A second of the first fight, recorded and saved as a tournament run; then the fight is quit.
+                        ContextManager.Singleton.SwitchToContext(GameSettings.Singleton.GameContextTournamentLeaderboard, 0f, Microsoft.Xna.Framework.Color.Black, true, true);
+                        Assert.True(StartTests.RunUntil(game, c => c is TournamentLeaderboardMenu, 60 * 5));
+                        TestGame.Wait(game, 60);
+                        TestGame.Press(game, "Menu", "MenuActionX");
+                        Assert.True(StartTests.RunUntil(game, c => RecorderManager.Singleton.Recorder.IsRecording, 60 * 10));
+                        TestGame.Wait(game, 60);
+                        RecorderManager.Singleton.Recorder.PauseRecording();
+                        RecorderManager.Singleton.Recorder.SaveCurrentRecording(out _, out _, out _, out _, out bool saved);
+                        Assert.True(saved);
+                        RecorderManager.Singleton.Reset();
+                        TournamentManager.Singleton.Reset();
+                        ContextManager.Singleton.SwitchToContext("", 0f, Microsoft.Xna.Framework.Color.Black, false, true);
+                        Assert.True(StartTests.RunUntil(game, c => c is TournamentLeaderboardMenu && !ContextManager.Singleton.Loading, 60 * 5));
+                        TestGame.Wait(game, 60);
+
+                        TestGame.Press(game, "Menu", "MenuActionX");
+                        Assert.True(StartTests.RunUntil(game, c => RecorderManager.Singleton.IsPlayback, 60 * 10));
+                        Assert.True(StartTests.RunUntil(game, c => c is TournamentLeaderboardMenu, 60 * 10));
+                        Assert.Equal(TournamentManager.TournamentState.Inactive, TournamentManager.Singleton.State);
+                    }
+                    finally
+                    {
+                        GameInfo.Singleton.CurrentGameMode = GameMode.Story;
+                    }
+                }
+            });
         }
     }
 }

@@ -98,6 +98,7 @@ namespace Paris.Game.Recorder
             LinkMessage((int)GameMessageType.RecordedPaladinPetrified);
             LinkMessage((int)GameMessageType.RecordedPaladinEjectSpell);
             LinkMessage((int)GameMessageType.RecordedFurfurSecondForm);
+            LinkMessage((int)GameMessageType.GameRecorderPlaybackCompleted);
         }
 
         /// <summary>Called every frame: starts and stops runs as the game mode and context change, then ticks the recorder.</summary>
@@ -230,6 +231,16 @@ namespace Paris.Game.Recorder
                     SaveRecording();
                 }
             }
+            else if (messageType == (int)GameMessageType.GameRecorderPlaybackCompleted)
+            {
+                // A tournament replay's recording is over (it may end before the tournament does): the replay ends
+                // where it was started, as a finished tournament does.
+                if (RecorderMode == RecorderModeType.Tournament)
+                {
+                    TournamentManager.Singleton.FinishedPlayback();
+                    OnTournamentCompleted(false);
+                }
+            }
             else if (sender != this && _recorder != null && (_recorder.IsRecording || IsPlayingAgainstGhost))
             {
                 _recorder.RecordMessage(messageType);
@@ -273,7 +284,10 @@ namespace Paris.Game.Recorder
             }
         }
 
-        /// <summary>The saved run of this context with the shortest duration, or null.</summary>
+        /// <summary>
+        /// The saved run of this context with the shortest duration, or null; of the tournament's, the one saved last,
+        /// since a tournament run is saved only when it sets the best score.
+        /// </summary>
         private static string FindBestRecording(string contextName)
         {
             string folder = Path.Combine(Environment.CurrentDirectory, RECORDINGS_FOLDER);
@@ -287,6 +301,10 @@ namespace Paris.Game.Recorder
                 .Where(run => run.Parts.Length == 4 && run.Parts[3] == contextName)
                 .Select(run => new { run.File, Duration = float.TryParse(run.Parts[2], NumberStyles.Float, CultureInfo.CurrentCulture, out float d) ? d : float.MaxValue })
                 .OrderBy(run => run.Duration);
+            if (contextName == TOURNAMENT_CONTEXT_NAME)
+            {
+                return runs.Select(run => run.File).OrderBy(file => file, StringComparer.Ordinal).LastOrDefault();
+            }
             return runs.Select(run => run.File).FirstOrDefault();
         }
     }
