@@ -205,6 +205,81 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>
+        /// The Wendigo's Blizzard at the arena's edge: its wind (50 px/s) pulls the Paladin into the edge behind it; walking
+        /// out against it (80 px/s), he leaves the edge.
+        /// </summary>
+        [Fact]
+        public void AgainstTheBlizzardsWindThePaladinWalksOutFromTheArenasEdge()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartTheFight(game, "Canada\\canada_boss");
+                Wendigo wendigo = Scene2d.Active.GetGameObjectsOfType<Wendigo>().First();
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    Assert.True(StartTests.RunUntil(game, c => wendigo.Animator.CurrentAnimationName == "Blizzardloop", 60 * 60));
+                    TestGame.Wait(game, 30);
+                    bool left = wendigo.Position.X < Scene2d.Active.PlayfieldSize.X / 2f;
+                    float edgeX = left ? 8f : Scene2d.Active.PlayfieldSize.X - 8f;
+                    paladin.Position = new Vector3(edgeX, paladin.Position.Y, 0f);
+                    TestGame.WithMovementHeld(left ? Vector2.UnitX : -Vector2.UnitX, () => TestGame.Wait(game, 60));
+                    Assert.Equal("Blizzardloop", wendigo.Animator.CurrentAnimationName);
+                    Assert.True(Math.Abs(paladin.Position.X - edgeX) >= 16f, "the Paladin at x " + paladin.Position.X);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
+        /// <summary>Beelzebub's suck pulls the Paladin toward it while it lasts; once it ends he stands still, no key held.</summary>
+        [Fact]
+        public void AfterBeelzebubsSuckThePaladinStandsStill()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartTheFight(game, "Catacombs\\catacombs_boss");
+                BeelzebubBoss boss = Scene2d.Active.GetGameObjectsOfType<BeelzebubBoss>().First();
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    // Held out of its reach until its suck ends.
+                    Assert.True(StartTests.RunUntil(game, c =>
+                    {
+                        paladin.Position = new Vector3(boss.Position.X + (boss.Position.X < 200f ? 120f : -120f), paladin.Position.Y, 0f);
+                        return boss.Animator.CurrentAnimationName == "PaladinstealSuckEnd";
+                    }, 60 * 120));
+                    float x = paladin.Position.X;
+                    TestGame.Wait(game, 30);
+                    Assert.Equal(x, paladin.Position.X);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
+        /// <summary>The tournament's fight in the arena, started as the tournament starts it; its Paladin.</summary>
+        private static Paladin StartTheFight(Start.ParisGame game, string arena)
+        {
+            SaveGame save = TestGame.TakeSlot();
+            TournamentManager tournament = TournamentManager.Singleton;
+            GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+            GameSettings.Singleton.ReleaseType = GameReleaseType.FullGame;
+            tournament.StartNewTournament(save, false);
+            for (int i = Array.IndexOf(tournament.TOURNAMENT_LEVELS, arena); i > 0; i--)
+                tournament.SetupNextFight();
+            tournament.StartFight();
+            Assert.True(StartTests.RunUntil(game, c => c is Scene2d && !ContextManager.Singleton.Loading, 60 * 5));
+            return Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+        }
+
         private static HashSet<string> TakeNoteOfTheMoves(HashSet<string> moves)
         {
             foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active))

@@ -27,7 +27,7 @@ namespace Paris.Engine.Physic
         public bool FallThru { get; set; }
         public bool CanGoUpThroughFallThrough { get; set; } = true;
         public bool IsMovedByTick { get; set; } = true;
-        /// <summary>A speed the playfield gives the body each step (wind, conveyors).</summary>
+        /// <summary>A speed the playfield gives the body for its next step only (wind, conveyors): its giver sets it each step it lasts.</summary>
         public Vector3 PlayfieldPassiveSpeed { get; set; }
 
         // What the last step met: the normal of the tiles or edges met on each axis.
@@ -104,13 +104,14 @@ namespace Paris.Engine.Physic
         {
             if (!Enabled || Owner == null)
                 return;
-            // A speed stopped by the playfield is kept until this step (its owner reads the impact
-            // speed, e.g. to bounce); unless the owner set another, it is lost now.
+            // A speed of its own that ran into what stopped it is kept until this step (its owner reads
+            // the impact speed, e.g. to bounce); unless the owner set another, it is lost now.
             if (HasCollidedWithPlayfieldOnX && Displacement.Speed.X == _impactSpeed.X)
                 Displacement.Speed.X = 0f;
             if (HasCollidedWithPlayfieldOnY && Displacement.Speed.Y == _impactSpeed.Y)
                 Displacement.Speed.Y = 0f;
             Vector3 move = Displacement.UpdateSpeed(deltaTime) + PlayfieldPassiveSpeed * deltaTime;
+            PlayfieldPassiveSpeed = Vector3.Zero;
             // A speed that is not a number (a zero vector normalised) moves nothing and is dropped.
             if (float.IsNaN(move.X + move.Y + move.Z))
             {
@@ -138,7 +139,8 @@ namespace Paris.Engine.Physic
                 {
                     HasCollidedWithPlayfieldOnX = true;
                     PlayfieldCollision = new Vector2(-Math.Sign(delta.X), PlayfieldCollision.Y);
-                    _impactSpeed.X = Displacement.Speed.X;
+                    // A speed pointing away (the passive speed alone drove it here) is kept: NaN matches none.
+                    _impactSpeed.X = Math.Sign(Displacement.Speed.X) == Math.Sign(delta.X) ? Displacement.Speed.X : float.NaN;
                     PushedAgainst = blocker ?? PushedAgainst;
                 }
                 pos.X += allowed;
