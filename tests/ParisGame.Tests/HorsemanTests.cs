@@ -5,6 +5,7 @@ using Paris.Engine.Context;
 using Paris.Engine.Scene;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Pickups;
+using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.System;
 using Xunit;
@@ -53,6 +54,21 @@ namespace ParisGame.Tests
                 {
                     CheatManager.Singleton.SetValue((int)GameCheats.PlayerSpiritBurden, (int)PlayerSpiritBurdenCheatValues.Off);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Russia chosen on the level select: the Horseman comes down (low burden, a new slot's) while the Paladin
+        /// lands, and the landing still ends with the level started.
+        /// </summary>
+        [Fact]
+        public void TheHorsemansAppearanceLetsThePaladinsLandingStartTheLevel()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Russia"), TestGame.TakeSlot(), true, true);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
+                Assert.True(StartTests.RunUntil(game, c => ((MainHUD)Scene2d.Active.HUD).LevelStarted, 60 * 10));
             }
         }
 

@@ -1265,7 +1265,7 @@ namespace Paris.Game.Actor
             switch (stateStep)
             {
                 case FSM.StateStep.Enter:
-                    SendMessageAll(GameMessageType.BossIntroStart);
+                    SendMessageAll(GameMessageType.HorsemanAppear);
 
 
                     if (GameInfo.Singleton.CurrentGameMode != GameMode.Tournament)

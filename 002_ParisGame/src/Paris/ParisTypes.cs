@@ -86,7 +86,8 @@ namespace Paris
         CheatChanged = 55,
         PlayerDied = 56,
         PauseFromGameLostFocus = 57,
-        Count = 58,
+        HorsemanAppear = 58,
+        Count = 59,
     }
 
     /// <summary>
