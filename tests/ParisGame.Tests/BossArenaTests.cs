@@ -340,5 +340,36 @@ namespace ParisGame.Tests
             }
             return died;
         }
+
+        /// <summary>Nian's water canon (China's arena, Nian at half HP): the Paladin held at its jet's height in front of it, no key held, is pushed the jet's way.</summary>
+        [Fact]
+        public void NiansCanonPushesThePaladinItHits()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartTheFight(game, "China\\china_boss");
+                NianBoss nian = Scene2d.Active.GetGameObjectsOfType<NianBoss>().First();
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    nian.HP = nian.MaxHP / 2;
+                    Assert.True(StartTests.RunUntil(game, c => nian.Animator.CurrentAnimationName == "WaterCanonLoop", 60 * 120));
+                    float way = nian.IsFacingRight ? 1f : -1f;
+                    float x = nian.Position.X + way * 80f;
+                    paladin.Position = new Vector3(x, nian.Position.Y + 20f, 0f);
+                    StartTests.RunUntil(game, c =>
+                    {
+                        paladin.Position = new Vector3(paladin.Position.X, nian.Position.Y + 20f, 0f);
+                        return false;
+                    }, 30);
+                    Assert.True((paladin.Position.X - x) * way >= 40f, "the Paladin from x " + x + " to x " + paladin.Position.X);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
     }
 }
