@@ -341,7 +341,7 @@ namespace ParisGame.Tests
             return died;
         }
 
-        /// <summary>Nian's water canon (China's arena, Nian at half HP): the Paladin held at its jet's height in front of it, no key held, is pushed the jet's way.</summary>
+        /// <summary>Nian's water canon from a platform (China's arena, Nian at half HP): the Paladin on the floor in front of it, no key held, is pushed to the far wall and hurt there.</summary>
         [Fact]
         public void NiansCanonPushesThePaladinItHits()
         {
@@ -354,16 +354,13 @@ namespace ParisGame.Tests
                 try
                 {
                     nian.HP = nian.MaxHP / 2;
-                    Assert.True(StartTests.RunUntil(game, c => nian.Animator.CurrentAnimationName == "WaterCanonLoop", 60 * 120));
+                    Assert.True(StartTests.RunUntil(game, c => nian.Animator.CurrentAnimationName == "WaterCanonLoop" && nian.Position.Y == 100f, 60 * 120));
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 0);
                     float way = nian.IsFacingRight ? 1f : -1f;
-                    float x = nian.Position.X + way * 80f;
-                    paladin.Position = new Vector3(x, nian.Position.Y + 20f, 0f);
-                    StartTests.RunUntil(game, c =>
-                    {
-                        paladin.Position = new Vector3(paladin.Position.X, nian.Position.Y + 20f, 0f);
-                        return false;
-                    }, 30);
-                    Assert.True((paladin.Position.X - x) * way >= 40f, "the Paladin from x " + x + " to x " + paladin.Position.X);
+                    paladin.Position = new Vector3(nian.Position.X + way * 80f, 192f, 0f);
+                    Assert.True(StartTests.RunUntil(game, c => (paladin.Position.X - 240f) * way >= 160f, 60 * 2), "the Paladin at x " + paladin.Position.X);
+                    int hp = paladin.HP;
+                    Assert.True(StartTests.RunUntil(game, c => paladin.HP < hp, 60 * 2), "not hurt at x " + paladin.Position.X);
                 }
                 finally
                 {
