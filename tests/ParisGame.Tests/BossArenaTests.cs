@@ -358,8 +358,9 @@ namespace ParisGame.Tests
                     CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 0);
                     float way = nian.IsFacingRight ? 1f : -1f;
                     paladin.Position = new Vector3(nian.Position.X + way * 80f, 192f, 0f);
-                    Assert.True(StartTests.RunUntil(game, c => (paladin.Position.X - 240f) * way >= 160f, 60 * 2), "the Paladin at x " + paladin.Position.X);
                     int hp = paladin.HP;
+                    Assert.True(StartTests.RunUntil(game, c => (paladin.Position.X - 240f) * way >= 160f, 60 * 2), "the Paladin at x " + paladin.Position.X);
+                    Assert.Equal(hp, paladin.HP);
                     Assert.True(StartTests.RunUntil(game, c => paladin.HP < hp, 60 * 2), "not hurt at x " + paladin.Position.X);
                 }
                 finally

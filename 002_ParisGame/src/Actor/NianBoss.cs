@@ -1201,6 +1201,7 @@ namespace Paris.Game.Actor
 						// The jet itself does no direct damage. It only pushes, and damage comes
 						// from the wall hit.
 						WeaponDamage = 0;
+						_weaponDamageInfo.Damage = WeaponDamage;
 						_weaponDamageInfo.RefreshAttack(false);
 						_weaponDamageInfo.AttackID = int.MinValue; // Special ID for Nian Boss's boss
 						_weaponDamageInfo.CanBeBlocked = false;
@@ -1264,6 +1265,7 @@ namespace Paris.Game.Actor
 						// Restores the normal damage on any exit from the jet, including
 						// interruptions.
 						WeaponDamage = _initialWeaponDamage;
+						_weaponDamageInfo.Damage = WeaponDamage;
 						_particleSystem.StopEmitters();
 					}
 					break;
