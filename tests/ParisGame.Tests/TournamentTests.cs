@@ -96,6 +96,36 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
+        /// A replay writes each recorded character's HP every frame: the Putrid Paladin's recorded death, held at HP 0
+        /// frame after frame while he goes on to his outro, starts his death once (one BossDeath).
+        /// </summary>
+        [Fact]
+        public void AReplayedDeathHeldForManyFramesStartsTheDeathOnce()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                TournamentManager tournament = TournamentManager.Singleton;
+                tournament.StartNewTournament(TestGame.TakeSlot(), false);
+                while (tournament.TOURNAMENT_LEVELS[tournament.CurrentLevelIndex] != "SkyGate\\skygate_boss")
+                    tournament.SetupNextFight();
+                BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
+                tournament.StartFight();
+                Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 20));
+
+                PutridPaladinBoss boss = Scene2d.Active.GetGameObjectsOfType<PutridPaladinBoss>().First();
+                GameRecording recording = new GameRecording();
+                for (int frame = 0; frame < 300; frame++)
+                {
+                    // The first recorded frame holds him alive, the rest dead.
+                    recording.ApplyGameObjectProperties(new() { new GameRecording.GameObjectInfo(boss) { HP = frame == 0 ? boss.HP : 0 } });
+                    game.RunOneFrame();
+                }
+                Assert.Single(messages.Received, m => m == (int)GameMessageType.BossDeath);
+            }
+        }
+
+        /// <summary>
         /// X on the board replays the saved tournament run; when its recording ends before the tournament does (as a run
         /// saved after a continue, which holds only the fights from the continue on), the game goes back to the board.
         /// </summary>

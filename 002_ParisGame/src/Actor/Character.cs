@@ -74,6 +74,7 @@ namespace Paris.Game.Actor
         private float _hitDuration;
         private float _blinkTimer;
         private bool _wasInvulnerable;
+        private int _recordedHP;
         // The attacks (by AttackID) that have hit since the last reset or invulnerability.
         private readonly HashSet<int> _processedAttacks = new HashSet<int>();
 
@@ -378,11 +379,12 @@ namespace Paris.Game.Actor
             _log.Debug("{0} unspawned", Name);
         }
 
-        /// <summary>The recorder sets the HP it recorded; a recorded death starts the death here.</summary>
+        /// <summary>The recorder sets the HP it recorded; a recorded death (the recorded HP falling to 0) starts the death here.</summary>
         public void SetHPAuthorative(int hp)
         {
-            HP = hp;
-            if (IsDead && !IsInStateDyingOrDead)
+            bool dies = _recordedHP > 0 && hp <= 0;
+            HP = _recordedHP = hp;
+            if (dies && !IsInStateDyingOrDead)
             {
                 _fsm.ChangeState((byte)CharacterStates.Dying);
             }
