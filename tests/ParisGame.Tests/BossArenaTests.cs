@@ -205,6 +205,37 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>
+        /// Charon's hand grapples the Paladin where he stands on the bridge (over the hand that rises at x 192); let go,
+        /// he stands there on the bridge.
+        /// </summary>
+        [Fact]
+        public void CharonsHandLetsThePaladinGoOnTheBridge()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                SaveGame save = TestGame.TakeSlot();
+                GameInfo.Singleton.CurrentGameMode = GameMode.Tournament;
+                GameSettings.Singleton.ReleaseType = GameReleaseType.FullGame;
+                TournamentManager tournament = TournamentManager.Singleton;
+                tournament.StartNewTournament(save, false);
+                while (tournament.CurrentStage != "Canals")
+                    tournament.SetupNextFight();
+                tournament.StartFight();
+                Assert.True(StartTests.RunUntil(game, c => c is Scene2d && !ContextManager.Singleton.Loading, 60 * 5));
+                Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+                Assert.True(StartTests.RunUntil(game, c =>
+                {
+                    if (!paladin.IsGrappled)
+                        paladin.Position = new Vector3(192f, paladin.Position.Y, 0f);
+                    return paladin.IsGrappled;
+                }, 60 * 300));
+                Assert.True(StartTests.RunUntil(game, c => !paladin.IsGrappled, 60 * 10));
+                TestGame.Wait(game, 60);
+                Assert.Equal(160f, paladin.Position.Y);
+            }
+        }
+
         private static HashSet<string> TakeNoteOfTheMoves(HashSet<string> moves)
         {
             foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active))
