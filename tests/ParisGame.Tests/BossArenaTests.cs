@@ -280,6 +280,28 @@ namespace ParisGame.Tests
             return Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
         }
 
+        /// <summary>
+        /// Charon's hand grapples the Paladin where he stands on the bridge (over the hand that rises at x 192); let go,
+        /// he stands there on the bridge.
+        /// </summary>
+        [Fact]
+        public void CharonsHandLetsThePaladinGoOnTheBridge()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartTheFight(game, "Canals\\canals_boss");
+                Assert.True(StartTests.RunUntil(game, c =>
+                {
+                    if (!paladin.IsGrappled)
+                        paladin.Position = new Vector3(192f, paladin.Position.Y, 0f);
+                    return paladin.IsGrappled;
+                }, 60 * 300));
+                Assert.True(StartTests.RunUntil(game, c => !paladin.IsGrappled, 60 * 10));
+                TestGame.Wait(game, 60);
+                Assert.Equal(160f, paladin.Position.Y);
+            }
+        }
+
         private static HashSet<string> TakeNoteOfTheMoves(HashSet<string> moves)
         {
             foreach (Enemy part in Scene2d.Active.GetGameObjectsOfType<Enemy>().Where(e => e.Active))
