@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Engine;
@@ -15,6 +16,7 @@ using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.System;
+using Paris.System.FSM;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -299,6 +301,46 @@ namespace ParisGame.Tests
                 Assert.True(StartTests.RunUntil(game, c => !paladin.IsGrappled, 60 * 10));
                 TestGame.Wait(game, 60);
                 Assert.Equal(160f, paladin.Position.Y);
+            }
+        }
+
+        /// <summary>
+        /// Canals: the Paladin and then his Squire killed in Charon's arena; the restart comes while Charon still walks
+        /// to the boat's right edge at the start of BoatOfPain, its spike not yet spawned. His reset leaves the state; the
+        /// fight starts again with its intro and goes on when the Paladin walks back in.
+        /// </summary>
+        [Fact]
+        public void AKillWhileCharonWalksToHisBoatOfPainRestartsTheFight()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Canals"), TestGame.TakeSlot(), false, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+                Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
+                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Paladin.HasControl, 60 * 20));
+                CharonBoss charon = Scene2d.Active.GetGameObjectsOfType<CharonBoss>().First();
+                FSM fsm = (FSM)typeof(Actor2d).GetField("_fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(charon);
+                stage.Paladin.Kill();
+                Assert.True(StartTests.RunUntil(game, c => stage.Squire.IsActivePlayerObject, 60 * 3));
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                bool walking = StartTests.RunUntil(game, c => fsm.IsInState(15) && charon.Animator.CurrentAnimationName.StartsWith("Walk"), 60 * 300);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 0);
+                Assert.True(walking);
+                // The Squire's death restarts the stage 2.5 s later: Charon, held at the boat's left edge, is still walking.
+                stage.Squire.Kill();
+                Rectangle boat = Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Platforms.CharonBoat>().First().BodyComponent.GetCollisionAtWorldPos();
+                Assert.True(StartTests.RunUntil(game, c =>
+                {
+                    if (charon.Scene == Scene2d.Active)
+                        charon.Position = charon.Position.WithX(boat.Left);
+                    return Scene2d.Active == stage.Scenes[0] && stage.Paladin.HasControl;
+                }, 60 * 10));
+                Assert.True(fsm.IsInState(10));
+                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => fsm.IsInState(11), 60 * 30));
+                // The story slot's lost life is given back for the tests after this one.
+                stage.Paladin.Status.IncreaseLifeCount(1);
             }
         }
 

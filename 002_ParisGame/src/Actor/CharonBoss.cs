@@ -1882,8 +1882,8 @@ namespace Paris.Game.Actor
                 case FSM.StateStep.OnEnd:
                     ApplyFollowTarget(FollowTarget.Lower, true);
                     // FinalAttack is called again on exit, even if the last pass has already sent
-                    // it.
-                    _spike.FinalAttack();
+                    // it. A reset (Enemy.BehaviorReset) may leave the state before the spike has spawned.
+                    _spike?.FinalAttack();
                     _boat.ClearMovementTarget();
                     break;
             }
