@@ -1,4 +1,7 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
 using Paris.Engine.Context;
+using Paris.Engine.Scene;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
@@ -45,6 +48,30 @@ namespace ParisGame.Tests
                 ContextManager.Singleton.SwitchToContext(ContextManager.Singleton.CurrentContextPath);
                 Assert.True(StartTests.RunUntil(game, c => c is Stage s && s != landed, 60 * 5));
                 Assert.True(((MainHUD)((Stage)ContextManager.Singleton.CurrentContext).Scenes[0].HUD).HUDVisible);
+            }
+        }
+
+        /// <summary>
+        /// Canada: the players die in the boss arena and the stage starts over; the Paladin is killed in the first scene and
+        /// his Squire walks into the arena: she is in control there, the Paladin still down.
+        /// </summary>
+        [Fact]
+        public void TheSquireWhoWalksIntoAnArenaEnteredBeforeWithThePaladinDownIsInControlThere()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Stage stage = GameOverTests.StartFirstStage(game, TestGame.TakeSlot());
+                string arena = stage.Info.LevelsToLoad.Last().Path;
+                stage.RequestLevelSwitch(arena, "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Paladin.HasControl, 60 * 20));
+                GameOverTests.KillPaladinThenSquire(game, stage);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes[0] && stage.Paladin.HasControl, 60 * 10));
+
+                stage.Paladin.Kill();
+                Assert.True(StartTests.RunUntil(game, c => stage.Squire.HasControl, 60 * 3));
+                stage.RequestLevelSwitch(arena, "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Squire.HasControl, 60 * 10));
+                Assert.True(stage.Paladin.IsDead);
             }
         }
     }

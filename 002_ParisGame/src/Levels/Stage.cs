@@ -13,6 +13,7 @@ using Paris.Game.Actor.Objects;
 using Paris.Game.Actor.Pickups;
 using Paris.Game.Data;
 using Paris.Game.HUD;
+using Paris.Game.Progression;
 using Paris.Game.System;
 
 namespace Paris.Game.Levels
@@ -37,6 +38,7 @@ namespace Paris.Game.Levels
         private Scene2d _checkpointScene;
         private float _checkpointNoticeTimer;
         private PendingSwitch _pendingSwitch;
+        private PendingSwitch _enteredSwitch;
         private bool _stageMusicPending;
         private bool _levelStartPending;
 
@@ -74,6 +76,8 @@ namespace Paris.Game.Levels
             public string ScenePath;
             public string Entrance;
             public Vector3 Offset;
+            public int PaladinHP;
+            public int SquireHP;
         }
 
         public Stage()
@@ -246,6 +250,10 @@ namespace Paris.Game.Levels
                 return;
             }
             Scene2d scene = Scenes[index];
+            PlayerStatus status = ((SaveGame)PlayerManager.Singleton.HostPlayer.Save).Status;
+            request.PaladinHP = status.PaladinHP;
+            request.SquireHP = status.SquireHP;
+            _enteredSwitch = request;
             ActivateScene(scene);
             GameObject2d entrance = scene.GetGameObject2dByName(request.Entrance);
             if (entrance == null)
@@ -257,6 +265,22 @@ namespace Paris.Game.Levels
             foreach (Player player in scene.GetGameObjectsOfType<Player>())
             {
                 player.TeleportTo(position);
+            }
+        }
+
+        /// <summary>
+        /// The players go on in the scene they entered as they left the last one. The scene's own players take their load
+        /// when it is first entered or after its reset (the load's full health, the Squire riding in the Paladin): the HP
+        /// they came in with is put back, and a Paladin who is down lets the Squire out, who plays on.
+        /// </summary>
+        private void GoOnAsTheyLeft(PendingSwitch entered)
+        {
+            PlayerStatus status = ((SaveGame)PlayerManager.Singleton.HostPlayer.Save).Status;
+            status.PaladinHP = entered.PaladinHP;
+            status.SquireHP = entered.SquireHP;
+            if (Paladin != null && Paladin.IsDead)
+            {
+                Paladin.ForcefulSquireEjection(0f);
             }
         }
 
@@ -451,6 +475,11 @@ namespace Paris.Game.Levels
                 _checkpointNoticeTimer = Math.Max(0f, _checkpointNoticeTimer - deltaTime);
             }
             scene.Tick(deltaTime);
+            if (_enteredSwitch != null)
+            {
+                GoOnAsTheyLeft(_enteredSwitch);
+                _enteredSwitch = null;
+            }
             if (_hud != null)
             {
                 _hud.Tick(deltaTime);
