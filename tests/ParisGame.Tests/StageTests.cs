@@ -72,6 +72,7 @@ namespace ParisGame.Tests
                 stage.RequestLevelSwitch(arena, "Start", Vector3.Zero, Vector3.UnitX);
                 Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Squire.HasControl, 60 * 10));
                 Assert.True(stage.Paladin.IsDead);
+                Assert.True(stage.Squire.Whip.Active);
             }
         }
     }

@@ -167,13 +167,13 @@ namespace Paris.Engine.Scene
         {
             base.Reset();
             ShouldReset = false;
-            foreach (GameObject2d obj in _objects.ToArray())
+            // Pooled objects go back to their pools first: an object's reset may take one out again (the Squire's whip).
+            foreach (GameObject2d obj in _objects.Where(o => o.PoolObject).ToArray())
             {
-                if (obj.PoolObject)
-                {
-                    obj.Active = false;
-                    continue;
-                }
+                obj.Active = false;
+            }
+            foreach (GameObject2d obj in _objects.Where(o => !o.PoolObject).ToArray())
+            {
                 obj.Position = obj.InitialPosition;
                 obj.Active = obj.StartActive;
                 obj.Reset();
