@@ -78,6 +78,7 @@ namespace Paris.Game.Levels
             public Vector3 Offset;
             public int PaladinHP;
             public int SquireHP;
+            public bool SquireOut;
         }
 
         public Stage()
@@ -253,6 +254,7 @@ namespace Paris.Game.Levels
             PlayerStatus status = ((SaveGame)PlayerManager.Singleton.HostPlayer.Save).Status;
             request.PaladinHP = status.PaladinHP;
             request.SquireHP = status.SquireHP;
+            request.SquireOut = Squire != null && Squire.IsActivePlayerObject;
             _enteredSwitch = request;
             ActivateScene(scene);
             GameObject2d entrance = scene.GetGameObject2dByName(request.Entrance);
@@ -271,14 +273,14 @@ namespace Paris.Game.Levels
         /// <summary>
         /// The players go on in the scene they entered as they left the last one. The scene's own players take their load
         /// when it is first entered or after its reset (the load's full health, the Squire riding in the Paladin): the HP
-        /// they came in with is put back, and a Paladin who is down lets the Squire out, who plays on.
+        /// they came in with is put back, and a Squire who was out (the Paladin down) is let out again, and plays on.
         /// </summary>
         private void GoOnAsTheyLeft(PendingSwitch entered)
         {
             PlayerStatus status = ((SaveGame)PlayerManager.Singleton.HostPlayer.Save).Status;
             status.PaladinHP = entered.PaladinHP;
             status.SquireHP = entered.SquireHP;
-            if (Paladin != null && Paladin.IsDead)
+            if (Paladin != null && entered.SquireOut)
             {
                 Paladin.ForcefulSquireEjection(0f);
             }
