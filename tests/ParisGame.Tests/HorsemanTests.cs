@@ -58,6 +58,35 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
+        /// Baba Yaga's arena entered, then a death there with no checkpoint restarts the stage: the fighting Horseman's
+        /// intro end in the first scene starts his fight and music alone, not hers in her arena.
+        /// </summary>
+        [Fact]
+        public void AfterARestartTheHorsemansFightDoesNotStartBabaYagasInHerArena()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                try
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.PlayerSpiritBurden, (int)PlayerSpiritBurdenCheatValues.ForceHigh);
+                    StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Russia"), TestGame.TakeSlot(), false);
+                    Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
+                    Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
+                    stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
+                    Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last(), 60));
+                    GameOverTests.KillPaladinThenSquire(game, stage);
+                    Assert.True(StartTests.RunUntil(game, c => GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Horseman")
+                        || GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Boss"), 60 * 20));
+                    Assert.True(GameInfo.Singleton.IsCurrentMusicPlaying("Panzer_Horseman"));
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.PlayerSpiritBurden, (int)PlayerSpiritBurdenCheatValues.Off);
+                }
+            }
+        }
+
+        /// <summary>
         /// Russia chosen on the level select: the Horseman comes down (low burden, a new slot's) while the Paladin
         /// lands, and the landing still ends with the level started.
         /// </summary>

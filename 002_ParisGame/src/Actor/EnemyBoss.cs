@@ -151,10 +151,10 @@ namespace Paris.Game.Actor
         {
             base.ProcessMessage(sender, messageType, param);
             // The HUD ends a warning with BossIntroEnd and a gauge fill with CutsceneStop, for the boss
-            // whose HUD it shows; a boss with a manual end sends BossIntroEnd itself. The first one
-            // starts the fight.
+            // whose HUD it shows; a boss with a manual end sends BossIntroEnd itself. The first one in
+            // the boss's own scene, the one played, starts the fight.
             if ((messageType == (int)GameMessageType.CutsceneStop || messageType == (int)GameMessageType.BossIntroEnd)
-                && !_fightStarted && !IsDead && ShouldProcessBossIntroEnd
+                && !_fightStarted && !IsDead && ShouldProcessBossIntroEnd && Scene == Scene2d.Active
                 && (sender == this || !(this is IBoss boss) || boss.IsHUDVisible))
             {
                 OnIntroEnd();
