@@ -128,6 +128,12 @@ namespace Paris.Engine.Physic
             }
         }
 
+        /// <summary>A box the game names as a shield: when the attack touches one, it is handed over first.</summary>
+        private static bool IsShieldBox(string name)
+        {
+            return name == "Shield" || name == "BodyShield";
+        }
+
         private void DeliverAttack(GameObject2d attacker, GameObject2d victim)
         {
             int attackCount = attacker.GetAttackBoxCount();
@@ -146,7 +152,7 @@ namespace Paris.Engine.Physic
                         if (attackIndex < 0)
                             attackIndex = i;
                         if (i == attackIndex && !_vulnerabilityIndices.Contains(j))
-                            _vulnerabilityIndices.Add(j);
+                            _vulnerabilityIndices.Insert(IsShieldBox(victim.GetVulnerabilityBoxName(j)) ? 0 : _vulnerabilityIndices.Count, j);
                     }
                 }
             }
