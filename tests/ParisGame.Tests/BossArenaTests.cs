@@ -305,6 +305,33 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
+        /// Canals: in Charon's desperate phase, the bridge fallen, the Paladin stands on the canal's bed at x 256, where the
+        /// first wave meets him on its upswing, no key held: the wave carries him along.
+        /// </summary>
+        [Fact]
+        public void ACharonWaveCarriesTheStandingPaladin()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartTheFight(game, "Canals\\canals_boss");
+                CharonBoss charon = Scene2d.Active.GetGameObjectsOfType<CharonBoss>().First();
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    charon.HP = charon.MinHP;
+                    Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Projectiles.CharonWaveProjectile>().Any(w => w.Active), 60 * 120));
+                    paladin.Position = new Vector3(256f, 288f, 0f);
+                    Assert.True(StartTests.RunUntil(game, c => paladin.Position.X < 224f, 60 * 3), "the Paladin at x " + paladin.Position.X);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
+        /// <summary>
         /// Canals: the Paladin and then his Squire killed in Charon's arena; the restart comes while Charon still walks
         /// to the boat's right edge at the start of BoatOfPain, its spike not yet spawned. His reset leaves the state; the
         /// fight starts again with its intro and goes on when the Paladin walks back in.
