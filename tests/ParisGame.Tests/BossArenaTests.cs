@@ -305,8 +305,8 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
-        /// Canals: in Charon's desperate phase, the bridge fallen, the Paladin stands on the canal's bed at x 256, where the
-        /// first wave meets him on its upswing, no key held: the wave carries him along.
+        /// Canals: in Charon's desperate phase, the bridge fallen, the Paladin stands on the canal's bed near its left edge,
+        /// no key held: the first wave carries him to the edge, and hurts him there.
         /// </summary>
         [Fact]
         public void ACharonWaveCarriesTheStandingPaladin()
@@ -315,19 +315,12 @@ namespace ParisGame.Tests
             {
                 Paladin paladin = StartTheFight(game, "Canals\\canals_boss");
                 CharonBoss charon = Scene2d.Active.GetGameObjectsOfType<CharonBoss>().First();
-                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
-                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
-                try
-                {
-                    charon.HP = charon.MinHP;
-                    Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Projectiles.CharonWaveProjectile>().Any(w => w.Active), 60 * 120));
-                    paladin.Position = new Vector3(256f, 288f, 0f);
-                    Assert.True(StartTests.RunUntil(game, c => paladin.Position.X < 224f, 60 * 3), "the Paladin at x " + paladin.Position.X);
-                }
-                finally
-                {
-                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
-                }
+                charon.HP = charon.MinHP;
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Projectiles.CharonWaveProjectile>().Any(w => w.Active), 60 * 120));
+                paladin.Position = new Vector3(40f, 288f, 0f);
+                int hp = paladin.HP;
+                Assert.True(StartTests.RunUntil(game, c => paladin.Position.X < 16f, 60 * 5), "the Paladin at x " + paladin.Position.X);
+                Assert.True(StartTests.RunUntil(game, c => paladin.HP < hp, 60 * 2));
             }
         }
 
