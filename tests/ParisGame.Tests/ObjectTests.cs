@@ -6,6 +6,7 @@ using Paris.Engine.Scene;
 using Paris.Game;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Objects;
+using Paris.Game.Actor.Projectiles;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
@@ -102,6 +103,29 @@ namespace ParisGame.Tests
                 Assert.Null(checkpoint.Weapon);
                 TestGame.WithMovementHeld(Vector2.UnitX, () => TestGame.Wait(game, 30));
                 Assert.True(stage.Paladin.Position.X > checkpoint.Position.X + 16, "he walks off the block");
+            }
+        }
+
+        /// <summary>
+        /// Gashadokuro's shots come from a pool of two: in Japan's arena the Paladin, standing where he walked in, blocks a
+        /// volley and it flies on to the floor; the next volley, the same shots spawned again, flies.
+        /// </summary>
+        [Fact]
+        public void GashadokurosShotsFlyAgainAfterAVolleyEndedOnTheFloor()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Japan"), TestGame.TakeSlot(), false, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+                Stage stage = (Stage)Paris.Engine.Context.ContextManager.Singleton.CurrentContext;
+                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
+                Func<EnemyProjectile> shot = () => Scene2d.Active.GetGameObjectsOfType<EnemyProjectile>().FirstOrDefault(p => p.Active);
+                Assert.True(StartTests.RunUntil(game, c => shot() != null, 60 * 60));
+                Assert.True(StartTests.RunUntil(game, c => shot() == null, 60 * 10));
+                Assert.True(StartTests.RunUntil(game, c => shot() != null, 60 * 60));
+                EnemyProjectile next = shot();
+                TestGame.Wait(game, 5);
+                Assert.False(next.IsDead);
             }
         }
     }

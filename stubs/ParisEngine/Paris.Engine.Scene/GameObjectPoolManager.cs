@@ -91,6 +91,8 @@ namespace Paris.Engine.Scene
             pool.Add(obj);
             obj.Position = position;
             obj.InitialPosition = position;
+            // A step that moves nothing meets nothing: the body forgets the walls and floors of its last life.
+            obj.BodyComponent?.Move(Vector3.Zero);
             obj.Reset();
             obj.Active = true;
             if (Scene2d.Active != null)
