@@ -75,5 +75,25 @@ namespace ParisGame.Tests
                 Assert.True(stage.Squire.Whip.Active);
             }
         }
+
+        /// <summary>
+        /// RavenousCity: the Squire let out with the Paladin alive walks into Pazuzu's arena, whose intro starts as she
+        /// comes in: she is in control there.
+        /// </summary>
+        [Fact]
+        public void TheSquireOutWalkingIntoRavenousCitysArenaIsInControlThere()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("RavenousCity"), TestGame.TakeSlot(), false, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+                TestGame.Wait(game, 60 * 2);
+                Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
+                TestGame.Press(game, "Player", "Eject");
+                Assert.True(stage.Squire.HasControl);
+                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Squire.HasControl, 60 * 20));
+            }
+        }
     }
 }

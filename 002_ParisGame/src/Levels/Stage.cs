@@ -283,6 +283,8 @@ namespace Paris.Game.Levels
             if (Paladin != null && entered.SquireOut)
             {
                 Paladin.ForcefulSquireEjection(0f);
+                // She is out at once, not at his Open's Eject: a boss intro that starts on the entry ends his Open.
+                Paladin.AnimationMessageReceived("Eject");
             }
         }
 
