@@ -305,6 +305,28 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
+        /// Canals: the Paladin holds the bridge's right end; while Charon fights him on the bridge, his boat is parked at
+        /// the arena's right edge (where the code sends its centre). Charon hops back into it, and his boat of pain spawns
+        /// its spike.
+        /// </summary>
+        [Fact]
+        public void CharonsBoatOfPainStartsWhileThePaladinHoldsTheBridgesRightEnd()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartTheFight(game, "Canals\\canals_boss");
+                paladin.Position = new Vector3(496f, paladin.Position.Y, 0f);
+                CharonBoss charon = Scene2d.Active.GetGameObjectsOfType<CharonBoss>().First();
+                FSM fsm = (FSM)typeof(Actor2d).GetField("_fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(charon);
+                Assert.True(StartTests.RunUntil(game, c => charon.Position.Y == 160f && !fsm.IsInState(18), 60 * 120));
+                Paris.Game.Actor.Platforms.CharonBoat boat = Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Platforms.CharonBoat>().First();
+                boat.Position = boat.Position.WithX(Scene2d.Active.PlayfieldSize.X);
+                Assert.True(StartTests.RunUntil(game, c => fsm.IsInState(15), 60 * 60));
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Obstacle.CharonSpike>().Any(s => s.Active), 60 * 5));
+            }
+        }
+
+        /// <summary>
         /// Canals: in Charon's desperate phase, the bridge fallen, the Paladin stands on the canal's bed near its left edge,
         /// no key held: the first wave carries him to the edge, and hurts him there.
         /// </summary>
