@@ -2,6 +2,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris.Damage;
 using Paris.Engine;
+using ContextManager = Paris.Engine.Context.ContextManager;
 using Paris.Engine.Scene;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Obstacle;
@@ -106,6 +107,33 @@ namespace ParisGame.Tests
 
                 stage.Paladin.TeleportTo(shield.Position);
                 Assert.True(StartTests.RunUntil(game, c => shield.IsTutorialDone, 60 * 30));
+            }
+        }
+
+        /// <summary>
+        /// Egypt's arena, Anubis picking his first cut against the Paladin (not at random): he cuts high at the Paladin who
+        /// crouches facing him; the Paladin who stays crouching is hurt by the cut, the one who stands up blocks it on his shield.
+        /// </summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AnubissHighCutIsBlockedByTheStandingPaladinAndHurtsTheCrouchingOne(bool crouching)
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Egypt"), TestGame.TakeSlot(), false, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+                Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
+                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Paladin.HasControl, 60 * 20));
+                AnubisBoss anubis = Scene2d.Active.GetGameObjectsOfType<AnubisBoss>().First();
+                anubis.WalkSlashRandomAttackHeight = false;
+                TestGame.WithMovementHeld(-Vector2.UnitY, () => Assert.True(StartTests.RunUntil(game, c => anubis.Animator.CurrentAnimationName == "Attackhigh", 60 * 30)));
+                DamageInfoEx cut = null;
+                TestGame.WithMovementHeld(crouching ? -Vector2.UnitY : Vector2.Zero, () => Assert.True(StartTests.RunUntil(game,
+                    c => (cut = anubis.GetAttackBoxCount() > 1 ? (DamageInfoEx)anubis.GetAttackBoxDamageInfo(1) : cut) != null && anubis.Animator.CurrentAnimationName != "Attackhigh", 60)));
+                Assert.Equal(!crouching, cut.WasBlockedBy.Contains(stage.Paladin));
+                Assert.Equal(crouching, stage.Paladin.HP < stage.Paladin.MaxHP);
             }
         }
     }
