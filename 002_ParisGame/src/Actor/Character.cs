@@ -452,8 +452,16 @@ namespace Paris.Game.Actor
                 return result;
             }
 
-            // Only a hit taken (or blocked) is remembered: one refused (an invincible player) hurts later.
-            AddHitToProcessed(dmg.AttackID);
+            // Only a hit taken (or blocked) is remembered: one refused (an invincible player) hurts later. One that does
+            // no damage starts no invulnerability, whose end would forget it: it is remembered while it keeps touching.
+            if (dmg.Damage > 0f)
+            {
+                AddHitToProcessed(dmg.AttackID);
+            }
+            else
+            {
+                base.AddHitToProcessed(dmg.AttackID);
+            }
             result.Result = AttackResult.Outcome.Hit;
             StartHit(info, GetHitNormal(sourcePosition));
             return result;
@@ -462,7 +470,7 @@ namespace Paris.Game.Actor
         /// <summary>An attack is ignored when it is the character's own or has already hit it.</summary>
         protected override bool ShouldIgnoreAttack(DamageInfo dmg)
         {
-            return dmg == null || dmg.Owner == this || _processedAttacks.Contains(dmg.AttackID);
+            return dmg == null || dmg.Owner == this || _processedAttacks.Contains(dmg.AttackID) || base.ShouldIgnoreAttack(dmg);
         }
 
         /// <summary>Remembers that an attack has hit, until the next reset or the end of invulnerability.</summary>
@@ -528,9 +536,13 @@ namespace Paris.Game.Actor
             return true;
         }
 
-        /// <summary>Applies a taken hit: HP, sound and, if still alive, invulnerability.</summary>
+        /// <summary>Applies a taken hit: HP, sound and, if still alive, invulnerability; a hit that does no damage starts none of them.</summary>
         protected virtual void DoHurt(DamageInfo dmg, int effectiveDamage)
         {
+            if (effectiveDamage <= 0)
+            {
+                return;
+            }
             Hurt(effectiveDamage);
             _log.Info("{0} hurt for {1}, HP {2}/{3}", Name, effectiveDamage, HP, MaxHP);
 
