@@ -128,10 +128,13 @@ namespace Paris.Engine.Physic
             }
         }
 
-        /// <summary>A box the game names as a shield: when the attack touches one, it is handed over first.</summary>
-        private static bool IsShieldBox(string name)
+        /// <summary>A box the game names as a shield, on the attacker's side of the victim: when the attack touches
+        /// one, it is handed over first (a cut from behind that reaches through to the shield meets the back first).</summary>
+        private static bool IsShieldBox(GameObject2d attacker, GameObject2d victim, int index)
         {
-            return name == "Shield" || name == "BodyShield";
+            string name = victim.GetVulnerabilityBoxName(index);
+            float shieldSide = victim.GetVulnerabilityBox(index).Center.X - victim.Position.X;
+            return (name == "Shield" || name == "BodyShield") && shieldSide * (attacker.Position.X - victim.Position.X) >= 0f;
         }
 
         private void DeliverAttack(GameObject2d attacker, GameObject2d victim)
@@ -152,7 +155,7 @@ namespace Paris.Engine.Physic
                         if (attackIndex < 0)
                             attackIndex = i;
                         if (i == attackIndex && !_vulnerabilityIndices.Contains(j))
-                            _vulnerabilityIndices.Insert(IsShieldBox(victim.GetVulnerabilityBoxName(j)) ? 0 : _vulnerabilityIndices.Count, j);
+                            _vulnerabilityIndices.Insert(IsShieldBox(attacker, victim, j) ? 0 : _vulnerabilityIndices.Count, j);
                     }
                 }
             }
