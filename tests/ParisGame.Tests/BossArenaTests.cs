@@ -374,11 +374,7 @@ namespace ParisGame.Tests
         {
             using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Canals"), TestGame.TakeSlot(), false, false);
-                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
-                Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
-                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
-                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Paladin.HasControl, 60 * 20));
+                Stage stage = GameOverTests.StartInItsArena(game, "Canals");
                 CharonBoss charon = Scene2d.Active.GetGameObjectsOfType<CharonBoss>().First();
                 FSM fsm = (FSM)typeof(Actor2d).GetField("_fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(charon);
                 stage.Paladin.Kill();

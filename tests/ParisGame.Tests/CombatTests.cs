@@ -121,11 +121,7 @@ namespace ParisGame.Tests
         {
             using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Egypt"), TestGame.TakeSlot(), false, false);
-                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
-                Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
-                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
-                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Paladin.HasControl, 60 * 20));
+                Stage stage = GameOverTests.StartInItsArena(game, "Egypt");
                 AnubisBoss anubis = Scene2d.Active.GetGameObjectsOfType<AnubisBoss>().First();
                 anubis.WalkSlashRandomAttackHeight = false;
                 TestGame.WithMovementHeld(-Vector2.UnitY, () => Assert.True(StartTests.RunUntil(game, c => anubis.Animator.CurrentAnimationName == "Attackhigh", 60 * 30)));

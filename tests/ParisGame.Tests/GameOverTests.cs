@@ -25,6 +25,17 @@ namespace ParisGame.Tests
             return (Stage)ContextManager.Singleton.CurrentContext;
         }
 
+        /// <summary>Starts a stage on a new slot and switches at once to its last scene, the boss arena, the Paladin in control.</summary>
+        internal static Stage StartInItsArena(Start.ParisGame game, string stageName)
+        {
+            StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(stageName), TestGame.TakeSlot(), false, false);
+            Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+            Stage stage = (Stage)ContextManager.Singleton.CurrentContext;
+            stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Microsoft.Xna.Framework.Vector3.Zero, Microsoft.Xna.Framework.Vector3.UnitX);
+            Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Paladin.HasControl, 60 * 20));
+            return stage;
+        }
+
         /// <summary>Kills the Paladin, then the Squire he ejects: a life lost.</summary>
         internal static void KillPaladinThenSquire(Start.ParisGame game, Stage stage)
         {
