@@ -489,5 +489,36 @@ namespace ParisGame.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// GoblinFactory: Furfur brought to his desperate phase flies back to his patrol zone's corner; his cannon phase's
+        /// legs up and down and his crossing stop at the zone's edges (within the 4 px of his arrival).
+        /// </summary>
+        [Fact]
+        public void InHisCannonPhaseFurfurStaysInsideHisPatrolZone()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StartTheFight(game, "GoblinFactory\\goblinfactory_boss");
+                FurfurBoss furfur = Scene2d.Active.GetGameObjectsOfType<FurfurBoss>().First();
+                FSM fsm = (FSM)typeof(Actor2d).GetField("_fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(furfur);
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    furfur.HP = furfur.MinHP;
+                    Assert.True(StartTests.RunUntil(game, c => fsm.IsInState((byte)FurfurBoss.FurfurBossStates.GoblinCannonIdle), 60 * 120));
+                    Rectangle zone = furfur.GoblinCannonPatrolZone;
+                    zone.Inflate(4, 4);
+                    // Twice five legs up and down (the first crossing, from the top right corner, goes right and ends at once),
+                    // then the crossing to the left: about 41 s.
+                    Assert.False(StartTests.RunUntil(game, c => !zone.Contains(furfur.Position2D), 60 * 45), "Furfur at " + furfur.Position2D);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
     }
 }

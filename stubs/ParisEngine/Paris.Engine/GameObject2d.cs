@@ -164,8 +164,9 @@ namespace Paris.Engine
         public virtual void TeleportTo(Vector3 position)
         {
             Position = position;
+            // Only its speed is lost: what it accelerates towards stays (a player teleported keeps falling).
             if (BodyComponent != null)
-                BodyComponent.Displacement.ResetSpeed();
+                BodyComponent.Displacement.Speed = Vector3.Zero;
         }
 
         public virtual void CreateBody()

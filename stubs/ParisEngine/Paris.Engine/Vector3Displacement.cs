@@ -37,10 +37,12 @@ namespace Paris.Engine
             _position = position;
         }
 
-        /// <summary>Stops the point; its acceleration and target speed stay.</summary>
+        /// <summary>Stops the point: no speed, acceleration or target speed is left (a flyer hovers, a faller stops).</summary>
         public void ResetSpeed()
         {
             Speed = Vector3.Zero;
+            Acceleration = Vector3.Zero;
+            MaxSpeed = Vector3.Zero;
         }
 
         /// <summary>Updates the speed and returns how far it moves in this step.</summary>
