@@ -364,6 +364,25 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>Canals: the wave's touch does no damage, so it carries the Squire to the edge without a hurt (state and flash).</summary>
+        [Fact]
+        public void ACharonWaveTouchPutsTheSquireInNoHurtState()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StartTheFight(game, "Canals\\canals_boss");
+                CharonBoss charon = Scene2d.Active.GetGameObjectsOfType<CharonBoss>().First();
+                charon.HP = charon.MinHP;
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Projectiles.CharonWaveProjectile>().Any(w => w.Active), 60 * 120));
+                TestGame.Press(game, "Player", "Eject");
+                Squire squire = Scene2d.Active.GetGameObjectsOfType<Squire>().First();
+                squire.Position = new Vector3(40f, 288f, 0f);
+                int hp = squire.HP;
+                Assert.True(StartTests.RunUntil(game, c => squire.HP < hp || squire.PaletteFlashEffect.Active, 60 * 5));
+                Assert.True(squire.HP < hp, "hurt by the touch at x " + squire.Position.X);
+            }
+        }
+
         /// <summary>
         /// Canals: the Paladin and then his Squire killed in Charon's arena; the restart comes while Charon still walks
         /// to the boat's right edge at the start of BoatOfPain, its spike not yet spawned. His reset leaves the state; the

@@ -446,24 +446,25 @@ namespace Paris.Game.Actor
                 return result;
             }
 
-            if (!CanBeHurt || IsInvulnerable || !Hurt(dmg))
+            if (!CanBeHurt || IsInvulnerable || dmg.Damage > 0f && !Hurt(dmg))
             {
                 result.Result = AttackResult.Outcome.Evaded;
                 return result;
             }
 
             // Only a hit taken (or blocked) is remembered: one refused (an invincible player) hurts later. One that does
-            // no damage starts no invulnerability, whose end would forget it: it is remembered while it keeps touching.
+            // no damage is no hurt but a touch (Beelzebub's steal reads it as a hit): it starts no hit reaction, nor the
+            // invulnerability whose end would forget it, so it is remembered while it keeps touching.
+            result.Result = AttackResult.Outcome.Hit;
             if (dmg.Damage > 0f)
             {
                 AddHitToProcessed(dmg.AttackID);
+                StartHit(info, GetHitNormal(sourcePosition));
             }
             else
             {
                 base.AddHitToProcessed(dmg.AttackID);
             }
-            result.Result = AttackResult.Outcome.Hit;
-            StartHit(info, GetHitNormal(sourcePosition));
             return result;
         }
 
