@@ -346,7 +346,7 @@ namespace ParisGame.Tests
             }
         }
 
-        /// <summary>Canals: the wave's touch (no harm) carries the Squire out of the Paladin to the edge, where it hurts her.</summary>
+        /// <summary>Canals: the wave's touch (no harm, no hurt) carries the Squire out of the Paladin to the edge, where it hurts her.</summary>
         [Fact]
         public void ACharonWaveHurtsTheSquireAtTheEdge()
         {
@@ -360,26 +360,9 @@ namespace ParisGame.Tests
                 Squire squire = Scene2d.Active.GetGameObjectsOfType<Squire>().First();
                 squire.Position = new Vector3(40f, 288f, 0f);
                 int hp = squire.HP;
-                Assert.True(StartTests.RunUntil(game, c => squire.HP < hp, 60 * 5), "the Squire at x " + squire.Position.X);
-            }
-        }
-
-        /// <summary>Canals: the wave's touch does no damage, so it carries the Squire to the edge without a hurt (state and flash).</summary>
-        [Fact]
-        public void ACharonWaveTouchPutsTheSquireInNoHurtState()
-        {
-            using (Start.ParisGame game = TestGame.StartToMainMenu())
-            {
-                StartTheFight(game, "Canals\\canals_boss");
-                CharonBoss charon = Scene2d.Active.GetGameObjectsOfType<CharonBoss>().First();
-                charon.HP = charon.MinHP;
-                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Projectiles.CharonWaveProjectile>().Any(w => w.Active), 60 * 120));
-                TestGame.Press(game, "Player", "Eject");
-                Squire squire = Scene2d.Active.GetGameObjectsOfType<Squire>().First();
-                squire.Position = new Vector3(40f, 288f, 0f);
-                int hp = squire.HP;
+                // The touch is no hurt: no hurt state (its flash) comes before the edge's.
                 Assert.True(StartTests.RunUntil(game, c => squire.HP < hp || squire.PaletteFlashEffect.Active, 60 * 5));
-                Assert.True(squire.HP < hp, "hurt by the touch at x " + squire.Position.X);
+                Assert.True(squire.HP < hp, "the Squire hurt by the touch, or not at all, at x " + squire.Position.X);
             }
         }
 
