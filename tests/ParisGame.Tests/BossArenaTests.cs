@@ -346,7 +346,7 @@ namespace ParisGame.Tests
             }
         }
 
-        /// <summary>Canals: the wave's touch (no harm) carries the Squire out of the Paladin to the edge, where it hurts her.</summary>
+        /// <summary>Canals: the wave's touch (no harm, no hurt) carries the Squire out of the Paladin to the edge, where it hurts her.</summary>
         [Fact]
         public void ACharonWaveHurtsTheSquireAtTheEdge()
         {
@@ -360,7 +360,9 @@ namespace ParisGame.Tests
                 Squire squire = Scene2d.Active.GetGameObjectsOfType<Squire>().First();
                 squire.Position = new Vector3(40f, 288f, 0f);
                 int hp = squire.HP;
-                Assert.True(StartTests.RunUntil(game, c => squire.HP < hp, 60 * 5), "the Squire at x " + squire.Position.X);
+                // The touch is no hurt: no hurt state (its flash) comes before the edge's.
+                Assert.True(StartTests.RunUntil(game, c => squire.HP < hp || squire.PaletteFlashEffect.Active, 60 * 5));
+                Assert.True(squire.HP < hp, "the Squire hurt by the touch, or not at all, at x " + squire.Position.X);
             }
         }
 
