@@ -294,6 +294,8 @@ namespace ParisGame.Tests
                 Paladin paladin = StartTheFight(game, "Canals\\canals_boss");
                 Assert.True(StartTests.RunUntil(game, c =>
                 {
+                    // Held over the hand, where the paddle poke reaches him too: he is kept alive.
+                    paladin.HP = paladin.MaxHP;
                     if (!paladin.IsGrappled)
                         paladin.Position = new Vector3(192f, paladin.Position.Y, 0f);
                     return paladin.IsGrappled;
