@@ -267,6 +267,12 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>The state machine of an actor, to read the state it is in.</summary>
+        private static FSM FsmOf(Actor2d actor)
+        {
+            return (FSM)typeof(Actor2d).GetField("_fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(actor);
+        }
+
         /// <summary>The tournament's fight in the arena, started as the tournament starts it; its Paladin.</summary>
         private static Paladin StartTheFight(Start.ParisGame game, string arena)
         {
@@ -319,7 +325,7 @@ namespace ParisGame.Tests
                 Paladin paladin = StartTheFight(game, "Canals\\canals_boss");
                 paladin.Position = new Vector3(496f, paladin.Position.Y, 0f);
                 CharonBoss charon = Scene2d.Active.GetGameObjectsOfType<CharonBoss>().First();
-                FSM fsm = (FSM)typeof(Actor2d).GetField("_fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(charon);
+                FSM fsm = FsmOf(charon);
                 Assert.True(StartTests.RunUntil(game, c => charon.Position.Y == 160f && !fsm.IsInState(18), 60 * 120));
                 Paris.Game.Actor.Platforms.CharonBoat boat = Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Platforms.CharonBoat>().First();
                 boat.Position = boat.Position.WithX(Scene2d.Active.PlayfieldSize.X);
@@ -380,7 +386,7 @@ namespace ParisGame.Tests
             {
                 Stage stage = GameOverTests.StartInItsArena(game, "Canals");
                 CharonBoss charon = Scene2d.Active.GetGameObjectsOfType<CharonBoss>().First();
-                FSM fsm = (FSM)typeof(Actor2d).GetField("_fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(charon);
+                FSM fsm = FsmOf(charon);
                 stage.Paladin.Kill();
                 Assert.True(StartTests.RunUntil(game, c => stage.Squire.IsActivePlayerObject, 60 * 3));
                 CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
@@ -505,7 +511,7 @@ namespace ParisGame.Tests
             {
                 StartTheFight(game, "GoblinFactory\\goblinfactory_boss");
                 FurfurBoss furfur = Scene2d.Active.GetGameObjectsOfType<FurfurBoss>().First();
-                FSM fsm = (FSM)typeof(Actor2d).GetField("_fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(furfur);
+                FSM fsm = FsmOf(furfur);
                 int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
                 CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
                 try
