@@ -500,6 +500,23 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>Greece: a snake that Medusa summons lands on her floor and crawls along it.</summary>
+        [Fact]
+        public void MedusasSnakeLandsOnHerFloorAndCrawls()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StartTheFight(game, "Greece\\greece_boss");
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<MedusaSnake>().Any(s => s.Active), 60 * 60));
+                MedusaSnake snake = Scene2d.Active.GetGameObjectsOfType<MedusaSnake>().First(s => s.Active);
+                TestGame.Wait(game, 60);
+                float x = snake.Position.X;
+                TestGame.Wait(game, 30);
+                Assert.Equal(MedusaBoss.FLOOR_POSITION_Y, snake.Position.Y);
+                Assert.NotEqual(x, snake.Position.X);
+            }
+        }
+
         /// <summary>
         /// GoblinFactory: Furfur brought to his desperate phase flies back to his patrol zone's corner; his cannon phase's
         /// legs up and down and his crossing stop at the zone's edges (within the 4 px of his arrival).

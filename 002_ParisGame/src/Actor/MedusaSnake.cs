@@ -149,6 +149,7 @@ namespace Paris.Game.Actor
 						this.Active = false;
 					break;
 
+				case FSM.StateStep.LATE_UPDATE:
 				case FSM.StateStep.Leave:
 					// Only positions below FLOOR_POSITION_Y (larger Y) are clamped back to the
 					// floor, and then vertical acceleration and max speed are zeroed.
