@@ -95,6 +95,8 @@ namespace Paris.Engine.Scene
             obj.BodyComponent?.Move(Vector3.Zero);
             obj.Reset();
             obj.Active = true;
+            // What the cameras saw of its last life is forgotten: the scene only asks them about active objects.
+            obj.UpdateScreenVisibility();
             if (Scene2d.Active != null)
                 Scene2d.Active.AddGameObject(obj);
             Log.Debug("Spawned {0} at {1}", templatePath, position);
