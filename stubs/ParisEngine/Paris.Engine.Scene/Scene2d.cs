@@ -282,17 +282,18 @@ namespace Paris.Engine.Scene
             return GameObject2dList.FirstOrDefault(d => d.GameObject != null && d.GameObject.Id == id);
         }
 
+        /// <summary>The scene's objects of a type; a pooled object given back to its pool (inactive) is not among them.</summary>
         public List<T> GetGameObjectsOfType<T>() where T : class
         {
             List<T> result = new List<T>();
             foreach (GameObject2d obj in _objects)
             {
-                if (obj is T t)
+                if (obj is T t && (obj.Active || !obj.PoolObject))
                     result.Add(t);
             }
             foreach (GameObject2d obj in _toAdd)
             {
-                if (obj is T t)
+                if (obj is T t && (obj.Active || !obj.PoolObject))
                     result.Add(t);
             }
             return result;
