@@ -113,6 +113,32 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
+        /// A boss that can be staggered, parried once his fight has started (the Paladin's strike just after his block):
+        /// staggered, then beaten by strikes, he still drops his stage-end weapon, which hands on to the score screen.
+        /// </summary>
+        [Theory]
+        [InlineData("Egypt\\egypt_boss")]
+        [InlineData("Canals\\canals_boss")]
+        [InlineData("Catacombs\\catacombs_boss")]
+        public void AStaggeredBossStillDropsHisStageEndWeapon(string arena)
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                BossMessages messages = new BossMessages();
+                Paladin paladin = StartTheFight(game, arena);
+                IBoss boss = Scene2d.Active.GetGameObjectsOfType<IBoss>().First(b => b.IsEndOfStageBoss);
+                Enemy enemy = (Enemy)boss.GameObject;
+                Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 20));
+                Assert.True(StartTests.RunUntil(game, c => enemy.Hurt(new Paris.Damage.DamageInfoEx(paladin, 10, WeaponType.Cut) { IsParryFor = enemy }), 60 * 10));
+                // Enemy's Staggered state.
+                Assert.True(FsmOf(enemy).IsInState(8));
+                Assert.True(StrikeUntilTheBossDies(game, messages, boss));
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<StageEndWeapon>().Any(w => w.Active), 60 * 5), "no stage-end weapon");
+                Assert.True(StartTests.RunUntil(game, c => c is TournamentScoreScreen, 60 * 30));
+            }
+        }
+
+        /// <summary>
         /// Canada, played as the story plays it: the Paladin plants the stage's first sword in the first checkpoint, walks
         /// into the arena, where the Wendigo's fight starts, and dies there; restarted at the checkpoint, he walks in again
         /// and the fight starts again, with its intro and its music.
