@@ -510,7 +510,8 @@ namespace ParisGame.Tests
                 try
                 {
                     nian.HP = nian.MaxHP / 2;
-                    Assert.True(StartTests.RunUntil(game, c => nian.Animator.CurrentAnimationName == "WaterCanonLoop" && nian.Position.Y == 100f, 60 * 120));
+                    // The jet is one of two picks, at random, once in each of his desperate cycles: the wait leaves room for many.
+                    Assert.True(StartTests.RunUntil(game, c => nian.Animator.CurrentAnimationName == "WaterCanonLoop" && nian.Position.Y == 100f, 60 * 600));
                     CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 0);
                     float way = nian.IsFacingRight ? 1f : -1f;
                     paladin.Position = new Vector3(nian.Position.X + way * 80f, 192f, 0f);
