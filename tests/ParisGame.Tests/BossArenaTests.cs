@@ -267,6 +267,55 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>
+        /// Beelzebub's steal throws the Squire out of the Paladin and takes him: she can't board him until her whip has
+        /// dealt the steal's release damage and he is let go at Beelzebub; then she boards him.
+        /// </summary>
+        [Fact]
+        public void AStolenPaladinIsBoardedOnlyAfterBeelzebubLetsHimGo()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartTheFight(game, "Catacombs\\catacombs_boss");
+                BeelzebubBoss boss = Scene2d.Active.GetGameObjectsOfType<BeelzebubBoss>().First();
+                Squire squire = Scene2d.Active.GetGameObjectsOfType<Squire>().First();
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    // Held out of his slaps' reach until his suck starts; then it takes him.
+                    Assert.True(StartTests.RunUntil(game, c =>
+                    {
+                        paladin.Position = new Vector3(boss.Position.X + (boss.Position.X < 200f ? 120f : -120f), paladin.Position.Y, 0f);
+                        return boss.Animator.CurrentAnimationName == "PaladinstealSuckLoop";
+                    }, 60 * 120));
+                    Assert.True(StartTests.RunUntil(game, c => squire.HasControl, 60 * 10));
+                    TestGame.Wait(game, 60);
+                    squire.Position = paladin.Position;
+                    TestGame.Press(game, "Player", "Eject");
+                    Assert.True(squire.HasControl, "the Squire boarded the stolen Paladin");
+
+                    // Her whip at Beelzebub until he lets the Paladin go.
+                    int frame = 0;
+                    TestGame.WithPressedAction("Player", "Attack", attack => Assert.True(StartTests.RunUntil(game, c =>
+                    {
+                        attack.Pressed = ++frame % 15 == 0;
+                        squire.Position = boss.Position + new Vector3(squire.Position.X < boss.Position.X ? -32 : 32, 0f, 0f);
+                        squire.HorizontalFlipped = squire.Position.X > boss.Position.X;
+                        return paladin.IsAvailable;
+                    }, 60 * 60)));
+                    TestGame.Wait(game, 60);
+                    squire.Position = paladin.Position;
+                    TestGame.Press(game, "Player", "Eject");
+                    Assert.True(paladin.HasControl, "the Squire boarded the released Paladin");
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
         /// <summary>The state machine of an actor, to read the state it is in.</summary>
         private static FSM FsmOf(Actor2d actor)
         {

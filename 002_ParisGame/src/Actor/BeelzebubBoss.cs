@@ -1759,7 +1759,7 @@ namespace Paris.Game.Actor
                         Paladin target = Scene.GetGameObjectsOfType<Paladin>().FirstOrDefault();
                         // This assumes a Paladin exists. The steal only starts after one was
                         // confirmed targetable.
-                        target.ForcefulSquireEjection(0);
+                        target.ForcefulSquireEjection(0, false);
                         target.Animator.PlaySpeed = 10; //Skip all intro frames to make it feel like it is just coming along
                         
                         _hasStolenPaladin = true;
