@@ -277,11 +277,7 @@ namespace ParisGame.Tests
                 try
                 {
                     // Held out of its reach until its suck ends.
-                    Assert.True(StartTests.RunUntil(game, c =>
-                    {
-                        paladin.Position = new Vector3(boss.Position.X + (boss.Position.X < 200f ? 120f : -120f), paladin.Position.Y, 0f);
-                        return boss.Animator.CurrentAnimationName == "PaladinstealSuckEnd";
-                    }, 60 * 120));
+                    Assert.True(HoldThePaladinOffUntil(game, paladin, boss, "PaladinstealSuckEnd"));
                     float x = paladin.Position.X;
                     TestGame.Wait(game, 30);
                     Assert.Equal(x, paladin.Position.X);
@@ -310,11 +306,7 @@ namespace ParisGame.Tests
                 try
                 {
                     // Held out of his slaps' reach until his suck starts; then it takes him.
-                    Assert.True(StartTests.RunUntil(game, c =>
-                    {
-                        paladin.Position = new Vector3(boss.Position.X + (boss.Position.X < 200f ? 120f : -120f), paladin.Position.Y, 0f);
-                        return boss.Animator.CurrentAnimationName == "PaladinstealSuckLoop";
-                    }, 60 * 120));
+                    Assert.True(HoldThePaladinOffUntil(game, paladin, boss, "PaladinstealSuckLoop"));
                     Assert.True(StartTests.RunUntil(game, c => squire.HasControl, 60 * 10));
                     TestGame.Wait(game, 60);
                     squire.Position = paladin.Position;
@@ -340,6 +332,16 @@ namespace ParisGame.Tests
                     CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
                 }
             }
+        }
+
+        /// <summary>Keeps the Paladin 120 px from Beelzebub, on the side with room, until he plays the animation.</summary>
+        private static bool HoldThePaladinOffUntil(Start.ParisGame game, Paladin paladin, BeelzebubBoss boss, string animation)
+        {
+            return StartTests.RunUntil(game, c =>
+            {
+                paladin.Position = new Vector3(boss.Position.X + (boss.Position.X < 200f ? 120f : -120f), paladin.Position.Y, 0f);
+                return boss.Animator.CurrentAnimationName == animation;
+            }, 60 * 120);
         }
 
         /// <summary>The state machine of an actor, to read the state it is in.</summary>

@@ -30,12 +30,7 @@ namespace ParisGame.Tests
         {
             using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                SaveGame save = TestGame.TakeSlot();
-                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("SpiritForge"), save, false);
-                Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
-                ((Stage)ContextManager.Singleton.CurrentContext).RequestLevelSwitch("2d\\Level\\Scene2d\\Stage\\SpiritForge\\spiritforge_boss", "Start", Vector3.Zero, Vector3.UnitX);
-                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().Any(), 60 * 5));
-                RavenousBoss boss = Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().First();
+                RavenousBoss boss = EnterTheLastArena(game);
                 BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
 
                 Assert.True(BossArenaTests.StrikeUntilTheBossDies(game, messages, boss));
@@ -62,12 +57,7 @@ namespace ParisGame.Tests
         {
             using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                SaveGame save = TestGame.TakeSlot();
-                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("SpiritForge"), save, false);
-                Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
-                ((Stage)ContextManager.Singleton.CurrentContext).RequestLevelSwitch("2d\\Level\\Scene2d\\Stage\\SpiritForge\\spiritforge_boss", "Start", Vector3.Zero, Vector3.UnitX);
-                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().Any(), 60 * 5));
-                RavenousBoss boss = Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().First();
+                RavenousBoss boss = EnterTheLastArena(game);
                 BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
                 Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 20));
 
@@ -94,6 +84,17 @@ namespace ParisGame.Tests
                 Assert.True(StartTests.RunUntil(game, c => c is CutsceneContext, 60 * 60));
                 Assert.Equal(GameSettings.Singleton.EndOfGameLawfulCutscenePath, CutsceneContext.CutscenesToLoad[0]);
             }
+        }
+
+        /// <summary>SpiritForge started from a slot, then its arena entered: the last boss found there.</summary>
+        private static RavenousBoss EnterTheLastArena(Start.ParisGame game)
+        {
+            SaveGame save = TestGame.TakeSlot();
+            StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("SpiritForge"), save, false);
+            Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
+            ((Stage)ContextManager.Singleton.CurrentContext).RequestLevelSwitch("2d\\Level\\Scene2d\\Stage\\SpiritForge\\spiritforge_boss", "Start", Vector3.Zero, Vector3.UnitX);
+            Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().Any(), 60 * 5));
+            return Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().First();
         }
     }
 }
