@@ -334,6 +334,37 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>
+        /// Catacombs: the Squire killed while Beelzebub holds the stolen Paladin; after the restart, walked back into the
+        /// arena, she leaves the Paladin and boards him again.
+        /// </summary>
+        [Fact]
+        public void AfterARestartFromADeathWhileThePaladinWasStolenTheSquireBoardsHim()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Stage stage = GameOverTests.StartInItsArena(game, "Catacombs");
+                BeelzebubBoss boss = Scene2d.Active.GetGameObjectsOfType<BeelzebubBoss>().First();
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                bool stolen = HoldThePaladinOffUntil(game, stage.Paladin, boss, "PaladinstealSuckLoop")
+                    && StartTests.RunUntil(game, c => stage.Squire.HasControl, 60 * 10);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 0);
+                Assert.True(stolen);
+                stage.Squire.Kill();
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes[0] && stage.Paladin.HasControl, 60 * 10));
+                stage.RequestLevelSwitch(stage.Info.LevelsToLoad.Last().Path, "Start", Vector3.Zero, Vector3.UnitX);
+                Assert.True(StartTests.RunUntil(game, c => Scene2d.Active == stage.Scenes.Last() && stage.Paladin.HasControl, 60 * 20));
+
+                TestGame.Press(game, "Player", "Eject");
+                Assert.True(stage.Squire.HasControl);
+                stage.Squire.Position = stage.Paladin.Position;
+                TestGame.Press(game, "Player", "Eject");
+                Assert.True(stage.Paladin.HasControl, "the Squire boarded the Paladin");
+                // The story slot's lost life is given back for the tests after this one.
+                stage.Paladin.Status.IncreaseLifeCount(1);
+            }
+        }
+
         /// <summary>Keeps the Paladin 120 px from Beelzebub, on the side with room, until he plays the animation.</summary>
         private static bool HoldThePaladinOffUntil(Start.ParisGame game, Paladin paladin, BeelzebubBoss boss, string animation)
         {

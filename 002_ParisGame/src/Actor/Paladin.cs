@@ -601,6 +601,7 @@ namespace Paris.Game.Actor {
 				_petrifiedRock.Active = false;
 			}
 			_petrifiedRock = null;
+			IsAvailable = true;
 			_isBreakWeaponCharging = false;
 			_pendingWeaponDrops.Clear();
 
