@@ -289,6 +289,42 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>Swung at from the side he faces, Beelzebub raises his shovel: the strikes on it are blocked and cost him no HP.</summary>
+        [Fact]
+        public void AStrikeOnBeelzebubsRaisedShovelIsBlocked()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartTheFight(game, "Catacombs\\catacombs_boss");
+                BeelzebubBoss boss = Scene2d.Active.GetGameObjectsOfType<BeelzebubBoss>().First();
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    // Swings out of his reach until he holds his block, then strikes it from close in front until he lowers it.
+                    TestGame.WithPressedAction("Player", "Attack", attack =>
+                    {
+                        attack.Pressed = true;
+                        Assert.True(HoldThePaladinOffUntil(game, paladin, boss, "ShovelblockLoop"));
+                        int hp = boss.HP;
+                        int frame = 0;
+                        Assert.True(StartTests.RunUntil(game, c =>
+                        {
+                            attack.Pressed = ++frame % 15 == 0 && boss.Animator.CurrentAnimationName != "ShovelblockEnd";
+                            paladin.HorizontalFlipped = paladin.Position.X > boss.Position.X;
+                            paladin.Position = new Vector3(boss.Position.X + (paladin.HorizontalFlipped ? 40f : -40f), paladin.Position.Y, 0f);
+                            return !boss.Animator.CurrentAnimationName.Contains("Shovelblock");
+                        }, 60 * 10));
+                        Assert.Equal(hp, boss.HP);
+                    });
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
         /// <summary>
         /// Beelzebub's steal throws the Squire out of the Paladin and takes him: she can't board him until her whip has
         /// dealt the steal's release damage and he is let go at Beelzebub; then she boards him.

@@ -1198,7 +1198,7 @@ namespace Paris.Game.Actor
                         // is rolled every frame the attack is active, at ShovelBlockChance each
                         // time, so the real chance over one swing is higher than the setting. It
                         // never starts while holding the Paladin or while already blocking.
-                        if (!_isHurt && _target != null && _target.HasStartedMeleeAttack && IsFacingTarget() && !_hasStolenPaladin && Animator.CurrentAnimationName != "ShovelBlock" && ParisMath.GetRandom(BehaviorRandomizer) < ShovelBlockChance)
+                        if (!_isHurt && _target != null && _target.HasStartedMeleeAttack && IsFacingTarget() && !_hasStolenPaladin && !Animator.CurrentAnimationName.Contains("Shovelblock") && ParisMath.GetRandom(BehaviorRandomizer) < ShovelBlockChance)
                         {
                             PlayAnimation("ShovelblockBegin");
                         }
