@@ -1149,7 +1149,7 @@ namespace Paris.Game.Actor {
         public void StateThrowProjectilesAttackAntic(FSM.StateStep stateStep, float deltaTime) {
             switch(stateStep) {
                 case FSM.StateStep.Start:
-                    HorizontalFlipped = false;
+                    HorizontalFlipped = true;
 
                     PlayAnimation("ThrowAntic");
                     AudioManager.Singleton.PlaySound(ThrowStateStartSound);
