@@ -127,9 +127,9 @@ namespace Paris.Game.Actor.Bosses.PopoBawa
                     // beam faces.
                     pos.X += dir * animWidth;
                     var renderer = Renderer.Singleton;
-                    // Pieces are drawn until the position leaves the screen; a zero _bodySize
-                    // never advances it.
-                    while (pos.X >= 0 && pos.X <= renderer.ScreenSize.X)
+                    // Pieces are drawn until the position leaves the screen; none are drawn
+                    // when _bodySize is zero.
+                    while (_bodySize > 0 && pos.X >= 0 && pos.X <= renderer.ScreenSize.X)
                     {
                         Animator.Render(pos, GetRenderPriority(), CycleBodyAnimation.GetAnimID(), Animator.CurrentFrameID, 0, Animator.HorizontalFlipped, Animator.VerticalFlipped, Color.White);
 
