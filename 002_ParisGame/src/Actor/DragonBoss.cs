@@ -900,6 +900,10 @@ namespace Paris.Game.Actor
             {
                 _attackSequenceIndex = 0;
                 _attackUnhealthyPatternAB = !_attackUnhealthyPatternAB;
+                if (_phase == PhaseTypes.Unhealthy)
+                {
+                    attackSequence = (_attackUnhealthyPatternAB) ? ATTACK_SEQUENCE_UNHEALTHY_A : ATTACK_SEQUENCE_UNHEALTHY_B;
+                }
             }
 
             // A tail swipe takes priority over the scheduled attack. The index is not advanced, so
