@@ -105,7 +105,10 @@ namespace Paris.Game.Actor
 				// Only the direction is kept, so the factors set the mix between push and pull
 				// while WalkSpeed sets the magnitude. If both terms cancel to zero, the vector has
 				// no direction to normalize.
-				desiredSpeed3d.Normalize ();
+				if (desiredSpeed3d.LengthSquared () > 0)
+				{
+					desiredSpeed3d.Normalize ();
+				}
 
 				BodyComponent.Displacement.MaxSpeed = ParisMath.ToVector3 (desiredSpeed3d * WalkSpeed * SpeedMultiplier);
 				// Facing is left alone while the turn clip plays; AnimationFinished applies the
