@@ -310,9 +310,9 @@ namespace Paris.Game.Actor
                     {
                         int newHeightStep = _lastRandomHeightStep;
                         // Redraws until the level differs from the last one, so each vertical leg
-                        // always moves. With HeightSteps 0 the only level is 0, and this loop
-                        // never ends.
-                        while (newHeightStep == _lastRandomHeightStep) { newHeightStep = ParisMath.GetRandomInt(this.BehaviorRandomizer) % (HeightSteps + 1); }
+                        // always moves. With HeightSteps 0 the only level is 0, so no redraw is
+                        // made.
+                        while (HeightSteps > 0 && newHeightStep == _lastRandomHeightStep) { newHeightStep = ParisMath.GetRandomInt(this.BehaviorRandomizer) % (HeightSteps + 1); }
 
                         _isMovingUp = (newHeightStep > _lastRandomHeightStep);
                         // X builds up from the last destination, while Y is measured from
