@@ -2512,7 +2512,6 @@ namespace Paris.Game.Actor
                     }
                     else
                     {
-                        _spinStateTimer += deltaTime;
                         if (_spinStateTimer >= 0)
                         {
                             _spinRotationSpeed = Math.Min(_spinRotationSpeed + SPIN_ROTATION_ACCEL * deltaTime, SPIN_ROTATION_MAX_SPEED);
