@@ -179,12 +179,12 @@ namespace Paris.Game.Actor
                     AudioManager.Singleton.PlaySound(ShootSound);
                     Vector2 speed = Animator.CurrentAnimationName == "Attackhigh" ? ProjectileSpeedHigh : ProjectileSpeedLow;
                     var projectile = (EnemyProjectile)GameObjectPoolManager.Singleton.SpawnObject(ProjectilePath, this.GetAnchorPoint(0).ToVector3(), true, true);
-                    // Gravity pulls down at ProjectileFallAccel; the start speed is the unmirrored
-                    // speed vector while the max horizontal speed takes the facing sign, and
+                    // Gravity pulls down at ProjectileFallAccel; the horizontal start speed and
+                    // the max horizontal speed both take the facing sign, and
                     // falling is capped at ProjectileFallMaxSpeed.
                     projectile.Throw(
                         new Vector3(0, ProjectileFallAccel, 0),
-                        speed.ToVector3(),
+                        new Vector3((HorizontalFlipped ? -1 : 1) * speed.X, speed.Y, 0),
                         new Vector3((HorizontalFlipped ? -1 : 1) * speed.X, ProjectileFallMaxSpeed, 0)
                         );
                 }
