@@ -204,14 +204,16 @@ namespace Paris.Game.Actor
         }
 
         /// <summary>
-        /// The ground throw counts as an attack animation in addition to the base ones.
+        /// The jump throw's wind-up, throw and fall count as attack animations, as the base ground throw does.
         /// </summary>
         protected override bool IsInAttackAnim
         {
             get
             {
                 return base.IsInAttackAnim
-                || base.Animator.CurrentAnimationName == "Attackground";
+                || base.Animator.CurrentAnimationName == "Anticjump"
+                || base.Animator.CurrentAnimationName == "Attack"
+                || base.Animator.CurrentAnimationName == "Jumpdown";
             }
         }
         
