@@ -899,7 +899,7 @@ namespace Paris.Game.Actor
             // A new reaction is rolled only once DownStabReactionWindow has run out since the last
             // down hit. Every down hit outside Idle or Hop restarts the window, even when no
             // reaction was rolled.
-            if (_downStabReactionTimer >= 0.0F)
+            if (_downStabReactionTimer <= 0.0F)
             {
                 // Rolls over all four reactions; the enum comments give each a 25% share.
                 DownStabReactions reaction = (DownStabReactions)ParisMath.GetRandom(BehaviorRandomizer, (int)DownStabReactions.Ignore, (int)DownStabReactions.Count - 1);
@@ -1633,7 +1633,7 @@ namespace Paris.Game.Actor
                         _pushback.CanBePushedBack = true;
 
                         _weaponDamageInfo.NullifyAttack();
-                        _weaponDamageInfo.CanBeBlocked = false;
+                        _weaponDamageInfo.CanBeBlocked = true;
 
                         DoneSpecial();
                         RestoreGuard();
