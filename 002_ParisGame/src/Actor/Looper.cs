@@ -333,10 +333,15 @@ namespace Paris.Game.Actor
                         Rectangle newLatchBoundingBox = ParisMath.OffsetExt(BodyComponent.CollisionRect, Position2D);
                         Vector2 newLatchMidPos = ParisMath.ToVector2(newLatchBoundingBox.Center);
                         // Starts from the stored target rather than the shifted position, so
-                        // rounding in the corner offsets does not build up over many corners. The
-                        // return value is ignored, so no corner found leaves zero vectors here.
-                        GetNextTargetPosition(_currentTargetPos, _currentLatchDir, out _nextTargetPos, out _targetLatchDir);
-                        _currentTargetPos = _nextTargetPos;
+                        // rounding in the corner offsets does not build up over many corners. When
+                        // no corner is found, the actor holds its current position and latch.
+                        if (GetNextTargetPosition(_currentTargetPos, _currentLatchDir, out _nextTargetPos, out _targetLatchDir))
+                            _currentTargetPos = _nextTargetPos;
+                        else
+                        {
+                            _currentTargetPos = newLatchMidPos;
+                            _targetLatchDir = _currentLatchDir;
+                        }
                         float angle = ParisMath.AngleBetween(_currentLatchDir , _targetLatchDir);
                         _nextCornerIsInside = IsFacingRight ? (angle < 0f) : (angle > 0f);
                     }
@@ -358,12 +363,12 @@ namespace Paris.Game.Actor
                             if (_nextCornerIsInside && remainingDistance <= CORNER_INSIDE_DISPLACEMENT.X)
                             {
                                 PlayAnimation("Cornerinside", false, 1.0f);
-                                Position2D = _currentTargetPos - dir * CORNER_INSIDE_DISPLACEMENT.X;
+                                Position2D += _currentTargetPos - dir * CORNER_INSIDE_DISPLACEMENT.X - latchMidPos;
                             }
                             else if (!_nextCornerIsInside && remainingDistance <= CORNER_OUTSIDE_DISPLACEMENT.X)
                             {
                                 PlayAnimation("Corneroutside", false, 1.0f);
-                                Position2D = _currentTargetPos - dir * CORNER_OUTSIDE_DISPLACEMENT.X;
+                                Position2D += _currentTargetPos - dir * CORNER_OUTSIDE_DISPLACEMENT.X - latchMidPos;
                             }
                             else
                             {
