@@ -734,6 +734,10 @@ namespace Paris.Game.Actor
                             shouldEndState = !paladin.IsPetrified;
                         }
                     }
+                    else if (!SnakesSpawnedUntilFree && _spawnCount >= SnakeSpawnCountMin)
+                    {
+                        shouldEndState = true;
+                    }
 
                     if (shouldEndState)
                     {
