@@ -676,11 +676,10 @@ namespace Paris.Game.Actor
                             // Normalizing a zero vector would give NaN, so a boss sitting exactly
                             // on the target gets no direction instead.
                             Vector3 chaseDirection = toTarget != Vector3.Zero ? Vector3.Normalize(toTarget) : Vector3.Zero;
-                            // _burstAttackTimer is zero outside a burst, so the slower
-                            // BurstChaseSpeed is used whenever no burst is counting down; the
-                            // faster ChaseSpeed applies only after the timer has gone negative
-                            // during the Burst animation.
-                            if (_burstAttackTimer >= 0.0f)
+                            // _burstAttackTimer is positive only while a burst is counting down,
+                            // so the slower BurstChaseSpeed is used then and the faster
+                            // ChaseSpeed applies otherwise.
+                            if (_burstAttackTimer > 0.0f)
                             {
                                 // Per-axis speeds times a unit direction, so diagonal chasing is
                                 // capped by the X and Y limits separately.
