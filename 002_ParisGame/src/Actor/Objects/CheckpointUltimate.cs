@@ -150,8 +150,8 @@ namespace Paris.Game.Actor.Objects
             }
             if (!ContextManager.Singleton.EditorMode)
             {
-                // Uses the first Spirit in the scene. StateWeaponReady dereferences it, so a scene
-                // that reaches that state needs one.
+                // Uses the first Spirit in the scene. StateWeaponReady skips it when the scene
+                // has none.
                 _spirit = Scene.GetGameObjectsOfType<Spirit>().FirstOrDefault();
             }
         }
@@ -301,10 +301,10 @@ namespace Paris.Game.Actor.Objects
                     _containsUltimateWeapon = true;
                     _weaponRenderer.Visible = true;
                     _weaponRenderer.Rotation = ParisMath.PI;
-                    _spirit.Start();
+                    _spirit?.Start();
                     break;
                 case FSM.StateStep.Update:
-                    if (_spirit.IsDone)
+                    if (_spirit == null || _spirit.IsDone)
                     {
                         // A short cooldown after the ceremony stops the checkpoint from reacting
                         // again right away.
