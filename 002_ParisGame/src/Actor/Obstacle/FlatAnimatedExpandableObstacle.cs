@@ -66,7 +66,7 @@ namespace Paris.Game.Actor.Obstacle
 			}
 
 			// Computed expanded attack zone (shifted up to expansion size).
-			int expansionLength =  _resizedAttackBox.Width * (Size - 1);
+			int expansionLength =  WIDTH * (Size - 1);
 			_resizedAttackBox.Width += expansionLength;
 
 			// Since we're moving the zone, we need to recompute the attackbox BEFORE translating it (position component).
