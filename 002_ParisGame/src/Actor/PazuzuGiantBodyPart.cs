@@ -95,7 +95,7 @@ namespace Paris.Game.Actor
 
 		public override float GetRenderPriority()
 		{
-			if ((Boss == null) || (SegmentOwner == null))
+			if ((SegmentOwner == null) || (Boss == null))
 				return base.GetRenderPriority();
 
 			return Boss.GetPartPriority(_partDepth, SegmentIndex);
