@@ -311,7 +311,7 @@ namespace Paris.Game.Actor.Pickups
                     if (!_hiddenInBreakable && (BodyComponent.CollisionMask & CollisionFlag.Actor) == 0)
                     {
                         Vector2 collisionNormal;
-                        if (!Scene2d.Active.CollisionManager.IsRectCollidingWithPlayfield(CollisionBox, PlayfieldFlag.SolidGround, true, true, out collisionNormal))
+                        if (!Scene2d.Active.CollisionManager.IsRectCollidingWithPlayfield(CollisionBox.OffsetExt(this), PlayfieldFlag.SolidGround, true, true, out collisionNormal))
                             BodyComponent.CollisionMask |= CollisionFlag.Actor;
                     }
 
