@@ -373,6 +373,11 @@ namespace Paris.Game.Actor.Platforms
                             MasterVisibility = !MasterVisibility;
                         }
                     }
+                    else if (_shouldBlinkDuringIdle)
+                    {
+                        _shouldBlinkDuringIdle = false;
+                        MasterVisibility = true;
+                    }
 
                     /// we change states only if the player was detected and wasn't previously detected
                     if (_playerDetected && !_previousPlayerDetected)
