@@ -2998,6 +2998,8 @@ namespace Paris.Game.Actor
                     {
                         UpdateMovement();
 
+                        _localTimer += deltaTime;
+
                         // With no cutscene animation set, or once a one-shot ends, or after a
                         // looped one's time runs out, the player falls back to Idle or Jumpdown
                         // depending on ground contact. A looped animation with a duration of 0 or
