@@ -65,6 +65,7 @@ namespace Paris.Game.Actor.Projectiles {
             // can be hit again.
             if (_damageInfo != null)
                 _damageInfo.AttackID = int.MinValue;
+            _bounceCounter = 0;
         }
 
         protected override void OnHitWall() {
