@@ -129,9 +129,6 @@ namespace Paris.Game.Actor
                 BodyComponent.Displacement.Acceleration.WithY(FallAccel);
             BodyComponent.Displacement.MaxSpeed =
                 BodyComponent.Displacement.MaxSpeed.WithY(FallSpeed);
-            // After the first throw FallSpeed becomes 60, so later throws from this instance cap
-            // the fall at 60 instead of the configured value.
-            FallSpeed = 60;
         }
 
         public override void Tick(float deltaTime)
