@@ -1682,7 +1682,7 @@ namespace Paris.Game.Actor
             {
                 case FSM.StateStep.ENTER:
                     _stateTimer = ATTACK_UPDATE_TIME;
-                    _consecutiveAttacksToMake = 0;
+                    if (_consecutiveAttacksToMake < 0) _consecutiveAttacksToMake = 0;
                     break;
 
                 case FSM.StateStep.UPDATE:
@@ -3085,12 +3085,15 @@ namespace Paris.Game.Actor
             switch (stateStep)
             {
                 case FSM.StateStep.ENTER:
-                    _endingStageEndWeapon.Active = false;
+                    if (!WeaponDrop.IsEmpty)
+                    {
+                        _endingStageEndWeapon.Active = false;
 
-                    _endingWeaponPickup = (WeaponPickup)GameObjectPoolManager.Singleton.SpawnObject("Objects\\WeaponPickup", _endingStageEndWeapon.Position);
-                    _endingWeaponPickup.StartDropImpulse();
-                    _endingWeaponPickup.Weapon = new Weapon(WeaponDrop.GetWeaponInfo());
-                    _endingWeaponPickup.StageClearedOnPickup = false;
+                        _endingWeaponPickup = (WeaponPickup)GameObjectPoolManager.Singleton.SpawnObject("Objects\\WeaponPickup", _endingStageEndWeapon.Position);
+                        _endingWeaponPickup.StartDropImpulse();
+                        _endingWeaponPickup.Weapon = new Weapon(WeaponDrop.GetWeaponInfo());
+                        _endingWeaponPickup.StageClearedOnPickup = false;
+                    }
                     // The players, held since the stage-end weapon appeared, are free to take it or leave it:
                     // each is told alone, so that no boss reads it as its fight's start.
                     foreach (Player player in Scene.GetGameObjectsOfType<Player>())
