@@ -144,6 +144,7 @@ namespace Paris.Game.Actor
             // flip itself happens in DoHurt.
             if(!_fsm.IsInState((byte)RockEyeStates.Flipped) && wDamageInfo.DamageType == WeaponType.Whip)
             {
+                base.Hurt(damageInfo);
                 return true;
             }
 
