@@ -97,13 +97,19 @@ namespace Paris.Game.Actor
             // would never end.
             if( _hitRecursion || SegmentOwner == null )
             {
+                _hitRecursion = false;
                 base.StartHit(attackInfo, normal);
             }
             else
             {
                 _hitRecursion = true;
                 SegmentOwner.Enemy.StartHit(attackInfo, normal);
-                _hitRecursion = false;
+                // The owner was already fanning out and did not call back, so react here.
+                if( _hitRecursion )
+                {
+                    _hitRecursion = false;
+                    base.StartHit(attackInfo, normal);
+                }
             }
         }
 
@@ -111,13 +117,18 @@ namespace Paris.Game.Actor
         {
             if( _hitRecursion || SegmentOwner == null )
             {
+                _hitRecursion = false;
                 base.StopHit();
             }
             else
             {
                 _hitRecursion = true;
                 SegmentOwner.Enemy.StopHit();
-                _hitRecursion = false;
+                if( _hitRecursion )
+                {
+                    _hitRecursion = false;
+                    base.StopHit();
+                }
             }
         }
 
@@ -125,13 +136,18 @@ namespace Paris.Game.Actor
         {
             if( _hitRecursion || SegmentOwner == null )
             {
+                _hitRecursion = false;
                 base.StartBlockedHit(attackInfo, attackResult);
             }
             else
             {
                 _hitRecursion = true;
                 SegmentOwner.Enemy.StartBlockedHit(attackInfo, attackResult);
-                _hitRecursion = false;
+                if( _hitRecursion )
+                {
+                    _hitRecursion = false;
+                    base.StartBlockedHit(attackInfo, attackResult);
+                }
             }
         }
 
