@@ -720,7 +720,7 @@ namespace Paris.Game.Actor
                         _fastReturn = true;
                         _fsm.ChangeState((byte)SpiderStates.Return);
                     }
-                    else if (_localTimer >= ReturnDelay)
+                    else if (_diveStopped && _localTimer >= ReturnDelay)
                     {
                         _fastReturn = false;
                         _fsm.ChangeState((byte)SpiderStates.Return);
