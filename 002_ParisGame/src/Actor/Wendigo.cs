@@ -1583,7 +1583,7 @@ namespace Paris.Game.Actor
                                 p.HurtWithoutDamage(1f);
                                 // The spell is applied only if the spell path was set. The field
                                 // stays null until then.
-                                _psychosisSpell.Apply(p);
+                                _psychosisSpell?.Apply(p);
                             }
                         }
 
