@@ -330,7 +330,7 @@ namespace Paris.Game.Actor
 
                                 // The scan walks rows upward, toward smaller indices, and stops at
                                 // the map edge or after tileRequiredCount rows.
-                                for (int i = (int)initialTile.Y; i >= 0 && i < layer.Height; --i)
+                                for (int i = Math.Min((int)initialTile.Y, layer.Height - 1); i >= 0 && i < layer.Height; --i)
                                 {
                                     if (i <= initialTile.Y - tileRequiredCount)
                                         break;
