@@ -291,7 +291,10 @@ namespace Paris.Game.Effects
             base.Tick(deltaTime);
 
             int cellCount = SplashCellCount;
-
+            if (cellCount > _waveHeights.Length)
+            {
+                Width = _width;
+            }
 
             for (int i = 0; i < cellCount; i++)
             {
@@ -311,11 +314,11 @@ namespace Paris.Game.Effects
                             false
                         );
                         // Make sure the FX is using the same animation data
-                        if (SplashSmallAnim.SourceData != effect.Animator.AnimationData)
+                        if (effect != null && SplashSmallAnim.SourceData != effect.Animator.AnimationData)
                         {
                             SplashSmallAnim.SourceData = effect.Animator.AnimationData;
                         }
-                        if (SplashLargeAnim.SourceData != effect.Animator.AnimationData)
+                        if (effect != null && SplashLargeAnim.SourceData != effect.Animator.AnimationData)
                         {
                             SplashLargeAnim.SourceData = effect.Animator.AnimationData;
                         }
