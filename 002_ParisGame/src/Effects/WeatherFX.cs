@@ -196,18 +196,18 @@ namespace Paris.Game.Effects
             if (EnableSound)
             {
                 // Once the intro has begun, the timer keeps counting down each tick; when it falls
-                // to within one frame of zero, the intro is stopped and the loop is played on
-                // every tick after that.
-                if (_isPlayingSoundIntro != null)
+                // to within one frame of zero, the intro is stopped and the loop is played once.
+                if (_isPlayingSoundIntro == true)
                 {
                     _introSoundTimer -= deltaTime;
                     if (_introSoundTimer <= deltaTime)
                     {
                         AudioManager.Singleton.StopSound(IntroSound, true);
                         AudioManager.Singleton.PlaySound(LoopSound, -1);
+                        _isPlayingSoundIntro = false;
                     }
                 }
-                else
+                else if (_isPlayingSoundIntro == null)
                 {
                     AudioManager.Singleton.PlaySound(IntroSound, -1);
                     // A missing SFX gives a duration of 0, which hands over to the loop on the
