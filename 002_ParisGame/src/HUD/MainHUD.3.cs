@@ -240,15 +240,12 @@ namespace Paris.Game.HUD
 
       public override void Reset()
       {
-         // In the editor the playfield and HUD are left untouched, so every later step, including
-         // the layer visibility pass, is skipped.
-         if (ContextManager.Singleton.EditorMode)
+         // In the editor the playfield is left untouched, so the layer visibility pass is skipped.
+         if (!ContextManager.Singleton.EditorMode)
          {
-            return;
+            // Layers are filtered by difficulty before the base reset runs.
+            UpdateLayerVisibility();
          }
-
-         // Layers are filtered by difficulty before the base reset runs.
-         UpdateLayerVisibility();
 
          base.Reset();
          LevelStarted = false;
