@@ -290,7 +290,7 @@ namespace Paris.Game.Menu.Control
                         {
                             ApplyGlowBrightness( GlowBrightness.HalfwayLit );
                         }
-                        else if ( _titleAnimationTimer <= 0 )
+                        if ( _titleAnimationTimer <= 0 )
                         {
                             ApplyGlowBrightness( GlowBrightness.FullyLit );
 
@@ -410,7 +410,7 @@ namespace Paris.Game.Menu.Control
                     renderer.Pop();
 
                     Vector2 rect = renderer.MeasureString( _titleFont.GetFontIndex(), newlineHack );
-                    float topSide = TITLE_OFFSET_Y + TitleOffset.Y;
+                    float topSide = TITLE_OFFSET_Y + ( Alignment == Renderer.Alignment.RIGHT ? -TitleOffset.Y : TitleOffset.Y );
 
                     const float SCANLINE_SPEED = 10.0f;
 
