@@ -21,16 +21,17 @@ namespace Paris.Game.Menu
             if (null != levelItem && levelItem.IsDirectory)
             {
                 string newDir = "Stages";
-                // Copy the browse stack so popping here leaves _currentDirStack intact; the copy's
-                // top entry is dropped and only the remaining folders form the path.
+                // Copy the browse stack so popping here leaves _currentDirStack intact. Copying a
+                // stack reverses it: the copy's top entry is the root Stages folder, which is
+                // dropped, and the remaining folders follow outermost first.
                 Stack<string> currentDirStack = new Stack<string>(_currentDirStack);
                 currentDirStack.Pop();
 
-                // Stack.ToArray yields top first, so the loop walks it backwards to append the
+                // Stack.ToArray yields top first, so the loop walks it forwards to append the
                 // outermost folder first.
                 string[] currentDirArray = currentDirStack.ToArray();
 
-                for (int i = currentDirArray.Length - 1; i >= 0; --i)
+                for (int i = 0; i < currentDirArray.Length; ++i)
                 {
                     newDir = newDir + Path.DirectorySeparatorChar + currentDirArray[i];
                 }
