@@ -36,6 +36,7 @@ namespace ParisSerializer
 
 			LocID _LocID = (LocID)obj;
 		_LocID = new LocID(reader.ReadString());
+		obj = _LocID;
 		}
 		
 		public override void Write(System.IO.BinaryWriter writer, object obj, bool writeType)
