@@ -304,6 +304,8 @@ namespace Paris.Game.Actor
                         // tells the inside or outside turn. The test is mirrored when facing left.
                         _nextCornerIsInside = IsFacingRight ? (angle < 0f) : (angle > 0f);
                     }
+                    else
+                        _currentTargetPos = latchMidPos;
                     break;
                 case FSM.StateStep.EXIT:
                     break;
