@@ -3054,11 +3054,14 @@ namespace Paris.Game.Actor
                         BodyComponent.Displacement.Acceleration = PlayerSettings.GRAVITY_ACCEL;
                         BodyComponent.Displacement.MaxSpeed = PlayerSettings.GRAVITY_MAX;
                         BodyComponent.Displacement.Speed = PlayerSettings.GRAVITY_MAX;
+                        _localTimer = 0.0f;
                     }
                     break;
                 case FSM.StateStep.StateUpdate:
                     {
                         UpdateMovement();
+
+                        _localTimer += deltaTime;
 
                         // BossIntro has no exit of its own here. It leaves on the BossIntroEnded
                         // message.
