@@ -42,6 +42,91 @@ namespace ParisGame.Tests
             }
         }
 
+        #region Mends: bosses A1
+
+        /// <summary>Switzerland: Boeoegg, landed on the right for his throw, faces left, where his snowballs and icicles fly.</summary>
+        [Fact]
+        public void BoeoeggFacesLeftForHisThrow()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StartTheFight(game, "Switzerland\\switzerland_boss");
+                BoeoeggBoss boeoegg = Scene2d.Active.GetGameObjectsOfType<BoeoeggBoss>().First();
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    Assert.True(StartTests.RunUntil(game, c => FsmOf(boeoegg).IsInState((byte)BoeoeggBoss.BoeoeggBossStates.ThrowProjectilesAttackAntic), 60 * 120));
+                    Assert.False(boeoegg.IsFacingRight);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
+        /// <summary>Scotland: unhealthy, Dadianus takes his two patterns in turn: pattern A's last attack (breath of fire) is followed by pattern B's first (an air drop).</summary>
+        [Fact]
+        public void DadianusTakesHisUnhealthyPatternsInTurn()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                BossMessages messages = new BossMessages();
+                StartTheFight(game, "Scotland\\scotland_boss");
+                DragonBoss dragon = Scene2d.Active.GetGameObjectsOfType<DragonBoss>().First();
+                FSM fsm = FsmOf(dragon);
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 20));
+                    dragon.HP = dragon.MaxHP / 2;
+                    // His states: idle 0, air drop 13, breath of fire 16, tail swipe 17.
+                    Assert.True(StartTests.RunUntil(game, c => fsm.IsInState(16), 60 * 180));
+                    Assert.True(StartTests.RunUntil(game, c => !fsm.IsInState(16) && !fsm.IsInState(0) && !fsm.IsInState(17), 60 * 60));
+                    Assert.Equal(13, fsm.CurrentState);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
+        /// <summary>GoblinFactory: Furfur's seal roulette takes its time: it appears, then spins for its settle time before a seal is picked.</summary>
+        [Fact]
+        public void FurfursRouletteSpinsForItsSettleTime()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StartTheFight(game, "GoblinFactory\\goblinfactory_boss");
+                FurfurBoss furfur = Scene2d.Active.GetGameObjectsOfType<FurfurBoss>().First();
+                FSM fsm = FsmOf(furfur);
+                Assert.True(StartTests.RunUntil(game, c => fsm.IsInState((byte)FurfurBoss.FurfurBossStates.ChooseRandomSeal), 60 * 60));
+                int frames = 0;
+                Assert.True(StartTests.RunUntil(game, c => !fsm.IsInState((byte)FurfurBoss.FurfurBossStates.ChooseRandomSeal) || ++frames < 0, 60 * 30));
+                Assert.True(frames >= (furfur.SpinAppearDuration + furfur.SpinSettleDuration) * 60, frames + " frames");
+            }
+        }
+
+        /// <summary>Greece: Medusa set to summon only her minimum of snakes (SnakesSpawnedUntilFree off) goes on once they are out.</summary>
+        [Fact]
+        public void MedusaGoesOnOnceHerMinimumOfSnakesIsOut()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StartTheFight(game, "Greece\\greece_boss");
+                MedusaBoss medusa = Scene2d.Active.GetGameObjectsOfType<MedusaBoss>().First();
+                FSM fsm = FsmOf(medusa);
+                medusa.SnakesSpawnedUntilFree = false;
+                Assert.True(StartTests.RunUntil(game, c => fsm.IsInState((byte)MedusaBoss.MedusaBossStates.PetrifySpawnSnakes), 60 * 60));
+                Assert.True(StartTests.RunUntil(game, c => fsm.IsInState((byte)MedusaBoss.MedusaBossStates.PetrifyWait), 60 * 10));
+            }
+        }
+
+        #endregion
+
         /// <summary>
         /// Each arena, loaded as the tournament loads its fight: the boss plays its intro until the fight starts (its
         /// music), fights (its states change), is hurt by the Paladin's hits until it dies (BossDeath), and its
