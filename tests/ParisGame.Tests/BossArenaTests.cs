@@ -777,5 +777,39 @@ namespace ParisGame.Tests
                 }
             }
         }
+
+        #region Mends: bosses A2
+
+        /// <summary>
+        /// Mexico: before any burst, Mictlantecuhtli flies at the Paladin, held 200 px to his side and out of the burst's
+        /// reach, faster than his burst chase speed.
+        /// </summary>
+        [Fact]
+        public void BeforeAnyBurstMictlantecuhtliChasesAtHisChaseSpeed()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                BossMessages messages = new BossMessages();
+                Paladin paladin = StartTheFight(game, "Mexico\\mexico_boss");
+                MicBoss mic = Scene2d.Active.GetGameObjectsOfType<MicBoss>().First();
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    Assert.True(StartTests.RunUntil(game, c => messages.Received.Contains((int)GameMessageType.BossIntroEnd), 60 * 20));
+                    Assert.True(StartTests.RunUntil(game, c =>
+                    {
+                        paladin.Position = new Vector3(mic.Position.X + (mic.Position.X < Scene2d.Active.PlayfieldSize.X / 2f ? 200f : -200f), paladin.Position.Y, 0f);
+                        return Math.Abs(mic.BodyComponent.Displacement.Speed.X) > mic.BurstChaseSpeed.X;
+                    }, 60 * 10), "his speed " + mic.BodyComponent.Displacement.Speed);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
+        #endregion
     }
 }

@@ -96,5 +96,33 @@ namespace ParisGame.Tests
             Assert.True(StartTests.RunUntil(game, c => Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().Any(), 60 * 5));
             return Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().First();
         }
+
+        #region Mends: bosses A2
+
+        /// <summary>
+        /// The last boss given no weapon to drop: beaten in his two forms, he drops none, the players are let go, and the
+        /// Paladin walking off to the right ends the game through the lawful ending.
+        /// </summary>
+        [Fact]
+        public void WithNoWeaponToDropTheLastBossStillEndsThroughTheEnding()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                RavenousBoss boss = EnterTheLastArena(game);
+                boss.WeaponDrop = new WeaponID();
+                BossArenaTests.BossMessages messages = new BossArenaTests.BossMessages();
+
+                Assert.True(BossArenaTests.StrikeUntilTheBossDies(game, messages, boss));
+                messages.Received.Clear();
+                Assert.True(BossArenaTests.StrikeUntilTheBossDies(game, messages, boss));
+                Paladin paladin = Scene2d.Active.GetGameObjectsOfType<Paladin>().First();
+                Assert.True(StartTests.RunUntil(game, c => paladin.HasControl, 60 * 60));
+                paladin.Position = new Vector3(316, paladin.Position.Y, 0);
+                Assert.True(StartTests.RunUntil(game, c => c is CutsceneContext, 60 * 60));
+                Assert.Equal(GameSettings.Singleton.EndOfGameLawfulCutscenePath, CutsceneContext.CutscenesToLoad[0]);
+            }
+        }
+
+        #endregion
     }
 }
