@@ -21,6 +21,74 @@ namespace ParisGame.Tests
             "RavenousCity", "Russia", "Scotland", "SkyGate", "SpiritForge", "Switzerland", "Tanzania", "USA",
         };
 
+        #region Mends: enemies B1
+
+        /// <summary>Starts the named stage on a new slot and runs until its first scene holds the Paladin; returns the first T there.</summary>
+        private static T StartStageAt<T>(Start.ParisGame game, string stageName) where T : Character
+        {
+            StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName(stageName), TestGame.TakeSlot(), false, false);
+            Assert.True(StartTests.RunUntil(game, c => c is Stage && Scene2d.Active != null && Scene2d.Active.GetGameObjectsOfType<Paladin>().Any(), 60 * 5));
+            return Scene2d.Active.GetGameObjectsOfType<T>().First();
+        }
+
+        /// <summary>A fly on random heights with HeightSteps 0 ends its vertical legs and flies on: the game does not hang.</summary>
+        [Fact]
+        public void AFlyWithOneHeightLevelFliesOn()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Fly fly = StartStageAt<Fly>(game, "Scotland");
+                fly.HeightSteps = 0;
+                float x = fly.Position.X;
+                Assert.True(StartTests.RunUntil(game, c => System.Math.Abs(fly.Position.X - x) > fly.MovementSize.X * 3, 60 * 10));
+            }
+        }
+
+        /// <summary>Catacombs's looper, crawling along the top of its block, starts its turn at the corner on that top, not above it.</summary>
+        [Fact]
+        public void ALooperStartsItsTurnOnItsSurface()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Looper looper = StartStageAt<Looper>(game, "Catacombs");
+                float top = looper.Position.Y;
+                Assert.True(StartTests.RunUntil(game, c => looper.Animator.CurrentAnimationName == "Corneroutside", 60 * 5));
+                Assert.Equal(top, looper.Position.Y);
+            }
+        }
+
+        /// <summary>
+        /// A knife goblin, summoned as Furfur summons it beside the Paladin, jumps on its pattern's first entry and throws from
+        /// the air: its jump throw plays to the fall before the next entry's ground throw starts.
+        /// </summary>
+        [Fact]
+        public void AKnifeGoblinsJumpThrowPlaysToTheFall()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartStageAt<Paladin>(game, "GoblinFactory");
+                GameObjectPoolManager.Singleton.AddPool("Enemies\\GoblinFactory\\GoblinKnife", 1);
+                GoblinKnife goblin = (GoblinKnife)GameObjectPoolManager.Singleton.SpawnObject("Enemies\\GoblinFactory\\GoblinKnife", paladin.Position + new Vector3(100f, 0f, 0f));
+                Assert.True(StartTests.RunUntil(game, c => goblin.Animator.CurrentAnimationName == "Jumpdown" || goblin.Animator.CurrentAnimationName == "Attackground", 60 * 3));
+                Assert.Equal("Jumpdown", goblin.Animator.CurrentAnimationName);
+            }
+        }
+
+        /// <summary>The Squire's whip flips an upright rock eye (GoblinFactory's first scene) onto its back.</summary>
+        [Fact]
+        public void TheWhipFlipsARockEye()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                RockEye rockEye = StartStageAt<RockEye>(game, "GoblinFactory");
+                Squire squire = Scene2d.Active.GetGameObjectsOfType<Squire>().First();
+                rockEye.ApplyAttack(null, 0, new DamageInfoEx(squire, 15, WeaponType.Whip));
+                Assert.True(StartTests.RunUntil(game, c => rockEye.Animator.CurrentAnimationName == "Flip", 10));
+            }
+        }
+
+        #endregion
+
         /// <summary>
         /// Each stage's first scene, loaded as the stage loads it: each enemy placed there (every one that is not a boss),
         /// with the Paladin beside it, acts (its animation or its place changes) and dies to the Paladin's sword hits (cuts and down stabs),
