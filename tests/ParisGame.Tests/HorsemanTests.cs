@@ -128,5 +128,52 @@ namespace ParisGame.Tests
                     .Any(w => w.Active && w.Weapon != null && w.Weapon.Info.Name == "CanadaSword"), 60 * 20));
             }
         }
+
+        #region Mends: enemies B2
+
+        /// <summary>
+        /// Russia's first scene, the Horseman fighting (high burden): right after his dash (his joust), his rear kick at
+        /// a Paladin standing behind him in its reach and facing him meets the Paladin's shield and is blocked.
+        /// </summary>
+        [Fact]
+        public void AfterHisDashTheHorsemansRearKickIsBlockedByThePaladinsShield()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                try
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.PlayerSpiritBurden, (int)PlayerSpiritBurdenCheatValues.ForceHigh);
+                    StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Russia"), TestGame.TakeSlot(), false);
+                    Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
+                    Paladin paladin = ((Stage)ContextManager.Singleton.CurrentContext).Paladin;
+                    Horseman horseman = Scene2d.Active.GetGameObjectsOfType<Horseman>().Single();
+                    bool dashed = false, kicked = false, blocked = false;
+                    Assert.True(StartTests.RunUntil(game, c =>
+                    {
+                        paladin.HP = paladin.MaxHP;
+                        dashed |= horseman.Animator.CurrentAnimationName == "Joust";
+                        return dashed && horseman.Animator.CurrentAnimationName != "Joust";
+                    }, 60 * 120));
+                    // The Paladin stands 28 px behind him, facing him, until the kick has ended.
+                    Assert.True(StartTests.RunUntil(game, c =>
+                    {
+                        paladin.Position = new Vector3(horseman.Position.X + (horseman.HorizontalFlipped ? 28f : -28f), horseman.Position.Y, 0f);
+                        paladin.HorizontalFlipped = horseman.HorizontalFlipped;
+                        bool kicking = horseman.Animator.CurrentAnimationName == "Kick";
+                        if (kicking && horseman.GetAttackBoxCount() > 1)
+                            blocked |= ((Paris.Damage.DamageInfoEx)horseman.GetAttackBoxDamageInfo(1)).WasBlockedBy.Contains(paladin);
+                        kicked |= kicking;
+                        return kicked && !kicking;
+                    }, 60 * 10));
+                    Assert.True(blocked);
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.PlayerSpiritBurden, (int)PlayerSpiritBurdenCheatValues.Off);
+                }
+            }
+        }
+
+        #endregion
     }
 }
