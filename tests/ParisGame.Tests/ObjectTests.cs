@@ -6,6 +6,7 @@ using Paris.Engine.Scene;
 using Paris.Game;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Objects;
+using Paris.Game.Actor.Platforms;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Data;
 using Paris.Game.HUD;
@@ -128,5 +129,35 @@ namespace ParisGame.Tests
                 Assert.False(next.IsDead);
             }
         }
+
+        #region Mends: objects C
+
+        /// <summary>
+        /// Mexico's cart rides to the end of its track, blinks back to its start and blinks there for a second; then it
+        /// stands there, shown, for the next ride.
+        /// </summary>
+        [Fact]
+        public void TheCartThatBlinkedBackToItsStartStaysShown()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Mexico"), TestGame.TakeSlot(), false, false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage, 60 * 5));
+                TestGame.Wait(game, 60 * 2);
+                Stage stage = (Stage)Paris.Engine.Context.ContextManager.Singleton.CurrentContext;
+                CartPlatform cart = Scene2d.Active.GetGameObjectsOfType<CartPlatform>().Single();
+                Vector3 start = cart.Position;
+                Vector3 paladinStart = stage.Paladin.Position;
+                stage.Paladin.TeleportTo(new Vector3(start.X, cart.BodyComponent.GetCollisionAtWorldPos().Top, 0f));
+                Assert.True(StartTests.RunUntil(game, c => cart.Position.X > start.X + 32, 60 * 5));
+                stage.Paladin.TeleportTo(paladinStart);
+
+                Assert.True(StartTests.RunUntil(game, c => cart.Position == start, 60 * 30));
+                TestGame.Wait(game, 60 * 2);
+                Assert.True(cart.MasterVisibility);
+            }
+        }
+
+        #endregion
     }
 }
