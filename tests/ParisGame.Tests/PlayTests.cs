@@ -1,12 +1,16 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using ContextManager = Paris.Engine.Context.ContextManager;
+using Paris;
 using Paris.Engine.Game.Data;
 using Paris.Engine.Save;
+using Paris.Engine.Scene;
 using Paris.Game;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Objects;
+using Paris.Game.Actor.Projectiles;
 using Paris.Game.Data;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
@@ -132,5 +136,43 @@ namespace ParisGame.Tests
                 Assert.True(stage.Squire.Position.Y < y - 16, "she climbs on");
             }
         }
+
+        #region Mends: objects C
+
+        /// <summary>
+        /// Baba Yaga's shrooms come from a pool of three: a shroom dropped again after an earlier drop bounces on the floor
+        /// (its BounceLimit is one) as a new one does.
+        /// </summary>
+        [Fact]
+        public void BabaYagasShroomDroppedAgainBouncesOnTheFloor()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                GameOverTests.StartInItsArena(game, "Russia");
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    Dictionary<BabaYagaShroomProjectile, int> drops = new Dictionary<BabaYagaShroomProjectile, int>();
+                    HashSet<BabaYagaShroomProjectile> falling = new HashSet<BabaYagaShroomProjectile>();
+                    Assert.True(StartTests.RunUntil(game, c =>
+                    {
+                        List<BabaYagaShroomProjectile> active = Scene2d.Active.GetGameObjectsOfType<BabaYagaShroomProjectile>().Where(s => s.Active).ToList();
+                        foreach (BabaYagaShroomProjectile shroom in active.Where(s => !falling.Contains(s)))
+                        {
+                            drops[shroom] = drops.GetValueOrDefault(shroom) + 1;
+                        }
+                        falling = new HashSet<BabaYagaShroomProjectile>(active);
+                        return active.Any(s => drops[s] > 1 && !s.IsDead && s.BodyComponent.Displacement.Speed.Y < 0);
+                    }, 60 * 180));
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
+
+        #endregion
     }
 }
