@@ -49,7 +49,7 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
-        /// A sword thrown at the last boss breaks on him and goes back to its pool (issue 66): beaten in his two forms, he
+        /// A sword thrown at the last boss breaks on him and goes back to its pool: beaten in his two forms, he
         /// lets the Paladin walk off to the right, and the lawful ending plays.
         /// </summary>
         [Fact]
