@@ -79,9 +79,9 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             casted.AttackDelay = (System.Single)reader.ReadSingle();
             // A Vector2 is stored as two bare singles, X then Y, with no type tag, which is 8
             // bytes in all. The two locals exist only to hold X before Y is read.
-            float dece00e1a359444aa4e5efcb811813a5 = (float)reader.ReadSingle();
-            float e0fbc26b0027495399ac516dd3e146a8 = (float)reader.ReadSingle(); 
-            casted.BackdashImpulse = new Microsoft.Xna.Framework.Vector2(dece00e1a359444aa4e5efcb811813a5, e0fbc26b0027495399ac516dd3e146a8);
+            float backdashImpulseX = (float)reader.ReadSingle();
+            float backdashImpulseY = (float)reader.ReadSingle(); 
+            casted.BackdashImpulse = new Microsoft.Xna.Framework.Vector2(backdashImpulseX, backdashImpulseY);
             // Sounds, curves, ranges and render priorities go through BinaryContentManager instead
             // of a fixed-size primitive, so their byte length is whatever that manager writes.
             // They must be read with the same manager call in the same position as the matching
@@ -97,9 +97,9 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             casted.ConsecutiveAttacks = (System.Int32)reader.ReadInt32();
             casted.DiveAttackDamage = (System.Single)reader.ReadSingle();
             casted.DiveAttackPushback = (System.Single)reader.ReadSingle();
-            float daf2d63d9fa049fb85b5799092ad4eab = (float)reader.ReadSingle();
-            float b5bc335dbdd04bd9b81e9c3c286c06cf = (float)reader.ReadSingle(); 
-            casted.DiveOtherSideAcceleration = new Microsoft.Xna.Framework.Vector2(daf2d63d9fa049fb85b5799092ad4eab, b5bc335dbdd04bd9b81e9c3c286c06cf);
+            float diveOtherSideAccelerationX = (float)reader.ReadSingle();
+            float diveOtherSideAccelerationY = (float)reader.ReadSingle(); 
+            casted.DiveOtherSideAcceleration = new Microsoft.Xna.Framework.Vector2(diveOtherSideAccelerationX, diveOtherSideAccelerationY);
             casted.DiveOtherSideHeight = (System.Single)reader.ReadSingle();
             casted.DiveOtherSideInitialSpeed = (System.Single)reader.ReadSingle();
             casted.DiveOtherSideMaxSpeed = (System.Single)reader.ReadSingle();
@@ -107,9 +107,9 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             casted.DiveOtherSideWeight = (System.Int32)reader.ReadInt32();
             casted.DiveSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
             casted.DiveThrowProjectileCount = (System.Int32)reader.ReadInt32();
-            float b80d5bcfdb944c18bd15b39b5b089bd0 = (float)reader.ReadSingle();
-            float e83070bf86e2443c8d81df2e367573c7 = (float)reader.ReadSingle(); 
-            casted.DiveToPlayerAcceleration = new Microsoft.Xna.Framework.Vector2(b80d5bcfdb944c18bd15b39b5b089bd0, e83070bf86e2443c8d81df2e367573c7);
+            float diveToPlayerAccelerationX = (float)reader.ReadSingle();
+            float diveToPlayerAccelerationY = (float)reader.ReadSingle(); 
+            casted.DiveToPlayerAcceleration = new Microsoft.Xna.Framework.Vector2(diveToPlayerAccelerationX, diveToPlayerAccelerationY);
             casted.DiveToPlayerInitialSpeed = (System.Single)reader.ReadSingle();
             casted.DiveToPlayerMaxSpeed = (System.Single)reader.ReadSingle();
             casted.DiveToPlayerWeight = (System.Int32)reader.ReadInt32();
@@ -166,12 +166,12 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             casted.FinalFormTransitionIntroPauseDuration = (System.Single)reader.ReadSingle();
             // Hand and sword positions each take two singles, Left before Right. Swapping the
             // pairs would exchange the left and right positions without any error.
-            float ab1b04c2df0a418388d11e4b588518b3 = (float)reader.ReadSingle();
-            float b16c7bd8c3894634ad8c1abfe90cbb57 = (float)reader.ReadSingle(); 
-            casted.HandUpPositionLeft = new Microsoft.Xna.Framework.Vector2(ab1b04c2df0a418388d11e4b588518b3, b16c7bd8c3894634ad8c1abfe90cbb57);
-            float f43d75aef77b4b8e8df93e01dc77d7c7 = (float)reader.ReadSingle();
-            float fb15f119408f4f7692fc1fa61e6ce7fd = (float)reader.ReadSingle(); 
-            casted.HandUpPositionRight = new Microsoft.Xna.Framework.Vector2(f43d75aef77b4b8e8df93e01dc77d7c7, fb15f119408f4f7692fc1fa61e6ce7fd);
+            float handUpPositionLeftX = (float)reader.ReadSingle();
+            float handUpPositionLeftY = (float)reader.ReadSingle(); 
+            casted.HandUpPositionLeft = new Microsoft.Xna.Framework.Vector2(handUpPositionLeftX, handUpPositionLeftY);
+            float handUpPositionRightX = (float)reader.ReadSingle();
+            float handUpPositionRightY = (float)reader.ReadSingle(); 
+            casted.HandUpPositionRight = new Microsoft.Xna.Framework.Vector2(handUpPositionRightX, handUpPositionRightY);
             // A Boolean takes one byte through BinaryReader. It is the only one-byte field in this
             // block, so changing its type shifts everything after it.
             casted.InterruptPauseOnHurt = (System.Boolean)reader.ReadBoolean();
@@ -192,18 +192,18 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             // fixed here, unlike ProjectileSpeed, which follows it as a plain single.
             casted.ProjectileCount = (global::Paris.Engine.Types.Range)BinaryContentManager.Singleton.Read(reader);
             casted.ProjectileSpeed = (System.Single)reader.ReadSingle();
-            float f65d844ee9fb4b128b18fc4a1aa7ed06 = (float)reader.ReadSingle();
-            float fb6da6aa17ce4461802d80da3f01cac8 = (float)reader.ReadSingle(); 
-            casted.SpearHandPositionLeft = new Microsoft.Xna.Framework.Vector2(f65d844ee9fb4b128b18fc4a1aa7ed06, fb6da6aa17ce4461802d80da3f01cac8);
-            float e13e3de8065740fe9c823b1b4669bdea = (float)reader.ReadSingle();
-            float a9c30e92d944406cb57c9fd3ad0dbf69 = (float)reader.ReadSingle(); 
-            casted.SpearHandPositionRight = new Microsoft.Xna.Framework.Vector2(e13e3de8065740fe9c823b1b4669bdea, a9c30e92d944406cb57c9fd3ad0dbf69);
-            float e3edc0238bd6468ba4fc0734cbbe0b4c = (float)reader.ReadSingle();
-            float d35c558a28654e0eb0e4d7386160bf74 = (float)reader.ReadSingle(); 
-            casted.SwordHandUpPositionLeft = new Microsoft.Xna.Framework.Vector2(e3edc0238bd6468ba4fc0734cbbe0b4c, d35c558a28654e0eb0e4d7386160bf74);
-            float b530827e8dda40df9d9232d83810a8a2 = (float)reader.ReadSingle();
-            float a4d4d38ed03c4008a704eabee342d570 = (float)reader.ReadSingle(); 
-            casted.SwordHandUpPositionRight = new Microsoft.Xna.Framework.Vector2(b530827e8dda40df9d9232d83810a8a2, a4d4d38ed03c4008a704eabee342d570);
+            float spearHandPositionLeftX = (float)reader.ReadSingle();
+            float spearHandPositionLeftY = (float)reader.ReadSingle(); 
+            casted.SpearHandPositionLeft = new Microsoft.Xna.Framework.Vector2(spearHandPositionLeftX, spearHandPositionLeftY);
+            float spearHandPositionRightX = (float)reader.ReadSingle();
+            float spearHandPositionRightY = (float)reader.ReadSingle(); 
+            casted.SpearHandPositionRight = new Microsoft.Xna.Framework.Vector2(spearHandPositionRightX, spearHandPositionRightY);
+            float swordHandUpPositionLeftX = (float)reader.ReadSingle();
+            float swordHandUpPositionLeftY = (float)reader.ReadSingle(); 
+            casted.SwordHandUpPositionLeft = new Microsoft.Xna.Framework.Vector2(swordHandUpPositionLeftX, swordHandUpPositionLeftY);
+            float swordHandUpPositionRightX = (float)reader.ReadSingle();
+            float swordHandUpPositionRightY = (float)reader.ReadSingle(); 
+            casted.SwordHandUpPositionRight = new Microsoft.Xna.Framework.Vector2(swordHandUpPositionRightX, swordHandUpPositionRightY);
             casted.SwordThrowSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
             casted.ThrowWeaponDelayFromLastAttack = (System.Single)reader.ReadSingle();
             // TrailPriority is a RenderPriorityID and is also stored through the content manager
