@@ -36,7 +36,7 @@ namespace ParisSerializer
             var goblinchariot = (Paris.Game.Actor.GoblinChariot) obj;
             if(ParisObject.SerializingScope == PropertyScope.All_Properties || ParisObject.SerializingScope == PropertyScope.Only_Game_Properties)
             {
-                goblinchariot.InitialDelay = (System.Single) reader.ReadSingle();
+                goblinchariot.InitialDelay = reader.ReadSingle();
             }
 
             // SoundID and Range values go through BinaryContentManager, mixed with raw bool and
@@ -44,14 +44,14 @@ namespace ParisSerializer
             if(ParisObject.SerializingScope == PropertyScope.All_Properties || ParisObject.SerializingScope == PropertyScope.Only_Temp_Properties)
             {
                 goblinchariot.ChargeSound = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-                goblinchariot.IsSameYActive = (System.Boolean) reader.ReadBoolean();
+                goblinchariot.IsSameYActive = reader.ReadBoolean();
                 // Both Range values are read the same way, in PuffFXDelay then PuffFXDelayTurn
                 // order.
                 goblinchariot.PuffFXDelay = (Paris.Engine.Types.Range)BinaryContentManager.Singleton.Read(reader);
                 goblinchariot.PuffFXDelayTurn = (Paris.Engine.Types.Range)BinaryContentManager.Singleton.Read(reader);
-                goblinchariot.RunAccel = (System.Single) reader.ReadSingle();
-                goblinchariot.RunMaxSpeed = (System.Single) reader.ReadSingle();
-                goblinchariot.StopDecel = (System.Single) reader.ReadSingle();
+                goblinchariot.RunAccel = reader.ReadSingle();
+                goblinchariot.RunMaxSpeed = reader.ReadSingle();
+                goblinchariot.StopDecel = reader.ReadSingle();
             }
 
         }

@@ -39,10 +39,10 @@ namespace ParisSerializer
                 // The Rectangle is stored as four Int32 values, X, Y, Width, Height, 16 bytes in
                 // all; e.g. bounds (10, 20, 300, 40) are written as those four numbers in that
                 // order.
-                var goblinmagic_TeleportBoundsX = (System.Int32) reader.ReadInt32();
-                var goblinmagic_TeleportBoundsY = (System.Int32) reader.ReadInt32();
-                var goblinmagic_TeleportBoundsWidth = (System.Int32) reader.ReadInt32();
-                var goblinmagic_TeleportBoundsHeight = (System.Int32) reader.ReadInt32();
+                var goblinmagic_TeleportBoundsX = reader.ReadInt32();
+                var goblinmagic_TeleportBoundsY = reader.ReadInt32();
+                var goblinmagic_TeleportBoundsWidth = reader.ReadInt32();
+                var goblinmagic_TeleportBoundsHeight = reader.ReadInt32();
                 // The four values are gathered first because Rectangle is a struct property and is
                 // assigned as a whole.
                 goblinmagic.TeleportBounds = new Microsoft.Xna.Framework.Rectangle(goblinmagic_TeleportBoundsX, goblinmagic_TeleportBoundsY, goblinmagic_TeleportBoundsWidth, goblinmagic_TeleportBoundsHeight);
@@ -52,19 +52,19 @@ namespace ParisSerializer
             {
                 // Floats, SoundIDs and one string are interleaved; each read must follow the same
                 // position in Write.
-                goblinmagic.AttackChargeDuration = (System.Single) reader.ReadSingle();
-                goblinmagic.AttackWaitDuration = (System.Single) reader.ReadSingle();
+                goblinmagic.AttackChargeDuration = reader.ReadSingle();
+                goblinmagic.AttackWaitDuration = reader.ReadSingle();
                 goblinmagic.ChargeSound = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
                 goblinmagic.ChargeSoundLoop = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-                goblinmagic.HighPositionHeightFromFloor = (System.Single) reader.ReadSingle();
+                goblinmagic.HighPositionHeightFromFloor = reader.ReadSingle();
                 // A null path was written as an empty string, so it loads as empty, never null.
-                goblinmagic.ProjectilePath = (System.String) reader.ReadString();
-                goblinmagic.ProjectileSpeed = (System.Single) reader.ReadSingle();
+                goblinmagic.ProjectilePath = reader.ReadString();
+                goblinmagic.ProjectileSpeed = reader.ReadSingle();
                 goblinmagic.ShootSound = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-                goblinmagic.TeleportDistanceBehindTarget = (System.Single) reader.ReadSingle();
-                goblinmagic.TeleportDistanceInFrontOfTarget = (System.Single) reader.ReadSingle();
-                goblinmagic.TeleportInDelay = (System.Single) reader.ReadSingle();
-                goblinmagic.TeleportOutDelay = (System.Single) reader.ReadSingle();
+                goblinmagic.TeleportDistanceBehindTarget = reader.ReadSingle();
+                goblinmagic.TeleportDistanceInFrontOfTarget = reader.ReadSingle();
+                goblinmagic.TeleportInDelay = reader.ReadSingle();
+                goblinmagic.TeleportOutDelay = reader.ReadSingle();
                 goblinmagic.TeleportOutSound = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
                 goblinmagic.TeleportSound = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
             }

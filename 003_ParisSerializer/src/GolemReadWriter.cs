@@ -37,7 +37,7 @@ namespace ParisSerializer
             // With Only_Game_Properties nothing of Golem's own is read, matching Write.
             if(ParisObject.SerializingScope == PropertyScope.All_Properties || ParisObject.SerializingScope == PropertyScope.Only_Temp_Properties)
             {
-                golem.StepPauseDuration = (System.Single) reader.ReadSingle();
+                golem.StepPauseDuration = reader.ReadSingle();
             }
 
         }

@@ -42,16 +42,16 @@ namespace ParisSerializer
             // Write, or every later value is misread.
             if(ParisObject.SerializingScope == PropertyScope.All_Properties || ParisObject.SerializingScope == PropertyScope.Only_Game_Properties)
             {
-                hellflower.AttackDelay = (System.Single) reader.ReadSingle();
-                hellflower.InitialDelay = (System.Single) reader.ReadSingle();
-                hellflower.ProjectileAccelerationX = (System.Single) reader.ReadSingle();
-                hellflower.ProjectileAccelerationY = (System.Single) reader.ReadSingle();
-                hellflower.ProjectileDeltaAngle = (System.Single) reader.ReadSingle();
-                hellflower.ProjectileMoveSpeed = (System.Single) reader.ReadSingle();
+                hellflower.AttackDelay = reader.ReadSingle();
+                hellflower.InitialDelay = reader.ReadSingle();
+                hellflower.ProjectileAccelerationX = reader.ReadSingle();
+                hellflower.ProjectileAccelerationY = reader.ReadSingle();
+                hellflower.ProjectileDeltaAngle = reader.ReadSingle();
+                hellflower.ProjectileMoveSpeed = reader.ReadSingle();
                 // This is the only Int32 in the block; reading it as a float would shift the
                 // stream by no bytes but corrupt the value.
-                hellflower.ProjectileNumberOfEachSide = (System.Int32) reader.ReadInt32();
-                hellflower.ProjectileStartAngle = (System.Single) reader.ReadSingle();
+                hellflower.ProjectileNumberOfEachSide = reader.ReadInt32();
+                hellflower.ProjectileStartAngle = reader.ReadSingle();
             }
 
             if(ParisObject.SerializingScope == PropertyScope.All_Properties || ParisObject.SerializingScope == PropertyScope.Only_Temp_Properties)

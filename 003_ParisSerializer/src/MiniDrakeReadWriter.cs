@@ -37,16 +37,16 @@ namespace ParisSerializer
             if(ParisObject.SerializingScope == PropertyScope.All_Properties || ParisObject.SerializingScope == PropertyScope.Only_Game_Properties)
             {
                 // Boolean is one byte, then two floats; this order must match Write.
-                minidrake.AlwaysFaceTarget = (System.Boolean) reader.ReadBoolean();
-                minidrake.AttackDelay = (System.Single) reader.ReadSingle();
-                minidrake.InitialDelay = (System.Single) reader.ReadSingle();
+                minidrake.AlwaysFaceTarget = reader.ReadBoolean();
+                minidrake.AttackDelay = reader.ReadSingle();
+                minidrake.InitialDelay = reader.ReadSingle();
             }
 
             if(ParisObject.SerializingScope == PropertyScope.All_Properties || ParisObject.SerializingScope == PropertyScope.Only_Temp_Properties)
             {
                 // A null path was written as an empty string, so after loading it is never null
                 // but may be empty.
-                minidrake.ParticleSystemProjectPath = (System.String) reader.ReadString();
+                minidrake.ParticleSystemProjectPath = reader.ReadString();
             }
 
         }

@@ -76,11 +76,11 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             // Every property below is read in the exact order Write emits it, which is
             // alphabetical by property name. Inserting a field means adding it at the same spot in
             // both methods.
-            casted.AttackDelay = (System.Single)reader.ReadSingle();
+            casted.AttackDelay = reader.ReadSingle();
             // A Vector2 is stored as two bare singles, X then Y, with no type tag, which is 8
             // bytes in all. The two locals exist only to hold X before Y is read.
-            float backdashImpulseX = (float)reader.ReadSingle();
-            float backdashImpulseY = (float)reader.ReadSingle(); 
+            float backdashImpulseX = reader.ReadSingle();
+            float backdashImpulseY = reader.ReadSingle(); 
             casted.BackdashImpulse = new Microsoft.Xna.Framework.Vector2(backdashImpulseX, backdashImpulseY);
             // Sounds, curves, ranges and render priorities go through BinaryContentManager instead
             // of a fixed-size primitive, so their byte length is whatever that manager writes.
@@ -90,130 +90,130 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             casted.BattleCrySound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
             // Int32 fields take 4 bytes each. Reading one as a single, or the other way round,
             // keeps the byte count but garbles both the value and the layout that follows.
-            casted.CombatActionWeightAttackPhase1 = (System.Int32)reader.ReadInt32();
-            casted.CombatActionWeightAttackPhase2 = (System.Int32)reader.ReadInt32();
-            casted.CombatActionWeightDodgePhase1 = (System.Int32)reader.ReadInt32();
-            casted.CombatActionWeightUnblockableAttack = (System.Int32)reader.ReadInt32();
-            casted.ConsecutiveAttacks = (System.Int32)reader.ReadInt32();
-            casted.DiveAttackDamage = (System.Single)reader.ReadSingle();
-            casted.DiveAttackPushback = (System.Single)reader.ReadSingle();
-            float diveOtherSideAccelerationX = (float)reader.ReadSingle();
-            float diveOtherSideAccelerationY = (float)reader.ReadSingle(); 
+            casted.CombatActionWeightAttackPhase1 = reader.ReadInt32();
+            casted.CombatActionWeightAttackPhase2 = reader.ReadInt32();
+            casted.CombatActionWeightDodgePhase1 = reader.ReadInt32();
+            casted.CombatActionWeightUnblockableAttack = reader.ReadInt32();
+            casted.ConsecutiveAttacks = reader.ReadInt32();
+            casted.DiveAttackDamage = reader.ReadSingle();
+            casted.DiveAttackPushback = reader.ReadSingle();
+            float diveOtherSideAccelerationX = reader.ReadSingle();
+            float diveOtherSideAccelerationY = reader.ReadSingle(); 
             casted.DiveOtherSideAcceleration = new Microsoft.Xna.Framework.Vector2(diveOtherSideAccelerationX, diveOtherSideAccelerationY);
-            casted.DiveOtherSideHeight = (System.Single)reader.ReadSingle();
-            casted.DiveOtherSideInitialSpeed = (System.Single)reader.ReadSingle();
-            casted.DiveOtherSideMaxSpeed = (System.Single)reader.ReadSingle();
-            casted.DiveOtherSideWait = (System.Single)reader.ReadSingle();
-            casted.DiveOtherSideWeight = (System.Int32)reader.ReadInt32();
+            casted.DiveOtherSideHeight = reader.ReadSingle();
+            casted.DiveOtherSideInitialSpeed = reader.ReadSingle();
+            casted.DiveOtherSideMaxSpeed = reader.ReadSingle();
+            casted.DiveOtherSideWait = reader.ReadSingle();
+            casted.DiveOtherSideWeight = reader.ReadInt32();
             casted.DiveSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-            casted.DiveThrowProjectileCount = (System.Int32)reader.ReadInt32();
-            float diveToPlayerAccelerationX = (float)reader.ReadSingle();
-            float diveToPlayerAccelerationY = (float)reader.ReadSingle(); 
+            casted.DiveThrowProjectileCount = reader.ReadInt32();
+            float diveToPlayerAccelerationX = reader.ReadSingle();
+            float diveToPlayerAccelerationY = reader.ReadSingle(); 
             casted.DiveToPlayerAcceleration = new Microsoft.Xna.Framework.Vector2(diveToPlayerAccelerationX, diveToPlayerAccelerationY);
-            casted.DiveToPlayerInitialSpeed = (System.Single)reader.ReadSingle();
-            casted.DiveToPlayerMaxSpeed = (System.Single)reader.ReadSingle();
-            casted.DiveToPlayerWeight = (System.Int32)reader.ReadInt32();
+            casted.DiveToPlayerInitialSpeed = reader.ReadSingle();
+            casted.DiveToPlayerMaxSpeed = reader.ReadSingle();
+            casted.DiveToPlayerWeight = reader.ReadInt32();
             casted.EndingEnergyRefilleSoundLoop = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-            casted.EndingHorsemanAppearPauseDuration = (System.Single)reader.ReadSingle();
-            casted.EndingHorsemanLeaveDuration = (System.Single)reader.ReadSingle();
-            casted.EndingHorsemanPostTalkWaitDuration = (System.Single)reader.ReadSingle();
-            casted.EndingHorsemanTalkDuration = (System.Single)reader.ReadSingle();
-            casted.EndingHorsemanTalkWaitDuration = (System.Single)reader.ReadSingle();
-            casted.EndingRefillEnergyPointsPerSecond = (System.Single)reader.ReadSingle();
-            casted.EndingSpearDestructionDuration = (System.Single)reader.ReadSingle();
-            casted.EndingVictoryDuration = (System.Single)reader.ReadSingle();
-            casted.EndingWeaponDropDuration = (System.Single)reader.ReadSingle();
+            casted.EndingHorsemanAppearPauseDuration = reader.ReadSingle();
+            casted.EndingHorsemanLeaveDuration = reader.ReadSingle();
+            casted.EndingHorsemanPostTalkWaitDuration = reader.ReadSingle();
+            casted.EndingHorsemanTalkDuration = reader.ReadSingle();
+            casted.EndingHorsemanTalkWaitDuration = reader.ReadSingle();
+            casted.EndingRefillEnergyPointsPerSecond = reader.ReadSingle();
+            casted.EndingSpearDestructionDuration = reader.ReadSingle();
+            casted.EndingVictoryDuration = reader.ReadSingle();
+            casted.EndingWeaponDropDuration = reader.ReadSingle();
             casted.FinalFormBattleCrySound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormHammerAttackCount = (System.Int32)reader.ReadInt32();
-            casted.FinalFormHammerFallAcceleration = (System.Single)reader.ReadSingle();
-            casted.FinalFormHammerFallDelay = (System.Single)reader.ReadSingle();
-            casted.FinalFormHammerFallInitialSpeed = (System.Single)reader.ReadSingle();
-            casted.FinalFormHammerFallMaxSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormHammerAttackCount = reader.ReadInt32();
+            casted.FinalFormHammerFallAcceleration = reader.ReadSingle();
+            casted.FinalFormHammerFallDelay = reader.ReadSingle();
+            casted.FinalFormHammerFallInitialSpeed = reader.ReadSingle();
+            casted.FinalFormHammerFallMaxSpeed = reader.ReadSingle();
             // Curves are stored through the content manager, once per axis, with X before Y, to
             // match the Save order in Write.
             casted.FinalFormHammerMoveCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
             casted.FinalFormHammerMoveCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormHammerMoveSpeed = (System.Single)reader.ReadSingle();
-            casted.FinalFormHammersBufferDistanceInBetween = (System.Single)reader.ReadSingle();
+            casted.FinalFormHammerMoveSpeed = reader.ReadSingle();
+            casted.FinalFormHammersBufferDistanceInBetween = reader.ReadSingle();
             casted.FinalFormHandMoveCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
             casted.FinalFormHandMoveCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormHandMoveSpeed = (System.Single)reader.ReadSingle();
-            casted.FinalFormHeadHighPositionY = (System.Single)reader.ReadSingle();
+            casted.FinalFormHandMoveSpeed = reader.ReadSingle();
+            casted.FinalFormHeadHighPositionY = reader.ReadSingle();
             casted.FinalFormHeadMoveCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormHeadMoveSpeed = (System.Single)reader.ReadSingle();
-            casted.FinalFormMaxHP = (System.Int32)reader.ReadInt32();
+            casted.FinalFormHeadMoveSpeed = reader.ReadSingle();
+            casted.FinalFormMaxHP = reader.ReadInt32();
             casted.FinalFormSpearHorizontalAttackCurve = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormSpearHorizontalAttackSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearHorizontalAttackSpeed = reader.ReadSingle();
             casted.FinalFormSpearHorizontalMoveInPositionCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
             casted.FinalFormSpearHorizontalMoveInPositionCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormSpearHorizontalMoveInPositionSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearHorizontalMoveInPositionSpeed = reader.ReadSingle();
             casted.FinalFormSpearHorizontalRecoveryCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
             casted.FinalFormSpearHorizontalRecoveryCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormSpearHorizontalRecoverySpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearHorizontalRecoverySpeed = reader.ReadSingle();
             casted.FinalFormSpearVerticalAttackCurve = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormSpearVerticalAttackSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearVerticalAttackSpeed = reader.ReadSingle();
             casted.FinalFormSpearVerticalMoveInPositionCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
             casted.FinalFormSpearVerticalMoveInPositionCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormSpearVerticalMoveInPositionSpeed = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearVerticalMoveInPositionSpeed = reader.ReadSingle();
             casted.FinalFormSpearVerticalRecoveryCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
             casted.FinalFormSpearVerticalRecoveryCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.FinalFormSpearVerticalRecoverySpeed = (System.Single)reader.ReadSingle();
-            casted.FinalFormSwordProjectileSpeed = (System.Single)reader.ReadSingle();
-            casted.FinalFormSwordsPostAttackDelay = (System.Single)reader.ReadSingle();
-            casted.FinalFormSwordsPreAttackDelay = (System.Single)reader.ReadSingle();
-            casted.FinalFormTransitionIntroBlackScreenDuration = (System.Single)reader.ReadSingle();
-            casted.FinalFormTransitionIntroFadeInDuration = (System.Single)reader.ReadSingle();
-            casted.FinalFormTransitionIntroPauseDuration = (System.Single)reader.ReadSingle();
+            casted.FinalFormSpearVerticalRecoverySpeed = reader.ReadSingle();
+            casted.FinalFormSwordProjectileSpeed = reader.ReadSingle();
+            casted.FinalFormSwordsPostAttackDelay = reader.ReadSingle();
+            casted.FinalFormSwordsPreAttackDelay = reader.ReadSingle();
+            casted.FinalFormTransitionIntroBlackScreenDuration = reader.ReadSingle();
+            casted.FinalFormTransitionIntroFadeInDuration = reader.ReadSingle();
+            casted.FinalFormTransitionIntroPauseDuration = reader.ReadSingle();
             // Hand and sword positions each take two singles, Left before Right. Swapping the
             // pairs would exchange the left and right positions without any error.
-            float handUpPositionLeftX = (float)reader.ReadSingle();
-            float handUpPositionLeftY = (float)reader.ReadSingle(); 
+            float handUpPositionLeftX = reader.ReadSingle();
+            float handUpPositionLeftY = reader.ReadSingle(); 
             casted.HandUpPositionLeft = new Microsoft.Xna.Framework.Vector2(handUpPositionLeftX, handUpPositionLeftY);
-            float handUpPositionRightX = (float)reader.ReadSingle();
-            float handUpPositionRightY = (float)reader.ReadSingle(); 
+            float handUpPositionRightX = reader.ReadSingle();
+            float handUpPositionRightY = reader.ReadSingle(); 
             casted.HandUpPositionRight = new Microsoft.Xna.Framework.Vector2(handUpPositionRightX, handUpPositionRightY);
             // A Boolean takes one byte through BinaryReader. It is the only one-byte field in this
             // block, so changing its type shifts everything after it.
-            casted.InterruptPauseOnHurt = (System.Boolean)reader.ReadBoolean();
+            casted.InterruptPauseOnHurt = reader.ReadBoolean();
             casted.LandSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
             casted.LightningSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-            casted.OrbitDirection = (System.Int32)reader.ReadInt32();
-            casted.OrbitDistanceThreshold = (System.Single)reader.ReadSingle();
-            casted.OrbitGrowthAccel = (System.Single)reader.ReadSingle();
-            casted.OrbitGrowthMaxSpeed = (System.Single)reader.ReadSingle();
-            casted.OrbitRadius = (System.Single)reader.ReadSingle();
-            casted.OrbitRadiusSpears = (System.Single)reader.ReadSingle();
-            casted.OrbitRotationAccel = (System.Single)reader.ReadSingle();
-            casted.OrbitRotationMaxSpeed = (System.Single)reader.ReadSingle();
-            casted.OrbitTargetInterpolateAccel = (System.Single)reader.ReadSingle();
-            casted.OrbitTargetInterpolateMaxSpeed = (System.Single)reader.ReadSingle();
-            casted.PauseSelectAttackDuration = (System.Single)reader.ReadSingle();
+            casted.OrbitDirection = reader.ReadInt32();
+            casted.OrbitDistanceThreshold = reader.ReadSingle();
+            casted.OrbitGrowthAccel = reader.ReadSingle();
+            casted.OrbitGrowthMaxSpeed = reader.ReadSingle();
+            casted.OrbitRadius = reader.ReadSingle();
+            casted.OrbitRadiusSpears = reader.ReadSingle();
+            casted.OrbitRotationAccel = reader.ReadSingle();
+            casted.OrbitRotationMaxSpeed = reader.ReadSingle();
+            casted.OrbitTargetInterpolateAccel = reader.ReadSingle();
+            casted.OrbitTargetInterpolateMaxSpeed = reader.ReadSingle();
+            casted.PauseSelectAttackDuration = reader.ReadSingle();
             // ProjectileCount is a Range and goes through the content manager, so its size is not
             // fixed here, unlike ProjectileSpeed, which follows it as a plain single.
             casted.ProjectileCount = (global::Paris.Engine.Types.Range)BinaryContentManager.Singleton.Read(reader);
-            casted.ProjectileSpeed = (System.Single)reader.ReadSingle();
-            float spearHandPositionLeftX = (float)reader.ReadSingle();
-            float spearHandPositionLeftY = (float)reader.ReadSingle(); 
+            casted.ProjectileSpeed = reader.ReadSingle();
+            float spearHandPositionLeftX = reader.ReadSingle();
+            float spearHandPositionLeftY = reader.ReadSingle(); 
             casted.SpearHandPositionLeft = new Microsoft.Xna.Framework.Vector2(spearHandPositionLeftX, spearHandPositionLeftY);
-            float spearHandPositionRightX = (float)reader.ReadSingle();
-            float spearHandPositionRightY = (float)reader.ReadSingle(); 
+            float spearHandPositionRightX = reader.ReadSingle();
+            float spearHandPositionRightY = reader.ReadSingle(); 
             casted.SpearHandPositionRight = new Microsoft.Xna.Framework.Vector2(spearHandPositionRightX, spearHandPositionRightY);
-            float swordHandUpPositionLeftX = (float)reader.ReadSingle();
-            float swordHandUpPositionLeftY = (float)reader.ReadSingle(); 
+            float swordHandUpPositionLeftX = reader.ReadSingle();
+            float swordHandUpPositionLeftY = reader.ReadSingle(); 
             casted.SwordHandUpPositionLeft = new Microsoft.Xna.Framework.Vector2(swordHandUpPositionLeftX, swordHandUpPositionLeftY);
-            float swordHandUpPositionRightX = (float)reader.ReadSingle();
-            float swordHandUpPositionRightY = (float)reader.ReadSingle(); 
+            float swordHandUpPositionRightX = reader.ReadSingle();
+            float swordHandUpPositionRightY = reader.ReadSingle(); 
             casted.SwordHandUpPositionRight = new Microsoft.Xna.Framework.Vector2(swordHandUpPositionRightX, swordHandUpPositionRightY);
             casted.SwordThrowSound = (global::Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-            casted.ThrowWeaponDelayFromLastAttack = (System.Single)reader.ReadSingle();
+            casted.ThrowWeaponDelayFromLastAttack = reader.ReadSingle();
             // TrailPriority is a RenderPriorityID and is also stored through the content manager
             // rather than as an integer.
             casted.TrailPriority = (global::Paris.Engine.Data.RenderPriorityID)BinaryContentManager.Singleton.Read(reader);
-            casted.UnblockableAttackCountThreshold = (System.Int32)reader.ReadInt32();
-            casted.WallAttachCurveSpeed = (System.Single)reader.ReadSingle();
+            casted.UnblockableAttackCountThreshold = reader.ReadInt32();
+            casted.WallAttachCurveSpeed = reader.ReadSingle();
             casted.WallAttachCurveX = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
             casted.WallAttachCurveY = (global::Paris.Engine.Types.ParisCurve)BinaryContentManager.Singleton.Read(reader);
-            casted.WallAttachedWaitDuration = (System.Single)reader.ReadSingle();
+            casted.WallAttachedWaitDuration = reader.ReadSingle();
         }
     }
     

@@ -37,15 +37,15 @@ namespace ParisSerializer
             // Two delay floats in the game scope, read in the order Write stores them.
             if(ParisObject.SerializingScope == PropertyScope.All_Properties || ParisObject.SerializingScope == PropertyScope.Only_Game_Properties)
             {
-                rockeye.InitialShootDelay = (System.Single) reader.ReadSingle();
-                rockeye.ShootDelay = (System.Single) reader.ReadSingle();
+                rockeye.InitialShootDelay = reader.ReadSingle();
+                rockeye.ShootDelay = reader.ReadSingle();
             }
 
             if(ParisObject.SerializingScope == PropertyScope.All_Properties || ParisObject.SerializingScope == PropertyScope.Only_Temp_Properties)
             {
                 // A null path was written as empty, so it loads as an empty string.
-                rockeye.ProjectilePath = (System.String) reader.ReadString();
-                rockeye.ProjectileSpeed = (System.Single) reader.ReadSingle();
+                rockeye.ProjectilePath = reader.ReadString();
+                rockeye.ProjectileSpeed = reader.ReadSingle();
                 rockeye.ShootSound = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
             }
 

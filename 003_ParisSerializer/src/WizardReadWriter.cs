@@ -38,10 +38,10 @@ namespace ParisSerializer
             {
                 // Four Int32 values in X, Y, Width, Height order make up the Rectangle; e.g. (0,
                 // 0, 640, 360) takes 16 bytes.
-                var wizard_TeleportBoundsX = (System.Int32) reader.ReadInt32();
-                var wizard_TeleportBoundsY = (System.Int32) reader.ReadInt32();
-                var wizard_TeleportBoundsWidth = (System.Int32) reader.ReadInt32();
-                var wizard_TeleportBoundsHeight = (System.Int32) reader.ReadInt32();
+                var wizard_TeleportBoundsX = reader.ReadInt32();
+                var wizard_TeleportBoundsY = reader.ReadInt32();
+                var wizard_TeleportBoundsWidth = reader.ReadInt32();
+                var wizard_TeleportBoundsHeight = reader.ReadInt32();
                 // Built after all four reads because the Rectangle is assigned whole.
                 wizard.TeleportBounds = new Microsoft.Xna.Framework.Rectangle(wizard_TeleportBoundsX, wizard_TeleportBoundsY, wizard_TeleportBoundsWidth, wizard_TeleportBoundsHeight);
             }
@@ -50,19 +50,19 @@ namespace ParisSerializer
             {
                 // Unlike GoblinMagic there is no ChargeSoundLoop or TeleportOutSound here, and
                 // TeleportVerticalDistanceMax comes last; the order must match Write.
-                wizard.AttackChargeDuration = (System.Single) reader.ReadSingle();
-                wizard.AttackWaitDuration = (System.Single) reader.ReadSingle();
+                wizard.AttackChargeDuration = reader.ReadSingle();
+                wizard.AttackWaitDuration = reader.ReadSingle();
                 wizard.ChargeSound = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
                 // A null path was written as empty, so it loads as an empty string.
-                wizard.ProjectilePath = (System.String) reader.ReadString();
-                wizard.ProjectileSpeed = (System.Single) reader.ReadSingle();
+                wizard.ProjectilePath = reader.ReadString();
+                wizard.ProjectileSpeed = reader.ReadSingle();
                 wizard.ShootSound = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-                wizard.TeleportDistanceBehindTarget = (System.Single) reader.ReadSingle();
-                wizard.TeleportDistanceInFrontOfTarget = (System.Single) reader.ReadSingle();
-                wizard.TeleportInDelay = (System.Single) reader.ReadSingle();
-                wizard.TeleportOutDelay = (System.Single) reader.ReadSingle();
+                wizard.TeleportDistanceBehindTarget = reader.ReadSingle();
+                wizard.TeleportDistanceInFrontOfTarget = reader.ReadSingle();
+                wizard.TeleportInDelay = reader.ReadSingle();
+                wizard.TeleportOutDelay = reader.ReadSingle();
                 wizard.TeleportSound = (Paris.Engine.Audio.SoundID)BinaryContentManager.Singleton.Read(reader);
-                wizard.TeleportVerticalDistanceMax = (System.Single) reader.ReadSingle();
+                wizard.TeleportVerticalDistanceMax = reader.ReadSingle();
             }
 
         }
