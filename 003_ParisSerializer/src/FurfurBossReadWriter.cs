@@ -109,28 +109,22 @@ namespace ParisSerializer
                 
                 // Strings are length-prefixed by BinaryReader. A path that was null when written
                 // comes back as an empty string, never as null.
-                string tempvardiamondsummonjokepath4302 = reader.ReadString();
-                Info.DiamondSummonJokePath = tempvardiamondsummonjokepath4302;
+                Info.DiamondSummonJokePath = reader.ReadString();
 
                 
-                string tempvardiamondsummonpath4303 = reader.ReadString();
-                Info.DiamondSummonPath = tempvardiamondsummonpath4303;
+                Info.DiamondSummonPath = reader.ReadString();
 
                 
-                string tempvardiamondsummonpath24304 = reader.ReadString();
-                Info.DiamondSummonPath2 = tempvardiamondsummonpath24304;
+                Info.DiamondSummonPath2 = reader.ReadString();
 
                 
-                string tempvardiamondsummonpath34305 = reader.ReadString();
-                Info.DiamondSummonPath3 = tempvardiamondsummonpath34305;
+                Info.DiamondSummonPath3 = reader.ReadString();
 
                 
-                string tempvardiamondsummonpath44306 = reader.ReadString();
-                Info.DiamondSummonPath4 = tempvardiamondsummonpath44306;
+                Info.DiamondSummonPath4 = reader.ReadString();
 
                 
-                string tempvardiamondsummonpath54307 = reader.ReadString();
-                Info.DiamondSummonPath5 = tempvardiamondsummonpath54307;
+                Info.DiamondSummonPath5 = reader.ReadString();
 
                 Info.DiamondTimeLimit = reader.ReadSingle();
 
@@ -159,8 +153,7 @@ namespace ParisSerializer
                 Info.GoblinCannonProjectileMaxSpeed = reader.ReadSingle();
 
                 
-                string tempvargoblincannonprojectilepath4337 = reader.ReadString();
-                Info.GoblinCannonProjectilePath = tempvargoblincannonprojectilepath4337;
+                Info.GoblinCannonProjectilePath = reader.ReadString();
 
                 Info.GoblinCannonProjectileRepeatDelay = reader.ReadSingle();
 
@@ -224,8 +217,7 @@ namespace ParisSerializer
                 Info.SquareTimeLimit = reader.ReadSingle();
 
                 
-                string tempvarstarclonepath4363 = reader.ReadString();
-                Info.StarClonePath = tempvarstarclonepath4363;
+                Info.StarClonePath = reader.ReadString();
 
                 Info.StarCloneProjectileAccel = reader.ReadSingle();
 
@@ -236,8 +228,7 @@ namespace ParisSerializer
                 Info.StarCloneProjectileNextCloneDelay = reader.ReadSingle();
 
                 
-                string tempvarstarcloneprojectilepath4368 = reader.ReadString();
-                Info.StarCloneProjectilePath = tempvarstarcloneprojectilepath4368;
+                Info.StarCloneProjectilePath = reader.ReadString();
 
                 Info.StarCloneProjectileReloadDelay = reader.ReadSingle();
 

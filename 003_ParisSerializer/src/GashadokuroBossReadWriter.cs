@@ -77,8 +77,7 @@ namespace ParisSerializer
                 Info.SummonCount = reader.ReadInt32();
 
                 // A SummonedEnemy that was null when written comes back as an empty string.
-                string tempvarsummonedenemy3839 = reader.ReadString();
-                Info.SummonedEnemy = tempvarsummonedenemy3839;
+                Info.SummonedEnemy = reader.ReadString();
 
                 // A count prefix, followed by X/Y float pairs. A count of 2 consumes 4 + 2*8 = 20
                 // bytes. New entries are appended to anything already in SummonPosition.
