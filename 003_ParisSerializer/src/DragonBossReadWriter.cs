@@ -54,7 +54,7 @@ namespace ParisSerializer
 				// The Int32 count precedes its pairs. For example, 2 positions take 4 + 2 × 8 = 20
 				// bytes. A count of zero adds nothing.
 				int summonEnemyPositionsCount = reader.ReadInt32();
-				for (int UBN = 0; UBN < summonEnemyPositionsCount; UBN++)
+				for (int i = 0; i < summonEnemyPositionsCount; i++)
 				{
 					PropertyVector2 summonEnemyPositionsTemp = new PropertyVector2();
 					summonEnemyPositionsTemp.X = reader.ReadSingle();
@@ -186,10 +186,10 @@ namespace ParisSerializer
 				// follow.
 				int summonEnemyPositionsCount = cObj.SummonEnemyPositions.Count;
 				writer.Write(summonEnemyPositionsCount);
-				for (int UBN = 0; UBN < cObj.SummonEnemyPositions.Count; UBN++)
+				for (int i = 0; i < cObj.SummonEnemyPositions.Count; i++)
 				{
-					writer.Write(cObj.SummonEnemyPositions[UBN].X);
-					writer.Write(cObj.SummonEnemyPositions[UBN].Y);
+					writer.Write(cObj.SummonEnemyPositions[i].X);
+					writer.Write(cObj.SummonEnemyPositions[i].Y);
 				}
 			}
 

@@ -46,15 +46,15 @@ namespace ParisSerializer
             {
                 // A count prefix, followed by that many X/Y float pairs. A count of 0 adds
                 // nothing. A count of 3 consumes 4 + 3*8 = 28 bytes.
-                int voidusageVardiamondsummonpositions4281 = reader.ReadInt32();
-                for (int i14664 = 0; i14664 < voidusageVardiamondsummonpositions4281; i14664++)
+                int diamondSummonPositionsCount = reader.ReadInt32();
+                for (int i = 0; i < diamondSummonPositionsCount; i++)
                 {
-                    PropertyVector2 childVardiamondsummonpositions4281 = new PropertyVector2();
-                    childVardiamondsummonpositions4281.X = reader.ReadSingle();
-                    childVardiamondsummonpositions4281.Y = reader.ReadSingle();
+                    PropertyVector2 diamondSummonPositionsItem = new PropertyVector2();
+                    diamondSummonPositionsItem.X = reader.ReadSingle();
+                    diamondSummonPositionsItem.Y = reader.ReadSingle();
                     // Entries are appended and the list is never cleared. Reading into an object
                     // that already holds positions keeps the old entries ahead of the new ones.
-                    Info.DiamondSummonPositions.Add(childVardiamondsummonpositions4281);
+                    Info.DiamondSummonPositions.Add(diamondSummonPositionsItem);
                 }
 
                 Info.FlyMovementAccel = reader.ReadSingle();
@@ -65,21 +65,21 @@ namespace ParisSerializer
 
                 // A Rectangle is stored as four Int32 values in X, Y, Width, Height order,
                 // matching the writes in Write.
-                int Xvargoblincannonpatrolzone4283 = reader.ReadInt32();
-                int Yvargoblincannonpatrolzone4283 = reader.ReadInt32();
-                int Widthvargoblincannonpatrolzone4283 = reader.ReadInt32();
-                int Heightvargoblincannonpatrolzone4283 = reader.ReadInt32();
-                Info.GoblinCannonPatrolZone = new Microsoft.Xna.Framework.Rectangle(Xvargoblincannonpatrolzone4283, Yvargoblincannonpatrolzone4283, Widthvargoblincannonpatrolzone4283, Heightvargoblincannonpatrolzone4283);
+                int goblinCannonPatrolZoneX = reader.ReadInt32();
+                int goblinCannonPatrolZoneY = reader.ReadInt32();
+                int goblinCannonPatrolZoneWidth = reader.ReadInt32();
+                int goblinCannonPatrolZoneHeight = reader.ReadInt32();
+                Info.GoblinCannonPatrolZone = new Microsoft.Xna.Framework.Rectangle(goblinCannonPatrolZoneX, goblinCannonPatrolZoneY, goblinCannonPatrolZoneWidth, goblinCannonPatrolZoneHeight);
 
                 // Same count-plus-pairs layout as DiamondSummonPositions. The appends also keep
                 // any entries already in StarClonePositions.
-                int voidusagevarstarclonepositions4285 = reader.ReadInt32();
-                for (int i14665 = 0; i14665 < voidusagevarstarclonepositions4285; i14665++)
+                int starClonePositionsCount = reader.ReadInt32();
+                for (int i = 0; i < starClonePositionsCount; i++)
                 {
-                    PropertyVector2 childVarstarclonepositions4285 = new PropertyVector2();
-                    childVarstarclonepositions4285.X = reader.ReadSingle();
-                    childVarstarclonepositions4285.Y = reader.ReadSingle();
-                    Info.StarClonePositions.Add(childVarstarclonepositions4285);
+                    PropertyVector2 starClonePositionsItem = new PropertyVector2();
+                    starClonePositionsItem.X = reader.ReadSingle();
+                    starClonePositionsItem.Y = reader.ReadSingle();
+                    Info.StarClonePositions.Add(starClonePositionsItem);
                 }
 
             }
@@ -166,9 +166,9 @@ namespace ParisSerializer
                 Info.LaserBeamStopSound = (SoundID)BinaryContentManager.Singleton.Read(reader);
 
                 // Vector2 is stored as two singles in X, Y order.
-                float Xvaroverlayoffset4344 = reader.ReadSingle();
-                float Yvaroverlayoffset4344 = reader.ReadSingle();
-                Info.OverlayOffset = new Microsoft.Xna.Framework.Vector2(Xvaroverlayoffset4344, Yvaroverlayoffset4344);
+                float overlayOffsetX = reader.ReadSingle();
+                float overlayOffsetY = reader.ReadSingle();
+                Info.OverlayOffset = new Microsoft.Xna.Framework.Vector2(overlayOffsetX, overlayOffsetY);
 
                 Info.Phase2RequiredHPRatio = reader.ReadSingle();
 
@@ -193,24 +193,24 @@ namespace ParisSerializer
                 Info.SpinRadius = reader.ReadSingle();
 
                 // Four Int32 values, the same layout as GoblinCannonPatrolZone.
-                int Xvarspinsealshieldboxsize4355 = reader.ReadInt32();
-                int Yvarspinsealshieldboxsize4355 = reader.ReadInt32();
-                int Widthvarspinsealshieldboxsize4355 = reader.ReadInt32();
-                int Heightvarspinsealshieldboxsize4355 = reader.ReadInt32();
-                Info.SpinSealShieldBoxSize = new Microsoft.Xna.Framework.Rectangle(Xvarspinsealshieldboxsize4355, Yvarspinsealshieldboxsize4355, Widthvarspinsealshieldboxsize4355, Heightvarspinsealshieldboxsize4355);
+                int spinSealShieldBoxSizeX = reader.ReadInt32();
+                int spinSealShieldBoxSizeY = reader.ReadInt32();
+                int spinSealShieldBoxSizeWidth = reader.ReadInt32();
+                int spinSealShieldBoxSizeHeight = reader.ReadInt32();
+                Info.SpinSealShieldBoxSize = new Microsoft.Xna.Framework.Rectangle(spinSealShieldBoxSizeX, spinSealShieldBoxSizeY, spinSealShieldBoxSizeWidth, spinSealShieldBoxSizeHeight);
 
                 Info.SpinSettleDuration = reader.ReadSingle();
 
                 // Vector3 is stored as three singles in X, Y, Z order.
-                float Xvarsquareflytopositionaccel4357 = reader.ReadSingle();
-                float Yvarsquareflytopositionaccel4357 = reader.ReadSingle();
-                float Zvarsquareflytopositionaccel4357 = reader.ReadSingle();
-                Info.SquareFlyToPositionAccel = new Microsoft.Xna.Framework.Vector3(Xvarsquareflytopositionaccel4357, Yvarsquareflytopositionaccel4357, Zvarsquareflytopositionaccel4357);
+                float squareFlyToPositionAccelX = reader.ReadSingle();
+                float squareFlyToPositionAccelY = reader.ReadSingle();
+                float squareFlyToPositionAccelZ = reader.ReadSingle();
+                Info.SquareFlyToPositionAccel = new Microsoft.Xna.Framework.Vector3(squareFlyToPositionAccelX, squareFlyToPositionAccelY, squareFlyToPositionAccelZ);
 
-                float Xvarsquareflytopositionmaxspeed4358 = reader.ReadSingle();
-                float Yvarsquareflytopositionmaxspeed4358 = reader.ReadSingle();
-                float Zvarsquareflytopositionmaxspeed4358 = reader.ReadSingle();
-                Info.SquareFlyToPositionMaxSpeed = new Microsoft.Xna.Framework.Vector3(Xvarsquareflytopositionmaxspeed4358, Yvarsquareflytopositionmaxspeed4358, Zvarsquareflytopositionmaxspeed4358);
+                float squareFlyToPositionMaxSpeedX = reader.ReadSingle();
+                float squareFlyToPositionMaxSpeedY = reader.ReadSingle();
+                float squareFlyToPositionMaxSpeedZ = reader.ReadSingle();
+                Info.SquareFlyToPositionMaxSpeed = new Microsoft.Xna.Framework.Vector3(squareFlyToPositionMaxSpeedX, squareFlyToPositionMaxSpeedY, squareFlyToPositionMaxSpeedZ);
 
                 Info.SquareMaxAttackCount = reader.ReadInt32();
 
@@ -270,10 +270,10 @@ namespace ParisSerializer
             {
                 // The count prefix lets Read know how many X/Y pairs follow.
                 writer.Write(Info.DiamondSummonPositions.Count);
-                for (int i14666 = 0; i14666 < Info.DiamondSummonPositions.Count; i14666++)
+                for (int i = 0; i < Info.DiamondSummonPositions.Count; i++)
                 {
-                    writer.Write(Info.DiamondSummonPositions[i14666].X);
-                    writer.Write(Info.DiamondSummonPositions[i14666].Y);
+                    writer.Write(Info.DiamondSummonPositions[i].X);
+                    writer.Write(Info.DiamondSummonPositions[i].Y);
                 }
                 writer.Write(Info.FlyMovementAccel);
                 writer.Write(Info.FlyMovementAngularSpeed);
@@ -285,10 +285,10 @@ namespace ParisSerializer
                 writer.Write(Info.GoblinCannonPatrolZone.Width);
                 writer.Write(Info.GoblinCannonPatrolZone.Height);
                 writer.Write(Info.StarClonePositions.Count);
-                for (int i14667 = 0; i14667 < Info.StarClonePositions.Count; i14667++)
+                for (int i = 0; i < Info.StarClonePositions.Count; i++)
                 {
-                    writer.Write(Info.StarClonePositions[i14667].X);
-                    writer.Write(Info.StarClonePositions[i14667].Y);
+                    writer.Write(Info.StarClonePositions[i].X);
+                    writer.Write(Info.StarClonePositions[i].Y);
                 }
             }
             if(ParisObject.SerializingScope == PropertyScope.DESIGNER || ParisObject.SerializingScope == PropertyScope.GAMECODE)

@@ -81,13 +81,13 @@ namespace ParisSerializer
 
                 // A count prefix, followed by X/Y float pairs. A count of 2 consumes 4 + 2*8 = 20
                 // bytes. New entries are appended to anything already in SummonPosition.
-                int voidusagevarsummonposition3841 = reader.ReadInt32();
-                for (int i7546 = 0; i7546 < voidusagevarsummonposition3841; i7546++)
+                int summonPositionCount = reader.ReadInt32();
+                for (int i = 0; i < summonPositionCount; i++)
                 {
-                    PropertyVector2 childVarsummonposition3841 = new PropertyVector2();
-                    childVarsummonposition3841.X = reader.ReadSingle();
-                    childVarsummonposition3841.Y = reader.ReadSingle();
-                    Info.SummonPosition.Add(childVarsummonposition3841);
+                    PropertyVector2 summonPositionItem = new PropertyVector2();
+                    summonPositionItem.X = reader.ReadSingle();
+                    summonPositionItem.Y = reader.ReadSingle();
+                    Info.SummonPosition.Add(summonPositionItem);
                 }
 
             }
@@ -127,10 +127,10 @@ namespace ParisSerializer
                 writer.Write((Info.SummonedEnemy == null ? "" : Info.SummonedEnemy));
                 // The count goes first, before the pairs, so Read can size its loop.
                 writer.Write(Info.SummonPosition.Count);
-                for (int i7547 = 0; i7547 < Info.SummonPosition.Count; i7547++)
+                for (int i = 0; i < Info.SummonPosition.Count; i++)
                 {
-                    writer.Write(Info.SummonPosition[i7547].X);
-                    writer.Write(Info.SummonPosition[i7547].Y);
+                    writer.Write(Info.SummonPosition[i].X);
+                    writer.Write(Info.SummonPosition[i].Y);
                 }
             }
         }
