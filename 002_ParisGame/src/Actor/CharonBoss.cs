@@ -816,18 +816,18 @@ namespace Paris.Game.Actor
 
             // If several players are active, the last one found is the one the boat heads for, so
             // it can be under them when the bridge drops.
-            Player bEP = null;
+            Player boatTarget = null;
             foreach (var player in Scene2d.Active.GetGameObjectsOfType<Player>())
             {
                 if (player.IsActivePlayerObject)
                 {
-                    bEP = player;
+                    boatTarget = player;
                 }
             }
 
-            if (bEP != null)
+            if (boatTarget != null)
             {
-                _boat.SetMovementTarget(bEP, 80, 600);
+                _boat.SetMovementTarget(boatTarget, 80, 600);
             }
 
             AudioManager.Singleton.PlaySound(BridgeShakeIntroSound);

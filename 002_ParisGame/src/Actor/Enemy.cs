@@ -918,12 +918,12 @@ namespace Paris.Game.Actor
                 float playerHeadY = player.Position.Y + player.CollisionBox.Top;
                 float playerFeetY = player.Position.Y + player.CollisionBox.Bottom;
 
-                float mage = 4f;
-                float enemyHeadY = Position.Y + CollisionBox.Top - mage;
+                float margin = 4f;
+                float enemyHeadY = Position.Y + CollisionBox.Top - margin;
 
                 // The enemy and player must overlap vertically, with a 4 px margin at both ends of
                 // the enemy.
-                if ((Position.Y + CollisionBox.Bottom + mage) < playerHeadY || playerFeetY < enemyHeadY)
+                if ((Position.Y + CollisionBox.Bottom + margin) < playerHeadY || playerFeetY < enemyHeadY)
                 {
                     return false;
                 }

@@ -72,8 +72,8 @@ namespace Paris.Game.Spells
         {
             if(!string.IsNullOrEmpty(ProjectilePath))
             {
-                Projectile shortbow = GameObjectPoolManager.Singleton.SpawnObject<Projectile>(ProjectilePath, pos);
-                shortbow.Throw(Vector3.Zero, Vector3.Zero, dir * ProjectileSpeed);
+                Projectile projectile = GameObjectPoolManager.Singleton.SpawnObject<Projectile>(ProjectilePath, pos);
+                projectile.Throw(Vector3.Zero, Vector3.Zero, dir * ProjectileSpeed);
 				
                 // SpellApplyFXPath is reused as the flash effect.
                 FX flashFX = GameObjectPoolManager.Singleton.SpawnObject<FX>(SpellApplyFXPath, pos);
