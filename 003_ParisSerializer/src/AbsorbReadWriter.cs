@@ -70,7 +70,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.Absorb casted = ((Paris.Game.Spells.Absorb)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(AbsorbReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -58,7 +58,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Actor2d real = (Actor2d)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(Actor2dReadWriter).AssemblyQualifiedName);
 

@@ -48,7 +48,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.AlphaFadeCutsceneAction alphafadecutsceneaction = (Paris.Engine.Cutscenes.AlphaFadeCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.AlphaFadeCutsceneActionReadWriter).AssemblyQualifiedName);
 			list.Add(typeof(Paris.Engine.Cutscenes.FadeType).AssemblyQualifiedName);

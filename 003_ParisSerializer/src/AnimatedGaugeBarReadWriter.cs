@@ -100,8 +100,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            AnimatedGaugeBar article = (AnimatedGaugeBar)obj;
-
             List<String> deps = base.GetDependencies(obj);
 
             deps.Add(typeof(AnimatedGaugeBarReadWriter).AssemblyQualifiedName);

@@ -82,8 +82,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Projectiles.AnimatedProjectile thisObj = (Paris.Game.Actor.Projectiles.AnimatedProjectile)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             ret.Add(typeof(AnimatedProjectileReadWriter).AssemblyQualifiedName);

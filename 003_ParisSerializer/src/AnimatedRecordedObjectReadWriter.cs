@@ -44,7 +44,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var o = (AnimatedRecordedObject)obj;
             var l = base.GetDependencies(obj);
             l.Add(typeof(AnimatedRecordedObjectReadWriter).AssemblyQualifiedName);
             return l;

@@ -48,7 +48,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            AnimationMessage message = (AnimationMessage)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(AnimationMessageReadWriter).AssemblyQualifiedName);
             return dependencies;
@@ -101,7 +100,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            AnimationStringMessage message = (AnimationStringMessage)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(AnimationStringMessageReadWriter).AssemblyQualifiedName);
             return dependencies;
@@ -150,7 +148,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            AnimationAudioMessage message = (AnimationAudioMessage)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(AnimationAudioMessageReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -49,8 +49,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Graphics.Animations.BaseAnimationCollectionID l_BaseAnimationCollectionID = (Paris.Engine.Graphics.Animations.BaseAnimationCollectionID)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(BaseAnimationCollectionIDReadWriter).AssemblyQualifiedName);
@@ -91,8 +89,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Graphics.Animations.AnimationTextureID l_AnimationTextureID = (Paris.Engine.Graphics.Animations.AnimationTextureID)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(AnimationTextureIDReadWriter).AssemblyQualifiedName);
@@ -132,8 +128,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Graphics.Animations.PaletteID l_PaletteID = (Paris.Engine.Graphics.Animations.PaletteID)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(PaletteIDReadWriter).AssemblyQualifiedName);
@@ -170,8 +164,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Graphics.ReloadableTexture l_ReloadableTexture = (Paris.Engine.Graphics.ReloadableTexture)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(ReloadableTextureReadWriter).AssemblyQualifiedName);

@@ -161,8 +161,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var EnemyBoss = (Paris.Game.Actor.AnubisBoss)obj;
-
             var list = base.GetDependencies(obj);
 
             list.Add(typeof(AnubisBossReadWriter).AssemblyQualifiedName);

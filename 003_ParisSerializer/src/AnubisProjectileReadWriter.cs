@@ -91,8 +91,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var EnemyProjectile = (Paris.Game.Actor.Projectiles.AnubisProjectile)obj;
-
             var list = base.GetDependencies(obj);
 
             list.Add(typeof(AnubisProjectileReadWriter).AssemblyQualifiedName);

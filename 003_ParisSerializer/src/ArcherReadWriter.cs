@@ -161,8 +161,6 @@ namespace ParisSerializer
         /// <returns>A list of filenames</returns>
         public override List<string> GetDependencies(object obj)
         {
-            // The cast throws for anything that is not an Archer.
-            Paris.Game.Actor.Archer o = (Paris.Game.Actor.Archer)obj;
             List<string> deps = base.GetDependencies(obj);
             
             // Adds this handler's type to the base dependency list.

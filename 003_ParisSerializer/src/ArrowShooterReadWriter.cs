@@ -86,8 +86,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            global::Paris.Game.Actor.Obstacle.ArrowShooter @arrowshooter = (global::Paris.Game.Actor.Obstacle.ArrowShooter)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ArrowShooterReadWriter).AssemblyQualifiedName);
             return dependencies;

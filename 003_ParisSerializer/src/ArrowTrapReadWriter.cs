@@ -83,8 +83,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            global::Paris.Game.Actor.Obstacle.ArrowTrap @arrowtrap = (global::Paris.Game.Actor.Obstacle.ArrowTrap)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ArrowTrapReadWriter).AssemblyQualifiedName);
             return dependencies;

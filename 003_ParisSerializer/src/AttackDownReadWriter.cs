@@ -34,7 +34,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.AttackDown casted = ((Paris.Game.Spells.AttackDown)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(AttackDownReadWriter).AssemblyQualifiedName);
             return dependencies;

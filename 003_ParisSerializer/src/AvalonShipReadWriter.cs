@@ -78,7 +78,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.AvalonShip source = (Paris.Game.Actor.AvalonShip)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             // Registers this handler's own type as a dependency, alongside whatever the base

@@ -325,8 +325,6 @@ namespace ParisSerializer
 		/// </summary>
 		public override List<string> GetDependencies(object obj)
 		{
-			BabaYagaBoss o = (BabaYagaBoss)obj;
-
 			List<string> list = base.GetDependencies(obj);
 
 			list.Add(typeof(BabaYagaBossReadWriter).AssemblyQualifiedName);

@@ -40,8 +40,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			BabaYagaClone o = (BabaYagaClone)obj;
-
 			List<string> list = base.GetDependencies(obj);
 
 			list.Add(typeof(BabaYagaCloneReadWriter).AssemblyQualifiedName);

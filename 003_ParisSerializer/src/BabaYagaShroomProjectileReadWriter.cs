@@ -61,8 +61,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			BabaYagaShroomProjectile o = (BabaYagaShroomProjectile)obj;
-
 			List<string> list = base.GetDependencies(obj);
 
 			list.Add(typeof(BabaYagaShroomProjectileReadWriter).AssemblyQualifiedName);

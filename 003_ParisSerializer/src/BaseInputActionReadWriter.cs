@@ -43,7 +43,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            BaseInputAction curObj = (BaseInputAction)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(BaseInputActionReadWriter).AssemblyQualifiedName);
             dependencies.Add(typeof(ActionType).AssemblyQualifiedName);

@@ -175,8 +175,6 @@ namespace ParisSerializer
         /// <returns>A list of filenames</returns>
         public override List<string> GetDependencies(object obj)
         {
-            // The cast throws for anything that is not a Bat.
-            Paris.Game.Actor.Bat o = (Paris.Game.Actor.Bat)obj;
             List<string> deps = base.GetDependencies(obj);
             
             // Adds this handler's type to the base dependencies.

@@ -46,8 +46,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            BeamProjectile beamprojectile = (BeamProjectile)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Appended last so the list runs from root handler to this one.
             dependencies.Add(typeof(BeamProjectileReadWriter).AssemblyQualifiedName);

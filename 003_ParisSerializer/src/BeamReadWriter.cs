@@ -53,7 +53,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.Beam casted = ((Paris.Game.Spells.Beam)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(BeamReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -188,7 +188,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var o = (BeelzebubBoss)obj;
             var l = base.GetDependencies(obj);
             l.Add(typeof(BeelzebubBossReadWriter).AssemblyQualifiedName);
             return l;

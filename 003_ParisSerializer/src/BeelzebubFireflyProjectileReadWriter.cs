@@ -56,7 +56,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var o = (BeelzebubFireflyProjectile)obj;
             var l = base.GetDependencies(obj);
             l.Add(typeof(BeelzebubFireflyProjectileReadWriter).AssemblyQualifiedName);
             return l;

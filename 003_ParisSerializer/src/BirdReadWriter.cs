@@ -276,8 +276,6 @@ namespace ParisSerializer
         /// <returns>A list of filenames</returns>
         public override List<string> GetDependencies(object obj)
         {
-            // The cast throws for anything that is not a Bird.
-            Paris.Game.Actor.Bird o = (Paris.Game.Actor.Bird)obj;
             List<string> deps = base.GetDependencies(obj);
             
             // Adds this handler's type to the base dependencies.

@@ -34,7 +34,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.Blessing casted = ((Paris.Game.Spells.Blessing)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(BlessingReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -42,7 +42,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.BlockForeverCutsceneAction blockforevercutsceneaction = (Paris.Engine.Cutscenes.BlockForeverCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.BlockForeverCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

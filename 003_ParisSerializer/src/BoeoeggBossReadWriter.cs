@@ -173,7 +173,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var o = (BoeoeggBoss)obj;
             var l = base.GetDependencies(obj);
             l.Add(typeof(BoeoeggBossReadWriter).AssemblyQualifiedName);
             return l;

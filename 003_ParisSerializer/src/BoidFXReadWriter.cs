@@ -94,8 +94,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            BoidFX boidfx = (BoidFX)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Appended after the FX handler chain.
             dependencies.Add(typeof(BoidFXReadWriter).AssemblyQualifiedName);

@@ -84,8 +84,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            global::Paris.Game.Actor.Obstacle.Boulder @boulder = (global::Paris.Game.Actor.Obstacle.Boulder)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(BoulderReadWriter).AssemblyQualifiedName);
             // Needed because InitialDirection is stored as the enum's integer value.

@@ -101,8 +101,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            global::Paris.Game.Actor.Obstacle.BoulderSpawner @boulderspawner = (global::Paris.Game.Actor.Obstacle.BoulderSpawner)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(BoulderSpawnerReadWriter).AssemblyQualifiedName);
             // Boulder.Direction is listed because SpawnDirection is stored as its integer value.

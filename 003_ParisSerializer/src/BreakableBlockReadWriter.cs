@@ -39,7 +39,6 @@ namespace ParisSerializer {
 		}
 
 		public override System.Collections.Generic.List<string> GetDependencies(object obj) {
-			Paris.Game.Actor.Breakables.BreakableBlock objAs = (Paris.Game.Actor.Breakables.BreakableBlock)obj;
 			System.Collections.Generic.List<string> final = base.GetDependencies(obj);
 			final.Add(typeof(BreakableBlockReadWriter).AssemblyQualifiedName);
 			// The enum type is listed because saved data holds its numeric values.

@@ -106,7 +106,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			Breakable iObj = (Breakable)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(BreakableReadWriter).AssemblyQualifiedName);
 

@@ -61,7 +61,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Bumper real = (Bumper)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(BumperReadWriter).AssemblyQualifiedName);
 

@@ -61,8 +61,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Burst Thing = (Burst)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(BurstReadWriter).AssemblyQualifiedName);

@@ -94,8 +94,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            ButtonControl article = (ButtonControl)obj;
-
             List<String> deps = base.GetDependencies(obj);
 
             deps.Add(typeof(ButtonControlReadWriter).AssemblyQualifiedName);

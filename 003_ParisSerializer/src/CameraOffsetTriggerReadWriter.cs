@@ -57,7 +57,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            CameraOffsetTrigger real = (CameraOffsetTrigger)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(CameraOffsetTriggerReadWriter).AssemblyQualifiedName);
             // The enum is listed so it is available when loading.

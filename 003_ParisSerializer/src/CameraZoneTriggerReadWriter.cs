@@ -64,7 +64,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            CameraZoneTrigger real = (CameraZoneTrigger)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(CameraZoneTriggerReadWriter).AssemblyQualifiedName);
 

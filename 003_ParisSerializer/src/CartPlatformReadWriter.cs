@@ -90,8 +90,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Platforms.CartPlatform thisObj = (Paris.Game.Actor.Platforms.CartPlatform)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             ret.Add(typeof(CartPlatformReadWriter).AssemblyQualifiedName);

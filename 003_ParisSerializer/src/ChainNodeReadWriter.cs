@@ -67,7 +67,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			ChainNode iObj = (ChainNode)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ChainNodeReadWriter).AssemblyQualifiedName);
 

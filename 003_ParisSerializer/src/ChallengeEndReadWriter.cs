@@ -136,7 +136,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Objects.ChallengeEnd source = (Paris.Game.Actor.Objects.ChallengeEnd)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(ChallengeEndReadWriter).AssemblyQualifiedName);

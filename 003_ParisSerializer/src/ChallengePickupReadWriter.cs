@@ -49,8 +49,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Pickups.ChallengePickup thisObj = (Paris.Game.Actor.Pickups.ChallengePickup)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             // Lists this reader-writer after the base's entries, so the dependency list grows from

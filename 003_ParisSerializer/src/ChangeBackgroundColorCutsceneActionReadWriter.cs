@@ -50,7 +50,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.ChangeBackgroundColorCutsceneAction changebackgroundcolorcutsceneaction = (Paris.Engine.Cutscenes.ChangeBackgroundColorCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.ChangeBackgroundColorCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

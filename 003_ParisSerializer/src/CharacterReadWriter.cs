@@ -103,7 +103,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Character entry = (Character)obj;
             List<string> result = base.GetDependencies(obj);
             result.Add(typeof(CharacterReadWriter).AssemblyQualifiedName);
             return result;

@@ -79,7 +79,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			ChargingStation iObj = (ChargingStation)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ChargingStationReadWriter).AssemblyQualifiedName);
 

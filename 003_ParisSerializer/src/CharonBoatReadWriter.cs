@@ -62,7 +62,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var o = (CharonBoat)obj;
             var l = base.GetDependencies(obj);
             l.Add(typeof(CharonBoatReadWriter).AssemblyQualifiedName);
             return l;

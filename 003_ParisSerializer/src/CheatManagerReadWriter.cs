@@ -53,7 +53,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			global::Paris.CheatManager objAsType = (global::Paris.CheatManager)obj;
 			List<string> ret = base.GetDependencies(obj);
 			
 			ret.Add(typeof(CheatManagerReadWriter).AssemblyQualifiedName);

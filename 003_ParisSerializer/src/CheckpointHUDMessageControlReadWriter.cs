@@ -62,7 +62,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            CheckpointHUDMessageControl entry = (CheckpointHUDMessageControl)obj;
             List<string> result = base.GetDependencies(obj);
             result.Add(typeof(CheckpointHUDMessageControlReadWriter).AssemblyQualifiedName);
             return result;

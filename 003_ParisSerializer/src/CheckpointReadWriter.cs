@@ -121,8 +121,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            global::Paris.Game.Actor.Objects.Checkpoint @checkpoint = (global::Paris.Game.Actor.Objects.Checkpoint)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(CheckpointReadWriter).AssemblyQualifiedName);
             return dependencies;

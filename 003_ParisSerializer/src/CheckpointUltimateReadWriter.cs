@@ -127,7 +127,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Objects.CheckpointUltimate source = (Paris.Game.Actor.Objects.CheckpointUltimate)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(CheckpointUltimateReadWriter).AssemblyQualifiedName);

@@ -52,7 +52,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.ColorFadeCutsceneAction colorfadecutsceneaction = (Paris.Engine.Cutscenes.ColorFadeCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.ColorFadeCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

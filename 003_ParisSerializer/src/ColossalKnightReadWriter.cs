@@ -47,7 +47,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var colossalknight = (Paris.Game.Actor.ColossalKnight) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(ColossalKnightReadWriter).AssemblyQualifiedName);

@@ -162,8 +162,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Menu.Control.CarouselControl l_CarouselControl = (Paris.Engine.Menu.Control.CarouselControl)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(CarouselControlReadWriter).AssemblyQualifiedName);
@@ -227,8 +225,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Menu.Control.SelectionTextArrowsControl l_SelectionTextArrowsControl = (Paris.Engine.Menu.Control.SelectionTextArrowsControl)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(SelectionTextArrowsControlReadWriter).AssemblyQualifiedName);

@@ -137,8 +137,6 @@ namespace ParisSerializer
         /// <returns>A list of filenames</returns>
         public override List<string> GetDependencies(object obj)
         {
-            // The cast throws for anything that is not a CrawlerCeiling.
-            Paris.Game.Actor.CrawlerCeiling o = (Paris.Game.Actor.CrawlerCeiling)obj;
             List<string> deps = base.GetDependencies(obj);
             
             // Added after the Crawler dependencies, so the list names both handlers.

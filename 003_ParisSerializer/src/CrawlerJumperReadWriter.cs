@@ -57,7 +57,6 @@ namespace ParisSerializer {
 		}
 
 		public override System.Collections.Generic.List<string> GetDependencies(object obj) {
-			Paris.Game.Actor.CrawlerJumper objAs = (Paris.Game.Actor.CrawlerJumper)obj;
 			System.Collections.Generic.List<string> final = base.GetDependencies(obj);
 			final.Add(typeof(CrawlerJumperReadWriter).AssemblyQualifiedName);
 			return final;

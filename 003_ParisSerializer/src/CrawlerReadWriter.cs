@@ -71,7 +71,6 @@ namespace ParisSerializer
         /// <returns>A list of filenames</returns>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Crawler o = (Paris.Game.Actor.Crawler)obj;
             List<string> deps = base.GetDependencies(obj);
             
             // Adds this handler's type to the base dependencies.

@@ -47,7 +47,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.CrawlerSpiked spiked1 = (Paris.Game.Actor.CrawlerSpiked)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(CrawlerSpikedReadWriter).AssemblyQualifiedName);
 

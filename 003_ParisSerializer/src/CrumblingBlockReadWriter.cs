@@ -85,8 +85,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            global::Paris.Game.Actor.Obstacle.CrumblingBlock @crumblingblock = (global::Paris.Game.Actor.Obstacle.CrumblingBlock)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(CrumblingBlockReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -84,8 +84,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            global::Paris.Game.Actor.Obstacle.Crusher @crusher = (global::Paris.Game.Actor.Obstacle.Crusher)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(CrusherReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -33,7 +33,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.Curse casted = ((Paris.Game.Spells.Curse)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(CurseReadWriter).AssemblyQualifiedName);
             return dependencies;

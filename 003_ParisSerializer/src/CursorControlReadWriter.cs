@@ -70,8 +70,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            CursorControl article = (CursorControl)obj;
-
             List<String> deps = base.GetDependencies(obj);
 
             deps.Add(typeof(CursorControlReadWriter).AssemblyQualifiedName);

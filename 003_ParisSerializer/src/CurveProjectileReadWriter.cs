@@ -47,8 +47,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            CurveProjectile curveprojectile = (CurveProjectile)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Appended after the base list so dependencies stay ordered from base to derived.
             dependencies.Add(typeof(CurveProjectileReadWriter).AssemblyQualifiedName);

@@ -51,7 +51,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var cutscenePlayer = ((Paris.Engine.Cutscenes.CutscenePlayer)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(CutscenePlayerReadWriter).AssemblyQualifiedName);
 

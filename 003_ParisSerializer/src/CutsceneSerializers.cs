@@ -106,7 +106,6 @@ namespace ParisSerializer
         /// </summary>
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Cutscene cutscene = (Cutscene) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (CutsceneReadWriter).AssemblyQualifiedName);
@@ -162,7 +161,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            CutsceneAction action = (CutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (CutsceneActionReadWriter).AssemblyQualifiedName);
@@ -219,7 +217,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            TeleportCutsceneAction action = (TeleportCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (TeleportCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -265,7 +262,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            WaitCutsceneAction action = (WaitCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (WaitCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -311,7 +307,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            SetVisibilityCutsceneAction action = (SetVisibilityCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (SetVisibilityCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -363,7 +358,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            PlayAnimationCutsceneAction action = (PlayAnimationCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (PlayAnimationCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -411,7 +405,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            PlayAnimationSequenceCutsceneAction action = (PlayAnimationSequenceCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (PlayAnimationSequenceCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -459,7 +452,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            SetAnimationTextureCutsceneAction action = (SetAnimationTextureCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (SetAnimationTextureCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -505,7 +497,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            PlaySFXCutsceneAction action = (PlaySFXCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (PlaySFXCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -556,7 +547,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            PlayMusicCutsceneAction action = (PlayMusicCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (PlayMusicCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -606,7 +596,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            StopSFXCutsceneAction action = (StopSFXCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (StopSFXCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -657,7 +646,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            SetTextCutsceneAction action = (SetTextCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (SetTextCutsceneActionReadWriter).AssemblyQualifiedName);
@@ -708,7 +696,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            TranslateCutsceneAction action = (TranslateCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
             deps.Add(typeof (TranslateCutsceneActionReadWriter).AssemblyQualifiedName);
             return deps;
@@ -761,7 +748,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            EasingTranslationAction action = (EasingTranslationAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
 
             deps.Add(typeof (EasingTranslationActionReadWriter).AssemblyQualifiedName);
@@ -810,7 +796,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            ZoomAnimationCutsceneAction action = (ZoomAnimationCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
             deps.Add(typeof (ZoomAnimationCutsceneActionReadWriter).AssemblyQualifiedName);
             return deps;
@@ -852,7 +837,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            SetScaleCutsceneAction action = (SetScaleCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
             deps.Add(typeof (SetScaleCutsceneActionReadWriter).AssemblyQualifiedName);
             return deps;
@@ -897,7 +881,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            CameraTeleportCutsceneAction action = (CameraTeleportCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
             deps.Add(typeof (CameraTeleportCutsceneActionReadWriter).AssemblyQualifiedName);
             return deps;
@@ -961,7 +944,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            CameraFadeCutsceneAction action = (CameraFadeCutsceneAction) obj;
             System.Collections.Generic.List<string> deps = base.GetDependencies(obj);
             deps.Add(typeof (CameraFadeCutsceneActionReadWriter).AssemblyQualifiedName);
             deps.Add(typeof(FadeType).AssemblyQualifiedName);

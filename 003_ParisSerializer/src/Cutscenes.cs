@@ -58,7 +58,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var cutsceneCast = ((Paris.Engine.Cutscenes.CutsceneCast)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(CutsceneCastReadWriter).AssemblyQualifiedName);
 
@@ -127,7 +126,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var animationCutsceneCast = ((Paris.Engine.Cutscenes.AnimationCutsceneCast)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(AnimationCutsceneCastReadWriter).AssemblyQualifiedName);
 
@@ -204,7 +202,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var particleFXCast = ((Paris.Engine.Cutscenes.ParticleFXCast)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(ParticleFXCastReadWriter).AssemblyQualifiedName);
 
@@ -259,7 +256,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var textureCutsceneCast = ((Paris.Engine.Cutscenes.TextureCutsceneCast)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(TextureCutsceneCastReadWriter).AssemblyQualifiedName);
 
@@ -345,7 +341,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var textCutsceneCast = ((Paris.Engine.Cutscenes.TextCutsceneCast)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(TextCutsceneCastReadWriter).AssemblyQualifiedName);
             // The Alignment enum is listed as a dependency because its integer values are written
@@ -408,7 +403,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var creditsCutsceneCast = ((Paris.Engine.Cutscenes.CreditsCutsceneCast)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(CreditsCutsceneCastReadWriter).AssemblyQualifiedName);
 
@@ -520,7 +514,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var dialogCutsceneCast = ((Paris.Engine.Cutscenes.DialogCutsceneCast)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(DialogCutsceneCastReadWriter).AssemblyQualifiedName);
 

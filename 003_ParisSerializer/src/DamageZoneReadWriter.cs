@@ -75,7 +75,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Obstacle.DamageZone source = (Paris.Game.Actor.Obstacle.DamageZone)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             // Adds this handler's type to the inherited dependency list.

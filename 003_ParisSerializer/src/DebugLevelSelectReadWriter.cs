@@ -45,7 +45,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            DebugLevelSelect curObj = (DebugLevelSelect)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(DebugLevelSelectReadWriter).AssemblyQualifiedName);
             return dependencies;

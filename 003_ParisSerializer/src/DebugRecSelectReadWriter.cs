@@ -38,7 +38,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Recorder.DebugRecSelect casted = ((Paris.Game.Recorder.DebugRecSelect)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(DebugRecSelectReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -34,7 +34,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.DefenseDown casted = ((Paris.Game.Spells.DefenseDown)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(DefenseDownReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -30,7 +30,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.DefenseMod casted = ((Paris.Game.Spells.DefenseMod)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(DefenseModReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -49,7 +49,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.DefenseUp casted = ((Paris.Game.Spells.DefenseUp)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(DefenseUpReadWriter).AssemblyQualifiedName);
             return dependencies;

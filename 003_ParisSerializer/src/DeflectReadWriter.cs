@@ -39,8 +39,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Deflect Thing = (Deflect)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(DeflectReadWriter).AssemblyQualifiedName);

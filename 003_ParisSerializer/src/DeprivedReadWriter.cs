@@ -84,8 +84,6 @@ namespace ParisSerializer
         /// <returns>A list of filenames</returns>
         public override List<string> GetDependencies(object obj)
         {
-            // The cast throws for anything that is not a Deprived.
-            Paris.Game.Actor.Deprived o = (Paris.Game.Actor.Deprived)obj;
             List<string> deps = base.GetDependencies(obj);
             
             // Adds this handler's type to the base dependencies.

@@ -59,7 +59,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var dialogAction = ((Paris.Engine.Cutscenes.DialogAction)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(DialogActionReadWriter).AssemblyQualifiedName);
 

@@ -155,8 +155,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            DialogControl article = (DialogControl)obj;
-
             List<String> deps = base.GetDependencies(obj);
 
             deps.Add(typeof(DialogControlReadWriter).AssemblyQualifiedName);

@@ -295,7 +295,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			Paris.Game.Actor.DragonBoss cObj = (Paris.Game.Actor.DragonBoss)obj;
 			List<string> rtn = base.GetDependencies(obj);
             rtn.Add(typeof(DragonBossReadWriter).AssemblyQualifiedName);
             return rtn;

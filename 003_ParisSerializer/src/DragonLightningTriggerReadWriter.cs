@@ -70,8 +70,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			DragonLightningTrigger o = (DragonLightningTrigger)obj;
-
 			List<string> list = base.GetDependencies(obj);
 
 			list.Add(typeof(DragonLightningTriggerReadWriter).AssemblyQualifiedName);

@@ -69,7 +69,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-			Paris.Game.Actor.DragonSilhouette cObj = (Paris.Game.Actor.DragonSilhouette)obj;
 			List<string> rtn = base.GetDependencies(obj);
             rtn.Add(typeof(DragonSilhouetteReadWriter).AssemblyQualifiedName);
             return rtn;

@@ -78,7 +78,6 @@ namespace ParisSerializer {
 		}
 
 		public override System.Collections.Generic.List<string> GetDependencies(object obj) {
-			Paris.Game.Actor.Drake objAs = (Paris.Game.Actor.Drake)obj;
 			System.Collections.Generic.List<string> final = base.GetDependencies(obj);
 			final.Add(typeof(DrakeReadWriter).AssemblyQualifiedName);
 			return final;

@@ -34,7 +34,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.DurabilityDown casted = ((Paris.Game.Spells.DurabilityDown)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(DurabilityDownReadWriter).AssemblyQualifiedName);
             return dependencies;

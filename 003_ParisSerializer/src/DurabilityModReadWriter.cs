@@ -33,8 +33,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            DurabilityMod Thing = (DurabilityMod)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(DurabilityModReadWriter).AssemblyQualifiedName);

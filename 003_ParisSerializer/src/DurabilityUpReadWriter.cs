@@ -39,8 +39,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            DurabilityUp Thing = (DurabilityUp)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(DurabilityUpReadWriter).AssemblyQualifiedName);

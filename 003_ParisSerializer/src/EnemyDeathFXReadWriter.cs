@@ -58,8 +58,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            EnemyDeathFX enemydeathfx = (EnemyDeathFX)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Appended after the GameObject2d handler chain.
             dependencies.Add(typeof(EnemyDeathFXReadWriter).AssemblyQualifiedName);

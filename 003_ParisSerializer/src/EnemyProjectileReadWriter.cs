@@ -51,8 +51,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Projectiles.EnemyProjectile)obj;
-
       var deps = base.GetDependencies(obj);
       deps.Add(typeof(EnemyProjectileReadWriter).AssemblyQualifiedName);
       return deps;

@@ -79,8 +79,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            EnemySpawnFX enemyspawnfx = (EnemySpawnFX)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Appended after the FX handler chain.
             dependencies.Add(typeof(EnemySpawnFXReadWriter).AssemblyQualifiedName);

@@ -30,7 +30,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.EnergyMod casted = ((Paris.Game.Spells.EnergyMod)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(EnergyModReadWriter).AssemblyQualifiedName);
             return dependencies;

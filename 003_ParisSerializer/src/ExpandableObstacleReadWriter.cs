@@ -84,7 +84,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			ExpandableObstacle iObj = (ExpandableObstacle)obj;
             List<string> dependencies = base.GetDependencies(obj);
             // The type names of this reader-writer are added after the names from the base
             // classes, so the list builds up along the chain of inheritance.

@@ -133,7 +133,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			ExplodingBlock iObj = (ExplodingBlock)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ExplodingBlockReadWriter).AssemblyQualifiedName);
             // The enum type is listed because its values are stored as ints in the stream.

@@ -58,8 +58,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.FlameGeyser thisObj = (Paris.Game.Actor.FlameGeyser)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             ret.Add(typeof(FlameGeyserReadWriter).AssemblyQualifiedName);

@@ -126,7 +126,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Obstacle.Flamethrower source = (Paris.Game.Actor.Obstacle.Flamethrower)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(FlamethrowerReadWriter).AssemblyQualifiedName);

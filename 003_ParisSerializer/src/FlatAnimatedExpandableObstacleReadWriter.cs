@@ -76,7 +76,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Obstacle.FlatAnimatedExpandableObstacle source = (Paris.Game.Actor.Obstacle.FlatAnimatedExpandableObstacle)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             // Adds this handler's type to the base dependency list. Subclasses then add their own

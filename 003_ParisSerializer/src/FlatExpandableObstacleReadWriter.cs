@@ -76,7 +76,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			FlatExpandableObstacle iObj = (FlatExpandableObstacle)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(FlatExpandableObstacleReadWriter).AssemblyQualifiedName);
 

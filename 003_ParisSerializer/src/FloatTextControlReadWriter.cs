@@ -126,8 +126,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            FloatTextControl article = (FloatTextControl)obj;
-
             List<String> deps = base.GetDependencies(obj);
 
             // TextCase and Alignment are both written as integers, so both are declared as

@@ -98,7 +98,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			FloorTrap iObj = (FloorTrap)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(FloorTrapReadWriter).AssemblyQualifiedName);
 

@@ -74,7 +74,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Fly fly1 = (Paris.Game.Actor.Fly)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(FlyReadWriter).AssemblyQualifiedName);
 

@@ -50,7 +50,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            FontListItem fontListItem = (FontListItem)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(FontListItemReadWriter).AssemblyQualifiedName);
             return dependencies;
@@ -189,7 +188,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            GameFont gameFont = (GameFont)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(GameFontReadWriter).AssemblyQualifiedName);
             return dependencies;
@@ -238,7 +236,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            FontID fontID = (FontID)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(FontIDReadWriter).AssemblyQualifiedName);
             return dependencies;
@@ -303,7 +300,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            FontList fontList = (FontList)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(FontListReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -65,7 +65,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Frog frog1 = (Paris.Game.Actor.Frog)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(FrogReadWriter).AssemblyQualifiedName);
 

@@ -38,7 +38,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            GameCamera2d curObj = (GameCamera2d)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(GameCamera2dReadWriter).AssemblyQualifiedName);
             return dependencies;

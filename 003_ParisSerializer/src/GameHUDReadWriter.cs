@@ -37,7 +37,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            GameHUD curObj = (GameHUD)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(GameHUDReadWriter).AssemblyQualifiedName);
             return dependencies;

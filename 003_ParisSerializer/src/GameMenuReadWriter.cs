@@ -94,7 +94,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            GameMenu curObj = (GameMenu)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(GameMenuReadWriter).AssemblyQualifiedName);
             return dependencies;

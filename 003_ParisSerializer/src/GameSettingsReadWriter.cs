@@ -264,7 +264,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            GameSettings entry = (GameSettings)obj;
             List<string> result = base.GetDependencies(obj);
             result.Add(typeof(GameSettingsReadWriter).AssemblyQualifiedName);
             // GameReleaseType is listed because its int values are part of the stored layout.

@@ -80,7 +80,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            GaugeBar curObj = (GaugeBar)obj;
             List<string> dependencies = base.GetDependencies(obj);
             // Each level of the class chain adds its own reader-writer to the dependency list, so
             // the list names the whole chain.

@@ -43,8 +43,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Ghost thisObj = (Paris.Game.Actor.Ghost)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             // This type's name follows the base's dependency entries.

@@ -47,7 +47,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var globalSettings = ((Paris.Engine.Data.GlobalSettings)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(GlobalSettingsReadWriter).AssemblyQualifiedName);
 

@@ -82,7 +82,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.GoblinAxe axe1 = (Paris.Game.Actor.GoblinAxe)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(GoblinAxeReadWriter).AssemblyQualifiedName);
             // The enum type is listed as a dependency because its numeric values are part of the

@@ -81,7 +81,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            var goblinchariot = (Paris.Game.Actor.GoblinChariot) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(GoblinChariotReadWriter).AssemblyQualifiedName);

@@ -53,7 +53,6 @@ namespace ParisSerializer {
 		}
 
 		public override System.Collections.Generic.List<string> GetDependencies(object obj) {
-			Paris.Game.Actor.GoblinJavelin objAs = (Paris.Game.Actor.GoblinJavelin)obj;
 			System.Collections.Generic.List<string> final = base.GetDependencies(obj);
 			final.Add(typeof(GoblinJavelinReadWriter).AssemblyQualifiedName);
 			return final;

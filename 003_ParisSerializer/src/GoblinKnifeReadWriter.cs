@@ -59,7 +59,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.GoblinKnife knife1 = (Paris.Game.Actor.GoblinKnife)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(GoblinKnifeReadWriter).AssemblyQualifiedName);
             // The enum type is listed because its integer values are stored in the Data block.

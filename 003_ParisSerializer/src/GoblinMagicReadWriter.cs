@@ -107,7 +107,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            var goblinmagic = (Paris.Game.Actor.GoblinMagic) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(GoblinMagicReadWriter).AssemblyQualifiedName);

@@ -57,7 +57,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            var golem = (Paris.Game.Actor.Golem) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(GolemReadWriter).AssemblyQualifiedName);

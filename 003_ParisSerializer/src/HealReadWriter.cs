@@ -49,8 +49,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Heal Thing = (Heal)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(HealReadWriter).AssemblyQualifiedName);

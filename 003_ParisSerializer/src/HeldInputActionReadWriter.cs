@@ -53,8 +53,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			HeldInputAction _HeldInputAction = (HeldInputAction)obj;
-
 			// This starts from the parent's list so that every handler in the chain needed to read
 			// this item is recorded.
 			List<string> dependencies = base.GetDependencies(obj);			

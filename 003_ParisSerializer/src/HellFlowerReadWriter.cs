@@ -91,7 +91,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var hellflower = (Paris.Game.Actor.HellFlower) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(HellFlowerReadWriter).AssemblyQualifiedName);

@@ -62,8 +62,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Projectiles.HorsemanProjectile thisObj = (Paris.Game.Actor.Projectiles.HorsemanProjectile)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             ret.Add(typeof(HorsemanProjectileReadWriter).AssemblyQualifiedName);

@@ -216,8 +216,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var EnemyBoss = (Paris.Game.Actor.Horseman)obj;
-
             var list = base.GetDependencies(obj);
 
             list.Add(typeof(HorsemanReadWriter).AssemblyQualifiedName);

@@ -75,7 +75,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Obstacle.IndestructibleBlock source = (Paris.Game.Actor.Obstacle.IndestructibleBlock)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             // The list ends up holding this type plus every ancestor handler's type.

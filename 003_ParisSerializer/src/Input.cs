@@ -46,8 +46,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.System.Input.RecordableInputAction l_RecordableInputAction = (Paris.System.Input.RecordableInputAction)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(RecordableInputActionReadWriter).AssemblyQualifiedName);
@@ -85,8 +83,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.System.Input.RecordableHeldInputAction l_RecordableHeldInputAction = (Paris.System.Input.RecordableHeldInputAction)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(RecordableHeldInputActionReadWriter).AssemblyQualifiedName);

@@ -51,8 +51,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			InputActionID _InputActionID = (InputActionID)obj;
-
 			List<string> dependencies = base.GetDependencies(obj);			
 			//Read InputActionID Dependencies
 			dependencies.Add(typeof(InputActionIDReadWriter).AssemblyQualifiedName);	

@@ -55,7 +55,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            InputAction curObj = (InputAction)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(InputActionReadWriter).AssemblyQualifiedName);
             return dependencies;

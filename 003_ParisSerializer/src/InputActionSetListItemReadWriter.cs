@@ -50,8 +50,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			InputActionSetListItem _InputActionSetListItem = (InputActionSetListItem)obj;
-
 			// Only this handler is added, since Path is a plain string and needs no other handler.
 			List<string> dependencies = base.GetDependencies(obj);			
 			//Read InputActionSetListItem Dependencies

@@ -62,8 +62,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			InputActionSetList _InputActionSetList = (InputActionSetList)obj;
-
 			List<string> dependencies = base.GetDependencies(obj);			
 			//Read InputActionSetList Dependencies
 			dependencies.Add(typeof(InputActionSetListReadWriter).AssemblyQualifiedName);	

@@ -80,8 +80,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			InputActionSet _InputActionSet = (InputActionSet)obj;
-
 			// Only this handler is added here. The element handlers are not listed by this method.
 			List<string> dependencies = base.GetDependencies(obj);			
 			//Read InputActionSet Dependencies

@@ -73,8 +73,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			InputData _InputData = (InputData)obj;
-
 			List<string> dependencies = base.GetDependencies(obj);			
 			//Read InputData Dependencies
 			dependencies.Add(typeof(InputDataReadWriter).AssemblyQualifiedName);	

@@ -48,8 +48,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			InputDirectionActionID _InputDirectionActionID = (InputDirectionActionID)obj;
-
 			// This handler is listed even though it writes no fields, so a saved item records it
 			// as one it depends on.
 			List<string> dependencies = base.GetDependencies(obj);			

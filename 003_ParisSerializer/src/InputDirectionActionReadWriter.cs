@@ -64,8 +64,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			InputDirectionAction _InputDirectionAction = (InputDirectionAction)obj;
-
 			List<string> dependencies = base.GetDependencies(obj);			
 			//Read InputDirectionAction Dependencies
 			dependencies.Add(typeof(InputDirectionActionReadWriter).AssemblyQualifiedName);	

@@ -53,7 +53,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Ladder real = (Ladder)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(LadderReadWriter).AssemblyQualifiedName);
 

@@ -100,7 +100,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			Laser iObj = (Laser)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(LaserReadWriter).AssemblyQualifiedName);
 

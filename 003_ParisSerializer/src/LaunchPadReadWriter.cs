@@ -95,8 +95,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            global::Paris.Game.Actor.Objects.LaunchPad @launchpad = (global::Paris.Game.Actor.Objects.LaunchPad)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(LaunchPadReadWriter).AssemblyQualifiedName);
             return dependencies;

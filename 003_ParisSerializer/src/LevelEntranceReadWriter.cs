@@ -50,7 +50,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            LevelEntrance real = (LevelEntrance)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(LevelEntranceReadWriter).AssemblyQualifiedName);
 

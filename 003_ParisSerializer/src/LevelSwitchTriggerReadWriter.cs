@@ -59,7 +59,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            LevelSwitchTrigger real = (LevelSwitchTrigger)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(LevelSwitchTriggerReadWriter).AssemblyQualifiedName);
             // The ExitDirection enum is listed so it is present when loading.

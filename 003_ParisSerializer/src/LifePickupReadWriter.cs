@@ -47,8 +47,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Pickups.LifePickup)obj;
-
       var deps = base.GetDependencies(obj);
       // Each level of the hierarchy appends its own read-writer name, so the list runs from the
       // base type down to this one.

@@ -189,8 +189,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var EnemyBoss = (Paris.Game.Actor.LilithBoss)obj;
-
             var list = base.GetDependencies(obj);
 
             list.Add(typeof(LilithBossReadWriter).AssemblyQualifiedName);

@@ -79,8 +79,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var Enemy = (Paris.Game.Actor.LilithClone)obj;
-
             var list = base.GetDependencies(obj);
 
             list.Add(typeof(LilithCloneReadWriter).AssemblyQualifiedName);

@@ -78,8 +78,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var Image = (Paris.Game.Actor.Obstacle.LilithCrawlerGoo)obj;
-
             var list = base.GetDependencies(obj);
 
             list.Add(typeof(LilithCrawlerGooReadWriter).AssemblyQualifiedName);

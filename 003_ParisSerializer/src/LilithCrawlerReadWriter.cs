@@ -32,7 +32,6 @@ namespace ParisSerializer {
 		}
 
 		public override System.Collections.Generic.List<string> GetDependencies(object obj) {
-			Paris.Game.Actor.LilithCrawler objAs = (Paris.Game.Actor.LilithCrawler)obj;
 			System.Collections.Generic.List<string> final = base.GetDependencies(obj);
 			final.Add(typeof(LilithCrawlerReadWriter).AssemblyQualifiedName);
 			return final;

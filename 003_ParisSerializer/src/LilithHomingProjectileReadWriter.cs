@@ -61,7 +61,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            LilithHomingProjectile _LilithHomingProjectile = (LilithHomingProjectile)obj;
             List<String> list = base.GetDependencies(obj);
             list.Add(typeof(LilithHomingProjectileReadWriter).AssemblyQualifiedName);
             return list;

@@ -73,7 +73,6 @@ namespace ParisSerializer
 		
 		public override List<String> GetDependencies(object obj)
 		{
-            LilithSmokeProjectile _LilithSmokeProjectile = (LilithSmokeProjectile)obj;
             List<String> list = base.GetDependencies(obj);
             list.Add(typeof(LilithSmokeProjectileReadWriter).AssemblyQualifiedName);
             return list;

@@ -47,7 +47,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var looper = (Paris.Game.Actor.Looper) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(LooperReadWriter).AssemblyQualifiedName);

@@ -110,7 +110,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.MagicImp imp1 = (Paris.Game.Actor.MagicImp)obj;
             List<string> list1 = base.GetDependencies(obj);
             // Adds this handler's assembly-qualified name to the list the base class returns, so
             // the types a saved object needs are listed from the base type down to this one.

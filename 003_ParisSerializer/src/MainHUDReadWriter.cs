@@ -60,7 +60,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            MainHUD entry = (MainHUD)obj;
             List<string> result = base.GetDependencies(obj);
             result.Add(typeof(MainHUDReadWriter).AssemblyQualifiedName);
             return result;

@@ -155,8 +155,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Data.EngineSettings l_EngineSettings = (Paris.Engine.Data.EngineSettings)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(EngineSettingsReadWriter).AssemblyQualifiedName);
@@ -209,8 +207,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Data.RenderPriorityList l_RenderPriorityList = (Paris.Engine.Data.RenderPriorityList)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(RenderPriorityListReadWriter).AssemblyQualifiedName);
@@ -250,8 +246,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Data.RenderPriorityInfo l_RenderPriorityInfo = (Paris.Engine.Data.RenderPriorityInfo)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(RenderPriorityInfoReadWriter).AssemblyQualifiedName);
@@ -290,8 +284,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Engine.Data.RenderPriorityID l_RenderPriorityID = (Paris.Engine.Data.RenderPriorityID)obj;
-
             List<string> returnValue = base.GetDependencies(obj);
 
             returnValue.Add(typeof(RenderPriorityIDReadWriter).AssemblyQualifiedName);

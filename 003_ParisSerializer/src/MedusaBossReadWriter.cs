@@ -207,7 +207,6 @@ namespace ParisSerializer
 		/// </summary>
 		public override List<String> GetDependencies(object obj)
 		{
-            MedusaBoss _MedusaBoss = (MedusaBoss)obj;
             List<String> list = base.GetDependencies(obj);
             list.Add(typeof(MedusaBossReadWriter).AssemblyQualifiedName);
             // Listed because OutOfFrameRepositioning is saved through an int cast and depends on

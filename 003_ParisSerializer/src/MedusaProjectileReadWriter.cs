@@ -48,8 +48,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            MedusaProjectile medusaprojectile = (MedusaProjectile)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Each level appends its own handler name, so the list runs from the root handler down
             // to this one.

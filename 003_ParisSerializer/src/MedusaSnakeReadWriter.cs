@@ -61,7 +61,6 @@ namespace ParisSerializer
 		
 		public override List<String> GetDependencies(object obj)
 		{
-            MedusaSnake _MedusaSnake = (MedusaSnake)obj;
             List<String> list = base.GetDependencies(obj);
             list.Add(typeof(MedusaSnakeReadWriter).AssemblyQualifiedName);
             return list;

@@ -202,7 +202,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            MedusaWeapon _MedusaWeapon = (MedusaWeapon)obj;
             List<String> list = base.GetDependencies(obj);
             list.Add(typeof(MedusaWeaponReadWriter).AssemblyQualifiedName);
             return list;

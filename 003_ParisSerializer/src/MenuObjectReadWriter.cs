@@ -46,7 +46,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            MenuObject curObj = (MenuObject)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(MenuObjectReadWriter).AssemblyQualifiedName);
             return dependencies;

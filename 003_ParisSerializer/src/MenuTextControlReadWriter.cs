@@ -117,8 +117,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            MenuTextControl article = (MenuTextControl)obj;
-
             List<String> deps = base.GetDependencies(obj);
 
             deps.Add(typeof(MenuTextControlReadWriter).AssemblyQualifiedName);

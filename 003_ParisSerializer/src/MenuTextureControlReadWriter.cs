@@ -75,7 +75,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            MenuTextureControl curObj = (MenuTextureControl)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(MenuTextureControlReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -73,7 +73,6 @@ namespace ParisSerializer
         /// </summary>
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Menu.Control.MenuTitleHeader casted = ((Paris.Game.Menu.Control.MenuTitleHeader)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(MenuTitleHeaderReadWriter).AssemblyQualifiedName);
             // Enum 'Alignment'

@@ -153,8 +153,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.MicBoss thisObj = (Paris.Game.Actor.MicBoss)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             ret.Add(typeof(MicBossReadWriter).AssemblyQualifiedName);

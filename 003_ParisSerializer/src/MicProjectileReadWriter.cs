@@ -47,8 +47,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            MicProjectile micprojectile = (MicProjectile)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // The list gains this handler after all base handlers.
             dependencies.Add(typeof(MicProjectileReadWriter).AssemblyQualifiedName);

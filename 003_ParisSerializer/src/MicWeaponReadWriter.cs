@@ -286,9 +286,6 @@ namespace ParisSerializer
         /// <returns>A list of filenames</returns>
         public override List<string> GetDependencies(object obj)
         {
-            // The cast throws if the object is not a MicWeapon, so only matching objects may be
-            // passed.
-            Paris.Game.Actor.MicWeapon o = (Paris.Game.Actor.MicWeapon)obj;
             List<string> deps = base.GetDependencies(obj);
             
             // This handler's own assembly-qualified type name is listed after the base

@@ -34,7 +34,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Spells.MindControl casted = ((Paris.Game.Spells.MindControl)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(MindControlReadWriter).AssemblyQualifiedName);
             return dependencies;

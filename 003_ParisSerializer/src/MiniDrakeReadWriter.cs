@@ -72,7 +72,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            var minidrake = (Paris.Game.Actor.MiniDrake) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(MiniDrakeReadWriter).AssemblyQualifiedName);

@@ -60,8 +60,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Platforms.MovingPlatform)obj;
-
       var deps = base.GetDependencies(obj);
       deps.Add(typeof(MovingPlatformReadWriter).AssemblyQualifiedName);
       return deps;

@@ -285,7 +285,6 @@ namespace ParisSerializer
 		/// </summary>
 		public override List<String> GetDependencies(object obj)
 		{
-            NianBoss _NianBoss = (NianBoss)obj;
             List<String> list = base.GetDependencies(obj);
             list.Add(typeof(NianBossReadWriter).AssemblyQualifiedName);
             // Needed because CanonHitWallDamageType is cast to int on write and back to WeaponType

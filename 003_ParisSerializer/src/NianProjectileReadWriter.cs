@@ -46,7 +46,6 @@ namespace ParisSerializer
 		
 		public override List<String> GetDependencies(object obj)
 		{
-            NianProjectile _NianProjectile = (NianProjectile)obj;
             List<String> list = base.GetDependencies(obj);
             list.Add(typeof(NianProjectileReadWriter).AssemblyQualifiedName);
             return list;

@@ -76,7 +76,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            NinePatchControl curObj = (NinePatchControl)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(NinePatchControlReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -84,7 +84,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			Obstacle iObj = (Obstacle)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ObstacleReadWriter).AssemblyQualifiedName);
             // WeaponType is listed because its values are stored in the stream as ints.

@@ -90,7 +90,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			OrientableObstacle iObj = (OrientableObstacle)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(OrientableObstacleReadWriter).AssemblyQualifiedName);
             // The Direction enum is listed because its values are stored as ints.

@@ -47,8 +47,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            PaladinExplosionParticle paladinexplosionparticle = (PaladinExplosionParticle)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // The FX handler chain comes first, then this handler.
             dependencies.Add(typeof(PaladinExplosionParticleReadWriter).AssemblyQualifiedName);

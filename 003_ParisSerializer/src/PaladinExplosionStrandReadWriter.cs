@@ -48,8 +48,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            PaladinExplosionStrand paladinexplosionstrand = (PaladinExplosionStrand)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Appended after the GameObject2d dependencies.
             dependencies.Add(typeof(PaladinExplosionStrandReadWriter).AssemblyQualifiedName);

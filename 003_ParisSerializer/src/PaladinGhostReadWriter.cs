@@ -43,8 +43,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.PaladinGhost thisObj = (Paris.Game.Actor.PaladinGhost)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             // Adds this reader-writer's type name after the ones the base lists.

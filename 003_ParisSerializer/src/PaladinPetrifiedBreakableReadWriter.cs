@@ -44,8 +44,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.PaladinPetrifiedBreakable thisObj = (Paris.Game.Actor.PaladinPetrifiedBreakable)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             // Appended after the base entries, so the list holds the whole chain of

@@ -88,8 +88,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Paladin)obj;
-
       var deps = base.GetDependencies(obj);
       deps.Add(typeof(PaladinReadWriter).AssemblyQualifiedName);
       return deps;

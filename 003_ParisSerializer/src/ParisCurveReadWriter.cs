@@ -81,8 +81,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			ParisCurve _ParisCurve = (ParisCurve)obj;
-
 			List<string> dependencies = base.GetDependencies(obj);			
 			//Read ParisCurve Dependencies
 			dependencies.Add(typeof(ParisCurveReadWriter).AssemblyQualifiedName);	

@@ -73,7 +73,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            ParisObject curObj = (ParisObject)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ParisObjectReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -75,7 +75,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            ParticleEmitterInstance particleEmitterInstance = (ParticleEmitterInstance)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ParticleEmitterInstanceReadWriter).AssemblyQualifiedName);
             return dependencies;
@@ -157,7 +156,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            ParticleEmitterPattern particleEmitterPattern = (ParticleEmitterPattern)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ParticleEmitterPatternReadWriter).AssemblyQualifiedName);
             return dependencies;
@@ -363,7 +361,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            ParticleInstance particleInstance = (ParticleInstance)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ParticleInstanceReadWriter).AssemblyQualifiedName);
             // The SpawnShapes enum type is also listed, because its stored integer values belong
@@ -579,7 +576,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            ParticlePattern particlePattern = (ParticlePattern)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ParticlePatternReadWriter).AssemblyQualifiedName);
             return dependencies;
@@ -645,7 +641,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            ParticleFX particleFX = (ParticleFX)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(ParticleFXReadWriter).AssemblyQualifiedName);
             return dependencies;

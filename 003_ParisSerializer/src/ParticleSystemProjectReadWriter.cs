@@ -97,8 +97,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            ParticleSystemProject article = (ParticleSystemProject)obj;
-
             // Adds this serializer's own assembly-qualified name to whatever the base reports.
             List<String> deps = base.GetDependencies(obj);
 

@@ -38,7 +38,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.PauseAnimationCutsceneAction pauseanimationcutsceneaction = (Paris.Engine.Cutscenes.PauseAnimationCutsceneAction)obj;
 			// Lists this writer so loaders can find it for the type.
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.PauseAnimationCutsceneActionReadWriter).AssemblyQualifiedName);

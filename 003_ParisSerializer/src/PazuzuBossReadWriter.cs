@@ -245,7 +245,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.PazuzuBoss AsMyClass = (Paris.Game.Actor.PazuzuBoss)obj;
             List<string> tmp = base.GetDependencies(obj);
             tmp.Add(typeof(PazuzuBossReadWriter).AssemblyQualifiedName);
             return tmp;

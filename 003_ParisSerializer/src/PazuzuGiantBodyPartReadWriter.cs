@@ -49,7 +49,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.PazuzuGiantBodyPart AsMyClass = (Paris.Game.Actor.PazuzuGiantBodyPart)obj;
             List<string> tmp = base.GetDependencies(obj);
             tmp.Add(typeof(PazuzuGiantBodyPartReadWriter).AssemblyQualifiedName);
             return tmp;

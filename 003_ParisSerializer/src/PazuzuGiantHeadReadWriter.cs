@@ -98,7 +98,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.PazuzuGiantHead AsMyClass = (Paris.Game.Actor.PazuzuGiantHead)obj;
             List<string> tmp = base.GetDependencies(obj);
             tmp.Add(typeof(PazuzuGiantHeadReadWriter).AssemblyQualifiedName);
             return tmp;

@@ -72,8 +72,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Pickups.Pickup)obj;
-
       var deps = base.GetDependencies(obj);
       deps.Add(typeof(PickupReadWriter).AssemblyQualifiedName);
       return deps;

@@ -72,8 +72,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Platforms.Platform)obj;
-
       var deps = base.GetDependencies(obj);
       deps.Add(typeof(PlatformReadWriter).AssemblyQualifiedName);
       // Direction is listed as a dependency because its numeric values are part of the stored

@@ -62,7 +62,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            PlayThemeMusicCutsceneAction entry = (PlayThemeMusicCutsceneAction)obj;
             List<string> result = base.GetDependencies(obj);
             result.Add(typeof(PlayThemeMusicCutsceneActionReadWriter).AssemblyQualifiedName);
             return result;

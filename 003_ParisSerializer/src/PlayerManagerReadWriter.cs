@@ -46,8 +46,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			PlayerManager _PlayerManager = (PlayerManager)obj;
-
 			// This handler is listed even though it writes nothing itself, so items holding a
 			// PlayerManager record it.
 			List<string> dependencies = base.GetDependencies(obj);			

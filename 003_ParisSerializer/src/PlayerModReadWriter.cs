@@ -52,8 +52,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            PlayerMod Thing = (PlayerMod)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(PlayerModReadWriter).AssemblyQualifiedName);

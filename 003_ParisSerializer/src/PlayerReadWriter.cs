@@ -89,7 +89,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Player entry = (Player)obj;
             List<string> result = base.GetDependencies(obj);
             result.Add(typeof(PlayerReadWriter).AssemblyQualifiedName);
             return result;

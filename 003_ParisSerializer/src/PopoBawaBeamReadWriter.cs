@@ -68,7 +68,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Bosses.PopoBawa.PopoBawaBeam AsMyClass = (Paris.Game.Actor.Bosses.PopoBawa.PopoBawaBeam)obj;
             List<string> tmp = base.GetDependencies(obj);
             tmp.Add(typeof(PopoBawaBeamReadWriter).AssemblyQualifiedName);
             return tmp;

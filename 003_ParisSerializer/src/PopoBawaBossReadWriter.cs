@@ -170,7 +170,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Bosses.PopoBawa.PopoBawaBoss AsMyClass = (Paris.Game.Actor.Bosses.PopoBawa.PopoBawaBoss)obj;
             List<string> tmp = base.GetDependencies(obj);
             tmp.Add(typeof(PopoBawaBossReadWriter).AssemblyQualifiedName);
             return tmp;

@@ -189,8 +189,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Projectile projectile = (Projectile)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // This handler's name follows those of Actor2dReadWriter and its bases.
             dependencies.Add(typeof(ProjectileReadWriter).AssemblyQualifiedName);

@@ -70,8 +70,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Obstacle.ProximityMine)obj;
-
       var deps = base.GetDependencies(obj);
       deps.Add(typeof(ProximityMineReadWriter).AssemblyQualifiedName);
       return deps;

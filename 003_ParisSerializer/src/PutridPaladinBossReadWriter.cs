@@ -149,7 +149,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            PutridPaladinBoss boss = (PutridPaladinBoss)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(PutridPaladinBossReadWriter).AssemblyQualifiedName);
             dependencies.Add(typeof(WeaponType).AssemblyQualifiedName);

@@ -47,7 +47,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Projectiles.PutridPaladinProjectile AsMyClass = (Paris.Game.Actor.Projectiles.PutridPaladinProjectile)obj;
             List<string> tmp = base.GetDependencies(obj);
             tmp.Add(typeof(PutridPaladinProjectileReadWriter).AssemblyQualifiedName);
             return tmp;

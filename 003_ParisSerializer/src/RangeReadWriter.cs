@@ -54,8 +54,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			Range _Range = (Range)obj;
-
 			List<string> dependencies = base.GetDependencies(obj);			
 			//Read Range Dependencies
 			dependencies.Add(typeof(RangeReadWriter).AssemblyQualifiedName);	

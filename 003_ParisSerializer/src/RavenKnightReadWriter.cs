@@ -47,7 +47,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var ravenknight = (Paris.Game.Actor.RavenKnight) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(RavenKnightReadWriter).AssemblyQualifiedName);

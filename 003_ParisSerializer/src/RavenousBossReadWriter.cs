@@ -361,12 +361,9 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
     /// Get the dependencies of the object, including this reader/writer.
     /// </summary>
     public override List<string> GetDependencies(object obj) {
-        // The cast is kept only as a type check. The local is not used afterwards.
-        global::Paris.Game.Actor.RavenousBoss casted = (global::Paris.Game.Actor.RavenousBoss)obj;
         List<string> result = base.GetDependencies(obj);
         // The assembly-qualified name of this reader/writer is added after the base list, so the
-        // dependencies hold the base ones and then this type. A call on a non-RavenousBoss throws
-        // at the cast before anything is added.
+        // dependencies hold the base ones and then this type.
         result.Add(typeof(RavenousBossReadWriter).AssemblyQualifiedName);
         return result;
     }

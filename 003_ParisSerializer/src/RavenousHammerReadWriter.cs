@@ -63,7 +63,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            RavenousHammer hammer = (RavenousHammer)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(RavenousHammerReadWriter).AssemblyQualifiedName);
             return dependencies;

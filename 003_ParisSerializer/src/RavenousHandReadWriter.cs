@@ -62,7 +62,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            RavenousHand hand = (RavenousHand)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(RavenousHandReadWriter).AssemblyQualifiedName);
             return dependencies;

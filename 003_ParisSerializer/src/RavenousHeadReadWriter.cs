@@ -43,7 +43,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            RavenousHead head = (RavenousHead)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(RavenousHeadReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -64,7 +64,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            RavenousSpear spear = (RavenousSpear)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(RavenousSpearReadWriter).AssemblyQualifiedName);
             return dependencies;

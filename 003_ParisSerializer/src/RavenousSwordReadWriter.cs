@@ -60,7 +60,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            RavenousSword sword = (RavenousSword)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(RavenousSwordReadWriter).AssemblyQualifiedName);
             return dependencies;

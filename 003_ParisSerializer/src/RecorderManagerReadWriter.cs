@@ -36,7 +36,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Recorder.RecorderManager casted = ((Paris.Game.Recorder.RecorderManager)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(RecorderManagerReadWriter).AssemblyQualifiedName);
             return dependencies;

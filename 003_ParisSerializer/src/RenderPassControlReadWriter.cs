@@ -66,8 +66,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            RenderPassControl article = (RenderPassControl)obj;
-
             List<String> deps = base.GetDependencies(obj);
 
             deps.Add(typeof(RenderPassControlReadWriter).AssemblyQualifiedName);

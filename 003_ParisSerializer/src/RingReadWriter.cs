@@ -65,7 +65,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			Ring iObj = (Ring)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(RingReadWriter).AssemblyQualifiedName);
 

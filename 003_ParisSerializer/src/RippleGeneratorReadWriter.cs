@@ -127,8 +127,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            RippleGenerator ripplegenerator = (RippleGenerator)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Appended after the GameObject2d handler chain.
             dependencies.Add(typeof(RippleGeneratorReadWriter).AssemblyQualifiedName);

@@ -73,7 +73,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            var rockeye = (Paris.Game.Actor.RockEye) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(RockEyeReadWriter).AssemblyQualifiedName);

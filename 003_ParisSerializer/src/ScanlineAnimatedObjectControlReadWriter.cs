@@ -63,7 +63,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            ScanlineAnimatedObjectControl entry = (ScanlineAnimatedObjectControl)obj;
             List<string> result = base.GetDependencies(obj);
             result.Add(typeof(ScanlineAnimatedObjectControlReadWriter).AssemblyQualifiedName);
             return result;

@@ -156,7 +156,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Scene2d curObj = (Scene2d)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(Scene2dReadWriter).AssemblyQualifiedName);
             // The enums stored as Int32 values are listed as dependencies so that changes to them

@@ -47,7 +47,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var scout = (Paris.Game.Actor.Scout) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(ScoutReadWriter).AssemblyQualifiedName);

@@ -56,7 +56,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			var action = (ScreenFadeCutsceneAction)obj;
 			var deps = base.GetDependencies(obj);
 			deps.Add(typeof(ParisSerializer.ScreenFadeCutsceneActionReadWriter).AssemblyQualifiedName);
 			deps.Add(typeof(Paris.Engine.Cutscenes.FadeType).AssemblyQualifiedName);

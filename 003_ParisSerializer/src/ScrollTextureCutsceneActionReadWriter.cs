@@ -47,7 +47,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.ScrollTextureCutsceneAction scrolltexturecutsceneaction = (Paris.Engine.Cutscenes.ScrollTextureCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.ScrollTextureCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

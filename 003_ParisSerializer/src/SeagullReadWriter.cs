@@ -47,7 +47,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var seagull = (Paris.Game.Actor.Seagull) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(SeagullReadWriter).AssemblyQualifiedName);

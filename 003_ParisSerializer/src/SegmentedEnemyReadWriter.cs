@@ -40,7 +40,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.SegmentedEnemy enemy1 = (Paris.Game.Actor.SegmentedEnemy)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(SegmentedEnemyReadWriter).AssemblyQualifiedName);
 

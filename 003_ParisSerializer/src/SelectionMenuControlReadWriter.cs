@@ -98,7 +98,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            SelectionMenuControl curObj = (SelectionMenuControl)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(SelectionMenuControlReadWriter).AssemblyQualifiedName);
             // TextCase is listed because its Int32 values are stored in the data.

@@ -217,7 +217,6 @@ namespace ParisSerializer
     }
     public override List<string> GetDependencies(object obj)
     {
-      Paris.Game.Actor.CharonBoss actual_obj = (Paris.Game.Actor.CharonBoss)obj;
       List<string> deps = base.GetDependencies(obj);
       // Each reader appends its own assembly-qualified name after the base list, so the result
       // runs from the most basic reader to the most derived one.
@@ -259,7 +258,6 @@ namespace ParisSerializer
     }
     public override List<string> GetDependencies(object obj)
     {
-      Paris.Game.Actor.CharonHand actual_obj = (Paris.Game.Actor.CharonHand)obj;
       List<string> deps = base.GetDependencies(obj);
       deps.Add(typeof(CharonHandReadWriter).AssemblyQualifiedName);
       return deps;
@@ -296,7 +294,6 @@ namespace ParisSerializer
     }
     public override List<string> GetDependencies(object obj)
     {
-      Paris.Game.Actor.Obstacle.CharonSpike actual_obj = (Paris.Game.Actor.Obstacle.CharonSpike)obj;
       List<string> deps = base.GetDependencies(obj);
       deps.Add(typeof(CharonSpikeReadWriter).AssemblyQualifiedName);
       return deps;
@@ -346,7 +343,6 @@ namespace ParisSerializer
     }
     public override List<string> GetDependencies(object obj)
     {
-      Paris.Game.Actor.Projectiles.CharonWaveProjectile actual_obj = (Paris.Game.Actor.Projectiles.CharonWaveProjectile)obj;
       List<string> deps = base.GetDependencies(obj);
       deps.Add(typeof(CharonWaveProjectileReadWriter).AssemblyQualifiedName);
       return deps;
@@ -396,7 +392,6 @@ namespace ParisSerializer
     }
     public override List<string> GetDependencies(object obj)
     {
-      Paris.Game.Actor.Projectiles.CharonSoulRainProjectile actual_obj = (Paris.Game.Actor.Projectiles.CharonSoulRainProjectile)obj;
       List<string> deps = base.GetDependencies(obj);
       deps.Add(typeof(CharonSoulRainProjectileReadWriter).AssemblyQualifiedName);
       return deps;
@@ -462,7 +457,6 @@ namespace ParisSerializer
     }
     public override List<string> GetDependencies(object obj)
     {
-      Paris.Game.Actor.EnemyBoss actual_obj = (Paris.Game.Actor.EnemyBoss)obj;
       List<string> deps = base.GetDependencies(obj);
       deps.Add(typeof(EnemyBossReadWriter).AssemblyQualifiedName);
       return deps;
@@ -500,7 +494,6 @@ namespace ParisSerializer
     }
     public override List<string> GetDependencies(object obj)
     {
-      Paris.Game.Actor.DummyBoss actual_obj = (Paris.Game.Actor.DummyBoss)obj;
       List<string> deps = base.GetDependencies(obj);
       deps.Add(typeof(DummyBossReadWriter).AssemblyQualifiedName);
       return deps;

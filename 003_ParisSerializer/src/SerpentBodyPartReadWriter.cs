@@ -40,7 +40,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.SerpentBodyPart part1 = (Paris.Game.Actor.SerpentBodyPart)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(SerpentBodyPartReadWriter).AssemblyQualifiedName);
 

@@ -77,7 +77,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Serpent serpent1 = (Paris.Game.Actor.Serpent)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(SerpentReadWriter).AssemblyQualifiedName);
 

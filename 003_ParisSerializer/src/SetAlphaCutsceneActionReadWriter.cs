@@ -41,7 +41,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.SetAlphaCutsceneAction setalphacutsceneaction = (Paris.Engine.Cutscenes.SetAlphaCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.SetAlphaCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

@@ -51,7 +51,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.SetAnimColorCutsceneAction setanimcolorcutsceneaction = (Paris.Engine.Cutscenes.SetAnimColorCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.SetAnimColorCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

@@ -51,7 +51,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.SetFlashColorCutsceneAction setflashcolorcutsceneaction = (Paris.Engine.Cutscenes.SetFlashColorCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.SetFlashColorCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

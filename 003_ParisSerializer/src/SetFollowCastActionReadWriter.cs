@@ -44,7 +44,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.SetFollowCastAction setfollowcastaction = (Paris.Engine.Cutscenes.SetFollowCastAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.SetFollowCastActionReadWriter).AssemblyQualifiedName);
 			return list;

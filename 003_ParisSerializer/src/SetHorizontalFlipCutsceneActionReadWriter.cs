@@ -40,7 +40,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.SetHorizontalFlipCutsceneAction sethorizontalflipcutsceneaction = (Paris.Engine.Cutscenes.SetHorizontalFlipCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.SetHorizontalFlipCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

@@ -60,7 +60,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Shadow entry = (Shadow)obj;
             List<string> result = base.GetDependencies(obj);
             // Lists only this reader/writer because the class stores no enum or other typed values
             // of its own.

@@ -56,7 +56,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.ShakeCutsceneAction shakecutsceneaction = (Paris.Engine.Cutscenes.ShakeCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.ShakeCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

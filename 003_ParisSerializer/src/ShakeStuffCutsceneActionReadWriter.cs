@@ -62,7 +62,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.ShakeStuffCutsceneAction shakestuffcutsceneaction = (Paris.Engine.Cutscenes.ShakeStuffCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.ShakeStuffCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

@@ -47,7 +47,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var shieldscout = (Paris.Game.Actor.ShieldScout) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(ShieldScoutReadWriter).AssemblyQualifiedName);

@@ -40,7 +40,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.ShipExplosionShakeCutsceneAction shipexplosionshakecutsceneaction = (Paris.Engine.Cutscenes.ShipExplosionShakeCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.ShipExplosionShakeCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

@@ -31,7 +31,6 @@ namespace ParisSerializer {
 		}
 
 		public override System.Collections.Generic.List<string> GetDependencies(object obj) {
-			Paris.Game.Actor.SkullImp objAs = (Paris.Game.Actor.SkullImp)obj;
 			System.Collections.Generic.List<string> final = base.GetDependencies(obj);
 			final.Add(typeof(SkullImpReadWriter).AssemblyQualifiedName);
 			return final;

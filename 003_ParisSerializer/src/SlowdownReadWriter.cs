@@ -39,8 +39,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Slowdown Thing = (Slowdown)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(SlowdownReadWriter).AssemblyQualifiedName);

@@ -44,7 +44,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            SoundID real = (SoundID)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(SoundIDReadWriter).AssemblyQualifiedName);
 

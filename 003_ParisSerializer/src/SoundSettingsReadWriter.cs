@@ -129,7 +129,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            SoundSettings real = (SoundSettings)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(SoundSettingsReadWriter).AssemblyQualifiedName);
             depends.Add(typeof(SoundCutOffType).AssemblyQualifiedName);

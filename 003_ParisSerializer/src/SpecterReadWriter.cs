@@ -68,7 +68,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Specter specter1 = (Paris.Game.Actor.Specter)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(SpecterReadWriter).AssemblyQualifiedName);
 

@@ -55,8 +55,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Spell Thing = (Spell)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(SpellReadWriter).AssemblyQualifiedName);

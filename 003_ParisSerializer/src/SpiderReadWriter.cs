@@ -264,8 +264,6 @@ namespace ParisSerializer
         /// <returns>A list of filenames</returns>
         public override List<string> GetDependencies(object obj)
         {
-            // The cast throws for anything that is not a Spider.
-            Paris.Game.Actor.Spider o = (Paris.Game.Actor.Spider)obj;
             List<string> deps = base.GetDependencies(obj);
             
             // Added after the Crawler dependencies.

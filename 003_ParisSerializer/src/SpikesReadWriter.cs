@@ -74,7 +74,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Obstacle.Spikes source = (Paris.Game.Actor.Obstacle.Spikes)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             // Adds this handler's type after those of all parent handlers.

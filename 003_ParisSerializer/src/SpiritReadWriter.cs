@@ -112,7 +112,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Spirit source = (Paris.Game.Actor.Spirit)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(SpiritReadWriter).AssemblyQualifiedName);

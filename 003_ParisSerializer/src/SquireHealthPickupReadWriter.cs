@@ -55,8 +55,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Pickups.SquireHealthPickup thisObj = (Paris.Game.Actor.Pickups.SquireHealthPickup)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             ret.Add(typeof(SquireHealthPickupReadWriter).AssemblyQualifiedName);

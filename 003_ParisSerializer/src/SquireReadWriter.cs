@@ -78,8 +78,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Squire squire = (Squire)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Added after the player handler chain.
             dependencies.Add(typeof(SquireReadWriter).AssemblyQualifiedName);

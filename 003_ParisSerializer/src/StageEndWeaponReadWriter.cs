@@ -113,7 +113,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.StageEndWeapon source = (Paris.Game.Actor.StageEndWeapon)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(StageEndWeaponReadWriter).AssemblyQualifiedName);

@@ -39,8 +39,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.System.StageID Thing = (Paris.Game.System.StageID)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(StageIDReadWriter).AssemblyQualifiedName);

@@ -110,7 +110,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Levels.StageInfo casted = ((Paris.Game.Levels.StageInfo)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(StageInfoReadWriter).AssemblyQualifiedName);
             return dependencies;

@@ -49,7 +49,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Menu.Control.StageSelectControl casted = ((Paris.Game.Menu.Control.StageSelectControl)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(StageSelectControlReadWriter).AssemblyQualifiedName);
             return dependencies;

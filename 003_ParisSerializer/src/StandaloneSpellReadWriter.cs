@@ -71,8 +71,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Projectiles.StandaloneSpell thisObj = (Paris.Game.Actor.Projectiles.StandaloneSpell)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             ret.Add(typeof(StandaloneSpellReadWriter).AssemblyQualifiedName);

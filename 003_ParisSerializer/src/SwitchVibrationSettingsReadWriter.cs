@@ -64,8 +64,6 @@ namespace ParisSerializer
 
 		public override List<string> GetDependencies(object obj)
 		{
-			SwitchVibrationSettings _SwitchVibrationSettings = (SwitchVibrationSettings)obj;
-
 			List<string> dependencies = base.GetDependencies(obj);			
 			//Read SwitchVibrationSettings Dependencies
 			dependencies.Add(typeof(SwitchVibrationSettingsReadWriter).AssemblyQualifiedName);	

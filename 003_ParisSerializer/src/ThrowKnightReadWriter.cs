@@ -56,7 +56,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.ThrowKnight knight1 = (Paris.Game.Actor.ThrowKnight)obj;
             List<string> list1 = base.GetDependencies(obj);
             list1.Add(typeof(ThrowKnightReadWriter).AssemblyQualifiedName);
 

@@ -138,8 +138,6 @@ namespace ParisSerializer
         /// <returns>A list of filenames</returns>
         public override List<string> GetDependencies(object obj)
         {
-            // The cast throws for anything that is not a ThunderImp.
-            Paris.Game.Actor.ThunderImp o = (Paris.Game.Actor.ThunderImp)obj;
             List<string> deps = base.GetDependencies(obj);
             
             // Adds this handler's type to the dependencies gathered by the Crawler chain.

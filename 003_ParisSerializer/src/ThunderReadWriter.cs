@@ -53,8 +53,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Thunder Thing = (Thunder)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(ThunderReadWriter).AssemblyQualifiedName);

@@ -38,8 +38,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.System.TournamentManager Thing = (Paris.Game.System.TournamentManager)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(TournamentManagerReadWriter).AssemblyQualifiedName);

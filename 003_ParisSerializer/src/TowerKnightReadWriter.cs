@@ -47,7 +47,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            var towerknight = (Paris.Game.Actor.TowerKnight) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(TowerKnightReadWriter).AssemblyQualifiedName);

@@ -70,8 +70,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Platforms.TransporterPlatform)obj;
-
       var deps = base.GetDependencies(obj);
       deps.Add(typeof(TransporterPlatformReadWriter).AssemblyQualifiedName);
       return deps;

@@ -111,7 +111,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Objects.TutorialDisplay source = (Paris.Game.Actor.Objects.TutorialDisplay)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(TutorialDisplayReadWriter).AssemblyQualifiedName);

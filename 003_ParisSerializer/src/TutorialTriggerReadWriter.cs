@@ -67,7 +67,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            TutorialTrigger real = (TutorialTrigger)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(TutorialTriggerReadWriter).AssemblyQualifiedName);
             // The TutorialType enum is listed so it is available when loading.

@@ -74,7 +74,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Objects.TutorialWendigo source = (Paris.Game.Actor.Objects.TutorialWendigo)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             // Adds this handler's type to the dependencies gathered by the base.

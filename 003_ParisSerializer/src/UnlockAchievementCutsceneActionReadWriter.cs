@@ -53,7 +53,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var unlockAchievementCutsceneAction = ((Paris.Engine.Cutscenes.UnlockAchievementCutsceneAction)(obj));
             List<String> toRet = base.GetDependencies(obj);
             toRet.Add(typeof(UnlockAchievementCutsceneActionReadWriter).AssemblyQualifiedName);
 

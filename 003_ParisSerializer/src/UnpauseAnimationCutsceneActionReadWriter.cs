@@ -38,7 +38,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.UnpauseAnimationCutsceneAction unpauseanimationcutsceneaction = (Paris.Engine.Cutscenes.UnpauseAnimationCutsceneAction)obj;
 			// The dependency list names only this writer on top of what the base returns.
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.UnpauseAnimationCutsceneActionReadWriter).AssemblyQualifiedName);

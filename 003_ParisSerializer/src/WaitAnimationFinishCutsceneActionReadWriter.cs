@@ -38,7 +38,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.WaitAnimationFinishCutsceneAction waitanimationfinishcutsceneaction = (Paris.Engine.Cutscenes.WaitAnimationFinishCutsceneAction)obj;
 			// Adds this writer's assembly-qualified name to the base dependencies.
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.WaitAnimationFinishCutsceneActionReadWriter).AssemblyQualifiedName);

@@ -41,7 +41,6 @@ namespace ParisSerializer
 		
 		public override System.Collections.Generic.List<string> GetDependencies(object obj)
 		{
-			Paris.Engine.Cutscenes.WaitCutsceneTimeCutsceneAction waitcutscenetimecutsceneaction = (Paris.Engine.Cutscenes.WaitCutsceneTimeCutsceneAction)obj;
 			System.Collections.Generic.List<string> list = base.GetDependencies(obj);
 			list.Add(typeof(ParisSerializer.WaitCutsceneTimeCutsceneActionReadWriter).AssemblyQualifiedName);
 			return list;

@@ -51,7 +51,6 @@ namespace ParisSerializer
 
         public override List<String> GetDependencies(object obj)
         {
-            var waitForContextLoadAction = ((Paris.Engine.Cutscenes.WaitForContextLoadAction)(obj));
             List<String> toRet = base.GetDependencies(obj);
             // The base list comes first, so the dependency list runs from the most general handler
             // to this one.

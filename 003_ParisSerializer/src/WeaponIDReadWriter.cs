@@ -43,8 +43,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.System.WeaponID Thing = (Paris.Game.System.WeaponID)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(WeaponIDReadWriter).AssemblyQualifiedName);

@@ -121,7 +121,6 @@ namespace ParisSerializer
         /// </summary>
         public override List<string> GetDependencies(object obj)
         {
-            WeaponList real = (WeaponList)obj;
             List<string> depends = base.GetDependencies(obj);
             depends.Add(typeof(WeaponListReadWriter).AssemblyQualifiedName);
             depends.Add(typeof(WeaponType).AssemblyQualifiedName);

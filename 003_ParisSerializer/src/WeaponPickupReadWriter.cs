@@ -64,8 +64,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Pickups.WeaponPickup)obj;
-
       var deps = base.GetDependencies(obj);
       deps.Add(typeof(WeaponPickupReadWriter).AssemblyQualifiedName);
       return deps;

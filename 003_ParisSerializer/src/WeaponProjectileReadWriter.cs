@@ -46,8 +46,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            WeaponProjectile weaponprojectile = (WeaponProjectile)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // Appended after the Projectile handler dependencies.
             dependencies.Add(typeof(WeaponProjectileReadWriter).AssemblyQualifiedName);

@@ -58,7 +58,6 @@ namespace ParisSerializer
         /// </summary>
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            Paris.Game.Menu.Control.WeaponRendererControl casted = ((Paris.Game.Menu.Control.WeaponRendererControl)(obj));
             System.Collections.Generic.List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(WeaponRendererControlReadWriter).AssemblyQualifiedName);
             // Enum 'Alignment'

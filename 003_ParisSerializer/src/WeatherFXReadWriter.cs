@@ -101,7 +101,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            WeatherFX entry = (WeatherFX)obj;
             List<string> result = base.GetDependencies(obj);
             result.Add(typeof(WeatherFXReadWriter).AssemblyQualifiedName);
             // WeatherTypes is listed because its int values are part of the stored layout.

@@ -203,7 +203,6 @@ namespace ParisSerializer {
 		/// records a dependency on it.
 		/// </summary>
 		public override System.Collections.Generic.List<string> GetDependencies(object obj) {
-			Paris.Game.Actor.Wendigo objAs = (Paris.Game.Actor.Wendigo)obj;
 			System.Collections.Generic.List<string> final = base.GetDependencies(obj);
 			final.Add(typeof(WendigoReadWriter).AssemblyQualifiedName);
 			return final;

@@ -48,8 +48,6 @@ namespace ParisSerializer
 
     public override List<string> GetDependencies(object obj)
     {
-      var finalObj = (Paris.Game.Actor.Pickups.WhetstonePickup)obj;
-
       var deps = base.GetDependencies(obj);
       deps.Add(typeof(WhetstonePickupReadWriter).AssemblyQualifiedName);
       return deps;

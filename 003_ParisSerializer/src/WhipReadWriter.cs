@@ -83,7 +83,6 @@ namespace ParisSerializer
 		/// </summary>
         public override List<string> GetDependencies(object obj)
         {
-			Whip iObj = (Whip)obj;
             List<string> dependencies = base.GetDependencies(obj);
             dependencies.Add(typeof(WhipReadWriter).AssemblyQualifiedName);
 

@@ -141,7 +141,6 @@ namespace ParisSerializer
         /// <param name="obj">Object to write</param>
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Obstacle.WindGenerator source = (Paris.Game.Actor.Obstacle.WindGenerator)obj;
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(WindGeneratorReadWriter).AssemblyQualifiedName);

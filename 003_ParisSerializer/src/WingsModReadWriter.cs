@@ -33,8 +33,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            WingsMod Thing = (WingsMod)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(WingsModReadWriter).AssemblyQualifiedName);

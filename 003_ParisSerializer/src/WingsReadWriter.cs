@@ -39,8 +39,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Wings Thing = (Wings)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
 
             dependencies.Add(typeof(WingsReadWriter).AssemblyQualifiedName);

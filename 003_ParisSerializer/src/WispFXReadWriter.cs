@@ -79,8 +79,6 @@ namespace ParisSerializer
 
         public override System.Collections.Generic.List<string> GetDependencies(object obj)
         {
-            WispFX wispfx = (WispFX)obj;
-
             List<string> dependencies = base.GetDependencies(obj);
             // This handler's name follows the FX chain.
             dependencies.Add(typeof(WispFXReadWriter).AssemblyQualifiedName);

@@ -44,8 +44,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            Paris.Game.Actor.Projectiles.WizardProjectile thisObj = (Paris.Game.Actor.Projectiles.WizardProjectile)obj;
-
             List<string> ret = base.GetDependencies(obj);
 
             // Appended after the base entries.

@@ -101,7 +101,6 @@ namespace ParisSerializer
 
         public override List<string> GetDependencies(object obj)
         {
-            var wizard = (Paris.Game.Actor.Wizard) obj;
             var result = base.GetDependencies(obj);
             {
                 result.Add(typeof(WizardReadWriter).AssemblyQualifiedName);
