@@ -146,7 +146,7 @@ namespace Paris.Game.System.Weapons
 
 				string previewFile = wpnFile.Replace(".pbn", "preview.png");
 				byte[] img = null;
-				Point previewSize = new Point(48 * 5, 16 * 5);
+				Point previewSize = new Point(48 * PREVIEW_SCALE, 16 * PREVIEW_SCALE);
 				Color[] previewColorData = GenerateTextureData(previewSize, PREVIEW_SCALE, true);
 
 				Texture2D previewTexture = new Texture2D(Renderer.Singleton.GraphicsDevice,

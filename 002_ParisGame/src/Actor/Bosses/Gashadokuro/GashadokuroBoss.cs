@@ -242,7 +242,7 @@ namespace Paris.Game.Actor.Bosses.Gashadokuro
         {
             base.Reset();
 
-            _stompAttacks = 3;
+            _stompAttacks = STOMP_ATTACK_CHAIN;
             _nextAttack = GashadokuroBossStates.Scream;
             _blocks.Clear();
             _previousHPRatio = HPRatio;
@@ -392,7 +392,7 @@ namespace Paris.Game.Actor.Bosses.Gashadokuro
                         {
                             if (HPRatio >= 0.75f)
                             {
-                                _stompAttacks = 3;
+                                _stompAttacks = STOMP_ATTACK_CHAIN;
                                 _fsm.ChangeState((byte)GashadokuroBossStates.EyeOfFire);
                             }
                             else
@@ -426,7 +426,7 @@ namespace Paris.Game.Actor.Bosses.Gashadokuro
 
                     // Eye of Fire sets up the stomps that follow it: three while HP is above 75%,
                     // otherwise one.
-                    _stompAttacks = HPRatio > 0.75f ? 3 : 1;
+                    _stompAttacks = HPRatio > 0.75f ? STOMP_ATTACK_CHAIN : 1;
                     break;
                 case FSM.StateStep.Tick:
                     if (_fireBallsLeft > 0)
