@@ -70,7 +70,7 @@ namespace ParisSerializer
             {
                 // A Boolean takes one byte and a Single takes four, so this block adds 1+4+4+1+4 =
                 // 14 bytes.
-                writer.Write((Boolean)boidfx.AttractionEnabled);
+                writer.Write(boidfx.AttractionEnabled);
 
                 
 
@@ -82,7 +82,7 @@ namespace ParisSerializer
 
                 
 
-                writer.Write((Boolean)boidfx.DispersionEnabled);
+                writer.Write(boidfx.DispersionEnabled);
 
                 
 

@@ -63,7 +63,7 @@ namespace ParisSerializer
             if (ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.CONSTRUCT || ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.INSTANCE)
             {
                 // BinaryWriter rejects null strings, so null is written as "".
-                writer.Write((String)(enemyspawnfx.InstanceSpawnPath == null ? "" : enemyspawnfx.InstanceSpawnPath));
+                writer.Write(enemyspawnfx.InstanceSpawnPath == null ? "" : enemyspawnfx.InstanceSpawnPath);
             }
 
             if (ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.CONSTRUCT || ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.RUNTIME)

@@ -118,45 +118,45 @@ namespace ParisSerializer
             // Same scope test as Read, keeping both sides in step.
             if (ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.CONSTRUCT || ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.RUNTIME)
             {
-                writer.Write((Boolean)projectile.BlinkOnDeath);
+                writer.Write(projectile.BlinkOnDeath);
 
                 
 
-                writer.Write((Boolean)projectile.CanBounceOnDownStab);
+                writer.Write(projectile.CanBounceOnDownStab);
 
                 
 
-                writer.Write((Boolean)projectile.CanCollideWithTiles);
+                writer.Write(projectile.CanCollideWithTiles);
 
                 
 
-                writer.Write((Boolean)projectile.CanFlip);
+                writer.Write(projectile.CanFlip);
 
                 
 
-                writer.Write((Boolean)projectile.CanGoUpThroughFallThrough);
+                writer.Write(projectile.CanGoUpThroughFallThrough);
 
                 
 
-                writer.Write((Boolean)projectile.CanHitWallOnX);
+                writer.Write(projectile.CanHitWallOnX);
 
                 
 
-                writer.Write((Boolean)projectile.CanHitWallOnY);
+                writer.Write(projectile.CanHitWallOnY);
 
                 
 
                 // BinaryWriter.Write(string) throws on null, so null is swapped for an empty
                 // string.
-                writer.Write((String)(projectile.DeathParticleFXPath == null ? "" : projectile.DeathParticleFXPath));
+                writer.Write(projectile.DeathParticleFXPath == null ? "" : projectile.DeathParticleFXPath);
 
                 
 
-                writer.Write((Boolean)projectile.Deflectable);
+                writer.Write(projectile.Deflectable);
 
                 
 
-                writer.Write((Boolean)projectile.DieOnHitTarget);
+                writer.Write(projectile.DieOnHitTarget);
 
                 
 
@@ -169,15 +169,15 @@ namespace ParisSerializer
 
                 
 
-                writer.Write((Boolean)projectile.IgnoreFallthrough);
+                writer.Write(projectile.IgnoreFallthrough);
 
                 
 
-                writer.Write((Boolean)projectile.NullifyDamageOnDeath);
+                writer.Write(projectile.NullifyDamageOnDeath);
 
                 
 
-                writer.Write((Boolean)projectile.ShouldDestroyOnDeflect);
+                writer.Write(projectile.ShouldDestroyOnDeflect);
 
                 
 

@@ -240,33 +240,33 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             // in the same order and with the same primitive type, with the line in Read.
             writer.Write((System.Single)casted.AttackDelay);
             // X is written before Y, which is the order Read expects when it rebuilds the Vector2.
-            writer.Write((System.Single)casted.BackdashImpulse.X);
-            writer.Write((System.Single)casted.BackdashImpulse.Y);
+            writer.Write(casted.BackdashImpulse.X);
+            writer.Write(casted.BackdashImpulse.Y);
             // Non-primitive values are handed to BinaryContentManager.Save as object, and Read
             // expects the matching Read at this same point in the sequence.
             BinaryContentManager.Singleton.Save(writer, (object)casted.BackdashSound);
             BinaryContentManager.Singleton.Save(writer, (object)casted.BattleCrySound);
-            writer.Write((System.Int32)casted.CombatActionWeightAttackPhase1);
-            writer.Write((System.Int32)casted.CombatActionWeightAttackPhase2);
-            writer.Write((System.Int32)casted.CombatActionWeightDodgePhase1);
-            writer.Write((System.Int32)casted.CombatActionWeightUnblockableAttack);
-            writer.Write((System.Int32)casted.ConsecutiveAttacks);
+            writer.Write(casted.CombatActionWeightAttackPhase1);
+            writer.Write(casted.CombatActionWeightAttackPhase2);
+            writer.Write(casted.CombatActionWeightDodgePhase1);
+            writer.Write(casted.CombatActionWeightUnblockableAttack);
+            writer.Write(casted.ConsecutiveAttacks);
             writer.Write((System.Single)casted.DiveAttackDamage);
             writer.Write((System.Single)casted.DiveAttackPushback);
-            writer.Write((System.Single)casted.DiveOtherSideAcceleration.X);
-            writer.Write((System.Single)casted.DiveOtherSideAcceleration.Y);
+            writer.Write(casted.DiveOtherSideAcceleration.X);
+            writer.Write(casted.DiveOtherSideAcceleration.Y);
             writer.Write((System.Single)casted.DiveOtherSideHeight);
             writer.Write((System.Single)casted.DiveOtherSideInitialSpeed);
             writer.Write((System.Single)casted.DiveOtherSideMaxSpeed);
             writer.Write((System.Single)casted.DiveOtherSideWait);
-            writer.Write((System.Int32)casted.DiveOtherSideWeight);
+            writer.Write(casted.DiveOtherSideWeight);
             BinaryContentManager.Singleton.Save(writer, (object)casted.DiveSound);
-            writer.Write((System.Int32)casted.DiveThrowProjectileCount);
-            writer.Write((System.Single)casted.DiveToPlayerAcceleration.X);
-            writer.Write((System.Single)casted.DiveToPlayerAcceleration.Y);
+            writer.Write(casted.DiveThrowProjectileCount);
+            writer.Write(casted.DiveToPlayerAcceleration.X);
+            writer.Write(casted.DiveToPlayerAcceleration.Y);
             writer.Write((System.Single)casted.DiveToPlayerInitialSpeed);
             writer.Write((System.Single)casted.DiveToPlayerMaxSpeed);
-            writer.Write((System.Int32)casted.DiveToPlayerWeight);
+            writer.Write(casted.DiveToPlayerWeight);
             BinaryContentManager.Singleton.Save(writer, (object)casted.EndingEnergyRefilleSoundLoop);
             writer.Write((System.Single)casted.EndingHorsemanAppearPauseDuration);
             writer.Write((System.Single)casted.EndingHorsemanLeaveDuration);
@@ -278,7 +278,7 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             writer.Write((System.Single)casted.EndingVictoryDuration);
             writer.Write((System.Single)casted.EndingWeaponDropDuration);
             BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormBattleCrySound);
-            writer.Write((System.Int32)casted.FinalFormHammerAttackCount);
+            writer.Write(casted.FinalFormHammerAttackCount);
             writer.Write((System.Single)casted.FinalFormHammerFallAcceleration);
             writer.Write((System.Single)casted.FinalFormHammerFallDelay);
             writer.Write((System.Single)casted.FinalFormHammerFallInitialSpeed);
@@ -293,7 +293,7 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             writer.Write((System.Single)casted.FinalFormHeadHighPositionY);
             BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormHeadMoveCurveY);
             writer.Write((System.Single)casted.FinalFormHeadMoveSpeed);
-            writer.Write((System.Int32)casted.FinalFormMaxHP);
+            writer.Write(casted.FinalFormMaxHP);
             BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearHorizontalAttackCurve);
             writer.Write((System.Single)casted.FinalFormSpearHorizontalAttackSpeed);
             BinaryContentManager.Singleton.Save(writer, (object)casted.FinalFormSpearHorizontalMoveInPositionCurveX);
@@ -316,16 +316,16 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             writer.Write((System.Single)casted.FinalFormTransitionIntroBlackScreenDuration);
             writer.Write((System.Single)casted.FinalFormTransitionIntroFadeInDuration);
             writer.Write((System.Single)casted.FinalFormTransitionIntroPauseDuration);
-            writer.Write((System.Single)casted.HandUpPositionLeft.X);
-            writer.Write((System.Single)casted.HandUpPositionLeft.Y);
-            writer.Write((System.Single)casted.HandUpPositionRight.X);
-            writer.Write((System.Single)casted.HandUpPositionRight.Y);
+            writer.Write(casted.HandUpPositionLeft.X);
+            writer.Write(casted.HandUpPositionLeft.Y);
+            writer.Write(casted.HandUpPositionRight.X);
+            writer.Write(casted.HandUpPositionRight.Y);
             // BinaryWriter writes this Boolean as a single byte, which matches ReadBoolean in
             // Read.
-            writer.Write((System.Boolean)casted.InterruptPauseOnHurt);
+            writer.Write(casted.InterruptPauseOnHurt);
             BinaryContentManager.Singleton.Save(writer, (object)casted.LandSound);
             BinaryContentManager.Singleton.Save(writer, (object)casted.LightningSound);
-            writer.Write((System.Int32)casted.OrbitDirection);
+            writer.Write(casted.OrbitDirection);
             writer.Write((System.Single)casted.OrbitDistanceThreshold);
             writer.Write((System.Single)casted.OrbitGrowthAccel);
             writer.Write((System.Single)casted.OrbitGrowthMaxSpeed);
@@ -338,18 +338,18 @@ public class RavenousBossReadWriter : EnemyBossReadWriter
             writer.Write((System.Single)casted.PauseSelectAttackDuration);
             BinaryContentManager.Singleton.Save(writer, (object)casted.ProjectileCount);
             writer.Write((System.Single)casted.ProjectileSpeed);
-            writer.Write((System.Single)casted.SpearHandPositionLeft.X);
-            writer.Write((System.Single)casted.SpearHandPositionLeft.Y);
-            writer.Write((System.Single)casted.SpearHandPositionRight.X);
-            writer.Write((System.Single)casted.SpearHandPositionRight.Y);
-            writer.Write((System.Single)casted.SwordHandUpPositionLeft.X);
-            writer.Write((System.Single)casted.SwordHandUpPositionLeft.Y);
-            writer.Write((System.Single)casted.SwordHandUpPositionRight.X);
-            writer.Write((System.Single)casted.SwordHandUpPositionRight.Y);
+            writer.Write(casted.SpearHandPositionLeft.X);
+            writer.Write(casted.SpearHandPositionLeft.Y);
+            writer.Write(casted.SpearHandPositionRight.X);
+            writer.Write(casted.SpearHandPositionRight.Y);
+            writer.Write(casted.SwordHandUpPositionLeft.X);
+            writer.Write(casted.SwordHandUpPositionLeft.Y);
+            writer.Write(casted.SwordHandUpPositionRight.X);
+            writer.Write(casted.SwordHandUpPositionRight.Y);
             BinaryContentManager.Singleton.Save(writer, (object)casted.SwordThrowSound);
             writer.Write((System.Single)casted.ThrowWeaponDelayFromLastAttack);
             BinaryContentManager.Singleton.Save(writer, (object)casted.TrailPriority);
-            writer.Write((System.Int32)casted.UnblockableAttackCountThreshold);
+            writer.Write(casted.UnblockableAttackCountThreshold);
             writer.Write((System.Single)casted.WallAttachCurveSpeed);
             BinaryContentManager.Singleton.Save(writer, (object)casted.WallAttachCurveX);
             BinaryContentManager.Singleton.Save(writer, (object)casted.WallAttachCurveY);

@@ -88,7 +88,7 @@ namespace ParisSerializer
             // This scope test must match Read.
             if (ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.CONSTRUCT || ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.INSTANCE)
             {
-                writer.Write((Int32)ripplegenerator.Width);
+                writer.Write(ripplegenerator.Width);
             }
 
             if (ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.CONSTRUCT || ParisObject.SerializingScope == GameObjectAttributes.PropertyScope.RUNTIME)
@@ -106,7 +106,7 @@ namespace ParisSerializer
                 writer.Write((Single)ripplegenerator.SmallSplashHeightRequirement);
 
                 // Null is replaced by "" because BinaryWriter throws on a null string.
-                writer.Write((String)(ripplegenerator.SplashEffectPath == null ? "" : ripplegenerator.SplashEffectPath));
+                writer.Write(ripplegenerator.SplashEffectPath == null ? "" : ripplegenerator.SplashEffectPath);
 
                 writer.Write((Single)ripplegenerator.SplashInitialIntensity);
 
@@ -115,11 +115,11 @@ namespace ParisSerializer
                 BinaryContentManager.Singleton.Save(writer, ripplegenerator.SplashSmallAnim, null);
 
                 // Written as X, Y, Z, 12 bytes in all; Read rebuilds the vector in the same order.
-                writer.Write((Single)ripplegenerator.SplashSpawnOffset.X);
-                writer.Write((Single)ripplegenerator.SplashSpawnOffset.Y);
-                writer.Write((Single)ripplegenerator.SplashSpawnOffset.Z);
+                writer.Write(ripplegenerator.SplashSpawnOffset.X);
+                writer.Write(ripplegenerator.SplashSpawnOffset.Y);
+                writer.Write(ripplegenerator.SplashSpawnOffset.Z);
 
-                writer.Write((Int32)ripplegenerator.WaveSpacing);
+                writer.Write(ripplegenerator.WaveSpacing);
 
             }
 

@@ -47,7 +47,7 @@ namespace Paris.Game.HUD
 
             if (_toArmsDelayTimer > 0)
             {
-                _toArmsDelayTimer -= (float)deltaTime;
+                _toArmsDelayTimer -= deltaTime;
 
                 // Clamped to 0 so the outer check fails on later ticks and the reveal runs only
                 // once.
@@ -139,7 +139,7 @@ namespace Paris.Game.HUD
 
             if (_controllingPlayerState != ControllingPlayerState.NoChange)
             {
-                _bracketMovementTimer += (float)deltaTime;
+                _bracketMovementTimer += deltaTime;
                 // Swap progress is clamped to 0..1. For example, a timer of 0.1 against a 0.4
                 // delay gives 0.25.
                 float percentTimer = Paris.ParisMath.Clamp(_bracketMovementTimer / PLAYER_NAME_SWAP_DELAY, 0, 1);
@@ -472,7 +472,7 @@ namespace Paris.Game.HUD
             // popup.
             foreach (WeaponAddedEquippedData queueData in _weaponAddedEquippedQueue)
             {
-                queueData.Timer += (float)deltaTime;
+                queueData.Timer += deltaTime;
             }
 
             // At most one entry is dequeued per tick, and only once the previous popup is hidden

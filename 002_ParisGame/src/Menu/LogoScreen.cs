@@ -159,7 +159,7 @@ namespace Paris.Game.Menu
                     // two 1 second fades.
                     if (_logoTimer > 0)
                     {
-                        _logoTimer -= (float)deltaTime;
+                        _logoTimer -= deltaTime;
                     }
                     // Leaves the logo when the countdown runs out or on a press, but the press is
                     // ignored while a save is loading.

@@ -169,26 +169,26 @@ namespace Paris.Game.Menu
 		{
 			base.Init();
 
-			_pressStartPanel = (NinePatchControl)_menu.GetGameObjectByName( (string)"PressStartPanel" );
+			_pressStartPanel = (NinePatchControl)_menu.GetGameObjectByName( "PressStartPanel" );
 			_pressStartPanel.Visible = false;
-			_pressStart = (MenuTextControl)_menu.GetGameObjectByName( (string)"PressStart" );
-			_backgroundControl = (AnimatedObjectControl)_menu.GetGameObjectByName( (string)"Background" );
-			_titleScreenControl = (AnimatedObjectControl)_menu.GetGameObjectByName( (string)"TitleScreenLogo" );
-			_titleScreenStarControl = (AnimatedObjectControl)_menu.GetGameObjectByName( (string)"LogoStar" );
-			_menuTitleHeader = (MenuTitleHeader)_menu.GetGameObjectByName( (string)"MenuTitleHeader" );
+			_pressStart = (MenuTextControl)_menu.GetGameObjectByName( "PressStart" );
+			_backgroundControl = (AnimatedObjectControl)_menu.GetGameObjectByName( "Background" );
+			_titleScreenControl = (AnimatedObjectControl)_menu.GetGameObjectByName( "TitleScreenLogo" );
+			_titleScreenStarControl = (AnimatedObjectControl)_menu.GetGameObjectByName( "LogoStar" );
+			_menuTitleHeader = (MenuTitleHeader)_menu.GetGameObjectByName( "MenuTitleHeader" );
 			_menuTitleHeaderInitialY = _menuTitleHeader.Position.Y;
 			
-			_mainMenuLeftDoor = (MenuTextureControl)_menu.GetGameObjectByName( (string)"LeftDoor" );
+			_mainMenuLeftDoor = (MenuTextureControl)_menu.GetGameObjectByName( "LeftDoor" );
 			_mainMenuLeftDoor.Visible = false;
-			_mainMenuRightDoor = (MenuTextureControl)_menu.GetGameObjectByName( (string)"RightDoor" );
+			_mainMenuRightDoor = (MenuTextureControl)_menu.GetGameObjectByName( "RightDoor" );
 			_mainMenuRightDoor.Visible = false;
 
-			_mainGroup = (GroupControl)_menu.GetGameObjectByName( (string)"MainMenu" );
+			_mainGroup = (GroupControl)_menu.GetGameObjectByName( "MainMenu" );
 			_mainGroup.Visible = false;
 
-			_mainMenuGroup = (GroupControl)_menu.GetGameObjectByName( (string)"MainMenuGroup" );
+			_mainMenuGroup = (GroupControl)_menu.GetGameObjectByName( "MainMenuGroup" );
 			_mainMenuGroup.Visible = true;
-			_mainMenuSelection = (SelectionMenuControl)_menu.GetGameObjectByName( (string)"MainMenuSelection" );
+			_mainMenuSelection = (SelectionMenuControl)_menu.GetGameObjectByName( "MainMenuSelection" );
 			
 			// The index of each item equals its MainMenuItems value, which the callback
 			// assignments below depend on.
@@ -235,8 +235,8 @@ namespace Paris.Game.Menu
 			_difficultySelection.Case = TextCase.Default;
 			_difficultySelection.Visible = false;
 
-			_saveSlotGroup = (GroupControl)_menu.GetGameObjectByName( (string)"SaveSlotGroup" );
-			_saveSlotSelection = (SelectionMenuControl)_menu.GetGameObjectByName( (string)"SaveSlotSelection" );
+			_saveSlotGroup = (GroupControl)_menu.GetGameObjectByName( "SaveSlotGroup" );
+			_saveSlotSelection = (SelectionMenuControl)_menu.GetGameObjectByName( "SaveSlotSelection" );
 			var saves = SaveSystemBase.Singleton.PlayerSaves;
 			// There are MaxPlayers * 4 slots, and each is tagged with the save at the same index.
 			// PlayerSaves must hold at least that many entries, and later code casts every Tag to
@@ -254,8 +254,8 @@ namespace Paris.Game.Menu
 			}
 			_saveSlotGroup.Visible = false;
 			
-			_gameModeGroup = (GroupControl)_menu.GetGameObjectByName( (string)"GameModeGroup" );
-			_gameModeSelection = (SelectionMenuControl)_menu.GetGameObjectByName( (string)"GameModeSelection" );
+			_gameModeGroup = (GroupControl)_menu.GetGameObjectByName( "GameModeGroup" );
+			_gameModeSelection = (SelectionMenuControl)_menu.GetGameObjectByName( "GameModeSelection" );
 			foreach( GameModeItems item in Enum.GetValues( typeof( GameModeItems ) ) )
 			{
 				// Skipping here shrinks the list only at the end, because Challenge is the last
@@ -272,8 +272,8 @@ namespace Paris.Game.Menu
 			}
 			_gameModeGroup.Visible = false;
 			
-			_storyGroup = (GroupControl)_menu.GetGameObjectByName( (string)"StoryGroup" );
-			_storySelection = (CarouselControl)_menu.GetGameObjectByName( (string)"StorySelection" );
+			_storyGroup = (GroupControl)_menu.GetGameObjectByName( "StoryGroup" );
+			_storySelection = (CarouselControl)_menu.GetGameObjectByName( "StorySelection" );
 			{
 				// The carousel index is meaningful. Index 0 is the classic story and index 1 is
 				// the remixed one. Accept sets IsStoryModeRemixed from SelectedIndex == 1, and
@@ -1149,7 +1149,7 @@ namespace Paris.Game.Menu
 					this._mainMenuRightDoor.Position = _mainMenuRightDoor.Position.WithX( START_RIGHT_DOOR_POS );
 					this._versionNumber.Visible = true;
 					
-					_backgroundControl.PlayAnimation( (string)"Backgroundappear" );
+					_backgroundControl.PlayAnimation( "Backgroundappear" );
 					_backgroundControl.Animator.Paused = false;
 					_titleScreenControl.Visible = false;
 					_mainGroup.Visible = false;
@@ -1362,7 +1362,7 @@ namespace Paris.Game.Menu
 						if( _localTimer >= PRESS_START_SLIDE_DURATION )
 						{
 							_pressStartPanel.Visible = false;
-							_titleScreenControl.PlayAnimation( (string)"Logodisappear" );
+							_titleScreenControl.PlayAnimation( "Logodisappear" );
 						}
 					}
 					else if( _titleScreenControl.Finished )
@@ -1846,7 +1846,7 @@ namespace Paris.Game.Menu
 				case FSM.StateStep.Start:
 					this._mainMenuSelection.Visible = true;
 					ContextManager.Singleton.RequestFadeOut( 0.5f, Color.Black, true );
-					this._backgroundControl.PlayAnimation( (string)"Backgroundappear" );
+					this._backgroundControl.PlayAnimation( "Backgroundappear" );
 					this._backgroundControl.Visible = true;
 					this._backgroundControl.Animator.Paused = true;
 					this.ActiveButtons = MenuButtons.None;

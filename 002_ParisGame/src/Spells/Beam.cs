@@ -81,7 +81,7 @@ namespace Paris.Game.Spells
 
                 // Vertical shots rotate the flash a quarter turn, signed by dir.Y.
                 if(dir.Y != 0.0f)
-                    flashFX.Animator.Rotation = ((float)MathHelper.PiOver2) * dir.Y;
+                    flashFX.Animator.Rotation = MathHelper.PiOver2 * dir.Y;
 				
                 AudioManager.Singleton.PlaySound(ShootSound);
             }
