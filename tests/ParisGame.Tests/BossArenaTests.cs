@@ -42,8 +42,6 @@ namespace ParisGame.Tests
             }
         }
 
-        #region Mends: bosses A1
-
         /// <summary>Switzerland: Boeoegg, landed on the right for his throw, faces left, where his snowballs and icicles fly.</summary>
         [Fact]
         public void BoeoeggFacesLeftForHisThrow()
@@ -124,8 +122,6 @@ namespace ParisGame.Tests
                 Assert.True(StartTests.RunUntil(game, c => fsm.IsInState((byte)MedusaBoss.MedusaBossStates.PetrifyWait), 60 * 10));
             }
         }
-
-        #endregion
 
         /// <summary>
         /// Each arena, loaded as the tournament loads its fight: the boss plays its intro until the fight starts (its
@@ -778,8 +774,6 @@ namespace ParisGame.Tests
             }
         }
 
-        #region Mends: bosses A2
-
         /// <summary>
         /// Mexico: before any burst, Mictlantecuhtli flies at the Paladin, held 200 px to his side and out of the burst's
         /// reach, faster than his burst chase speed.
@@ -809,7 +803,5 @@ namespace ParisGame.Tests
                 }
             }
         }
-
-        #endregion
     }
 }

@@ -97,8 +97,6 @@ namespace ParisGame.Tests
             return Scene2d.Active.GetGameObjectsOfType<RavenousBoss>().First();
         }
 
-        #region Mends: bosses A2
-
         /// <summary>
         /// The last boss given no weapon to drop: beaten in his two forms, he drops none, the players are let go, and the
         /// Paladin walking off to the right ends the game through the lawful ending.
@@ -122,7 +120,5 @@ namespace ParisGame.Tests
                 Assert.Equal(GameSettings.Singleton.EndOfGameLawfulCutscenePath, CutsceneContext.CutscenesToLoad[0]);
             }
         }
-
-        #endregion
     }
 }

@@ -21,8 +21,6 @@ namespace ParisGame.Tests
             "RavenousCity", "Russia", "Scotland", "SkyGate", "SpiritForge", "Switzerland", "Tanzania", "USA",
         };
 
-        #region Mends: enemies B1
-
         /// <summary>Starts the named stage on a new slot and runs until its first scene holds the Paladin; returns the first T there.</summary>
         private static T StartStageAt<T>(Start.ParisGame game, string stageName) where T : Character
         {
@@ -86,8 +84,6 @@ namespace ParisGame.Tests
                 Assert.True(StartTests.RunUntil(game, c => rockEye.Animator.CurrentAnimationName == "Flip", 10));
             }
         }
-
-        #endregion
 
         /// <summary>
         /// Each stage's first scene, loaded as the stage loads it: each enemy placed there (every one that is not a boss),

@@ -129,8 +129,6 @@ namespace ParisGame.Tests
             }
         }
 
-        #region Mends: enemies B2
-
         /// <summary>
         /// Russia's first scene, the Horseman fighting (high burden): right after his dash (his joust), his rear kick at
         /// a Paladin standing behind him in its reach and facing him meets the Paladin's shield and is blocked.
@@ -173,7 +171,5 @@ namespace ParisGame.Tests
                 }
             }
         }
-
-        #endregion
     }
 }

@@ -130,8 +130,6 @@ namespace ParisGame.Tests
             }
         }
 
-        #region Mends: objects C
-
         /// <summary>
         /// Mexico's cart rides to the end of its track, blinks back to its start and blinks there for a second; then it
         /// stands there, shown, for the next ride.
@@ -157,7 +155,5 @@ namespace ParisGame.Tests
                 Assert.True(cart.MasterVisibility);
             }
         }
-
-        #endregion
     }
 }

@@ -137,8 +137,6 @@ namespace ParisGame.Tests
             }
         }
 
-        #region Mends: objects C
-
         /// <summary>
         /// Baba Yaga's shrooms come from a pool of three: a shroom dropped again after an earlier drop bounces on the floor
         /// (its BounceLimit is one) as a new one does.
@@ -172,7 +170,5 @@ namespace ParisGame.Tests
                 }
             }
         }
-
-        #endregion
     }
 }
