@@ -6,6 +6,7 @@ using Paris.Engine.Scene;
 using Paris.Game;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Objects;
+using Paris.Game.Actor.Pickups;
 using Paris.Game.Actor.Platforms;
 using Paris.Game.Actor.Projectiles;
 using Paris.Game.Data;
@@ -153,6 +154,25 @@ namespace ParisGame.Tests
                 Assert.True(StartTests.RunUntil(game, c => cart.Position == start, 60 * 30));
                 TestGame.Wait(game, 60 * 2);
                 Assert.True(cart.MasterVisibility);
+            }
+        }
+
+        /// <summary>
+        /// A weapon pickup whose weapon ID names no weapon (the plain template names none) is dropped in the first
+        /// stage: it spins through the air, lands and lies there.
+        /// </summary>
+        [Fact]
+        public void AWeaponPickupWithNoWeaponLandsAfterItsDrop()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Stage stage = GameOverTests.StartFirstStage(game, TestGame.TakeSlot());
+                WeaponPickup pickup = GameObjectPoolManager.Singleton.SpawnObject<WeaponPickup>("Objects\\WeaponPickup", stage.Paladin.Position - 32 * Vector3.UnitY);
+                Assert.Null(pickup.Weapon);
+                pickup.StartDropImpulse();
+                Assert.True(StartTests.RunUntil(game, c => !pickup.IsOnGround, 60));
+                Assert.True(StartTests.RunUntil(game, c => pickup.IsOnGround, 60 * 5));
+                TestGame.Wait(game, 10);
             }
         }
     }

@@ -396,7 +396,7 @@ namespace Paris.Game.Actor.Pickups
             _spinAnimator.Visible = false;
             // Cut and pierce weapons come to rest rotated half a turn, so the blade lies the
             // other way.
-            if (_weapon.Info.DamageType == WeaponType.Cut || _weapon.Info.DamageType == WeaponType.Pierce)
+            if (_weapon != null && (_weapon.Info.DamageType == WeaponType.Cut || _weapon.Info.DamageType == WeaponType.Pierce))
             {
                 _weaponRenderer.Rotation = ParisMath.PI;
             }
