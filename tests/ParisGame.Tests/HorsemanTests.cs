@@ -1,10 +1,12 @@
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris;
+using Paris.Engine.Audio;
 using Paris.Engine.Context;
 using Paris.Engine.Scene;
 using Paris.Game.Actor;
 using Paris.Game.Actor.Pickups;
+using Paris.Game.Actor.Projectiles;
 using Paris.Game.HUD;
 using Paris.Game.Levels;
 using Paris.Game.System;
@@ -169,6 +171,30 @@ namespace ParisGame.Tests
                 {
                     CheatManager.Singleton.SetValue((int)GameCheats.PlayerSpiritBurden, (int)PlayerSpiritBurdenCheatValues.Off);
                 }
+            }
+        }
+
+        /// <summary>
+        /// A spear whose time is up flies back to its thrower (here the Paladin, in Canada's first scene): its swing sound,
+        /// one that lasts 1 s, starts as it turns back and plays on, not started again on each frame of the return.
+        /// </summary>
+        [Fact]
+        public void TheReturningSpearStartsItsSwingSoundOnce()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Canada"), TestGame.TakeSlot(), false);
+                Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
+                Paladin paladin = ((Stage)ContextManager.Singleton.CurrentContext).Paladin;
+                GameObjectPoolManager.Singleton.AddPool(HorsemanProjectile.PROJECT_TEMPLATE, 1);
+                HorsemanProjectile spear = (HorsemanProjectile)GameObjectPoolManager.Singleton.SpawnObject(HorsemanProjectile.PROJECT_TEMPLATE, paladin.Position + new Vector3(0f, -60f, 0f));
+                spear.ReturnTarget = paladin;
+                TestGame.Wait(game, 1);
+                AudioManager.SoundInstance swing = AudioManager.Singleton.GetSFX(spear.MovingSound);
+                swing.Duration = 1f;
+                Assert.True(StartTests.RunUntil(game, c => !spear.Active, 60 * 5));
+                Assert.True(swing.Time > 0.25f, swing.Time.ToString());
+                swing.Duration = 0f;
             }
         }
     }

@@ -172,12 +172,12 @@ namespace Paris.Game.Actor.Projectiles
                         // flying back.
                         BodyComponent.Displacement.Acceleration = ReturnAccel * Vector3.One;
                         _returnDirectionChangeTimer = 0.3f;
+                        // Play Sound
+                        AudioManager.Singleton.PlaySound(MovingSound);
                     }
                     break;
                 case FSM.StateStep.Execute:
                     {
-                        // Play Sound
-                        AudioManager.Singleton.PlaySound(MovingSound);
                         // Recalculate max speed every now and then so it can adapt to the Return Target not being in the same position
                         if (_returnDirectionChangeTimer <= 0f)
                         {
