@@ -2,6 +2,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Damage;
+using Paris.Engine.Audio;
 using Paris.Engine.Scene;
 using Paris.Game;
 using Paris.Game.Actor;
@@ -165,6 +166,27 @@ namespace ParisGame.Tests
                     return struck && !striking;
                 }, 60 * 8));
                 Assert.False(thrown);
+            }
+        }
+
+        /// <summary>
+        /// Lilith's smoke bomb, burst into its cloud beside the Paladin (USA's first scene), starts its cloud sound (here
+        /// one that lasts 3 s) once as the cloud forms: a second on, the sound plays on, not started again each frame.
+        /// </summary>
+        [Fact]
+        public void LilithsSmokeCloudStartsItsSoundOnce()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartStageAt<Paladin>(game, "USA");
+                GameObjectPoolManager.Singleton.AddPool("Boss\\USA\\LilithSmokeProjectile", 1);
+                LilithSmokeProjectile smoke = (LilithSmokeProjectile)GameObjectPoolManager.Singleton.SpawnObject("Boss\\USA\\LilithSmokeProjectile", paladin.Position + new Vector3(60f, -10f, 0f));
+                smoke.SmokeCloudSound = new SoundID("LilithSmokeCloud");
+                smoke.Hit();
+                AudioManager.SoundInstance cloud = AudioManager.Singleton.GetSFX(smoke.SmokeCloudSound);
+                cloud.Duration = 3f;
+                TestGame.Wait(game, 60);
+                Assert.True(cloud.Time > 0.5f, cloud.Time.ToString());
             }
         }
     }

@@ -65,10 +65,9 @@ namespace Paris.Game.Actor.Projectiles {
                         _damageInfo.AttackID = int.MinValue;
                     this.PlayAnimation(ExplodedAnimation.ID);
                     _deathTimer = ExplodedDuration;
+                    AudioManager.Singleton.PlaySound(SmokeCloudSound);
                     break;
                 case FSM.StateStep.Update:
-                    // Called on every update while the cloud lasts, not just once.
-                    AudioManager.Singleton.PlaySound(SmokeCloudSound);
                     _deathTimer -= deltaTime;
                     if (_deathTimer <= 0) {
                         Kill();
