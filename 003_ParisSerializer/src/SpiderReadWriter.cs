@@ -51,8 +51,8 @@ namespace ParisSerializer
             base.Read(reader, ref obj);
             Paris.Game.Actor.Spider o = (Paris.Game.Actor.Spider)obj;
             
-            // Only InitialDiveDelay and InstanceDiveRange are level-placed; every field after them
-            // is class-wide, including InstanceDetectionZone despite its name.
+            // InitialDiveDelay, InstanceDiveRange and InstanceDetectionZone are level-placed; the
+            // other fields are class-wide.
             if (Paris.Engine.ParisObject.SerializingScope == PropertyScope.All || Paris.Engine.ParisObject.SerializingScope == PropertyScope.WorldOnly)
             {
                 o.InitialDiveDelay = reader.ReadSingle();
@@ -103,9 +103,9 @@ namespace ParisSerializer
                 o.FastReturnMaxSpeed = reader.ReadSingle();
             }
             
-            if (Paris.Engine.ParisObject.SerializingScope == PropertyScope.All || Paris.Engine.ParisObject.SerializingScope == PropertyScope.ParisOnly)
+            if (Paris.Engine.ParisObject.SerializingScope == PropertyScope.All || Paris.Engine.ParisObject.SerializingScope == PropertyScope.WorldOnly)
             {
-                // Same rectangle layout, read under the class-wide scope like ClassDetectionZone.
+                // Same rectangle layout, read under the level-placed scope like InstanceDiveRange.
                 int _InstanceDetectionZoneX = reader.ReadInt32();
                 int _InstanceDetectionZoneY = reader.ReadInt32();
                 int _InstanceDetectionZoneWidth = reader.ReadInt32();
@@ -211,9 +211,9 @@ namespace ParisSerializer
                 writer.Write(o.FastReturnMaxSpeed);
             }
             
-            if (Paris.Engine.ParisObject.SerializingScope == PropertyScope.All || Paris.Engine.ParisObject.SerializingScope == PropertyScope.ParisOnly)
+            if (Paris.Engine.ParisObject.SerializingScope == PropertyScope.All || Paris.Engine.ParisObject.SerializingScope == PropertyScope.WorldOnly)
             {
-                // Written under ParisOnly, not WorldOnly, matching its read.
+                // Written under WorldOnly, not ParisOnly, matching its read.
                 writer.Write(o.InstanceDetectionZone.X);
                 writer.Write(o.InstanceDetectionZone.Y);
                 writer.Write(o.InstanceDetectionZone.Width);

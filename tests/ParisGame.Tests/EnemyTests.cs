@@ -1,7 +1,9 @@
+using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Paris;
 using Paris.Damage;
+using Paris.Engine;
 using Paris.Engine.Audio;
 using Paris.Engine.Scene;
 using Paris.Game;
@@ -187,6 +189,34 @@ namespace ParisGame.Tests
                 cloud.Duration = 3f;
                 TestGame.Wait(game, 60);
                 Assert.True(cloud.Time > 0.5f, cloud.Time.ToString());
+            }
+        }
+
+        /// <summary>
+        /// A spider's own detection zone is one of its placed (level) fields: written and read with a placed object's
+        /// fields, it is kept.
+        /// </summary>
+        [Fact]
+        public void ASpidersOwnDetectionZoneIsKeptWithItsPlacedFields()
+        {
+            TestGame.Setup();
+            Spider spider = new Spider { InstanceDetectionZone = new Rectangle(-40, 0, 80, 48) };
+            ParisObject.SerializingScope = GameObjectAttributes.PropertyScope.Instance;
+            try
+            {
+                using (MemoryStream stream = new MemoryStream())
+                using (BinaryWriter writer = new BinaryWriter(stream))
+                {
+                    BinaryContentManager.Singleton.Save(writer, spider, null);
+                    writer.Flush();
+                    stream.Position = 0;
+                    Spider copy = (Spider)BinaryContentManager.Singleton.Read(new BinaryReader(stream));
+                    Assert.Equal(spider.InstanceDetectionZone, copy.InstanceDetectionZone);
+                }
+            }
+            finally
+            {
+                ParisObject.SerializingScope = GameObjectAttributes.PropertyScope.All;
             }
         }
     }

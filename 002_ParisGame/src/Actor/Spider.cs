@@ -130,8 +130,8 @@ namespace Paris.Game.Actor
         /// <summary>
         /// Detection zone
         /// </summary>
-        [GameObjectAttributes(GameObjectAttributes.PropertyScope.Class)]
-        [Category("Class")]
+        [GameObjectAttributes(GameObjectAttributes.PropertyScope.Instance)]
+        [Category("Instance")]
         [Description("Zone to detect the player (used if non-empty)")]
         public Rectangle InstanceDetectionZone
         {
