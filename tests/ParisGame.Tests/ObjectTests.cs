@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Paris.Engine.Scene;
 using Paris.Game;
 using Paris.Game.Actor;
+using Paris.Game.Actor.Breakables;
 using Paris.Game.Actor.Objects;
 using Paris.Game.Actor.Pickups;
 using Paris.Game.Actor.Platforms;
@@ -173,6 +174,24 @@ namespace ParisGame.Tests
                 Assert.True(StartTests.RunUntil(game, c => !pickup.IsOnGround, 60));
                 Assert.True(StartTests.RunUntil(game, c => pickup.IsOnGround, 60 * 5));
                 TestGame.Wait(game, 10);
+            }
+        }
+
+        /// <summary>
+        /// A breakable with no body, in tile mode as breakables are unless their data says otherwise, breaks: it dies.
+        /// </summary>
+        [Fact]
+        public void ABreakableWithNoBodyBreaks()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Stage stage = GameOverTests.StartFirstStage(game, TestGame.TakeSlot());
+                Breakable rock = GameObjectPoolManager.Singleton.SpawnObject<Breakable>(Paladin.PETRIFIED_ROCK_PROJECT_TEMPLATE, stage.Paladin.Position - 64 * Vector3.UnitX);
+                rock.ReplaceCollisionWithTiles = true;
+                rock.BodyComponent = null;
+                rock.Kill();
+                TestGame.Wait(game, 10);
+                Assert.True(rock.IsDead);
             }
         }
     }

@@ -383,7 +383,7 @@ namespace Paris.Game.Actor.Breakables
                     StartPreDeath();
                     // IsDead is expected to be set by now, so this clears the tiles and the spot
                     // becomes passable.
-                    if (ReplaceCollisionWithTiles)
+                    if (ReplaceCollisionWithTiles && !(BodyComponent is null))
                         PlaceTiles();
                     SendMessage(Scene.HUD, GameMessageType.TutorialComplete, new TutorialCompleteMessageInfo(TutorialType.BreakableWall));
                     break;
