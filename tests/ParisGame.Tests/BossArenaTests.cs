@@ -803,5 +803,31 @@ namespace ParisGame.Tests
                 }
             }
         }
+
+        /// <summary>Catacombs: Beelzebub, landed on the right for his rock throw, throws his boulders left toward the Paladin.</summary>
+        [Fact]
+        public void BeelzebubsBouldersSetOffTowardThePaladinOnHisLeft()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                Paladin paladin = StartTheFight(game, "Catacombs\\catacombs_boss");
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    Func<Paris.Game.Actor.Projectiles.EnemyProjectile[]> boulders = () => Scene2d.Active.GetGameObjectsOfType<Paris.Game.Actor.Projectiles.EnemyProjectile>().Where(p => p.Active && p.GetType() == typeof(Paris.Game.Actor.Projectiles.EnemyProjectile)).ToArray();
+                    Assert.True(StartTests.RunUntil(game, c =>
+                    {
+                        paladin.Position = new Vector3(230f, paladin.Position.Y, 0f);
+                        return boulders().Length > 0;
+                    }, 60 * 30));
+                    Assert.All(boulders(), b => Assert.True(b.BodyComponent.Displacement.Speed.X < 0f, "speed " + b.BodyComponent.Displacement.Speed));
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
     }
 }

@@ -875,7 +875,7 @@ namespace Paris.Game.Actor
                     // horizontal speed 250 and vertical speed -150 at acceleration 750.
                     float verticalSpeed = -BoulderFallAcceleration * 0.5f * timeFrame * timeFrame / timeFrame;
                     boulder.Throw(new Vector3(0, BoulderFallAcceleration, 0),
-                        new Vector3(horizontalSpeed * (IsFacingRight ? 1 : -1), verticalSpeed, 0), 
+                        new Vector3(horizontalSpeed, verticalSpeed, 0),
                         new Vector3(horizontalSpeed, 9999, 0));
                 }
             }
