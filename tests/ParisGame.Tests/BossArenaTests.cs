@@ -42,6 +42,24 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>Egypt: Anubis idles calm ("Idle") before his fight and hostile ("Idlehostile") in it.</summary>
+        [Fact]
+        public void AnubisIdlesCalmBeforeHisFightAndHostileInIt()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                BossMessages messages = new BossMessages();
+                StartTheFight(game, "Egypt\\egypt_boss");
+                AnubisBoss anubis = Scene2d.Active.GetGameObjectsOfType<AnubisBoss>().First();
+                TestGame.Wait(game, 30);
+                Assert.DoesNotContain((int)GameMessageType.BossIntroEnd, messages.Received);
+                Assert.Equal("Idle", anubis.Animator.CurrentAnimationName);
+                Assert.True(StartTests.RunUntil(game, c => FsmOf(anubis).IsInState((byte)AnubisBoss.AnubisBossStates.PauseSelectAttack)
+                    && anubis.Animator.CurrentAnimationName.StartsWith("Idle"), 60 * 20));
+                Assert.Equal("Idlehostile", anubis.Animator.CurrentAnimationName);
+            }
+        }
+
         /// <summary>Switzerland: Boeoegg, landed on the right for his throw, faces left, where his snowballs and icicles fly.</summary>
         [Fact]
         public void BoeoeggFacesLeftForHisThrow()

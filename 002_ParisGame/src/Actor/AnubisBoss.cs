@@ -804,7 +804,7 @@ namespace Paris.Game.Actor
 
 		public override string GetIdleAnimName()
 		{
-			if (!_fsm.IsInState(EnemyBossStates.Intro))
+			if (_fsm.IsInState(EnemyBossStates.Intro))
 				return "Idle";
 			else
 				return "Idlehostile";
