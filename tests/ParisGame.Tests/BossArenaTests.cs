@@ -847,5 +847,34 @@ namespace ParisGame.Tests
                 }
             }
         }
+
+        /// <summary>Catacombs: Beelzebub's dig attack, set to raise one column of flies, lasts until that column has run its lifespan out.</summary>
+        [Fact]
+        public void BeelzebubsDigAttackLastsUntilItsColumnEnds()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StartTheFight(game, "Catacombs\\catacombs_boss");
+                BeelzebubBoss boss = Scene2d.Active.GetGameObjectsOfType<BeelzebubBoss>().First();
+                FSM fsm = FsmOf(boss);
+                boss.DigColumnsCount = new Paris.Engine.Types.Range(1, 1);
+                int invincible = CheatManager.Singleton.GetValue((int)GameCheats.Invincible);
+                CheatManager.Singleton.SetValue((int)GameCheats.Invincible, 1);
+                try
+                {
+                    Assert.True(StartTests.RunUntil(game, c => fsm.IsInState((byte)BeelzebubBoss.BeelzebubBossStates.PauseSelectAttack), 60 * 20));
+                    fsm.ChangeState((byte)BeelzebubBoss.BeelzebubBossStates.DigMoveInPosition);
+                    Assert.True(StartTests.RunUntil(game, c => fsm.IsInState((byte)BeelzebubBoss.BeelzebubBossStates.DigAttack), 60 * 20));
+                    Assert.True(StartTests.RunUntil(game, c => !fsm.IsInState((byte)BeelzebubBoss.BeelzebubBossStates.DigAttack), 60 * 30));
+                    Array columns = (Array)typeof(BeelzebubBoss).GetField("_columns", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(boss);
+                    foreach (object column in columns)
+                        Assert.True((float)column.GetType().GetField("Lifespan").GetValue(column) <= 0f, "a column cut short");
+                }
+                finally
+                {
+                    CheatManager.Singleton.SetValue((int)GameCheats.Invincible, invincible);
+                }
+            }
+        }
     }
 }

@@ -2110,7 +2110,7 @@ namespace Paris.Game.Actor
                         AudioManager.Singleton.PlaySound(FliesSoundLoop);
                     }
 
-                    if (_digAttackTimeout >= 2.5f)
+                    if (_columnsSpawned < columnsToSpawn && _digAttackTimeout >= 2.5f)
                     {
                         _fsm.ChangeState((byte)BeelzebubBossStates.DigMoveBackIn);
                     }
