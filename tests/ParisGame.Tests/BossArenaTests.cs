@@ -60,6 +60,25 @@ namespace ParisGame.Tests
             }
         }
 
+        /// <summary>Russia: in her first phase, Baba Yaga's clone waits her attack's transition delay before it flies to its attack.</summary>
+        [Fact]
+        public void BabaYagasCloneWaitsHerPhase1TransitionDelay()
+        {
+            using (Start.ParisGame game = TestGame.StartToMainMenu())
+            {
+                StartTheFight(game, "Russia\\russia_boss");
+                BabaYagaBoss babaYaga = Scene2d.Active.GetGameObjectsOfType<BabaYagaBoss>().First();
+                babaYaga.Phase1AttackTransitionDelay = 1f;
+                BabaYagaClone clone = null;
+                // The clone's states: transition 12.
+                Assert.True(StartTests.RunUntil(game, c => (clone = Scene2d.Active.GetGameObjectsOfType<BabaYagaClone>().FirstOrDefault(k => k.Active && FsmOf(k).IsInState(12))) != null, 60 * 30));
+                Vector3 position = clone.Position;
+                TestGame.Wait(game, 30);
+                Assert.Equal(BabaYagaBoss.PhaseTypes.Healthy, babaYaga.CurrentPhase);
+                Assert.Equal(position, clone.Position);
+            }
+        }
+
         /// <summary>Switzerland: Boeoegg, landed on the right for his throw, faces left, where his snowballs and icicles fly.</summary>
         [Fact]
         public void BoeoeggFacesLeftForHisThrow()

@@ -528,9 +528,8 @@ namespace Paris.Game.Actor
 
         /// <summary>
         /// Shared set-up for both transition kinds. It also clears the delay, so callers must set
-        /// _transitionDelay after calling this (as the phase-1 attack paths do before their call,
-        /// it is cleared here and then reset only by StartFlyAwayThenIdle's later assignment
-        /// order). Marks the clone as not ready on the next Tick.
+        /// _transitionDelay after calling this (as the phase-1 attack paths do). Marks the clone
+        /// as not ready on the next Tick.
         /// </summary>
         private void StartTransitionInner(Vector3 targetPosition, byte stateAfter)
         {
@@ -663,10 +662,6 @@ namespace Paris.Game.Actor
 
             if (_owner.CurrentPhase == BabaYagaBoss.PhaseTypes.Healthy)
             {
-                // Set before StartSpeedTransition, which then clears it, so in this path the delay
-                // is 0 when the transition begins.
-                _transitionDelay = _owner.Phase1AttackTransitionDelay;
-
                 HorizontalFlipped = orbitDirection.X > 0f;
 
                 StartSpeedTransition(
@@ -674,6 +669,9 @@ namespace Paris.Game.Actor
                     _owner.Phase1AttackReturnTransitionAccel,
                     _owner.Phase1AttackReturnTransitionMaxSpeed,
                     (byte)0);
+
+                // Set after StartSpeedTransition, which clears it.
+                _transitionDelay = _owner.Phase1AttackTransitionDelay;
 
                 // Set after the call because StartSpeedTransition does not touch it; in a speed
                 // transition this is the wait after arrival.
@@ -759,13 +757,13 @@ namespace Paris.Game.Actor
 
             if (_owner.CurrentPhase == BabaYagaBoss.PhaseTypes.Healthy)
             {
-                _transitionDelay = _owner.Phase1AttackTransitionDelay;
-
                 StartSpeedTransition(
                     targetPosition,
                     _owner.Phase1AttackTransitionAccel,
                     _owner.Phase1AttackTransitionMaxSpeed,
                     (byte)BabaYagaCloneStates.ShroomAttack);
+
+                _transitionDelay = _owner.Phase1AttackTransitionDelay;
             }
             else
             {
@@ -788,13 +786,13 @@ namespace Paris.Game.Actor
             {
                 if (_owner.CurrentPhase == BabaYagaBoss.PhaseTypes.Healthy)
                 {
-                    _transitionDelay = _owner.Phase1AttackTransitionDelay;
-
                     StartSpeedTransition(
                         targetPosition,
                         _owner.Phase1AttackTransitionAccel,
                         _owner.Phase1AttackTransitionMaxSpeed,
                         (byte)BabaYagaCloneStates.StompAttack);
+
+                    _transitionDelay = _owner.Phase1AttackTransitionDelay;
                 }
                 else
                 {
