@@ -178,7 +178,8 @@ namespace ParisGame.Tests
         }
 
         /// <summary>
-        /// A breakable with no body, in tile mode as breakables are unless their data says otherwise, breaks: it dies.
+        /// A breakable with no body, in tile mode as breakables are unless their data says otherwise, breaks: it dies; so does
+        /// the first stage's breakable wall with no body.
         /// </summary>
         [Fact]
         public void ABreakableWithNoBodyBreaks()
@@ -189,9 +190,13 @@ namespace ParisGame.Tests
                 Breakable rock = GameObjectPoolManager.Singleton.SpawnObject<Breakable>(Paladin.PETRIFIED_ROCK_PROJECT_TEMPLATE, stage.Paladin.Position - 64 * Vector3.UnitX);
                 rock.ReplaceCollisionWithTiles = true;
                 rock.BodyComponent = null;
+                BreakableWall wall = Scene2d.Active.GetGameObjectsOfType<BreakableWall>().First();
+                wall.BodyComponent = null;
                 rock.Kill();
+                wall.Kill();
                 TestGame.Wait(game, 10);
                 Assert.True(rock.IsDead);
+                Assert.True(wall.IsDead);
             }
         }
     }

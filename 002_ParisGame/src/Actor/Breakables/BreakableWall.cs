@@ -46,7 +46,8 @@ namespace Paris.Game.Actor.Breakables
                 case FSM.StateStep.OnEnter:
                     // The body is disabled first so the dying wall stops blocking and taking hits
                     // at once.
-                    BodyComponent.Enabled = false;
+                    if (BodyComponent != null)
+                        BodyComponent.Enabled = false;
                     // The count is only kept where the recorder does not have authority, so a wall
                     // is not counted twice for the same break.
                     if (!RecorderManager.Singleton.HasAuthority)
