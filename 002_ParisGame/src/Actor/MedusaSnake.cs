@@ -76,7 +76,7 @@ namespace Paris.Game.Actor
 				BodyComponent.CollideWithBoundaryX = false;
 				BodyComponent.CollideWithTiles = PlayfieldFlag.PLAYFIELD_NONE;
 				// Boundary, tile and vertical collision are all dropped, so the hop and any fall
-				// are limited only by the floor clamp in Leave.
+				// are limited only by the floor clamp that Crawl runs each frame and in Leave.
 				BodyComponent.CollisionMask = BodyComponent.CollisionMask & ~CollisionFlag.COLLISION_VERTICAL;
 			}
 
