@@ -719,7 +719,7 @@ namespace ParisGame.Tests
                     {
                         Rectangle body = targets[frame / 15 % targets.Count].GetVulnerabilityBox(0);
                         bool fromLeft = paladin.Position.X <= body.Center.X;
-                        paladin.Position = new Vector3(body.Center.X + (fromLeft ? -20 : 20), Math.Min(body.Bottom, body.Center.Y + 14), 0f);
+                        paladin.Position = new Vector3(MathHelper.Clamp(body.Center.X + (fromLeft ? -20 : 20), 0f, Scene2d.Active.PlayfieldSize.X), Math.Min(body.Bottom, body.Center.Y + 14), 0f);
                         paladin.HorizontalFlipped = !fromLeft;
                         attack.Pressed = true;
                     }
