@@ -183,9 +183,7 @@ namespace ParisGame.Tests
         {
             using (Start.ParisGame game = TestGame.StartToMainMenu())
             {
-                StageManager.Singleton.SwitchToStage(StageManager.Singleton.GetStageByName("Canada"), TestGame.TakeSlot(), false);
-                Assert.True(StartTests.RunUntil(game, c => c is Stage && !ContextManager.Singleton.Loading, 60 * 5));
-                Paladin paladin = ((Stage)ContextManager.Singleton.CurrentContext).Paladin;
+                Paladin paladin = GameOverTests.StartFirstStage(game, TestGame.TakeSlot()).Paladin;
                 GameObjectPoolManager.Singleton.AddPool(HorsemanProjectile.PROJECT_TEMPLATE, 1);
                 HorsemanProjectile spear = (HorsemanProjectile)GameObjectPoolManager.Singleton.SpawnObject(HorsemanProjectile.PROJECT_TEMPLATE, paladin.Position + new Vector3(0f, -60f, 0f));
                 spear.ReturnTarget = paladin;
